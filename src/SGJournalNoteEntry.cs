@@ -1,0 +1,107 @@
+using System;
+
+public partial class SGGameLogic : UnityEngine.MonoBehaviour
+{
+	/// <summary>
+	/// One journal note parsed from a localized string: a header, then text blocks and picture
+	/// blocks, each separated by " | ".
+	/// </summary>
+	public class SGJournalNoteEntry
+	{
+		public const int NOTES_ENTRY_MAX_TEXTS = 8;
+
+		public const int NOTES_ENTRY_MAX_IMAGES = 4;
+
+		public const int NOTES_ENTRY_MAX_BLOCKS = 12;
+
+		public const int NOTES_ENTRY_IMAGEBLOCK_ID = 100;
+
+		private const string ENTRY_SEPARATOR = " | ";
+
+		private const string IMAGEBLOCK_PREFIX = "IMG_";
+
+		private int m_nBlockCount;
+
+		private int[] m_hEntryLookupTable;
+
+		private string[] m_hEntryTextArray;
+
+		private string m_sEntryHeader = string.Empty;
+
+		public SGJournalNoteEntry()
+		{
+		}
+
+		public SGJournalNoteEntry(int nTextTagID)
+		{
+			// Format is "header | block | block | ". Only blocks followed by a separator are read,
+			// so the last block needs a trailing " | ". With no separator at all the tables stay
+			// null and the entry has a header of empty text and zero blocks.
+			string text = SGLocalization.TEXT[SGLocalization.GetUID(nTextTagID)];
+			int num = 0;
+			int num2 = text.IndexOf(" | ", num);
+			bool flag = num2 != -1;
+			if (flag)
+			{
+				this.m_sEntryHeader = text.Substring(num, num2);
+				num = num2 + " | ".Length;
+				string text2 = string.Empty;
+				this.m_hEntryLookupTable = new int[12];
+				this.m_hEntryTextArray = new string[8];
+				int num3 = 0;
+				while ((num2 = text.IndexOf(" | ", num)) != -1)
+				{
+					text2 = text.Substring(num, num2 - num);
+					num = num2 + " | ".Length;
+					// A block such as "IMG_5" is stored as 100 + 5 = 105; any other block is
+					// stored as its index in the text array, always below 100.
+					bool flag2 = text2.Length > 4 && text2.Substring(0, 4) == "IMG_";
+					if (flag2)
+					{
+						string value = text2.Substring(4, text2.Length - 4);
+						// More than 12 blocks or more than 8 text blocks overrun the fixed arrays
+						// and throw; a non-numeric suffix after "IMG_" throws from
+						// Convert.ToInt32.
+						this.m_hEntryLookupTable[this.m_nBlockCount++] = 100 + Convert.ToInt32(value);
+					}
+					else
+					{
+						this.m_hEntryTextArray[num3] = text2;
+						this.m_hEntryLookupTable[this.m_nBlockCount++] = num3++;
+					}
+				}
+			}
+		}
+
+		public string GetHeaderText()
+		{
+			return this.m_sEntryHeader;
+		}
+
+		/// <summary>
+		/// Copies the block order into the caller's 12-slot table, with -1 past the block count,
+		/// and copies only the texts the blocks refer to. Returns the block count.
+		/// </summary>
+		public int FillData(ref int[] hLookupTable, ref string[] hTextDataArray)
+		{
+			for (int i = 0; i < 12; i++)
+			{
+				hLookupTable[i] = -1;
+			}
+			for (int i = 0; i < this.m_nBlockCount; i++)
+			{
+				hLookupTable[i] = this.m_hEntryLookupTable[i];
+				bool flag = hLookupTable[i] >= 100;
+				if (!flag)
+				{
+					bool flag2 = hLookupTable[i] != -1;
+					if (flag2)
+					{
+						hTextDataArray[hLookupTable[i]] = this.m_hEntryTextArray[hLookupTable[i]];
+					}
+				}
+			}
+			return this.m_nBlockCount;
+		}
+	}
+}
