@@ -97,7 +97,7 @@ public partial class SGEncyclopediaMenu : SGCompanionMenu
 			{
 				int nHighlightIndex = -1;
 				bool bKeyLeft = Input.GetKeyDown(KeyCode.A) || Input.GetKeyDown(KeyCode.LeftArrow);
-				bool bKeyRight = Input.GetKeyDown(KeyCode.S) || Input.GetKeyDown(KeyCode.RightArrow);
+				bool bKeyRight = Input.GetKeyDown(KeyCode.D) || Input.GetKeyDown(KeyCode.RightArrow);
 
 				// The previous/home/next buttons exist only on fact pages. The overview uses its
 				// own grid instead.
@@ -127,8 +127,8 @@ public partial class SGEncyclopediaMenu : SGCompanionMenu
 									// Paging wraps around without ever landing on page 0. Going
 									// back from the first fact page goes to CHURCHGRIM, and going
 									// forward past the last goes to YEARWALK.
-									case 0: { nDstPage--; if (nDstPage == 0) nDstPage = (int)SGGameLogic.SGInGameCompanionMenuID.CHURCHGRIM; break; }
-									case 2: { nDstPage = (nDstPage + 1) % (int)SGGameLogic.SGInGameCompanionMenuID.COUNT; if (nDstPage == 0) nDstPage = (int)SGGameLogic.SGInGameCompanionMenuID.YEARWALK; break; }
+									case 0: { nDstPage--; if (nDstPage == 0) nDstPage = PAGEID_CHURCHGRIM; break; }
+									case 2: { nDstPage = (nDstPage + 1) % PAGEID_COUNT; if (nDstPage == 0) nDstPage = PAGEID_YEARWALK; break; }
 									case 1: { nDstPage = 0; break; }
 								}
 								m_nRequestedPageID = nDstPage;
@@ -173,11 +173,11 @@ public partial class SGEncyclopediaMenu : SGCompanionMenu
 					}
 				}
 
-				if(m_nActivePageID == (int)SGGameLogic.SGInGameCompanionMenuID.MYLING && GameLogic.EpisodeHandler.IsMylingTearsVisible() && !GameLogic.EpisodeHandler.IsCompanionMylingReturned())
+				if(m_nActivePageID == PAGEID_MYLING && GameLogic.EpisodeHandler.IsMylingTearsVisible() && !GameLogic.EpisodeHandler.IsCompanionMylingReturned())
                 {
 				    // On the MYLING page the voice gets louder as the content scrolls, going from
 				    // 0.5 at the top to 1.0 at full offset.
-				    m_fMylingVoiceVolume = 0.5f + m_hPageArray[(int)SGGameLogic.SGInGameCompanionMenuID.MYLING].GetNormalizedContentOffset() * 0.5f;
+				    m_fMylingVoiceVolume = 0.5f + m_hPageArray[PAGEID_MYLING].GetNormalizedContentOffset() * 0.5f;
 				    GameLogic.SetGameAudioVolume(SFX_COMPANION_MYLING_VOICE, m_fMylingVoiceVolume);
                 }
 

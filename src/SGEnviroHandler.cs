@@ -10,6 +10,20 @@ public partial class SGGameLogic : MonoBehaviour {
         public const int SNOW_LAYER_COUNT = 6;
 
         /// <summary>
+        /// The background types (a room's GetBgndType, BGTYPE_*) under the names this handler
+        /// reads them by; NONE is the -1 of rooms without a background.
+        /// </summary>
+        private class SGEnvironmentTypes {
+            public const int ENVTYPE_NONE = -1;
+            public const int ENVTYPE_LAIR = BGTYPE_WINDMILL;
+            public const int ENVTYPE_HUT = BGTYPE_GRAVEYARD;
+            public const int ENVTYPE_STUMP = BGTYPE_RAAENTRANCE;
+            public const int ENVTYPE_LUMBERYARD = BGTYPE_RAATREE;
+            public const int ENVTYPE_CASTLE = BGTYPE_SUMMER;
+            public const int ENVTYPE_LENGTH = BGTYPE_COUNT;
+        }
+
+        /// <summary>
         /// Each environment type owns this many consecutive slots in m_hBgndLayerArray, so type n
         /// uses slots n*2 and n*2+1.
         /// </summary>
@@ -497,7 +511,7 @@ public partial class SGGameLogic : MonoBehaviour {
         /// Only snow layers 2..5 are told about the transition. Layers 0 and 1 are left out.
         /// </summary>
         public void OnTransitionBegin(SGPath hPath) {
-            bool bPathTypeMenu = hPath.GetPathType() == (int) SGPathTypes.PATHTYPE_MENU;
+            bool bPathTypeMenu = hPath.GetPathType() == SGPath.PATHTYPE_FORWARD;
             for(int i = 2; i < SNOW_LAYER_COUNT; ++i) {
                 m_hSnowLayerArray[i].OnTransitionBegin(bPathTypeMenu, hPath.GetPositionX() + GameLogic.GetActiveRoomScrollOffsetX());
             }
@@ -568,10 +582,10 @@ public partial class SGGameLogic : MonoBehaviour {
             bool bWoodSoundRoom = false;
             if(GameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play) {
                 switch(GameLogic.EpisodeHandler.GetCurrentEpisode()) {
-                    case (int) SGEpisodeTypes.EpisodeType_OpenFields:   
-                    case (int) SGEpisodeTypes.EpisodeType_Banjocide:
-                    case (int) SGEpisodeTypes.EpisodeType_Mumbotombo:
-                    case (int) SGEpisodeTypes.EpisodeType_CheckpointCharlie:                        
+                    case SGEpisodeHandler.EPISODE_04_RAA:   
+                    case SGEpisodeHandler.EPISODE_05_RIVERHORSE:
+                    case SGEpisodeHandler.EPISODE_06_NIGHTRAVN:
+                    case SGEpisodeHandler.EPISODE_07_GRIM:                        
                         bWoodSoundRoom = IsWoodSoundRoom(GameLogic.GetActiveRoomIndex());                        
                         break;
                 }

@@ -569,24 +569,24 @@ public partial class SGGameLogic : MonoBehaviour
                 case EPISODE_01_INTRO:
                 {
                     CoreLogic.GameSession.Restart();
-                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_01_INTRO);
+                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_INTRO);
                     
                 } break;
                 
                 case EPISODE_02_DAYTIME:
                 {
-                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_02_DAYTIME);
+                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_DAYTIME);
                     
                 } break;
                 
                 case EPISODE_03_YEARWALK:
                 {
-                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_03_YEARWALK);
+                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_YEARWALK);
                 } break;
                 
                 case EPISODE_04_RAA:
                 {
-                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_04_RAA);
+                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_RAA);
                 } break;
 
                 // These episodes share one load set, as do portal and future below.
@@ -594,14 +594,14 @@ public partial class SGGameLogic : MonoBehaviour
                 case EPISODE_06_NIGHTRAVN:
                 case EPISODE_07_GRIM:
                 {
-                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_05_RIVERTOCHURCH);
+                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_HORSE_RAVN_GRIM);
                     
                 } break;
                 
                 case EPISODE_08_PORTAL:
                 case EPISODE_09_FUTURE:
                 {
-                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_06_PORTALTOFUTURE);
+                    GameLogic.SetLoadState(SGGameLogic.LOADSTATE_PORTAL_FUTURE);
                 } break;
                 
                 case EPISODE_10_BOX:
@@ -950,5 +950,36 @@ public partial class SGGameLogic : MonoBehaviour
         protected abstract void GotoState(int nState);
         protected abstract void ProcessDynamicSounds(float fDeltaTime);
         public abstract void Update(float fDeltaTime, float fScrollOffset, float fDeltaScrollOffset);
+    }
+    
+    // =============================================================================================
+    // =============================================================================================
+    // =============================================================================================
+    
+    /// <summary>
+    /// Scene objects and script names the episodes look their components up by: "device" holds
+    /// SGDeviceSpecific, "core" the game scripts.
+    /// </summary>
+    public class SGCore
+    {
+        public const string HIERARCHY_00 = "device";
+        public const string HIERARCHY_01 = "core";
+        
+        public const string SCRIPT_CORELOGIC = "SGCoreLogic";
+        public const string SCRIPT_GAMELOGIC = "SGGameLogic";
+        public const string SCRIPT_GAMEUTILS = "SGGameUtils";
+        public const string SCRIPT_DEVICESPECIFIC = "SGDeviceSpecific";
+    }
+    
+    /// <summary>
+    /// The profile slots the episodes save to, as SGCoreLogic.SGGameProfile numbers them;
+    /// PUZZLE_MASK_01 is the first of the per-episode flag slots, one a following slot.
+    /// </summary>
+    public class SGProfile
+    {
+        public const int EPISODE_INDEX = SGCoreLogic.SGGameProfile.PARAM_EPISODE;
+        public const int ROOM_INDEX = SGCoreLogic.SGGameProfile.PARAM_ROOM;
+        public const int SCROLLPOSITION = SGCoreLogic.SGGameProfile.PARAM_SCROLLOFFSET;
+        public const int PUZZLE_MASK_01 = SGCoreLogic.SGGameProfile.PARAM_EPISODEFLAGS_01;
     }
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
-using Steamworks;
-using SGGameUtils;
-using SGGameUI;
+using static SGGameUtils;
+using static SGGameUI;
 
 public partial class SGGameLogic : MonoBehaviour {
     public partial class SGMapMenu : SGCompanionMenu {
@@ -54,7 +53,7 @@ public partial class SGGameLogic : MonoBehaviour {
             // reads it.
             this.m_hPartArray = new SGGameObject[4];
 
-            this.m_hPartArray[0] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + this.SCENEMATERIAL_UI);
+            this.m_hPartArray[0] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
             this.m_hPartArray[0].hGameObject.name = "bgleft";
             this.m_hPartArray[0].hTransform.parent = this.m_hParent.hTransform;
             this.m_hPartArray[0].hGameObject.layer = 8;
@@ -69,7 +68,7 @@ public partial class SGGameLogic : MonoBehaviour {
             // makes the two sides sample that strip in opposite horizontal directions.
             SGCompanionMenu.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hPartArray[0].hMesh, -0.046875f, 0.015625f, 0.09375f, 0.828125f);
 
-            this.m_hPartArray[1] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + this.SCENEMATERIAL_UI);
+            this.m_hPartArray[1] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
             this.m_hPartArray[1].hGameObject.name = "bgright";
             this.m_hPartArray[1].hTransform.parent = this.m_hParent.hTransform;
             this.m_hPartArray[1].hGameObject.layer = 8;
@@ -78,7 +77,7 @@ public partial class SGGameLogic : MonoBehaviour {
             this.m_hPartArray[1].hRenderer.enabled = false;
             SGCompanionMenu.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hPartArray[1].hMesh, 0.046875f, 0.015625f, 0.046875f, 0.828125f);
 
-            this.m_hPartArray[2] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + this.SCENEMATERIAL_UI);
+            this.m_hPartArray[2] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
             this.m_hPartArray[2].hGameObject.name = "bg_gv_top";
             this.m_hPartArray[2].hTransform.parent = this.m_hParent.hTransform;
             this.m_hPartArray[2].hGameObject.layer = 8;
@@ -93,7 +92,7 @@ public partial class SGGameLogic : MonoBehaviour {
             // opposite edges, one flipped vertically.
             SGCompanionMenu.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hPartArray[2].hMesh, 0.015625f, -0.078125f, 0.046875f, 0.9375f);
 
-            this.m_hPartArray[3] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + this.SCENEMATERIAL_UI);
+            this.m_hPartArray[3] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
             this.m_hPartArray[3].hGameObject.name = "bg_gv_bottom";
             this.m_hPartArray[3].hTransform.parent = this.m_hParent.hTransform;
             this.m_hPartArray[3].hGameObject.layer = 8;
@@ -102,7 +101,7 @@ public partial class SGGameLogic : MonoBehaviour {
             this.m_hPartArray[3].hRenderer.enabled = false;
             SGCompanionMenu.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hPartArray[3].hMesh, 0.015625f, 0.078125f, 0.046875f, 0.859375f);
 
-            this.m_hMap = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + this.SCENEMATERIAL_MAP);
+            this.m_hMap = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MAP);
             this.m_hMap.hGameObject.name = "map";
             this.m_hMap.hTransform.parent = this.m_hParent.hTransform;
             this.m_hMap.hGameObject.layer = 8;
@@ -114,7 +113,7 @@ public partial class SGGameLogic : MonoBehaviour {
             this.m_hMap.hRenderer.enabled = false;
             SGCompanionMenu.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hMap.hMesh, 0.6875f, 0.53125f, 0.0f, 0.46875f);
 
-            this.m_hPinPoint = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + this.SCENEMATERIAL_MAP);
+            this.m_hPinPoint = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MAP);
             this.m_hPinPoint.hGameObject.name = "pinpoint";
             this.m_hPinPoint.hTransform.parent = this.m_hParent.hTransform;
             this.m_hPinPoint.hGameObject.layer = 8;
@@ -132,7 +131,7 @@ public partial class SGGameLogic : MonoBehaviour {
             // circle below is 32 x 16 with 0.03125 x 0.015625, again one texel per unit.
             SGCompanionMenu.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hPinPoint.hMesh, 0.03125f, 0.03125f, 0.703125f, 0.96875f);
 
-            this.m_hPinPointCircle = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + this.SCENEMATERIAL_MAP);
+            this.m_hPinPointCircle = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MAP);
             this.m_hPinPointCircle.hGameObject.name = "pinpointbase";
             this.m_hPinPointCircle.hTransform.parent = this.m_hParent.hTransform;
             this.m_hPinPointCircle.hGameObject.layer = 8;
@@ -496,7 +495,7 @@ public partial class SGGameLogic : MonoBehaviour {
                         break;
                 }
 
-                this.m_hHighlightArray[y_] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + this.SCENEMATERIAL_MAP);
+                this.m_hHighlightArray[y_] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MAP);
                 this.m_hHighlightArray[y_].hGameObject.name = "hl";
                 this.m_hHighlightArray[y_].hTransform.parent = this.m_hParent.hTransform;
                 this.m_hHighlightArray[y_].hGameObject.layer = 8;
@@ -514,7 +513,7 @@ public partial class SGGameLogic : MonoBehaviour {
             
             // The raycast hierarchy has to exist before the loop below, because the loop looks up
             // its children by path.
-            this.m_hHighlightRayCastParent = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaMeshHierarchy("map_raycast", SGCompanionMenu.GameLogic.GetSceneMaterial(this.SCENEMATERIAL_MAP), this.SCENEMATERIAL_MAP);
+            this.m_hHighlightRayCastParent = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaMeshHierarchy("map_raycast", SGCompanionMenu.GameLogic.GetSceneMaterial(SCENEMATERIAL_MAP), SCENEMATERIAL_MAP);
             this.m_hHighlightRayCastParent.hTransform.parent = this.m_hParent.hTransform;
             // The collider parent sits at y = -208, while the map quad sits at y = -210, so the
             // colliders line up with the mesh hierarchy, not with the map quad's position.
@@ -676,7 +675,7 @@ public partial class SGGameLogic : MonoBehaviour {
                         break;
                 }
 
-                this.m_hSecretLoginArray[y_] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + this.SCENEMATERIAL_MAP);
+                this.m_hSecretLoginArray[y_] = SGCompanionMenu.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MAP);
                 this.m_hSecretLoginArray[y_].hGameObject.name = "sl";
                 this.m_hSecretLoginArray[y_].hTransform.parent = this.m_hParent.hTransform;
                 this.m_hSecretLoginArray[y_].hGameObject.layer = 8;

@@ -98,131 +98,131 @@ public partial class SGGameLogic : MonoBehaviour {
 			
 			switch (SGCompanionMenu.GameLogic.GetActiveRoomIndex())
 			{ 		
-			case (int)EPISODES.EPISODE_00_TITLE:
+			case ROOM_WOODS_01:
 			    bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[1].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_TUTORIAL_01:
+			case ROOM_WOODS_02:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[10].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_TUTORIAL_02:
+			case ROOM_WOODS_03:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[11].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_TUTORIAL_03:
+			case ROOM_WOODS_04:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[12].GetPinPointPosition(fScrollOffsetX);
 				break;
             /* Episode 1 */
-			case (int)EPISODES.EPISODE_01_INTRO_MOTORCYPLE:
+			case ROOM_WOODS_05:
 			    bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[3].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_INTRO_TADPOLE:
+			case ROOM_WOODS_06:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[2].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_01_01:
+			case ROOM_WOODS_07:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[4].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_01_NLNOMETER:
+			case ROOM_WOODS_08:
     			bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[5].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_05_01:
+			case ROOM_WOODS_09:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[6].GetPinPointPosition(fScrollOffsetX);
 				break;
-            case (int)EPISODES.EPISODE_01_SECTION_05_NLNOTE:
+            case ROOM_WOODS_10:
 			    bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[13].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_06_02:
+			case ROOM_WOODS_11:
 			    bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[14].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_06_03:
+			case ROOM_WOODS_12:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[15].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_06_03B:
-			case (int)EPISODES.EPISODE_01_SECTION_06_03C:
+			case ROOM_RAATREE_01:
+			case ROOM_RAATREE_02:
 			    bPinPointPathOk = true;
 				// These two rooms place the pin at the start of the path, ignoring scroll, while
-				// section 08_01 shares the same path but does follow scroll.
+				// room 12 shares the same path but does follow scroll.
 				vPinPiontPos = m_hPinPointPathArray[16].GetPinPointPosition(0);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_08_01:
+			case ROOM_WOODS_13:
 			    bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[16].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_07_01:
+			case ROOM_GATE_01:
 			    bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[8].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_07_RUNE:
+			case ROOM_RIVER_01:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[9].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_09_SLOWMOTION:
+			case ROOM_CABIN_01:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[0].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_12_01:
+			case ROOM_CELLAR_02:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[17].GetPinPointPosition(fScrollOffsetX);
 				break;
-	        case (int)EPISODES.EPISODE_01_SECTION_04_NLWHEEL:
+	        case ROOM_WINDMILL_01:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[7].GetPinPointPosition(fScrollOffsetX);
 				break;				
-			case (int)EPISODES.EPISODE_01_SECTION_12_BULLDOZER:
+			case ROOM_GRAVEYARD_01:
 				bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[18].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_12_SNIPER:
+			case ROOM_GRAVEYARD_02:
 			    bPinPointPathOk = true;
 				vPinPiontPos = m_hPinPointPathArray[19].GetPinPointPosition(fScrollOffsetX);
 				break;
-			case (int)EPISODES.EPISODE_01_SECTION_11_03:
+			case ROOM_SHED_01:
 				bPinPointPathOk = true;
 				// Rooms without a pin path use a fixed offset from the pin's initial position.
 				vPinPiontPos.x = 131.0f;
 				vPinPiontPos.y = 17.0f; 
 				break;
 			/* Episode 3 */   
-			case (int)EPISODES.EPISODE_03_PREVIEW_01:
+			case ROOM_KILN_01:
 				bPinPointPathOk = true;
 				vPinPiontPos.x = -129.0f;
 				vPinPiontPos.y = -145.0f; 
 				break;
             /* Episode 4 */   
-			case (int)EPISODES.EPISODE_04_SECTION_05_WALLRUNNING:
+			case ROOM_WOODS_14:
 				bPinPointPathOk = true;
 				vPinPiontPos.x = 12.5f;
 				vPinPiontPos.y = -89.5f; 
 				break;
 			/* Episode 5 */   
-			case (int)EPISODES.EPISODE_05_SECTION_12_01:
+			case ROOM_CELLAR_01:
 			    bPinPointPathOk = true;
 				vPinPiontPos.x = 63.0f;
 				vPinPiontPos.y = 46.0f; 
 				break;
-			case (int)EPISODES.EPISODE_05_SECTION_13:
+			case ROOM_WINDMILL_02:
 			    bPinPointPathOk = true;
 				vPinPiontPos.x = -240.5f;
 				vPinPiontPos.y = 43.0f; 
 				break;
 			default:
-                if ((SGCompanionMenu.GameLogic.EpisodeHandler.GetCurrentEpisode() == (int)EPISODES.EPISODE_00_TITLE) ||
-				    (SGCompanionMenu.GameLogic.EpisodeHandler.GetCurrentEpisode() == (int)EPISODES.EPISODE_02_TADPOLE))
+                if ((SGCompanionMenu.GameLogic.EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_01_INTRO) ||
+				    (SGCompanionMenu.GameLogic.EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_03_YEARWALK))
 				{
 			        bPinPointPathOk = true;
 				    vPinPiontPos = m_hPinPointPathArray[0].GetPinPointPosition(216.0f);
 				}
-				else if (SGCompanionMenu.GameLogic.EpisodeHandler.GetCurrentEpisode() == (int)SGEpisodes.EPISODES.EPISODE_11)
+				else if (SGCompanionMenu.GameLogic.EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_10_BOX)
 				{
 					bPinPointPathOk = true;
 					vPinPiontPos.x = 12.5f;
@@ -289,7 +289,7 @@ public partial class SGGameLogic : MonoBehaviour {
 				SGCompanionMenu.GameLogic.SetGameAudioVolume(SFX_COMPANION_MOUSEOVER_MAP_SECRETCODE,m_fSecretLoginVolume);
 			}				
 			/* Report back if this menu is shown */
-			SGCompanionMenu.CoreLogic.GameSession.ReportGameEvent((int)SGCOMPANION.EVENT_ID.EVENTID_COMPANION_MAPMENU_OPEN);
+			SGCompanionMenu.CoreLogic.GameSession.ReportGameEvent(SGCoreLogic.SGGameSession.GAME_EVENT_MAP_USED);
         }			
 		
 		/*---------------------------------------------------------------

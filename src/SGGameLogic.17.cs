@@ -67,7 +67,7 @@ public partial class SGGameLogic : MonoBehaviour {
 									false
 								);
 								SGCompanionContentPage.CoreLogic.GameSession.ReportGameEvent(
-									(int)SGCore.SGCoreSessionEventID.REVEALHINT
+									SGCoreLogic.SGGameSession.GAME_EVENT_HINT_USED
 								);
 							}
 							// Skips the revealed and idle branches, so a hovered button is only
@@ -404,10 +404,10 @@ public partial class SGGameLogic : MonoBehaviour {
 			m_nResolutionIndex = m_nCurrentResolutionIndex = PlayerPrefs.GetInt("SGRESOLUTION");
 			m_nDisplayModeIndex = m_nCurrentDisplayModeIndex = PlayerPrefs.GetInt("SGFULLSCREEN");
 			m_nWalkingSpeedIndex = m_nCurrentWalkingSpeedIndex = SGCompanionMenu.GameLogic.CoreLogic.GameProfile.GetParam(
-				(int)SGCore.SGCoreProfileParams.WALKINGSPEEDINDEX
+				SGCoreLogic.SGGameProfile.PARAM_SETTINGS_WALK
 			);
 			m_nQualitySettingIndex = m_nCurrentQualitySettingIndex = SGCompanionMenu.GameLogic.CoreLogic.GameProfile.GetParam(
-				(int)SGCore.SGCoreProfileParams.QUALITYSETTINGINDEX
+				SGCoreLogic.SGGameProfile.PARAM_SETTINGS_QUALITY
 			);
 
 			UpdateSettingOptionTexts();
@@ -602,11 +602,11 @@ public partial class SGGameLogic : MonoBehaviour {
 										// Walking speed and quality are always written and saved
 										// to the profile, even when unchanged.
 										SGCompanionMenu.GameLogic.CoreLogic.GameProfile.SetParam(
-											(int)SGCore.SGCoreProfileParams.WALKINGSPEEDINDEX,
+											SGCoreLogic.SGGameProfile.PARAM_SETTINGS_WALK,
 											m_nWalkingSpeedIndex
 										);
 										SGCompanionMenu.GameLogic.CoreLogic.GameProfile.SetParam(
-											(int)SGCore.SGCoreProfileParams.QUALITYSETTINGINDEX,
+											SGCoreLogic.SGGameProfile.PARAM_SETTINGS_QUALITY,
 											m_nQualitySettingIndex
 										);
 										SGCompanionMenu.GameLogic.CoreLogic.GameProfile.Save();

@@ -4,17 +4,17 @@ public partial class SGGameLogic : MonoBehaviour{
 	
 	//---- STATUS VALUES ---------------------------------------------------------------------------
 	
-	public static int GAMESTATE_Load = 0;
-	public static int GAMESTATE_LoadComplete = 1;	
-	public static int GAMESTATE_Intro = 2;
-	public static int GAMESTATE_Play = 3;
-	public static int GAMESTATE_Cutscene = 4;
-	public static int GAMESTATE_CellarClimb = 5;	
-	public static int GAMESTATE_Prologue = 6;
-	public static int GAMESTATE_YearWalk = 7;
-	public static int GAMESTATE_Finale = 8;
-	public static int GAMESTATE_Credits = 9;
-	public static int GAMESTATE_Box = 10;
+	public const int GAMESTATE_Load = 0;
+	public const int GAMESTATE_LoadComplete = 1;	
+	public const int GAMESTATE_Intro = 2;
+	public const int GAMESTATE_Play = 3;
+	public const int GAMESTATE_Cutscene = 4;
+	public const int GAMESTATE_CellarClimb = 5;	
+	public const int GAMESTATE_Prologue = 6;
+	public const int GAMESTATE_YearWalk = 7;
+	public const int GAMESTATE_Finale = 8;
+	public const int GAMESTATE_Credits = 9;
+	public const int GAMESTATE_Box = 10;
 		
 	/// <summary>
 	/// -1 means no state has been set yet; Reset restores this.

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Timers;
 
-using SteamworksManaged;
-using SteamworksManaged.Native;
-using SteamworksManaged.Internal;
 
 public partial class SGGameLogic : MonoBehaviour
 {
@@ -17,13 +14,13 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				case EPISODE_STATE_RESET:
 					{
-						m_hRiverHorse.GotoState(SGRiverHorse.EPISODE_STATE_RESET);
+						m_hRiverHorse.GotoState(SGRiverHorse.RIVERHORSE_STATE_PULL);
 						break;
 					}
 				case EPISODE_STATE_SETUP:
 					{
 						GameLogic.RequestCutscene(RIVERHORSE_CUTSCENE_SCROLL_OFFSET_X, 2.0f);
-						m_hRiverHorse.GotoState(SGRiverHorse.EPISODE_STATE_PLAY);
+						m_hRiverHorse.GotoState(SGRiverHorse.RIVERHORSE_STATE_PREPARE_INTRO);
 						break;
 					}
 				case EPISODE_STATE_PLAY:
@@ -46,7 +43,7 @@ public partial class SGGameLogic : MonoBehaviour
 							m_bResetWindmillGearAngle = true;
 							GameLogic.EpisodeHandler.ResetWindmillRotation();
 
-							m_hRiverHorse.GotoState(SGRiverHorse.EPISODE_STATE_RETREAT);
+							m_hRiverHorse.GotoState(SGRiverHorse.RIVERHORSE_STATE_AWAIT_MYLINGS);
 							GameLogic.RequestState(SGGameLogic.GAMESTATE_Play);
 
 							// Flag 0x01 is set before saving, so a reload restores into PLAY
@@ -68,7 +65,7 @@ public partial class SGGameLogic : MonoBehaviour
 						{
 							m_bHuntMusicFadeInProgress = true;
 
-							m_hRiverHorse.GotoState(SGRiverHorse.EPISODE_STATE_RETREAT);
+							m_hRiverHorse.GotoState(SGRiverHorse.RIVERHORSE_STATE_AWAIT_MYLINGS);
 							// Restoring after a load: each Myling's state is rebuilt from two
 							// flags, where the second (returned) overrides the first (captured). A
 							// Myling with neither flag is left untouched.
@@ -110,11 +107,11 @@ public partial class SGGameLogic : MonoBehaviour
 								if ((m_nPuzzleFlags & nFlagB) != 0)
 								{
 									m_hRiverHorse.OnMylingReturned(i);
-									m_hMylingArray[i].GotoState(SGMyling.EPISODE_STATE_RETURN);
+									m_hMylingArray[i].GotoState(SGMyling.MS_ReturnCompleted);
 								}
 								else if ((m_nPuzzleFlags & nFlagA) != 0)
 								{
-									m_hMylingArray[i].GotoState(SGMyling.EPISODE_STATE_CAPTURED);
+									m_hMylingArray[i].GotoState(SGMyling.MS_Escape);
 								}
 							}
 
@@ -131,19 +128,19 @@ public partial class SGGameLogic : MonoBehaviour
 							if (bKilnUnlocked)
 							{
 								// return to Kiln state
-								m_nChariotState = KILN_CHARIOT_STATE_BUCKET_PARTS_REQUESTED;
+								m_nChariotState = CHARIOTSTATE_MOVE_TO_FIND_MYLING;
 							}
 						}
 						break;
 					}
 				case EPISODE_STATE_MYLING_NOM_START:
 					{
-						m_hMylingArray[m_nCaughtMylingIndex].GotoState(SGMyling.EPISODE_STATE_CAPTURED_TRANSITION);
+						m_hMylingArray[m_nCaughtMylingIndex].GotoState(SGMyling.MS_Caught);
 						break;
 					}
 				case EPISODE_STATE_MYLING_NOM_END:
 					{
-						m_hMylingArray[m_nCaughtMylingIndex].GotoState(SGMyling.EPISODE_STATE_CAPTURED);
+						m_hMylingArray[m_nCaughtMylingIndex].GotoState(SGMyling.MS_Escape);
 						// The index is reset after the Myling goes to CAPTURED. Any later use of
 						// it must be set again first, or the array lookup would be out of range.
 						m_nCaughtMylingIndex = -1;
@@ -164,7 +161,7 @@ public partial class SGGameLogic : MonoBehaviour
 						{
 							GameLogic.RequestCutscene(GameLogic.GetActiveRoomScrollOffsetX());
 						}
-						m_hRiverHorse.GotoState(SGRiverHorse.EPISODE_STATE_RETURN_HOME);
+						m_hRiverHorse.GotoState(SGRiverHorse.RIVERHORSE_STATE_PREPARE_OUTRO);
 						GameLogic.StopGameAudio(MUSIC_HUNT_OF_MYLINGS, true);
 						break;
 					}
@@ -184,10 +181,10 @@ public partial class SGGameLogic : MonoBehaviour
 							// skipped into episode, untangle all Myling
 							for (int i = 0; i < MYLING_MAX; i++)
 							{
-								m_hMylingArray[i].GotoState(SGMyling.EPISODE_STATE_RETURN);
+								m_hMylingArray[i].GotoState(SGMyling.MS_ReturnCompleted);
 							}
 						}
-						m_hRiverHorse.GotoState(SGRiverHorse.EPISODE_STATE_BUCKET_STEAL_RESET);
+						m_hRiverHorse.GotoState(SGRiverHorse.RIVERHORSE_STATE_KEY);
 						break;
 					}
 				case EPISODE_STATE_TORCH:
@@ -197,13 +194,13 @@ public partial class SGGameLogic : MonoBehaviour
 							// first time running, cutscene played already
 							for (int i = 0; i < MYLING_MAX; i++)
 							{
-								m_hMylingFireArray[i].GotoState(SGMylingFire.EPISODE_STATE_RESET);
+								m_hMylingFireArray[i].GotoState(SGMylingFire.MFS_TeaseIdle);
 							}
 							// Index MYLING_MAX is one past the Myling count, so the fire array
 							// holds one extra entry that is driven separately from the per-Myling
 							// ones.
-							m_hMylingFireArray[MYLING_MAX].GotoState(SGMylingFire.EPISODE_STATE_SETUP);
-							m_hRiverHorse.GotoState(SGRiverHorse.EPISODE_STATE_BUCKET_STEAL);
+							m_hMylingFireArray[MYLING_MAX].GotoState(SGMylingFire.MFS_Spawn);
+							m_hRiverHorse.GotoState(SGRiverHorse.RIVERHORSE_STATE_HIDDEN);
 							m_nPuzzleFlags |= FLAG_KEY_STOLEN;
 							GameLogic.SaveProgress(true, true);
 						}
@@ -213,7 +210,7 @@ public partial class SGGameLogic : MonoBehaviour
 							GameLogic.ApplyRedRiver();
 							for (int i = 0; i < MYLING_MAX; i++)
 							{
-								m_hMylingArray[i].GotoState(SGMyling.EPISODE_STATE_RETURN);
+								m_hMylingArray[i].GotoState(SGMyling.MS_ReturnCompleted);
 							}
 						}
 						break;
@@ -231,7 +228,7 @@ public partial class SGGameLogic : MonoBehaviour
 							m_nPuzzleFlags |= FLAG_UNLEASHED_FIRE;
 							GameLogic.SaveProgress(true, true);
 
-							GameLogic.EffectHandler.SpawnEffect(SGEffect.EFFECT_TYPE_SMOKE_SPRING,
+							GameLogic.EffectHandler.SpawnEffect(SGEffectHandler.EFFECTID_MYLINGFIRE_SPAWN,
 																0.0f, m_hMylingFireArray[MYLING_MAX].GetCurrentPosY());
 						}
 						else
@@ -240,14 +237,14 @@ public partial class SGGameLogic : MonoBehaviour
 							GameLogic.ApplyRedRiver();
 							for (int i = 0; i < MYLING_MAX; i++)
 							{
-								m_hMylingArray[i].GotoState(SGMyling.EPISODE_STATE_RETURN);
+								m_hMylingArray[i].GotoState(SGMyling.MS_ReturnCompleted);
 							}
 						}
 
-						GameLogic.SetSceneMaterialColorScaler(MATERIAL_FOLIAGE_DIRT_A, 0.0f);
-						GameLogic.SetSceneMaterialColorScaler(MATERIAL_FOLIAGE_DIRT_B, 0.0f);
+						GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_CELLAR_01, 0.0f);
+						GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_CELLAR_02, 0.0f);
 
-						m_hMylingFireArray[MYLING_MAX].GotoState(SGMylingFire.EPISODE_STATE_ENCASE);
+						m_hMylingFireArray[MYLING_MAX].GotoState(SGMylingFire.MFS_Idle);
 
 						break;
 					}
@@ -274,7 +271,7 @@ public partial class SGGameLogic : MonoBehaviour
 							GameLogic.ApplyRedRiver();
 							for (int i = 0; i < MYLING_MAX; i++)
 							{
-								m_hMylingArray[i].GotoState(SGMyling.EPISODE_STATE_RETURN);
+								m_hMylingArray[i].GotoState(SGMyling.MS_ReturnCompleted);
 							}
 						}
 						break;
@@ -339,13 +336,13 @@ public partial class SGGameLogic : MonoBehaviour
 				// overshoots the target.
 				m_fHuntMusicVolumeScaler = Mathf.Lerp(m_fHuntMusicVolumeScaler, fTargetVolumeScaler, Mathf.Clamp01(fDeltaTime * fLerpScaler));
 
-				// The room checks are applied after the lerp, so in the room RIVERHORSE_ROOM_T the
+				// The room checks are applied after the lerp, so in the room ROOM_RIVER_01 the
 				// music is silenced at once instead of fading out.
-				if (GameLogic.GetActiveRoomIndex() == RIVERHORSE_ROOM_T)
+				if (GameLogic.GetActiveRoomIndex() == ROOM_RIVER_01)
 				{
 					m_fHuntMusicVolumeScaler = 0.0f;
 				}
-				else if (GameLogic.IsRoomTransitionInProgress() == true && GameLogic.GetTransitionDestRoomIndex() == RIVERHORSE_ROOM_T)
+				else if (GameLogic.IsRoomTransitionInProgress() == true && GameLogic.GetTransitionDestRoomIndex() == ROOM_RIVER_01)
 				{
 					m_fHuntMusicVolumeScaler *= GameLogic.GetRoomTransitionEarlyFadeValue();
 				}

@@ -34,6 +34,14 @@ public partial class SGGameLogic : MonoBehaviour
 		private const int FLAG_BIRD_AWAKENED = 0x02;
 		private const int FLAG_FOUND_RAVNKEY = 0x04;
 
+		// Hint scenarios (this episode's three slots, after the river horse's 7..10)
+		private static class SCENARIO_CHOICE
+		{
+			public const int CELLARROOM_DESCRIPTION_01 = 11;
+			public const int CELLARROOM_DESCRIPTION_02 = 12;
+			public const int GATEROOM_DESCRIPTION_02 = 13;
+		}
+
 		// Animation Triggers
 		private const int ANIMTRIGGER_KEY_SPRITEANIM = 0;
 		private const int ANIMTRIGGER_KEY_FADEOUT = 1;
@@ -571,7 +579,7 @@ public partial class SGGameLogic : MonoBehaviour
 			// Some puzzle music handling
 			if ((IsEpisodeActive() && m_nState <= STATE_FlyAway) || GameLogic.EpisodeHandler.IsMylingFiresVisible())
 			{
-				if (nRoomIndex == (int)ROOM_INDEX.PIGROOM)
+				if (nRoomIndex == ROOM_WOODS_03)
 				{
 					// Volume fields are set to full with no fade only when the track starts fresh,
 					// so re-entering the room while it already plays keeps any fade in progress.
@@ -584,15 +592,15 @@ public partial class SGGameLogic : MonoBehaviour
 						GameLogic.PlayGameAudio(MUSIC_NIGHTRAVN, true);
 					}
 				}
-				else if (nRoomIndex != (int)ROOM_INDEX.CELLAR_INSIDE_MAIN &&
-					nRoomIndex != (int)ROOM_INDEX.CELLAR_INSIDE)
+				else if (nRoomIndex != ROOM_CELLAR_01 &&
+					nRoomIndex != ROOM_CELLAR_02)
 				{
 					SetEpisodeMusicTargetVolume(1.0f, COMPANION_MENU_BASE_ALPHA);
 				}
 			}
 			else if (IsEpisodeActive() && m_nState == STATE_GateKey)
 			{
-				if (nRoomIndex == (int)ROOM_INDEX.GATE_ROOM)
+				if (nRoomIndex == ROOM_GATE_01)
 				{
 					if (!GameLogic.IsGameAudioPlaying(MUSIC_OPENGATE))
 					{
@@ -603,8 +611,8 @@ public partial class SGGameLogic : MonoBehaviour
 						GameLogic.PlayGameAudio(MUSIC_OPENGATE, true);
 					}
 				}
-				else if (nRoomIndex != (int)ROOM_INDEX.CELLAR_INSIDE_MAIN &&
-					nRoomIndex != (int)ROOM_INDEX.CELLAR_INSIDE)
+				else if (nRoomIndex != ROOM_CELLAR_01 &&
+					nRoomIndex != ROOM_CELLAR_02)
 				{
 					SetEpisodeMusicTargetVolume(1.0f, COMPANION_MENU_BASE_ALPHA);
 				}
@@ -615,7 +623,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 			// Leaving the main cellar room marks the hatch transform dirty so it is rebuilt on
 			// return.
-			if (nRoomIndex != (int)ROOM_INDEX.CELLAR_INSIDE_MAIN)
+			if (nRoomIndex != ROOM_CELLAR_01)
 			{
 				m_bCellarHatchTransformDirtyFlag = true;
 			}
@@ -675,7 +683,7 @@ public partial class SGGameLogic : MonoBehaviour
 					case STATE_TapToPuke:
 						// In the main cellar room either special touch zone 8 or zone 16 counts as
 						// interactable.
-						if (GameLogic.GetActiveRoomIndex() == (int)ROOM_INDEX.CELLAR_INSIDE_MAIN)
+						if (GameLogic.GetActiveRoomIndex() == ROOM_CELLAR_01)
 						{
 							// Check if hatch is being touched
 							bRet = GameUtils.InputHandler.IsMouseOverSpecialTouch(8);
@@ -684,7 +692,7 @@ public partial class SGGameLogic : MonoBehaviour
 								bRet = GameUtils.InputHandler.IsMouseOverSpecialTouch(16);
 							}
 						}
-						else if (GameLogic.GetActiveRoomIndex() == (int)ROOM_INDEX.CELLAR_INSIDE &&
+						else if (GameLogic.GetActiveRoomIndex() == ROOM_CELLAR_02 &&
 							Mathf.Abs(m_hNightRavn.GetRelativeWorldPosX()) < 400.0f)
 						{
 							Rect rIntroBirdRect = new Rect();

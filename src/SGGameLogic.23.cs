@@ -34,14 +34,14 @@ public partial class SGGameLogic : MonoBehaviour
 			// Each static handle is looked up only if nothing has set it yet. They must be
 			// resolved before any GameLogic or GameUtils call below, because the rest of the
 			// constructor goes through them.
-			if(SGGameLogic.CoreLogic == null)
-				SGGameLogic.CoreLogic = (SGCoreLogic)GameObject.Find("core").GetComponent("SGCoreLogic");
-			if(SGGameLogic.GameLogic == null)
-				SGGameLogic.GameLogic = (SGGameLogic)GameObject.Find("core").GetComponent("SGGameLogic");
-			if(SGGameLogic.GameUtils == null)
-				SGGameLogic.GameUtils = (SGGameUtils)GameObject.Find("core").GetComponent("SGGameUtils");
-			if(SGGameLogic.DeviceSpecific == null)
-				SGGameLogic.DeviceSpecific = (SGDeviceSpecific)GameObject.Find("device").GetComponent("SGDeviceSpecific");
+			if(SGGrimEpisode.CoreLogic == null)
+				SGGrimEpisode.CoreLogic = (SGCoreLogic)GameObject.Find("core").GetComponent("SGCoreLogic");
+			if(SGGrimEpisode.GameLogic == null)
+				SGGrimEpisode.GameLogic = (SGGameLogic)GameObject.Find("core").GetComponent("SGGameLogic");
+			if(SGGrimEpisode.GameUtils == null)
+				SGGrimEpisode.GameUtils = (SGGameUtils)GameObject.Find("core").GetComponent("SGGameUtils");
+			if(SGGrimEpisode.DeviceSpecific == null)
+				SGGrimEpisode.DeviceSpecific = (SGDeviceSpecific)GameObject.Find("device").GetComponent("SGDeviceSpecific");
 			
 			m_hSeamlessGrimMusic = new SGSeamlessAudio(MUSIC_GRIM, SG_MUSICTIME_GRIM);
 
@@ -413,7 +413,7 @@ public partial class SGGameLogic : MonoBehaviour
 		/// </summary>
 		public override void Reset()
 		{
-			m_nState = SG_STATE_DEFAULT;
+			m_nState = -1;
 			m_nPuzzleFlags = 0;
 			m_fStateTime = 0.0f;
 			// -1 clears any stone selection that was in progress.
@@ -558,10 +558,10 @@ public partial class SGGameLogic : MonoBehaviour
 			// slot states.
 			m_bRunePuzzleDirtyFlag = true;
 			
-			// If the current episode is past the cellar, the episode goes straight to the outro
+			// If the current episode is past this one, the episode goes straight to its finished
 			// state instead of the puzzles.
-			if(GameLogic.EpisodeHandler.GetCurrentEpisode() > SG_ROOMS_CELLAR)
-				GotoState(SG_STATE_IN_OUTRO);
+			if(GameLogic.EpisodeHandler.GetCurrentEpisode() > SGEpisodeHandler.EPISODE_07_GRIM)
+				GotoState(STATE_Complete);
 		}
 		
 		/// <summary>

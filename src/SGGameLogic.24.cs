@@ -199,11 +199,11 @@ public partial class SGGameLogic {
 	    					GameLogic.ApplyVignetteFade( fInterp );
 	    					GameLogic.ApplyColorCorrectionFade( fInterp );
 	    					GameLogic.EnviroHandler.ApplySnowFade( fInterp );
-	    					GameLogic.SetSceneMaterialColorScaler( SGEnviroHandler.SKYBOX_TYPE_SKY,fInterp );
-	    					GameLogic.SetSceneMaterialColorScaler( SGEnviroHandler.SKYBOX_TYPE_HORIZON,fInterp );
-	    					GameLogic.SetSceneMaterialColorScaler( SGEnviroHandler.SKYBOX_TYPE_FOREGROUND,fInterp );
-	    					GameUtils.AudioHandler.SetAudioCategoryVolume( GameUtils.AUDIO_CATEGORY_MUSIC,fInterp );
-	    					GameUtils.AudioHandler.SetAudioCategoryVolume( GameUtils.AUDIO_CATEGORY_AMBIENCE,fInterp );
+	    					GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_01,fInterp );
+	    					GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_02,fInterp );
+	    					GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_05,fInterp );
+	    					GameUtils.AudioHandler.SetAudioCategoryVolume( AUDIO_CATEGORY_MUSIC,fInterp );
+	    					GameUtils.AudioHandler.SetAudioCategoryVolume( AUDIO_CATEGORY_AMBIENCE,fInterp );
 	    					float fBlurBlend = 1.0f-Mathf.Clamp01((m_fRuneStoneCutsceneTimer-33.5f)/3.0f);
 	    					// Blur starts at 4 and eases to 0 over the same 3 second window.
 	    					GameLogic.ApplyGameViewBlur( fBlurBlend*4.0f );
@@ -286,7 +286,7 @@ public partial class SGGameLogic {
 					if( m_fRuneStoneTransitionValue > 1.0f ) {
 						
 						// Notify game session of game event
-						CoreLogic.GameSession.ReportGameEvent( CoreLogic.EVENT_Grim_RuneStoneComplete );
+						CoreLogic.GameSession.ReportGameEvent( SGCoreLogic.SGGameSession.GAME_EVENT_SEEN_RUNESTONE );
 	    			
 						// Autoscroll to Raa
 						GameLogic.ResetActiveRoom();
@@ -367,12 +367,12 @@ public partial class SGGameLogic {
 						// completion check at 1.0.
 						GameLogic.ApplyColorCorrectionFade( fTransitionInterpolator );
 						GameLogic.EnviroHandler.ApplySnowFade( fTransitionInterpolator );
-						GameLogic.SetSceneMaterialColorScaler( SGEnviroHandler.SKYBOX_TYPE_SKY,fTransitionInterpolator );
-						GameLogic.SetSceneMaterialColorScaler( SGEnviroHandler.SKYBOX_TYPE_HORIZON,fTransitionInterpolator );
+						GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_01,fTransitionInterpolator );
+						GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_02,fTransitionInterpolator );
 						// The touch sound fades in as the environment fades out.
 						GameLogic.SetGameAudioVolume( SFX_RUNESTONE_TOUCH,1.0f-fTransitionInterpolator );
-						GameUtils.AudioHandler.SetAudioCategoryVolume( GameUtils.AUDIO_CATEGORY_MUSIC,fTransitionInterpolator );
-						GameUtils.AudioHandler.SetAudioCategoryVolume( GameUtils.AUDIO_CATEGORY_AMBIENCE,fTransitionInterpolator );
+						GameUtils.AudioHandler.SetAudioCategoryVolume( AUDIO_CATEGORY_MUSIC,fTransitionInterpolator );
+						GameUtils.AudioHandler.SetAudioCategoryVolume( AUDIO_CATEGORY_AMBIENCE,fTransitionInterpolator );
 						
 						// Create initial puzzle fadeout logistics
 						float fPuzzleAlpha = 0.0f;
@@ -390,7 +390,7 @@ public partial class SGGameLogic {
 							fPuzzleAlpha = fTransitionFadeValue / COMPANION_MENU_BASE_ALPHA;
 							
 							// Apply universal transition fadeout (last)
-							GameLogic.SetSceneMaterialColorScaler( SGEnviroHandler.SKYBOX_TYPE_FOREGROUND,fPuzzleAlpha );
+							GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_05,fPuzzleAlpha );
 							
 							// Apply puzzle object(s) fadeout
 	    					for( int i = 0; i < 19; i++ ) {
@@ -424,7 +424,7 @@ public partial class SGGameLogic {
 	    					fPuzzleAlpha = 1.0f - (fTransitionFadeValue - COMPANION_MENU_BASE_ALPHA) / BASE_TIME_BETWEEN_STEPSOUNDS;
 	    					
 	    					// Apply universal transition fadeout (first)
-							GameLogic.SetSceneMaterialColorScaler( SGEnviroHandler.SKYBOX_TYPE_FOREGROUND,1.0f );
+							GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_05,1.0f );
 							
 							// Apply puzzle object(s) fadeout
 	    					for( int i = 0; i < 19; i++ ) {
@@ -676,9 +676,9 @@ public partial class SGGameLogic {
 	    	
 			switch( m_nState ) {
 	    		
-	    		// Idle fades out any leftover drag sound and waits for a gravestone to be grabbed
+	    		// StonePuzzle fades out any leftover drag sound and waits for a gravestone to be grabbed
 	    		// in room 19.
-	    		case STATE_Idle : {
+	    		case STATE_StonePuzzle : {
 	    			
 	    			// Process sound interpolation
 	    			if( m_fMoveStoneCurrentVolume > 0.0f && GameLogic.IsGameAudioPlaying( SFX_GRAVEYARD_STONE_MOVE ) ) {
@@ -710,20 +710,20 @@ public partial class SGGameLogic {
 	    						m_nSelectedStone = i;
 	    						// The state change takes effect next frame; this frame leaves the
 	    						// switch right after the break.
-	    						GotoState(STATE_Processing);
+	    						GotoState(STATE_MoveStone);
 	    						// Stop at the first hit so only one stone is selected.
 	    						break;
 	    					}
 	    				}
 	    			}
 	    			
-	    			// Idle waits in place until a stone is grabbed.
+	    			// StonePuzzle waits in place until a stone is grabbed.
 	    			break;
 	    		}
 	    		
-	    		// Processing applies vertical drag to the selected stone until the touch is
+	    		// MoveStone applies vertical drag to the selected stone until the touch is
 	    		// released.
-	    		case STATE_Processing : {
+	    		case STATE_MoveStone : {
 	    			
 	    			// Check for input
 	    			if( GameUtils.InputHandler.IsTouchInProgress() ) {
@@ -766,16 +766,16 @@ public partial class SGGameLogic {
 	    				
 	    			} else {
 	    				// The snap values m_fSnapInitialScaleY, m_fSnapTargetScaleY and
-	    				// m_fSnapTotalTime must already be set when Snapping starts; this state
+	    				// m_fSnapTotalTime must already be set when SnapStone starts; this state
 	    				// only reads them.
-	    				GotoState(STATE_Snapping);
+	    				GotoState(STATE_SnapStone);
 	    			}
-	    			// Processing keeps running until the touch is released.
+	    			// MoveStone keeps running until the touch is released.
 	    			break;
 	    		}
 	    		
-	    		// Snapping eases the stone toward its target scale and then checks the code.
-	    		case STATE_Snapping : {
+	    		// SnapStone eases the stone toward its target scale and then checks the code.
+	    		case STATE_SnapStone : {
     				
     				// Manually lerp the new scale for simplicity
     				float fInterpolator = GameUtils.GetSmoothInterpolator( m_fStateTime/m_fSnapTotalTime );
@@ -808,28 +808,28 @@ public partial class SGGameLogic {
 						// Check for a match
 						if( bIsMatch ) {
 							// A match plays the outro and is not reversed.
-							GotoState(STATE_Complete);
+							GotoState(STATE_StoneOutro);
 							
 						} else {
 							
 							// Look for secret grave stone code
-							if( CoreLogic.GameProfile.IsAchievementCompleted( CoreLogic.ACHIEVEMENT_GetClawedOne ) == false && m_hGraveStoneCodeIndex[0] == CODE_STONE_MYLING && m_hGraveStoneCodeIndex[1] == CODE_STONE_HORSE && m_hGraveStoneCodeIndex[2] == CODE_STONE_RAVEN && m_hGraveStoneCodeIndex[3] == CODE_STONE_RAVEN ) {
+							if( CoreLogic.GameProfile.IsAchievementCompleted( SGSteamHelper.ACHIEVEMENT_CRYPTOGRAM ) == false && m_hGraveStoneCodeIndex[0] == CODE_STONE_MYLING && m_hGraveStoneCodeIndex[1] == CODE_STONE_HORSE && m_hGraveStoneCodeIndex[2] == CODE_STONE_RAVEN && m_hGraveStoneCodeIndex[3] == CODE_STONE_RAVEN ) {
 								
 								// Unlock
-								GameLogic.SaveAndPostAchievement( CoreLogic.ACHIEVEMENT_GetClawedOne );
+								GameLogic.SaveAndPostAchievement( SGSteamHelper.ACHIEVEMENT_CRYPTOGRAM );
 							}
 							
-							// A wrong code returns to Idle so the player can keep adjusting.
-							GotoState(STATE_Idle);
+							// A wrong code returns to StonePuzzle so the player can keep adjusting.
+							GotoState(STATE_StonePuzzle);
 						}
     				}
     				
-    				// Snapping ends after the code check.
+    				// SnapStone ends after the code check.
     				break;
     			}
     			
-    			// Complete plays the scripted outro, driven by animation triggers.
-    			case STATE_Complete : {
+    			// StoneOutro plays the scripted outro, driven by animation triggers.
+    			case STATE_StoneOutro : {
     				
     				// Implement time delay until cutscene supercedes normal game progression
     				if( GameLogic.GetCurrentState() < GAMESTATE_Play ) {
@@ -848,58 +848,58 @@ public partial class SGGameLogic {
     				// Update/process separately due to inactive and nonsequential states
     				
     				// Check for stone 0 vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Stone0_FadeOut ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_RAA_DARKEN ) ) {
     					// The fade-out and fade-in for each stone are checked one after the other,
     					// so when both are active the fade-in wins.
-    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[0],1.0f-GetAnimationTriggerInterpolator(SO_Trigger_Stone0_FadeOut));
+    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[0],1.0f-GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_RAA_DARKEN));
     				}
     				
     				// Check for stone 0 vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Stone0_FadeIn ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_RAA_RESTORE ) ) {
     					// The stone fades in as its trigger advances.
-    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[0],GetAnimationTriggerInterpolator(SO_Trigger_Stone0_FadeIn));
+    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[0],GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_RAA_RESTORE));
     				}
     				
     				// Check for stone 1 vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Stone1_FadeOut ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_HORSE_DARKEN ) ) {
     					// Stone 1 fades out as its trigger advances.
-    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[1],1.0f-GetAnimationTriggerInterpolator(SO_Trigger_Stone1_FadeOut));
+    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[1],1.0f-GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_HORSE_DARKEN));
     				}
     				
     				// Check for stone 1 vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Stone1_FadeIn ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_HORSE_RESTORE ) ) {
     					// Stone 1 fades in as its trigger advances.
-    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[1],GetAnimationTriggerInterpolator(SO_Trigger_Stone1_FadeIn));
+    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[1],GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_HORSE_RESTORE));
     				}
     				
     				// Check for stone 2 vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Stone2_FadeOut ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_MYLING_DARKEN ) ) {
     					// Stone 2 fades out as its trigger advances.
-    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[2],1.0f-GetAnimationTriggerInterpolator(SO_Trigger_Stone2_FadeOut));
+    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[2],1.0f-GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_MYLING_DARKEN));
     				}
     				
     				// Check for stone 2 vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Stone2_FadeIn ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_MYLING_RESTORE ) ) {
     					// Stone 2 fades in as its trigger advances.
-    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[2],GetAnimationTriggerInterpolator(SO_Trigger_Stone2_FadeIn));
+    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[2],GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_MYLING_RESTORE));
     				}
     				
     				// Check for stone 3 vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Stone3_FadeOut ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_RAVN_DARKEN ) ) {
     					// Stone 3 fades out as its trigger advances.
-    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[3],1.0f-GetAnimationTriggerInterpolator(SO_Trigger_Stone3_FadeOut));
+    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[3],1.0f-GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_RAVN_DARKEN));
     				}
     				
     				// Check for stone 3 vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Stone3_FadeIn ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_RAVN_RESTORE ) ) {
     					// Stone 3 fades in as its trigger advances.
-    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[3],GetAnimationTriggerInterpolator(SO_Trigger_Stone3_FadeIn));
+    					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGraveStoneArray[3],GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_RAVN_RESTORE));
     				}
     				
     				// Process heart vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Heart_FadeOut ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_SCENE_01 ) ) {
     					// The fades are staggered over the heart trigger.
-    					float fInterpolator = GetAnimationTriggerInterpolator(SO_Trigger_Heart_FadeOut);
+    					float fInterpolator = GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_SCENE_01);
     					// The heart fades over the second half of the trigger.
     					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGrimStone,1.0f-Mathf.Clamp01((fInterpolator-0.5f)/0.5f));
     					// Stones 0 and 3 fade over the first half.
@@ -913,10 +913,10 @@ public partial class SGGameLogic {
     				}
     				
     				// Check for heart vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Heart_FadeIn ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_SCENE_02 ) ) {
     					
     					// The heart fade-in brings every part back at the same rate.
-    					float fInterpolator = GetAnimationTriggerInterpolator(SO_Trigger_Heart_FadeIn);
+    					float fInterpolator = GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_SCENE_02);
     					// The heart follows the trigger directly.
     					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGrimStone,fInterpolator);
     					// Stone 0 follows the trigger directly.
@@ -930,10 +930,10 @@ public partial class SGGameLogic {
     				}
     				
     				// Check for desaturation vis
-    				if( IsAnimationTriggerActive( SO_Trigger_Desaturate ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_SCENE_03 ) ) {
     					
     					// The desaturation trigger drives the background and both walls together.
-    					float fInterpolator = GetAnimationTriggerInterpolator(SO_Trigger_Desaturate);
+    					float fInterpolator = GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_SCENE_03);
     					// The background colour follows the desaturation trigger.
     					GameLogic.EnviroHandler.ApplyBgndColor(fInterpolator,false);
     					// The left wall follows the same value.
@@ -943,10 +943,10 @@ public partial class SGGameLogic {
     				}
     				
     				// Check for sink down
-    				if( IsAnimationTriggerActive( SO_Trigger_Stones0and3_Sink ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_SCENE_04 ) ) {
     					
     					// Precalc
-    					float fDisp = fDeltaTime*GRAVESTONE_OUTRO_SINK_SPEED*GetAnimationTriggerInterpolator(SO_Trigger_Stones0and3_Sink);
+    					float fDisp = fDeltaTime*GRAVESTONE_OUTRO_SINK_SPEED*GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_SCENE_04);
     					
     					// Apply to stones 0 and 3
 						m_hGraveStoneArray[0].hTransitionData.vScale.y -= fDisp;
@@ -967,10 +967,10 @@ public partial class SGGameLogic {
     				}
     				
     				// Check for sink down
-    				if( IsAnimationTriggerActive( SO_Trigger_Stones1and2_Sink ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_SCENE_05 ) ) {
     					
     					// Precalc
-    					float fDisp = fDeltaTime*GRAVESTONE_OUTRO_SINK_SPEED*GetAnimationTriggerInterpolator(SO_Trigger_Stones1and2_Sink);
+    					float fDisp = fDeltaTime*GRAVESTONE_OUTRO_SINK_SPEED*GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_SCENE_05);
     					
     					// Apply to stones 1 and 2
 						m_hGraveStoneArray[1].hTransitionData.vScale.y -= fDisp;
@@ -990,10 +990,10 @@ public partial class SGGameLogic {
     				}
     				
     				// Check for heart sink
-    				if( IsAnimationTriggerActive( SO_Trigger_Heart_Sink ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_SCENE_06 ) ) {
     					
     					// Precalc
-    					float fDisp = fDeltaTime*GRAVESTONE_OUTRO_SINK_SPEED*GetAnimationTriggerInterpolator(SO_Trigger_Heart_Sink);
+    					float fDisp = fDeltaTime*GRAVESTONE_OUTRO_SINK_SPEED*GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_SCENE_06);
     					
     					// Apply to heart
 						m_hGrimStone.hTransitionData.vScale.y -= fDisp;
@@ -1011,22 +1011,22 @@ public partial class SGGameLogic {
     				}
     				
     				// Check for stone shake
-    				if( IsAnimationTriggerActive( SO_Trigger_Stones_ShakeAvy ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_SHAKE_INCREASE ) ) {
 						// The shake grows from 1 to 2 as the trigger advances.
-						ProcessGameWorldShake( fDeltaTime,1.0f+GetAnimationTriggerInterpolator(SO_Trigger_Stones_ShakeAvy) );
+						ProcessGameWorldShake( fDeltaTime,1.0f+GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_SHAKE_INCREASE) );
     				}
     				
     				// Check for early shake
-    				if( IsAnimationTriggerActive( SO_Trigger_EarlyShake ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_SHAKE_DECREASE ) ) {
 						// The early shake fades from 2 down to 1.
-						ProcessGameWorldShake( fDeltaTime,2.0f-GetAnimationTriggerInterpolator(SO_Trigger_EarlyShake));
+						ProcessGameWorldShake( fDeltaTime,2.0f-GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_SHAKE_DECREASE));
     				}
     				
     				// Process dust overlay values
-    				if( IsAnimationTriggerActive( SO_Trigger_FogMagnitude ) ) {
+    				if( IsAnimationTriggerActive( ANIMTRIGGER_STONEOUTRO_EFFECT ) ) {
     					
     					// Precalc
-    					float fMagnitude = GetAnimationTriggerInterpolator(SO_Trigger_FogMagnitude);
+    					float fMagnitude = GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_EFFECT);
     					// The effect scale grows from BASE_TIME_BETWEEN_STEPSOUNDS with the fog
     					// magnitude.
     					float fScale = BASE_TIME_BETWEEN_STEPSOUNDS + fMagnitude*WALKINGSPEED_SLOW;
@@ -1057,7 +1057,7 @@ public partial class SGGameLogic {
     						GameUtils.BatchHandler.UpdateBatchTransitionData( m_hStoneOutroEffectArray[i].nBatchID,m_hStoneOutroEffectArray[i].nBatchIndex,m_hStoneOutroEffectArray[i].hTransitionData );
     					}
     					
-    				} else if( IsAnimationTriggerFinished( SO_Trigger_FogMagnitude ) ) {
+    				} else if( IsAnimationTriggerFinished( ANIMTRIGGER_STONEOUTRO_EFFECT ) ) {
 						
     					// Once the fog trigger has finished, the batch entries are invalidated.
     					for( int i = 0; i <= 4; i++ ) {
@@ -1067,49 +1067,49 @@ public partial class SGGameLogic {
     				}
     				
     				// Process sound FX
-    				if( IsAnimationTriggerFinished( SO_Trigger_RaaReaction ) ) {
+    				if( IsAnimationTriggerFinished( ANIMTRIGGER_STONEOUTRO_RAA_AUDIO ) ) {
     					// Each sound is played when its trigger reports finished.
     					GameLogic.PlayGameAudio( SFX_GRAVEYARD_STONEOUTRO_RAA,false );
     				}
     				
     				// Process sound FX
-    				if( IsAnimationTriggerFinished( SO_Trigger_HorseReaction ) ) {
+    				if( IsAnimationTriggerFinished( ANIMTRIGGER_STONEOUTRO_HORSE_AUDIO ) ) {
     					// The horse sound is played when its trigger reports finished.
     					GameLogic.PlayGameAudio( SFX_GRAVEYARD_STONEOUTRO_HORSE,false );
     				}
     				
     				// Process sound FX
-    				if( IsAnimationTriggerFinished( SO_Trigger_MylingReaction ) ) {
+    				if( IsAnimationTriggerFinished( ANIMTRIGGER_STONEOUTRO_MYLING_AUDIO ) ) {
     					// The myling sound is played when its trigger reports finished.
     					GameLogic.PlayGameAudio( SFX_GRAVEYARD_STONEOUTRO_MYLING,false );
     				}
     				
     				// Process sound FX
-    				if( IsAnimationTriggerFinished( SO_Trigger_RavenReaction ) ) {
+    				if( IsAnimationTriggerFinished( ANIMTRIGGER_STONEOUTRO_RAVN_AUDIO ) ) {
     					// The raven sound is played when its trigger reports finished.
     					GameLogic.PlayGameAudio( SFX_GRAVEYARD_STONEOUTRO_RAVN,false );
     				}
     				
     				// Process sound FX
-    				if( IsAnimationTriggerFinished( SO_Trigger_RuneDustReaction ) ) {
+    				if( IsAnimationTriggerFinished( ANIMTRIGGER_STONEOUTRO_ALLSTONES_AUDIO ) ) {
     					// The all-stones sound is played when its trigger reports finished.
     					GameLogic.PlayGameAudio( SFX_GRAVEYARD_STONEOUTRO_ALLSTONES,false );
     				}
     				
     				// Process sound FX
-    				if( IsAnimationTriggerFinished( SO_Trigger_RuneEffectReaction ) ) {
+    				if( IsAnimationTriggerFinished( ANIMTRIGGER_STONEOUTRO_EFFECT_AUDIO ) ) {
     					// The effect sound is played when its trigger reports finished.
     					GameLogic.PlayGameAudio( SFX_GRAVEYARD_STONEOUTRO_EFFECT,false );
     				}
     				
     				// Process sound FX
-    				if( IsAnimationTriggerFinished( SO_Trigger_DeepRumble ) ) {
+    				if( IsAnimationTriggerFinished( ANIMTRIGGER_STONEOUTRO_SHAKE_AUDIO ) ) {
     					// The shake sound is played when its trigger reports finished.
     					GameLogic.PlayGameAudio( SFX_GRAVEYARD_STONEOUTRO_SHAKE,false );
     				}
     				
     				// Stone 0-3 smoke effect
-    				if( IsAnimationTriggerActive(SO_Trigger_Dust_Stone0and3) ) {
+    				if( IsAnimationTriggerActive(ANIMTRIGGER_STONEOUTRO_DUST_01) ) {
     					
     					// Update timer
     					m_hTimeSinceStoneOutroDust[0] += fDeltaTime;
@@ -1127,7 +1127,7 @@ public partial class SGGameLogic {
     				}
     				
     				// Stone 1,2 smoke effect
-    				if( IsAnimationTriggerActive(SO_Trigger_Dust_Stone1and2) ) {
+    				if( IsAnimationTriggerActive(ANIMTRIGGER_STONEOUTRO_DUST_02) ) {
     					
     					// Update timer
     					m_hTimeSinceStoneOutroDust[1] += fDeltaTime;
@@ -1144,7 +1144,7 @@ public partial class SGGameLogic {
     				}
     				
     				// Heart smoke effect
-    				if( IsAnimationTriggerActive(SO_Trigger_Dust_Heart) ) {
+    				if( IsAnimationTriggerActive(ANIMTRIGGER_STONEOUTRO_DUST_03) ) {
     					
     					// Update timer
     					m_hTimeSinceStoneOutroDust[2] += fDeltaTime;
@@ -1163,15 +1163,15 @@ public partial class SGGameLogic {
     				// The outro ends after GRAVESTONE_OUTRO_TOTALTIME.
     				if( m_fStateTime > GRAVESTONE_OUTRO_TOTALTIME ) {
 						// The next state waits for the church puzzle.
-						GotoState(STATE_Synch);
+						GotoState(STATE_ChurchPuzzle);
     				}
     				
-    				// Complete runs until the outro time has passed.
+    				// StoneOutro runs until the outro time has passed.
     				break;
     			}
 	    		
-    			// Synch runs the church puzzle, driven by scroll in room 20.
-    			case STATE_Synch : {
+    			// ChurchPuzzle runs the church puzzle, driven by scroll in room 20.
+    			case STATE_ChurchPuzzle : {
     				
     				// Check for room grabber
     				if( GameLogic.GetActiveRoomIndex() == 20) {
@@ -1240,7 +1240,7 @@ public partial class SGGameLogic {
 							if( m_fChurchPuzzleTotalRotation  > (360.0f-15.0f) ) {
     							// Once the inputs match, turning 345 degrees or more in the
     							// positive direction completes the puzzle.
-    							GotoState( STATE_Transitioning );
+    							GotoState( STATE_ChurchOutro );
 							} else if( m_fChurchPuzzleTotalRotation < -360.0f ) {
 								// Turning the other way still shifts the inputs, which can break
 								// the match.
@@ -1261,12 +1261,12 @@ public partial class SGGameLogic {
 						}
     				}
     				
-    				// Synch runs until the church puzzle completes.
+    				// ChurchPuzzle runs until the church puzzle completes.
     				break;
     			}
     			
-    			// Transitioning fades the scene and opens the church doors over 3.3 seconds.
-    			case STATE_Transitioning : {
+    			// ChurchOutro fades the scene and opens the church doors over 3.3 seconds.
+    			case STATE_ChurchOutro : {
     				
     				// Fade color
     				float fInterpolator = 1.0f - GameUtils.GetSmoothInterpolator( m_fStateTime/3.3f );
@@ -1310,71 +1310,71 @@ public partial class SGGameLogic {
     					// Check for input
     					if( Input.GetKey((KeyCode)MUSIC_AMBIENCE_RAATREE) || Input.GetKey((KeyCode)SFX_GRIM_HITHEART_07) ) {
     						// This state only ends after the outro time and a key press.
-    						GotoState(STATE_KeyWait);
+    						GotoState(STATE_GrimIntro);
     					}
     				}
-    				// Transitioning waits for that key press.
+    				// ChurchOutro waits for that key press.
     				break;
     			}
     			
-    			// KeyWait starts the finale and runs the other episode until its current state
+    			// GrimIntro starts the finale and runs the Grim creature until its intro
     			// completes.
-    			case STATE_KeyWait : {
+    			case STATE_GrimIntro : {
     				
     				// Hand off state to Grim
     				if( GameLogic.GetCurrentState() != GAMESTATE_Finale ) {
     				
-    					// Initialize delayed remote episode
-    					m_hGrim.GotoState( SGGrimEpisode.STATE_Init );
+    					// Start the Grim's intro (again, when resumed here)
+    					m_hGrim.GotoState( SGGrim.GRIM_STATE_INTRO );
     					
     					// Trigger Finale state
     					GameLogic.RequestState( GAMESTATE_Finale );
     					
     				} else {
     					
-    					// Once in the finale, the other episode is updated from here.
+    					// Once in the finale, the Grim creature is updated from here.
     					m_hGrim.Update(fDeltaTime);
     					
     					// Check for end
     					if( m_hGrim.IsCurrentStateComplete() ) {
-    						// The delay state follows when that episode's current state completes.
-    						GotoState(STATE_Delay);
+    						// The fight follows when the Grim's intro completes.
+    						GotoState(STATE_GrimFight);
     					}
     				}
-    				// KeyWait runs until that state completes.
+    				// GrimIntro runs until the Grim's intro completes.
     				break;
     			}
     			
-    			// Delay keeps updating the other episode until it reaches Play.
-    			case STATE_Delay : {
+    			// GrimFight keeps updating the Grim until it is beaten and hidden.
+    			case STATE_GrimFight : {
     				
     				// Pass update to episode handler
     				m_hGrim.Update(fDeltaTime);
     				
     				// Check for end
-    				if( m_hGrim.GetCurrentState() == SGGrimEpisode.STATE_Play ) {
-    					// Sticky follows once that episode reaches Play.
-    					GotoState(STATE_Sticky);
+    				if( m_hGrim.GetCurrentState() == SGGrim.GRIM_STATE_HIDDEN ) {
+    					// GrimDefeated follows once the Grim is beaten.
+    					GotoState(STATE_GrimDefeated);
     				}
-    				// Delay runs until the other episode reaches Play.
+    				// GrimFight runs until the Grim is beaten.
     				break;
     			}
     			
-    			// Sticky holds for half a second.
-    			case STATE_Sticky : {
+    			// GrimDefeated holds for half a second.
+    			case STATE_GrimDefeated : {
     				
     				// Return to music after intro button press
     				if( m_fStateTime > 0.5f) {
-    					// Finished follows after half a second.
-    					GotoState(STATE_Finished);
+    					// Complete follows after half a second.
+    					GotoState(STATE_Complete);
     				}
-    				// Sticky runs until that time has passed.
+    				// GrimDefeated runs until that time has passed.
     				break;
     			}
     			
-    			// Finished does nothing.
-    			case STATE_Finished : {
-    				// Finished is the last state.
+    			// Complete does nothing.
+    			case STATE_Complete : {
+    				// Complete is the last state.
     				break;
     			}
     			

@@ -30,9 +30,18 @@ public partial class SGPortalEpisode : SGEpisode
 	private const int STATE_PortalTunnel = 4;
 	private const int STATE_PortalOutro = 5;
 	private const int STATE_Complete = 6;
+	private const int STATE_ACTIVE = STATE_OpenPortal;
+	private const int STATE_OUTRO = STATE_PortalIntro;
+	private const int STATE_WARP = STATE_PortalPuzzle;
+	private const int STATE_WARP_PREP = STATE_PortalWarp;
+	private const int STATE_WARP_ANIM = STATE_PortalTunnel;
+	private const int STATE_OUTRO_ANIM = STATE_PortalOutro;
+	private const int STATE_COMPLETE = STATE_Complete;
 	private const int PORTALITEM_BG = 0;
 	private const int PORTALITEM_CONSTELLATION = 1;
 	private const int PORTALITEM_COUNT = 2;
+	private enum MATERIAL_INDEX { SWEEPER = PORTALITEM_CONSTELLATION, MAX = PORTALITEM_COUNT }
+	private enum MATERIAL_ID { PORTAL_CORRIDOR_SCREEN_ANIMATED = SCENEMATERIAL_PORTAL_01, PORTAL_SPACE = SCENEMATERIAL_PORTAL_06 }
 	private const int ANIMTRIGGER_PORTALWARP_MUSIC = 0;
 	private const int ANIMTRIGGER_PORTALWARP_FADEOUT = 1;
 	private const int ANIMTRIGGER_PORTALOUTRO_TEXT_01 = 2;

@@ -689,6 +689,79 @@ public partial class SGGameLogic : MonoBehaviour
 		/// </summary>
 		private const int FUTUREMESSAGE_ANIM_COUNT = 5;
 
+		/// <summary>
+		/// The names the state machine (GotoState, Update) reads, pointed at the constants above.
+		/// </summary>
+		private static class SGFUTUREEPISODESTATE
+		{
+			public const int INTRO = STATE_Summer;
+			public const int TRANSITION = STATE_PrepareOutro;
+			public const int OUTRO = STATE_Outro;
+			public const int EPISODE_CREDITS = STATE_PrepareCredits;
+			public const int CREDITS = STATE_Credits;
+			public const int FUTUREMESSAGE = STATE_MessageIntro;
+			public const int FUTUREMESSAGE_MESSAGELOG = STATE_MessageDelivery;
+			public const int FUTUREMESSAGE_OUTRO = STATE_MessageOutro;
+			public const int FUTUREMESSAGE_OUTRO_FADE = STATE_WalkAgain;
+		}
+
+		private static class SGFUTURESCENEARRAYITEMCOUNT
+		{
+			public const int PARTICLELAYER = PARTICLE_LAYER_COUNT;
+			public const int SUMMERFLY = NUMBER_OF_SUMMERFLIES;
+			public const int PART_SCENE = PART_COUNT;
+			public const int STATE = TRANSANIM_COUNT;
+			public const int FUTUREMESSAGE_TEXT = FUTUREMESSAGE_TEXT_COUNT;
+		}
+
+		/// <summary>
+		/// Parts faded by the outro. BLIND_LEFT starts the four consecutive stomach parts.
+		/// </summary>
+		private static class SGFUTURESCENEPART
+		{
+			public const int SPRITE_TEXT = PART_BLOOD_01;
+			public const int INDICATOR_BG = PART_BLOOD_02;
+			public const int ROBOT_BODY = PART_ARM;
+			public const int ROBOT_HEAD = PART_HAIR;
+			public const int ROBOT_EYE = PART_SKIRT_01;
+			public const int INDICATOR_TEXT = PART_SKIRT_02;
+			public const int BLIND_LEFT = PART_STOMACH_01;
+		}
+
+		/// <summary>
+		/// The outro triggers of each part above, in the order LoadContent registers them.
+		/// </summary>
+		private static class SGFUTURESCENETRIGGER
+		{
+			public const int TRANSITION = ANIMTRIGGER_CREDITS;
+			public const int ROBOT_BODY = ANIMTRIGGER_ARM_FADEIN;
+			public const int ROBOT_HEAD = ANIMTRIGGER_HAIR_FADEIN;
+			public const int ROBOT_EYE = ANIMTRIGGER_SKIRT_01_FADEIN;
+			public const int INDICATOR_BG = ANIMTRIGGER_SKIRT_02_FADEIN;
+			public const int BLIND_LEFT = ANIMTRIGGER_STOMACH_01_FADEIN;
+		}
+
+		/// <summary>
+		/// Future message animations (indices into m_hFutureMessageAnimation2DArray) and triggers.
+		/// FLASH_ADD + 13..15 reach the three message outro triggers, COUNT + n the message n.
+		/// </summary>
+		private static class SGFUTURESCENEFUTUREMESSAGE
+		{
+			public const int INTRO = FUTUREMESSAGE_ANIMINTRO_BG;
+			public const int SCREENBG = FUTUREMESSAGE_ANIMIDLE_BG;
+			public const int CONTINUE = FUTUREMESSAGE_ANIMOUTRO_BG;
+			public const int VANISH = FUTUREMESSAGE_ANIMOUTRO_BG;
+			public const int TEXT_TOP = FUTUREMESSAGE_ANIMIDLE_TEXT_01;
+			public const int SWIPE = FUTUREMESSAGE_ANIMIDLE_TEXT_02;
+
+			public const int NOISE_01 = ANIMTRIGGER_MESSAGE_INTRO_01;
+			public const int CREDITS_LOGO = ANIMTRIGGER_MESSAGE_INTRO_04;
+			public const int FLASH = ANIMTRIGGER_MESSAGE_INTRO_05;
+			public const int FLASH_ADD = ANIMTRIGGER_MESSAGE_INTRO_06;
+			public const int OUTRO = ANIMTRIGGER_MESSAGE_INTRO_07;
+			public const int COUNT = ANIMTRIGGER_MESSAGE_01;
+		}
+
 		private SGSummerFly[] m_hSummerFlyArray = new SGSummerFly[NUMBER_OF_SUMMERFLIES];
 		private SGSummerParticleLayer[] m_hParticleLayerArray = new SGSummerParticleLayer[PARTICLE_LAYER_COUNT];
 

@@ -44,7 +44,7 @@ public partial class SGGameLogic : MonoBehaviour
                 // Transition swipe to top of blind logic
                 case((int)SGFUTUREEPISODESTATE.OUTRO):
                 {
-                    ChangeTransitionAnim((int)SGFUTURESCENEANIMATIONSTATE.INTRO);
+                    ChangeTransitionAnim(TRANSANIM_OUTRO);
                     // Fade out music
                     GameLogic.StopGameAudio(MUSIC_AMBIENCE_SUMMER, true);
                     GameLogic.PlayGameAudio(SFX_FUTURE_FOUND_STINA, false);
@@ -68,7 +68,7 @@ public partial class SGGameLogic : MonoBehaviour
                         GameLogic.RequestState(SGGameLogic.GAMESTATE_Credits);
 
                         // Mark episode as finished
-                        m_nPuzzleFlags |= (1 << (int)SGGAMEPROGRESSFLAGS.FUTURE_COMPLETE);
+                        m_nPuzzleFlags |= FLAG_SHOW_CREDITS;
                         // Logs the session before the achievement checks below read its counters.
                         CoreLogic.GameSession.DumpStateToLog();
 
@@ -115,7 +115,7 @@ public partial class SGGameLogic : MonoBehaviour
                 case((int)SGFUTUREEPISODESTATE.CREDITS):
                 {
                     // Turn on credits
-                    for(int i = 0; i < (int)SGUID.Credits.COUNT; ++ i)
+                    for(int i = 0; i < CREDITS_TEXT_COUNT; ++ i)
                     {
                         m_hCreditsTextArray[i].Show();
                     }
@@ -134,12 +134,12 @@ public partial class SGGameLogic : MonoBehaviour
                     if(m_nState == (int)SGFUTUREEPISODESTATE.CREDITS)
                     {
                         // Hide credits texts
-                        for(int i = 0; i < (int)SGUID.Credits.COUNT; ++ i)
+                        for(int i = 0; i < CREDITS_TEXT_COUNT; ++ i)
                         {
                             m_hCreditsTextArray[i].Hide();
                         }
                         // Add done future flag
-                        m_nPuzzleFlags |= (1 << (int)SGGAMEPROGRESSFLAGS.FUTURE_POST_CREDITS);
+                        m_nPuzzleFlags |= FLAG_FUTURE_MESSAGE;
                         GameLogic.SaveProgress(true);
                     }
                     else
@@ -461,7 +461,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_fStateTime += fDeltaTime;
 
             // Active transition?
-            if(m_nCurrentTransitionAnimState != (int)SGFUTURESCENEANIMATIONSTATE.NONE)
+            if(m_nCurrentTransitionAnimState != -1)
             {
                 m_fCurrentTransitionAnimTime += fDeltaTime;
                 for(int i = 0; i < (int)SGFUTURESCENEARRAYITEMCOUNT.PART_SCENE; ++ i)
@@ -614,7 +614,7 @@ public partial class SGGameLogic : MonoBehaviour
                         float fNewColor = INGAME_TEXT_BASE_COLORVALUE * GameLogic.GetGameDisturbanceFlickerValue();
 
                         m_fCurrentCreditsTextOffset += fDeltaTime * CREDITS_TEXT_SCROLLSPEED;
-                        for(int i = 0; i < (int)SGUID.Credits.COUNT; ++ i)
+                        for(int i = 0; i < CREDITS_TEXT_COUNT; ++ i)
                         {
                             m_hCreditsTextArray[i].SetTextColorSingleValue(fNewColor);
                             // Each line's y position is its initial y plus the shared start offset
@@ -636,7 +636,7 @@ public partial class SGGameLogic : MonoBehaviour
                         {
                             m_hCreditsLogo.hRenderer.enabled = true;
                             // Hide text so it looks better
-                            for(int i = 0; i < (int)SGUID.Credits.COUNT; ++ i)
+                            for(int i = 0; i < CREDITS_TEXT_COUNT; ++ i)
                             {
                                 m_hCreditsTextArray[i].Hide();
                             }

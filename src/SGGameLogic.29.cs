@@ -495,6 +495,10 @@ public partial class SGGameLogic : MonoBehaviour
 	/// </summary>
 	public abstract class SGPortalPuzzle
 	{
+		protected const int SG_STATE_RESETED = -1;
+		protected const int GOTO_STATE_NONE = SG_STATE_RESETED;
+		protected const int TRANSANIM_NONE = -1;
+
 		protected int m_nState = -1;		
 		protected bool m_bContentInitiated = false;
 		protected float m_fStateTime = 0.0f;		

@@ -19,7 +19,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_hInst.hTransform.localPosition = m_hInst.hTransitionData.vPosition = m_hInst.vTransitionInitialPos;
             // SetSprite switches to MISC_03 while in state 1, so this restores the intro material
             // before the key is shown again.
-            m_hInst.hRenderer.material = GameLogic.GetSceneMaterial((int)SGGameLogic.SCENEMATERIAL_MISC_LIST.SCENEMATERIAL_MISC_02);
+            m_hInst.hRenderer.material = GameLogic.GetSceneMaterial(SCENEMATERIAL_CHARACTERS_04);
         }
 
         public void LoadContent()
@@ -140,7 +140,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                 // The material is assigned on every call in this state; ResetContent is what
                 // switches it back.
-                m_hInst.hRenderer.material = GameLogic.GetSceneMaterial((int)SGGameLogic.SCENEMATERIAL_MISC_LIST.SCENEMATERIAL_MISC_03);
+                m_hInst.hRenderer.material = GameLogic.GetSceneMaterial(SCENEMATERIAL_CHARACTERS_05);
                 GameUtils.GameObjectHandler.SetPolygonUV(m_hInst.hMesh, 4.0f * (1.0f / 64.0f), 8.0f * (1.0f / 64.0f), fU, fV);
             }
         }
@@ -232,6 +232,25 @@ public partial class SGGameLogic : MonoBehaviour
 
         public const int RAA_STATE_HIDDEN = 7;
 
+        // Names GotoState and Update use for the states above.
+        const int RAAROOM_STATE_IDLE = RAA_STATE_IDLE;
+        const int RAAROOM_STATE_PREPAREMOVE = RAA_STATE_PREPARE;
+        const int RAAROOM_STATE_FINDPATH = RAA_STATE_FINDPATH;
+        const int RAAROOM_STATE_PATHWALK = RAA_STATE_PATHWALK;
+        const int RAAROOM_STATE_FADEOUT = RAA_STATE_TREEWALK;
+        const int RAAROOM_STATE_DANCEIN = RAA_STATE_OUTRO;
+        const int RAAROOM_STATE_INTENSEFACE = RAA_STATE_SCARYFACE;
+        const int RAAROOM_STATE_HIDDEN = RAA_STATE_HIDDEN;
+
+        // The creature's rooms; ROOM_COUNT is the entrance room past the last of them.
+        static class Rooms
+        {
+            public const int ROOM_INDEX_RAAROOM09 = ROOM_WOODS_10;
+            public const int ROOM_INDEX_RAAROOM10 = ROOM_WOODS_11;
+            public const int ROOM_INDEX_RAAROOM11 = ROOM_WOODS_12;
+            public const int ROOM_COUNT = ROOM_WOODS_13;
+        }
+
         const int PART_ROOT = 0;
         const int PART_BODY_01 = 1;
         const int PART_BODY_02 = 2;
@@ -247,6 +266,10 @@ public partial class SGGameLogic : MonoBehaviour
         const int PART_SCARYFACE = 12;
         const int PART_COUNT = 13;
 
+        // The root carries the base position and the triggers of the root tracks.
+        const int PART_BODY = PART_ROOT;
+        const int TRANSANIM_PART_01 = PART_ROOT;
+
         const int TRANSANIM_IDLE = 0;
         const int TRANSANIM_MOVE_01 = 1;
         const int TRANSANIM_MOVE_02 = 2;
@@ -256,6 +279,16 @@ public partial class SGGameLogic : MonoBehaviour
         const int TRANSANIM_SCARYIDLE = 6;
         const int TRANSANIM_SCARYFACE = 7;
         const int TRANSANIM_COUNT = 8;
+
+        // Names GotoState and Update use for the tracks above.
+        const int TRANSITIONANIM_IDLE = TRANSANIM_IDLE;
+        const int TRANSITIONANIM_FINDPATH_01 = TRANSANIM_MOVE_01;
+        const int TRANSITIONANIM_FINDPATH_02 = TRANSANIM_MOVE_02;
+        const int TRANSITIONANIM_FINDPATH_03 = TRANSANIM_MOVE_03;
+        const int TRANSITIONANIM_PATHWALK = TRANSANIM_PATHWALK;
+        const int TRANSITIONANIM_DANCE_IN = TRANSANIM_TREEWALK;
+        const int TRANSITIONANIM_DANCE = TRANSANIM_SCARYIDLE;
+        const int TRANSITIONANIM_INTENSEFACE = TRANSANIM_SCARYFACE;
 
         const int ANIMTRIGGER_PATHWALK_FADEOUT = 0;
         const int ANIMTRIGGER_TREEWALK_FADEOUT = 1;
@@ -324,7 +357,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_vBasePos.y = RAA_BASE_OFFSET_Y;
             m_vBasePos.z = RAA_BASE_OFFSET_Z;
 
-            m_hRaaEntranceRoomInstance = (SGGameLogic.SGRaaEntranceRoom)GameLogic.GetRoomInstance((int)SGGameLogic.ROOM_INSTACE_LIST.ROOM_INSTANCE_RAA_ENTRANCE);
+            m_hRaaEntranceRoomInstance = (SGGameLogic.SGRaaEntranceRoom)GameLogic.GetRoomInstance(ROOM_WOODS_13);
         }
 
         public void Reset()

@@ -7,7 +7,6 @@ public partial class SGGameLogic : MonoBehaviour
 {
 	public partial class SGRaa
 	{
-		private const int PART_COUNT = 13;
 		private const int TRANS_ANIM_COUNT = 8;
 
 		private static readonly string[] PART_NAMES = new string[]

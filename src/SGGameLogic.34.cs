@@ -9,8 +9,8 @@ public partial class SGGameLogic : MonoBehaviour
 
 		const float RAAOWL_DEFAULT_Z = -24.0f;
 		const float RAAOWL_IDLE_ANIM_TIME = 1.9833333f;
-		const float RAAOWL_SING_ANIM_TIME = UPDATE_FRAMETIME * 20.0f;
-		const float RAAOWL_BLINK_TIME = UPDATE_FRAMETIME * 15.0f;
+		const float RAAOWL_SING_ANIM_TIME = SGGameUtils.SGTransitionAnimation2D.KEYFRAME_SAMPLE_TIME * 20.0f;
+		const float RAAOWL_BLINK_TIME = SGGameUtils.SGTransitionAnimation2D.KEYFRAME_SAMPLE_TIME * 15.0f;
 
 		public const int RAAOWL_STATE_IDLE   = 0;
 		public const int RAAOWL_STATE_SING   = 1;
@@ -87,12 +87,12 @@ public partial class SGGameLogic : MonoBehaviour
 			// at -1.
 			switch(m_nIndex) {
 				case 0: {
-					m_nSpecialTouchFlag = SGGameUtils.InputHandling.HALFCIRCLE_REGION_TOUCH_FLAG_RAAOWL_01;
+					m_nSpecialTouchFlag = SGGameUtils.SGInputHandler.SPECIAL_INPUT_0;
 					m_nSpecialZoneIndex = GameUtils.InputHandler.GetSpecialZoneHandle(m_nSpecialTouchFlag);
 					break;
 				}
 				case 1: {
-					m_nSpecialTouchFlag = SGGameUtils.InputHandling.HALFCIRCLE_REGION_TOUCH_FLAG_RAAOWL_02;
+					m_nSpecialTouchFlag = SGGameUtils.SGInputHandler.SPECIAL_INPUT_1;
 					m_nSpecialZoneIndex = GameUtils.InputHandler.GetSpecialZoneHandle(m_nSpecialTouchFlag);
 					break;
 				}
@@ -116,10 +116,10 @@ public partial class SGGameLogic : MonoBehaviour
 			// The episode and entrance handles are cached statically on first reset and shared by
 			// all owls.
 			if(l_hRaaEpisodeInstance == null) {
-				l_hRaaEpisodeInstance = (SGGameLogic.SGRaaEpisode)(GameLogic.EpisodeHandler.GetEpisodeInstance(Episodes.EPISODE_INDEX_RAA));
+				l_hRaaEpisodeInstance = (SGGameLogic.SGRaaEpisode)(GameLogic.EpisodeHandler.GetEpisodeInstance(SGEpisodeHandler.EPISODE_04_RAA));
 			}
 			if(l_hRaaEntranceRoomInstance == null) {
-				l_hRaaEntranceRoomInstance = (SGGameLogic.SGRaaEntranceRoom)(GameLogic.GetRoomInstance(Rooms.ROOM_INDEX_RAA_ENTRANCE));
+				l_hRaaEntranceRoomInstance = (SGGameLogic.SGRaaEntranceRoom)(GameLogic.GetRoomInstance(ROOM_WOODS_13));
 			}
 
 			// Content is reset only after it has been created, so a reset before that point does
@@ -291,8 +291,7 @@ public partial class SGGameLogic : MonoBehaviour
 						m_hPartArray[PART_BODY].hTransform.localRotation   = m_hPartArray[PART_BODY].hTransitionData.qRotation   = Quaternion.identity;
 						m_hPartArray[PART_BODY].hTransform.localScale      = m_hPartArray[PART_BODY].hTransitionData.vScale      = m_hPartArray[PART_BODY].vTransitionInitialScale;
 					}
-					// This loop runs one part past PART_COUNT to also hide part 12.
-					for(int i = 1; i < (PART_COUNT + 1); i++) {
+					for(int i = 1; i < PART_COUNT; i++) {
 						m_hPartArray[i].hRenderer.enabled = false;
 					}
 					break;
@@ -432,7 +431,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 			if(m_nCurrentTransitionAnimState != -1) {
 				m_fCurrentTransitionAnimTime += fDeltaTime;
-				for(int i = 0; i < TRANSANIM_PART_COUNT; i++) {
+				for(int i = 0; i < PART_COUNT; i++) {
 					// Animations are laid out part-major: the slot for part i and animation state
 					// s is s + i * TRANSANIM_COUNT, so every part of one state shares the same
 					// stride offset.
@@ -739,56 +738,56 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 
 					// Triggers 6 to 13 alternate blackout and restore as flicker. Each relies on
-					// the trigger-finished check firing in one frame only. Loops up to PART_COUNT
-					// + 1 include part 12, the alternate face.
+					// the trigger-finished check firing in one frame only. The loops include part
+					// 12, the alternate face.
 					if(IsAnimationTriggerFinished(6)) {
 						GameLogic.EnviroHandler.ResetActiveBngd();
 						GameLogic.GetRoomInstance(GameLogic.GetActiveRoomIndex()).Hide();
-						for(int i = 1; i < PART_COUNT + 1; i++) {
+						for(int i = 1; i < PART_COUNT; i++) {
 							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], 0.0f);
 						}
 					}
 					if(IsAnimationTriggerFinished(7)) {
-						for(int i = 1; i < PART_COUNT + 1; i++) {
+						for(int i = 1; i < PART_COUNT; i++) {
 							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], 1.0f);
 						}
 					}
 
 					if(IsAnimationTriggerFinished(8)) {
-						for(int i = 1; i < PART_COUNT + 1; i++) {
+						for(int i = 1; i < PART_COUNT; i++) {
 							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], 0.0f);
 						}
 					}
 					if(IsAnimationTriggerFinished(9)) {
-						for(int i = 1; i < PART_COUNT + 1; i++) {
+						for(int i = 1; i < PART_COUNT; i++) {
 							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], 1.0f);
 						}
 					}
 
 					if(IsAnimationTriggerFinished(10)) {
-						for(int i = 1; i < PART_COUNT + 1; i++) {
+						for(int i = 1; i < PART_COUNT; i++) {
 							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], 0.0f);
 						}
 					}
 					if(IsAnimationTriggerFinished(11)) {
-						for(int i = 1; i < PART_COUNT + 1; i++) {
+						for(int i = 1; i < PART_COUNT; i++) {
 							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], 1.0f);
 						}
 					}
 
 					if(IsAnimationTriggerFinished(12)) {
-						for(int i = 1; i < PART_COUNT + 1; i++) {
+						for(int i = 1; i < PART_COUNT; i++) {
 							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], 0.0f);
 						}
 					}
 					if(IsAnimationTriggerFinished(13)) {
-						for(int i = 1; i < PART_COUNT + 1; i++) {
+						for(int i = 1; i < PART_COUNT; i++) {
 							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], 1.0f);
 						}
 					}
 
 					if(IsAnimationTriggerFinished(14)) {
-						for(int i = 1; i < PART_COUNT + 1; i++) {
+						for(int i = 1; i < PART_COUNT; i++) {
 							m_hPartArray[i].hRenderer.enabled = false;
 						}
 					}

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Steamworks;
 
 public partial class SGGameLogic : MonoBehaviour
 {

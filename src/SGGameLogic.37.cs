@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using System.Security.Cryptography;
-using Steamworks;
 
 public partial class SGGameLogic : MonoBehaviour
 {
@@ -38,6 +37,8 @@ public partial class SGGameLogic : MonoBehaviour
         public const int MS_Escape = 3;
         public const int MS_Return = 4;
         public const int MS_ReturnCompleted = 5;
+        // Names the myling subclasses read for the same states
+        public enum STATE { STATE_HIDDEN = MS_Puzzle, STATE_GRABBING = MS_Found, STATE_FOUND_ANIM = MS_Caught, STATE_SHOWING_SELF = MS_Escape, STATE_INSIDE = MS_Return }
         // Visibility states
         protected const int VS_Hidden = 0;
         protected const int VS_Hide = 1;

@@ -2,7 +2,6 @@ using UnityEngine;
 #if WP8
 
 #else
-using Steamworks;
 #endif
 
 public partial class SGGameLogic : MonoBehaviour
@@ -86,14 +85,14 @@ public partial class SGGameLogic : MonoBehaviour
                     float fPrevX = m_hInst.hTransitionData.vPosition.x;
                     float fPrevY = m_hInst.hTransitionData.vPosition.y;
 
-                    float fCaughtPosX = GameLogic.ConvertNormScreenPosXToWorldPosX(GameUtils.InputHandler.GetNormalizedSpecialTouchPositionX((int)SGGameUtils.InputHandler.SPECIALZONE_HANDLE.MYLINGFIRE));
-                    float fCaughtPosY = GameLogic.ConvertNormScreenPosYToWorldPosY(GameUtils.InputHandler.GetNormalizedSpecialTouchPositionY((int)SGGameUtils.InputHandler.SPECIALZONE_HANDLE.MYLINGFIRE));
+                    float fCaughtPosX = GameLogic.ConvertNormScreenPosXToWorldPosX(GameUtils.InputHandler.GetNormalizedSpecialTouchPositionX(8));
+                    float fCaughtPosY = GameLogic.ConvertNormScreenPosYToWorldPosY(GameUtils.InputHandler.GetNormalizedSpecialTouchPositionY(8));
 
                     m_hInst.hTransitionData.vPosition.x = Mathf.Lerp(m_hInst.hTransitionData.vPosition.x, fCaughtPosX, Mathf.Clamp01(fDeltaTime * 4.0f));
                     m_hInst.hTransitionData.vPosition.y = Mathf.Lerp(m_hInst.hTransitionData.vPosition.y, fCaughtPosY + DeviceSpecific.MYLINGFIRE_CAUGHT_OFFSET_Y, Mathf.Clamp01(fDeltaTime * 4.0f));
 
-                    m_hInst.hTransitionData.vPosition.x += GameUtils.InputHandler.GetNormalizedSpecialTouchPositionDeltaX((int)SGGameUtils.InputHandler.SPECIALZONE_HANDLE.MYLINGFIRE) * DeviceSpecific.GAMESCENE_WIDTH;
-                    m_hInst.hTransitionData.vPosition.y += GameUtils.InputHandler.GetNormalizedSpecialTouchPositionDeltaY((int)SGGameUtils.InputHandler.SPECIALZONE_HANDLE.MYLINGFIRE) * DeviceSpecific.GAMESCENE_HEIGHT;
+                    m_hInst.hTransitionData.vPosition.x += GameUtils.InputHandler.GetNormalizedSpecialTouchPositionDeltaX(8) * DeviceSpecific.GAMESCENE_WIDTH;
+                    m_hInst.hTransitionData.vPosition.y += GameUtils.InputHandler.GetNormalizedSpecialTouchPositionDeltaY(8) * DeviceSpecific.GAMESCENE_HEIGHT;
 
                     m_fTargetPositionX = m_hInst.hTransitionData.vPosition.x;
                     m_hInst.hTransitionData.vPosition.x = Mathf.Clamp(m_hInst.hTransitionData.vPosition.x, -(DeviceSpecific.GAMESCENE_HALFWIDTH - 20.0f), DeviceSpecific.GAMESCENE_HALFWIDTH - 20.0f);
@@ -324,7 +323,7 @@ public partial class SGGameLogic : MonoBehaviour
                     {
                         m_fTimeSinceSparkSpawn = 0.0f;
                         GameLogic.EffectHandler.SpawnEffect(
-                            (int)EffectHandler.EFFECT_IDs.FIRESPARK,
+                            SGEffectHandler.EFFECTID_MYLINGFIRE_DUST,
                             m_hInst.hTransform.position.x + UnityEngine.Random.Range(-10.0f, 10.0f),
                             m_hInst.hTransform.position.y + UnityEngine.Random.Range(0.0f, 16.0f),
                             m_fCurrentScaleFactor,
@@ -337,7 +336,7 @@ public partial class SGGameLogic : MonoBehaviour
                     {
                         m_fTimeSinceSmokeSpawn = UnityEngine.Random.Range(-0.25f, 0.25f);
                         GameLogic.EffectHandler.SpawnEffect(
-                            (int)EffectHandler.EFFECT_IDs.FIRESMOKE,
+                            SGEffectHandler.EFFECTID_MYLINGFIRE_SMOKE,
                             m_hInst.hTransform.position.x,
                             m_hInst.hTransform.position.y,
                             m_fCurrentScaleFactor,
@@ -369,10 +368,6 @@ public partial class SGGameLogic : MonoBehaviour
 
         #region Struct
 
-        private struct UVDATA
-        {
-            public Vector2[] hUVData;
-        }
 
         #endregion
 
@@ -542,7 +537,7 @@ public partial class SGGameLogic : MonoBehaviour
                 m_hInst.hVertexColorData[i] = m_hInst.hMesh.colors[i];
             }
 
-            m_nSpecialZoneIndex = GameUtils.InputHandler.GetSpecialZoneHandle((int)SGGameUtils.InputHandler.SPECIALZONE_HANDLE.CELLARFIRE);
+            m_nSpecialZoneIndex = GameUtils.InputHandler.GetSpecialZoneHandle(8);
         }
 
         public void Reset()

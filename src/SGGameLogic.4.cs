@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameUtils;
 
 public partial class SGGameLogic : MonoBehaviour {
 
@@ -8,20 +7,20 @@ public partial class SGGameLogic : MonoBehaviour {
 		
 		// UPPER AND LOWER BLIND INIT
 		
-		m_hUpperBlind = GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC);
+		m_hUpperBlind = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC);
 		// The bars are at least 1024 wide plus 16, so that they still cover the edges on narrow
 		// scenes.
 		ParentAndSetup(m_hUpperBlind, vMainCamera, "upperblind", new Vector3(0, 414, 2), Mathf.Max(DeviceSpecific.GAMESCENE_WIDTH, 1024f) + 16f, 232, 0, true);
 		// The pivot is moved to the bar's edge, so growing the y scale extends the bar toward the
 		// screen centre.
-		GameObjectHandler.MoveMeshPivotY(m_hUpperBlind.hMesh, -0.5f);
-		GameObjectHandler.SetPolygonUV(m_hUpperBlind.hMesh, 0.015625f, 0.015625f, 0.0625f, 0.015625f);
+		GameUtils.GameObjectHandler.MoveMeshPivotY(m_hUpperBlind.hMesh, -0.5f);
+		GameUtils.GameObjectHandler.SetPolygonUV(m_hUpperBlind.hMesh, 0.015625f, 0.015625f, 0.0625f, 0.015625f);
 		m_hUpperBlind.hGameObject.layer = 8;
 		
-		m_hLowerBlind = GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC);
+		m_hLowerBlind = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC);
 		ParentAndSetup(m_hLowerBlind, vMainCamera, "lowerblind", new Vector3(0, -414, 2), Mathf.Max(DeviceSpecific.GAMESCENE_WIDTH, 1024f) + 16f, 232, 0, true);
-		GameObjectHandler.MoveMeshPivotY(m_hLowerBlind.hMesh, 0.5f);
-		GameObjectHandler.SetPolygonUV(m_hLowerBlind.hMesh, 0.015625f, 0.015625f, 0.0625f, 0.015625f);
+		GameUtils.GameObjectHandler.MoveMeshPivotY(m_hLowerBlind.hMesh, 0.5f);
+		GameUtils.GameObjectHandler.SetPolygonUV(m_hLowerBlind.hMesh, 0.015625f, 0.015625f, 0.0625f, 0.015625f);
 		m_hLowerBlind.hGameObject.layer = 8;
 		
 		// The blinds start fully transparent.
@@ -29,14 +28,14 @@ public partial class SGGameLogic : MonoBehaviour {
 		
 		// PATH UI INIT
 		
-		m_hPathForwardUI = GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC);
+		m_hPathForwardUI = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC);
 		ParentAndSetup(m_hPathForwardUI, vMainCamera, "pathforward", new Vector3(0, DeviceSpecific.PATHUI_OFFSET_Y, 1), 48, 48, 0, false);
-		GameObjectHandler.SetPolygonUV(m_hPathForwardUI.hMesh, 0.09375f, 0.09375f, 0.90625f, 0.90625f);
+		GameUtils.GameObjectHandler.SetPolygonUV(m_hPathForwardUI.hMesh, 0.09375f, 0.09375f, 0.90625f, 0.90625f);
 		m_hPathForwardUI.hGameObject.layer = 8;
 		
-		m_hPathReverseUI = GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC);
+		m_hPathReverseUI = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC);
 		ParentAndSetup(m_hPathReverseUI, vMainCamera, "pathreverse", new Vector3(0, -DeviceSpecific.PATHUI_OFFSET_Y, 1), 48, 48, 0, false);
-		GameObjectHandler.SetPolygonUV(m_hPathReverseUI.hMesh, 0.09375f, 0.09375f, 0.90625f, 0.90625f, true);
+		GameUtils.GameObjectHandler.SetPolygonUV(m_hPathReverseUI.hMesh, 0.09375f, 0.09375f, 0.90625f, 0.90625f, true);
 		m_hPathReverseUI.hGameObject.layer = 8;
 		
 		m_hPathUIStateTransition = new SGGameUtils.SGTransitionData();
@@ -71,7 +70,7 @@ public partial class SGGameLogic : MonoBehaviour {
 			}
 		}
 		
-		GameObjectHandler.SetMeshVertexColorSingleValue(m_hGameViewInst, m_fCurrentGameViewFadeValue * (1f - fValue * 0.3f));
+		GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGameViewInst, m_fCurrentGameViewFadeValue * (1f - fValue * 0.3f));
 	}
 	
 	/// <summary>
@@ -79,7 +78,7 @@ public partial class SGGameLogic : MonoBehaviour {
 	/// </summary>
 	public void ApplyGameViewFade(float fValue) {
 		m_fCurrentGameViewFadeValue = fValue;
-		GameObjectHandler.SetMeshVertexColorSingleValue(m_hGameViewInst, fValue);
+		GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hGameViewInst, fValue);
 	}
 	
 	public void ApplyGameViewBlur(float fValue) {
@@ -176,8 +175,8 @@ public partial class SGGameLogic : MonoBehaviour {
 	public void ApplyBlindFade(float fValue) {
 		m_bWhiteBlindMode = fValue > 0.9f;
 		float fLocalValue = Mathf.Clamp01(fValue / 0.9f);
-		GameObjectHandler.SetMeshVertexColorSingleValue(m_hUpperBlind, fLocalValue);
-		GameObjectHandler.SetMeshVertexColorSingleValue(m_hLowerBlind, fLocalValue);
+		GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hUpperBlind, fLocalValue);
+		GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hLowerBlind, fLocalValue);
 	}
 	
 	public void ApplyUpperBlindOffset(float fValue) {
@@ -274,7 +273,7 @@ public partial class SGGameLogic : MonoBehaviour {
 	public void ApplyRiverColor(Color clr) {
 		m_clrRiverBaseColor = clr;
 		GetSceneMaterial(2).SetVector("_BaseColor", m_clrRiverBaseColor);
-		GameObjectHandler.SetMeshVertexColor(m_hRiverPathDecalInst, m_clrRiverBaseColor);
+		GameUtils.GameObjectHandler.SetMeshVertexColor(m_hRiverPathDecalInst, m_clrRiverBaseColor);
 	}
 	
 	public void SetLoadState(int nLoadState) {

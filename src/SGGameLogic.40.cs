@@ -2,13 +2,6 @@ using System;
 
 using UnityEngine;
 
-using SGAudio;
-using SGAudioEnum;
-using SGBinding;
-using SGData;
-using SGConsts;
-using SGGameLogicEnum;
-using SGGameUtilsEnum;
 
 public partial class SGGameLogic
 {

@@ -16,6 +16,52 @@ public partial class SGGameLogic : MonoBehaviour
             public Vector3 vInitialPos;
         }
 
+        // Update's names for the states, parts, animations and triggers declared in .39 and .40
+        private const int       GRIM_STATE_IDLEINTRO                = GRIM_STATE_INTRO;
+        private const int       GRIM_STATE_IDLEUNDERHAND            = GRIM_STATE_FIGHT;
+        private const int       GRIM_STATE_HITHEART                 = GRIM_STATE_HEART_IS_HIT;
+        private const int       GRIM_STATE_LIGHTSEQUENCE            = GRIM_STATE_HEART_IS_HIT;  // The hit state lights the heart, then returns to the fight
+        private const int       GRIM_STATE_WON                      = GRIM_STATE_HIDDEN;
+
+        private const int       GRIM_PARTCOUNT                      = PART_COUNT;
+        private const int       GRIM_PART_HEAD                      = PART_HEAD;
+        private const int       GRIM_PART_HEARTMAIN                 = PART_HEART;
+        private const int       GRIM_PART_HEARTSSPECIAL             = PART_SPECIALHEART;
+        private const int       GRIM_PART_MOUTH                     = PART_BG;          // Set dark by a hit, faded back in after it
+        private const int       GRIM_PART_EYELEFTCLOSED             = PART_BG;          // The intro flashes the background against the figure
+        private const int       GRIM_PART_EYELEFTOPEN1              = PART_HEAD;        // Head, collar and coats: the parts the intro starts dark
+        private const int       GRIM_PART_EYELEFTOPEN4              = PART_RIGHTCOAT;
+        private const int       GRIM_PART_EYERIGHTOPEN1             = PART_HEAD;
+        private const int       GRIM_PART_EYERIGHTOPEN4             = PART_RIGHTCOAT;
+
+        private const int       ANIMUSED_PERPART                    = TRANSANIM_COUNT;  // GetTransAnimIndex: part * 3 + animation
+        private const int       GRIM_IDLE_TRANSLATODEX_COMPONENTPOS_PARTIND = TRANSANIM_IDLE;
+        private const int       GRIM_NOANIM                         = -1;               // As Reset leaves m_nCurrentTransitionAnimState
+        private const int       GRIM_ANIM_FINALE                    = TRANSANIM_COUNT;  // No such animation; ChangeTransitionAnim refuses it
+        private const int       GRIM_IDLE_PARTFRAMECOUNT            = 8;                // Entries in m_hGrimHeadIdleAnimSequence
+
+        private const int       ANIMTRIGGER_EYESWAP_ID0             = ANIMTRIGGER_INTRO_GRIM_AND_BG_01;    // Nine swaps, _01 to _09
+        private const int       ANIMTRIGGER_MINTROEND_START         = ANIMTRIGGER_INTRO_GRIM_AND_BG_10;
+        private const int       ANIMTRIGGER_MFADEIN_START           = ANIMTRIGGER_INTRO_BG_FADEIN;
+        private const int       ANIMTRIGGER_MEYESFADEIN_START       = ANIMTRIGGER_INTRO_GRIM_FADEIN;
+        private const int       ANIMTRIGGER_PORTALHEARTIDLE_START   = ANIMTRIGGER_IDLE_HEART_01;
+        private const int       HEARTBEAT_ANIMTRIGGERIND            = ANIMTRIGGER_IDLE_HEART_AUDIO_01;
+
+        private const float     GRIM_TIMEPER_HEARTIDLEFRAME         = 1.0f / 7.0f;      // Seven heart frames over one trigger
+        private const float     GRIM_TIMEPER_HEARTSPECIALFRAME      = GRIM_HITHEART_ANIMTIME_PER_HIT;
+        private const int       GRIMHEART_HIT_FRAMEANIMSKIPCOUNT    = GRIM_HITHEART_FRAMES_PER_HIT;
+        private const int       GRIM_HITHEART_ANIMFRAMECOUNT        = GRIM_HITHEART_EXPLODE_FRAME;
+        private const int       GRIM_EYERIGHTOPEN2_OPENSPRITEINDEX  = 0;
+        private const int       GRIM_EYERIGHTOPEN2_CLOSEDSPRITEINDEX = 4;
+        private const int       GRIM_FOGCOUNT                       = GRIM_FOG_TOTALCOUNT;
+        private const float     GRIM_TIMEPEREFFECTSPAWN             = GRIM_TIME_BETWEEN_EFFECTSPAWN;
+        private const float     GRIM_PARTICLE_INPUTZOOM_RADIUS      = 56.0f;            // Half the special heart's width of 112
+        private const float     CONTROL_BLUR_MAXIMUMAMOUNT          = 4.0f;             // The game view blur's maximum elsewhere
+        private const int       GRIM_COAT_TOUCH_ID                  = SGGameUtils.SGInputHandler.SPECIAL_INPUT_0;   // The left coat zone's flag (8)
+        private const int       GRIM_COAT_SECOND_TOUCH_ID           = SGGameUtils.SGInputHandler.SPECIAL_INPUT_1;   // The right coat zone's flag (16)
+        private const float     COAT_TOUCHDELTA_MODFIELD            = 1024.0f / GRIM_COAT_INPUTZONE_DISPLACEMENT;  // A drag across the zone's travel opens a coat fully
+        private const bool      MODIFYMATERIALVARIABLE              = true;
+
         //|||||
         public void Update(float fDeltaTime)
         {
@@ -31,11 +77,11 @@ public partial class SGGameLogic : MonoBehaviour
             {
                 // The texture is copied to the coat materials only once the portal cloth texture
                 // exists. The flag then clears so the copy happens a single time.
-                if (m_bCoatMaterialDirtyFlag && GameLogic.GetSceneMaterial(SCENEMATERIAL_PORTALCLOTH).mainTexture != null)
+                if (m_bCoatMaterialDirtyFlag && GameLogic.GetSceneMaterial(SCENEMATERIAL_CHARACTERS_03).mainTexture != null)
                 {
                     m_bCoatMaterialDirtyFlag = false;
-                    m_hLeftCoatMaterial.SetTexture("_MainTex", GameLogic.GetSceneMaterial(SCENEMATERIAL_PORTALCLOTH).mainTexture);
-                    m_hRightCoatMaterial.SetTexture("_MainTex", GameLogic.GetSceneMaterial(SCENEMATERIAL_PORTALCLOTH).mainTexture);
+                    m_hLeftCoatMaterial.SetTexture("_MainTex", GameLogic.GetSceneMaterial(SCENEMATERIAL_CHARACTERS_03).mainTexture);
+                    m_hRightCoatMaterial.SetTexture("_MainTex", GameLogic.GetSceneMaterial(SCENEMATERIAL_CHARACTERS_03).mainTexture);
                 }
             }
 
@@ -543,7 +589,7 @@ public partial class SGGameLogic : MonoBehaviour
                     float fGrimParentY = m_hParent.hTransform.position.y - 100.0f;
 
                     // spawn effect 1:
-                    GameLogic.EffectHandler.SpawnEffect(EFFECT_GRIMSSOUL,
+                    GameLogic.EffectHandler.SpawnEffect(SGEffectHandler.EFFECTID_GRIM_INSIDE_COAT,
                                                         fGrimParentX + Random.Range(-60.0f, 60.0f),
                                                         fGrimParentY + Random.Range(-96.0f, 48.0f));
                 }
@@ -727,7 +773,7 @@ public partial class SGGameLogic : MonoBehaviour
                 m_hClusterAnimTimeArray[a] = 0.0f;
 
                 // make sure all falling mesh parts cannot be used in ramdom rays for portal find operations!!
-                m_hPartArray[a].hGameObject.layer = SGGameUtils.LAYER_IGNORERAYCAST;
+                m_hPartArray[a].hGameObject.layer = SGCoreLogic.RENDERLAYER_IGNORERAYCAST;
             }
         }
         //~~~~~
@@ -793,7 +839,7 @@ public partial class SGGameLogic : MonoBehaviour
                 m_hPartArray[a].hGameObject.AddComponent("MeshCollider");
 
                 // make sure all falling mesh parts cannot be used in ramdom rays for portal find operations!!
-                m_hPartArray[a].hGameObject.layer = SGGameUtils.LAYER_IGNORERAYCAST;
+                m_hPartArray[a].hGameObject.layer = SGCoreLogic.RENDERLAYER_IGNORERAYCAST;
             }
 
             // create data holders for cluster animation data:

@@ -137,10 +137,10 @@ public partial class SGGameLogic : MonoBehaviour
 					// not pop back at an old brightness when it reappears.
 					for(int i=0; i<this.m_nLayerItemCount; i++)
 					{
-						if(this.m_hLayerItemArray[i].hRenderer.enabled || (this.m_hLayerItemFlags[i] & (int)SGGameLogic.LAYER_ITEM_FLAGS.TRANSITION_ALPHA_APPLIED) != 0)
+						if(this.m_hLayerItemArray[i].hRenderer.enabled || (this.m_hLayerItemFlags[i] & ITEMFLAG_RESTORE_TRANSITION_COLOR) != 0)
 						{
 							SGGameLogic.SGLayer.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hLayerItemArray[i], (float)fVertColorValue);
-							this.m_hLayerItemFlags[i] |= (int)SGGameLogic.LAYER_ITEM_FLAGS.TRANSITION_ALPHA_APPLIED;
+							this.m_hLayerItemFlags[i] |= ITEMFLAG_RESTORE_TRANSITION_COLOR;
 						}
 					}
 				}
@@ -394,7 +394,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					float fLayerItemDistance = 0.0f;
 					
-					this.m_hLayerItemFlags[i] = (int)SGGameLogic.LAYER_ITEM_FLAGS.NONE;
+					this.m_hLayerItemFlags[i] = 0;
 					this.m_hLayerItemArray[i].hTransform.parent = this.m_hLayerHolder.hTransform;
 					this.m_hLayerItemArray[i].vTransitionInitialPos.z = this.m_hLayerItemArray[i].hTransitionData.vPosition.z = fLayerItemDistance;
 					this.m_hLayerItemArray[i].hTransform.localPosition = this.m_hLayerItemArray[i].hTransitionData.vPosition;
@@ -432,7 +432,7 @@ public partial class SGGameLogic : MonoBehaviour
 				float fWorldPositionY = this.m_hLayerItemArray[i].hTransform.position.y;
 				
 				// check if this item is always visible
-				if((this.m_hLayerItemFlags[i] & (int)SGGameLogic.LAYER_ITEM_FLAGS.ALWAYS_VISIBLE) == 0)
+				if((this.m_hLayerItemFlags[i] & ITEMFLAG_CONTINUOUS_ROTATION) == 0)
 				{
 					// Items are hidden when their bounds lie fully outside the scene half-width
 					// plus an 8-unit margin on either side, or fully outside a fixed vertical band
@@ -448,7 +448,7 @@ public partial class SGGameLogic : MonoBehaviour
 				}
 				
 				// check if this item is a Myling's tears
-				if((this.m_hLayerItemFlags[i] & (int)SGGameLogic.LAYER_ITEM_FLAGS.MYLING_TEARS) != 0 
+				if((this.m_hLayerItemFlags[i] & ITEMFLAG_MYLING_TEARS) != 0 
 					&& !SGGameLogic.SGLayer.GameLogic.EpisodeHandler.IsMylingTearsVisible())
 				{
 					continue;
@@ -797,10 +797,10 @@ public partial class SGGameLogic : MonoBehaviour
 					// get the new value, and the flag marks them for later frames.
 					for(int i=0; i<this.m_nLayerItemCount; i++)
 					{
-						if(this.m_hLayerItemArray[i].hRenderer.enabled || (this.m_hLayerItemFlags[i] & (int)SGGameLogic.LAYER_ITEM_FLAGS.TRANSITION_ALPHA_APPLIED) != 0)
+						if(this.m_hLayerItemArray[i].hRenderer.enabled || (this.m_hLayerItemFlags[i] & ITEMFLAG_RESTORE_TRANSITION_COLOR) != 0)
 						{
 							SGGameLogic.SGLayer.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hLayerItemArray[i], (float)fVertColorValue);
-							this.m_hLayerItemFlags[i] |= (int)SGGameLogic.LAYER_ITEM_FLAGS.TRANSITION_ALPHA_APPLIED;
+							this.m_hLayerItemFlags[i] |= ITEMFLAG_RESTORE_TRANSITION_COLOR;
 						}
 					}					
 				}

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Rendering;
 public partial class SGGameLogic : MonoBehaviour
 {
 	public partial class SGBgndLayer : SGGameLogic.SGLayer

@@ -82,7 +82,7 @@ public partial class SGGameLogic : MonoBehaviour
     SGRoom hRoomInst = null;
 
     // Out-of-range indices, including -1 for "no active room", return null instead of throwing.
-    if (nRoomIndex >= 0 && nRoomIndex < (int)SGDefines.ROOM.MAX)
+    if (nRoomIndex >= 0 && nRoomIndex < TOTAL_ROOM_COUNT)
     {
       hRoomInst = m_hRoomArray[nRoomIndex];
     }
@@ -105,11 +105,11 @@ public partial class SGGameLogic : MonoBehaviour
   {
     float fScrollOffsetX = 0.0f;
 
-    if (nRoomIndex >= 0 && nRoomIndex < (int)SGDefines.ROOM.MAX)
+    if (nRoomIndex >= 0 && nRoomIndex < TOTAL_ROOM_COUNT)
     {
-      // While the active room is path_church, the live scroll value is returned for every valid
+      // While the active room is the church (20), the live scroll value is returned for every valid
       // index, not the requested room's stored offset.
-      if (m_nActiveRoomIndex == (int)SGDefines.ROOM.path_church)
+      if (m_nActiveRoomIndex == ROOM_GRAVEYARD_02)
       {
         fScrollOffsetX = m_fCurrentScrollOffsetX;
       }
@@ -152,15 +152,15 @@ public partial class SGGameLogic : MonoBehaviour
   {
     bool bValue = false;
     
-    if (nRoomIndex >= 0 && nRoomIndex < (int)SGDefines.ROOM.MAX)
+    if (nRoomIndex >= 0 && nRoomIndex < TOTAL_ROOM_COUNT)
     {
-      switch ((SGDefines.ROOM)nRoomIndex) {
-        case SGDefines.ROOM.path_f:
-        case SGDefines.ROOM.future_box:
-        case SGDefines.ROOM.path_bell_transition:
-        case SGDefines.ROOM.path_intro:
-        case SGDefines.ROOM.future_hand:
-        case SGDefines.ROOM.credits:
+      switch (nRoomIndex) {
+        case ROOM_WOODS_07:
+        case ROOM_WOODS_14:
+        case ROOM_WOODS_13:
+        case ROOM_WINDMILL_02:
+        case ROOM_GRAVEYARD_01:
+        case ROOM_SHED_01:
           bValue = true;
           break;
       }
@@ -295,13 +295,13 @@ public partial class SGGameLogic : MonoBehaviour
   {
     bool bResult = false;
     
-    switch ((SGEpisodeHandler.EPISODE)EpisodeHandler.GetCurrentEpisode())
+    switch (EpisodeHandler.GetCurrentEpisode())
     {
-      case SGEpisodeHandler.EPISODE.future:
+      case SGEpisodeHandler.EPISODE_08_PORTAL:
         bResult = !EpisodeHandler.IsClusterBehindMenu() && !EpisodeHandler.IsPortalTunnelVisible();
         break;
 
-      case SGEpisodeHandler.EPISODE.credits:
+      case SGEpisodeHandler.EPISODE_09_FUTURE:
         bResult = (!EpisodeHandler.IsCreditsRolling() && !EpisodeHandler.IsWalkAgain()) || EpisodeHandler.IsFutureMessage();
         break;
     }
@@ -321,7 +321,7 @@ public partial class SGGameLogic : MonoBehaviour
     float fWorldY = ConvertNormScreenPosYToWorldPosY((Input.mousePosition.y/DeviceSpecific.SCREENHEIGHT));
     // In the future episode the whole screen outside the main menu counts as game view. Otherwise
     // only the letterboxed band of GAMEVIEW_HEIGHT is checked.
-    return ((EpisodeHandler.GetCurrentEpisode() == (int)SGEpisodeHandler.EPISODE.future && !IsCurrentCursorPosWithinMainMenu()) || Mathf.Abs(fWorldY) < DeviceSpecific.GAMEVIEW_HEIGHT*0.5f);
+    return ((EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_08_PORTAL && !IsCurrentCursorPosWithinMainMenu()) || Mathf.Abs(fWorldY) < DeviceSpecific.GAMEVIEW_HEIGHT*0.5f);
   }
 
   public bool IsCurrentCursorPosInteractable()
@@ -340,7 +340,7 @@ public partial class SGGameLogic : MonoBehaviour
 
       // The future box room has its own hit test during play. Every other case goes through the
       // episode handler, which takes the position by ref.
-      if (m_nCurrentState == GAMESTATE_Play && m_nActiveRoomIndex == (int)SGDefines.ROOM.future_box)
+      if (m_nCurrentState == GAMESTATE_Play && m_nActiveRoomIndex == ROOM_WOODS_14)
       {
         bResult = m_hFutureBoxRoomInst.IsFutureBoxInteractable(vWorldPos.x, vWorldPos.y);
       }
@@ -536,9 +536,9 @@ public partial class SGGameLogic : MonoBehaviour
       m_fSceneFlickerTimer = COMPANION_HIGHLIGHT_SCALEFACTOR;
     
       float fTargetFlickerValue = 1.0f;
-      // About three times in four a flicker uses the first base value. The dead-tree room and the
+      // About three times in four a flicker uses the first base value. The summer field (26) and the
       // prologue always use it.
-      if (Random.value > 0.25f || m_nActiveRoomIndex == (int)SGDefines.ROOM.path_deadtree || EpisodeHandler.GetCurrentEpisode() == (int)SGEpisodeHandler.EPISODE.prologue)
+      if (Random.value > 0.25f || m_nActiveRoomIndex == ROOM_SUMMER_01 || EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_01_INTRO)
       {
         fTargetFlickerValue = BASE_TIME_BETWEEN_STEPSOUNDS + (Random.value * COMPANION_MENU_BASE_ALPHA);
       }
@@ -610,7 +610,7 @@ public partial class SGGameLogic : MonoBehaviour
   {
     // In the church outro, after 6 seconds of state time, the forward arrow is centred and fades
     // in over 2 seconds.
-    if (m_nActiveRoomIndex == (int)SGDefines.ROOM.path_church && EpisodeHandler.IsChurchOutro() && m_fStateTime > 6.0f)
+    if (m_nActiveRoomIndex == ROOM_GRAVEYARD_02 && EpisodeHandler.IsChurchOutro() && m_fStateTime > 6.0f)
     { 
       m_hPathForwardUI.hRenderer.enabled = true;
       m_hPathForwardUI.hTransitionData.vPosition.x = 0.0f;
@@ -650,9 +650,9 @@ public partial class SGGameLogic : MonoBehaviour
       {
         float fAccessibility = m_hPathArray[nPath].GetAccessibility(-m_fCurrentScrollOffsetX);
 
-        // Both farmhouse-out rooms never enable the reverse arrow here, though it is still
+        // Both tree hollow rooms (21, 22) never enable the reverse arrow here, though it is still
         // positioned and faded.
-        if (m_nActiveRoomIndex != (int)SGDefines.ROOM.breakcut_farmhouse_out && m_nActiveRoomIndex != (int)SGDefines.ROOM.path_farmhouse_out)
+        if (m_nActiveRoomIndex != ROOM_RAATREE_01 && m_nActiveRoomIndex != ROOM_RAATREE_02)
         {
           m_hPathReverseUI.hRenderer.enabled = true;
         }

@@ -2,6 +2,16 @@ using UnityEngine;
 
 public partial class SGGameLogic : MonoBehaviour
 {
+    // Key flags and path types under the names the update below reads them by. W/Up walks back
+    // into the scene along a path's "from" end (SGPath type 0, the one that carries the front
+    // transition ground offset); S/Down comes forward out of it along the "to" end (type 1).
+    private const int K_BACK = KEYINPUTFLAG_UP;
+    private const int K_FORWARD = KEYINPUTFLAG_DOWN;
+    private const int K_LEFT = KEYINPUTFLAG_LEFT;
+    private const int K_RIGHT = KEYINPUTFLAG_RIGHT;
+    private const int PATHTYPE_BACK = SGPath.PATHTYPE_FORWARD;
+    private const int PATHTYPE_FRONT = SGPath.PATHTYPE_REVERSE;
+
     //------------------------------------------------------------------------------------------------------
     #region Main Update
 
@@ -344,25 +354,25 @@ public partial class SGGameLogic : MonoBehaviour
 
                         switch (EpisodeHandler.GetCurrentEpisode())
                         {
-                            case EpisodeHandler.EPISODE_PROLOGUE:
+                            case SGEpisodeHandler.EPISODE_01_INTRO:
                                 RequestState(GAMESTATE_Prologue);
                                 break;
-                            case EpisodeHandler.EPISODE_YEARWALK:
+                            case SGEpisodeHandler.EPISODE_03_YEARWALK:
                                 RequestState(GAMESTATE_YearWalk);
                                 break;
-                            case EpisodeHandler.EPISODE_FINALE:
+                            case SGEpisodeHandler.EPISODE_08_PORTAL:
                                 RequestState(GAMESTATE_Finale);
                                 break;
-                            case EpisodeHandler.EPISODE_CREDITS:
-                                // The credits episode only goes to the credits state when the
-                                // secret-unlocked profile param is non-zero; otherwise it falls
-                                // back to the intro.
-                                if (CoreLogic.GameProfile.GetParam(CoreLogic.GameProfile.PARAM_UNLOCKED_SECRET) != 0)
+                            case SGEpisodeHandler.EPISODE_09_FUTURE:
+                                // The future episode only goes to the credits state when its
+                                // saved flags are non-zero (credits reached, which is where its
+                                // OnEpisodeBegin resumes); otherwise it falls back to the intro.
+                                if (CoreLogic.GameProfile.GetParam(SGCoreLogic.SGGameProfile.PARAM_EPISODEFLAGS_09) != 0)
                                     RequestState(GAMESTATE_Credits);
                                 else
                                     RequestState(GAMESTATE_Intro);
                                 break;
-                            case EpisodeHandler.EPISODE_BOXSCENE:
+                            case SGEpisodeHandler.EPISODE_10_BOX:
                                 RequestState(GAMESTATE_Box);
                                 break;
                             default:

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using CoreLogic;
 
 public partial class SGGameLogic : MonoBehaviour {
 
@@ -75,7 +74,7 @@ public partial class SGGameLogic : MonoBehaviour {
 	
 	public void ApplySettingChanges(bool bResolutionChanged) {
 		// apply gamespeed change
-		int nGameSpeed = GameProfile.GetParam(20);
+		int nGameSpeed = CoreLogic.GameProfile.GetParam(20);
 		switch(nGameSpeed) {
 			case 0: { m_fWalkingSpeedScaler = 1f; } break;
 			case 1: { m_fWalkingSpeedScaler = WALKINGSPEED_FAST; } break;			
@@ -83,7 +82,7 @@ public partial class SGGameLogic : MonoBehaviour {
 		}	
 		
 		// apply quality change
-		int nQuality = GameProfile.GetParam(21);
+		int nQuality = CoreLogic.GameProfile.GetParam(21);
 		DeviceSpecific.QUALITYSETTINGS.SetQuality(nQuality);
 		
 		// perform resolution change
@@ -101,11 +100,11 @@ public partial class SGGameLogic : MonoBehaviour {
 		if(nID < 0 || nID >= 10) return;
 
 		// save local
-		GameProfile.SetAchievementCompleted(nID);
-		GameProfile.Save();
+		CoreLogic.GameProfile.SetAchievementCompleted(nID);
+		CoreLogic.GameProfile.Save();
 
 		// post steamworks (if available)
-		SteamHelper.RequestPostAchievement(nID);
+		CoreLogic.SteamHelper.RequestPostAchievement(nID);
 	}
 	
 	public void SaveProgress() {
@@ -138,10 +137,10 @@ public partial class SGGameLogic : MonoBehaviour {
 					case 13: { fScrollX = 1420f; nSaveRoomIndex = 0; } break;				
 				}
 				
-				GameProfile.SetParam(2, nSaveRoomIndex);
+				CoreLogic.GameProfile.SetParam(2, nSaveRoomIndex);
 				// The scroll offset is truncated toward zero when stored as an int, so -140.7
 				// saves as -140. GotoState(2) reads the value back from param 3 as a float.
-				GameProfile.SetParam(3, (int)(fScrollX));
+				CoreLogic.GameProfile.SetParam(3, (int)(fScrollX));
 			}
 		}
 		
@@ -149,11 +148,11 @@ public partial class SGGameLogic : MonoBehaviour {
 		// bSaveToDisk, nothing is written to the profile file.
 		EpisodeHandler.SaveState();
 		
-		GameSession.SaveState();
+		CoreLogic.GameSession.SaveState();
 		
 		// The profile is saved only on request, so the plain SaveProgress() overloads update state
 		// without writing to disk.
-		if(bSaveToDisk)	GameProfile.Save();
+		if(bSaveToDisk)	CoreLogic.GameProfile.Save();
 	}
 
 	/// <summary>
@@ -173,10 +172,10 @@ public partial class SGGameLogic : MonoBehaviour {
 				if(m_nCurrentState > GAMESTATE_LoadComplete) EpisodeHandler.LoadState();
 			
 				// apply saved data
-				int nSavedRoom = GameProfile.GetParam(2);
+				int nSavedRoom = CoreLogic.GameProfile.GetParam(2);
 				// The scroll offset is stored as an int in the profile and widened back to float
 				// here.
-				float fSavedRoomOffset = GameProfile.GetParam(3);
+				float fSavedRoomOffset = CoreLogic.GameProfile.GetParam(3);
 				
 				// activate level
 				SetActiveRoom(nSavedRoom, true, fSavedRoomOffset);
@@ -377,7 +376,7 @@ public partial class SGGameLogic : MonoBehaviour {
 		}
 		
 		// grant christmas achievement?
-		if(!GameProfile.IsAchievementCompleted(0) && nState >= GAMESTATE_Intro) {
+		if(!CoreLogic.GameProfile.IsAchievementCompleted(0) && nState >= GAMESTATE_Intro) {
 			DateTime hDateTime = DateTime.Now;
 			if(hDateTime.Month == 12) {
 				if(DateTime.Now.Day == 25) {
@@ -391,7 +390,7 @@ public partial class SGGameLogic : MonoBehaviour {
 		m_nRequestedState = m_nCurrentState = nState;		
 	}
 	
-	public void PlayGameAudio(int nID, bool bLoop) {
+	public void PlayGameAudio(int nID, bool bLoop = false) {
 		GameUtils.AudioHandler.PlayAudio(nID, bLoop);
 	}
 
@@ -411,7 +410,7 @@ public partial class SGGameLogic : MonoBehaviour {
 		GameUtils.AudioHandler.SetAudioPanning(nID, fValue);
 	}
 	
-	public void StopGameAudio(int nID, bool bOverridePause) {
+	public void StopGameAudio(int nID, bool bOverridePause = true) {
 		GameUtils.AudioHandler.StopAudio(nID, bOverridePause);
 	}
 	

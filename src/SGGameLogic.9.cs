@@ -26,7 +26,7 @@ public partial class SGGameLogic : MonoBehaviour {
         public void Update(float fDeltaTime, bool bCompanionActive, bool bUseSoftCursor) {
 		    // This happens only once per instance, and only if the first update occurs in the
 		    // prologue.
-		    if(this.m_bFirstTime && GameLogic.EpisodeHandler.GetCurrentEpisode() == (int)SGGameTypes.SGGameEpisode.Episode0_Prologue) {
+		    if(this.m_bFirstTime && GameLogic.EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_01_INTRO) {
 			    this.m_bFirstTime = false;
                 this.RequestHideAndFade();
             }
@@ -207,7 +207,7 @@ public partial class SGGameLogic : MonoBehaviour {
                 // cursor's X lies beyond CUTSCENE_SCROLL_VELOCITY from centre.
                 if(!bCompanionActive || Mathf.Abs(fPositionX) > CUTSCENE_SCROLL_VELOCITY) {
                     switch(GameLogic.EpisodeHandler.GetCurrentEpisode()) {
-                        case (int)SGGameTypes.SGGameEpisode.Episode7_CrushIn:
+                        case SGEpisodeHandler.EPISODE_08_PORTAL:
                             bDarkModeCursor = !GameLogic.EpisodeHandler.IsPortalTunnelVisible() &&
                                                      GameLogic.EpisodeHandler.IsAnyClusterDestroyed() &&
                                                      !GameLogic.IsCurrentCursorPosInteractable();
@@ -218,7 +218,7 @@ public partial class SGGameLogic : MonoBehaviour {
                                 bDarkModeCursor = GameLogic.EpisodeHandler.IsPortalDarkModeCursor();
                             }
                             break;
-                        case (int)SGGameTypes.SGGameEpisode.Episode8_FutureMagic:
+                        case SGEpisodeHandler.EPISODE_09_FUTURE:
                             bDarkModeCursor = (!GameLogic.EpisodeHandler.IsCreditsRolling() && !GameLogic.EpisodeHandler.IsWalkAgain()) || GameLogic.EpisodeHandler.IsFutureMessage();
                             break;
                     }
@@ -440,9 +440,9 @@ public partial class SGGameLogic : MonoBehaviour {
 
 			switch(this.MENU_BUTTON_ORDER[nIndex])	{
                 case BTN_MAP:
-				    if((GameLogic.EpisodeHandler.GetCurrentEpisode() == (int)SGGameTypes.SGGameEpisode.Episode0_Prologue && !GameLogic.EpisodeHandler.IsFutureBoxCodeVisible()) 
-                        || GameLogic.EpisodeHandler.GetCurrentEpisode() == (int)SGGameTypes.SGGameEpisode.Episode7_CrushIn
-                        || GameLogic.EpisodeHandler.GetCurrentEpisode() == (int)SGGameTypes.SGGameEpisode.Episode8_FutureMagic
+				    if((GameLogic.EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_01_INTRO && !GameLogic.EpisodeHandler.IsFutureBoxCodeVisible()) 
+                        || GameLogic.EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_08_PORTAL
+                        || GameLogic.EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_09_FUTURE
                         || GameLogic.EpisodeHandler.IsGrimVisible()) {
 						
                         bButtonEnabled = false;
@@ -454,8 +454,8 @@ public partial class SGGameLogic : MonoBehaviour {
 					}
                 break;
                 case BTN_HINTS:
-					if(GameLogic.EpisodeHandler.GetCurrentEpisode() ==  (int)SGGameTypes.SGGameEpisode.Episode0_Prologue 
-                        || GameLogic.EpisodeHandler.GetCurrentEpisode() ==  (int)SGGameTypes.SGGameEpisode.Episode9_WalkAway 
+					if(GameLogic.EpisodeHandler.GetCurrentEpisode() ==  SGEpisodeHandler.EPISODE_01_INTRO 
+                        || GameLogic.EpisodeHandler.GetCurrentEpisode() ==  SGEpisodeHandler.EPISODE_10_BOX 
                         || GameLogic.EpisodeHandler.IsCreditsRolling() || GameLogic.EpisodeHandler.IsWalkAgain()) {
 						
                         bButtonEnabled = false;

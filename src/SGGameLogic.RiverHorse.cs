@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameplaySettings;
 
 //  *** SGRiverHorseEpisode class ***
 /////////////////////////////////////////////////////////////////////////////////////////
@@ -60,7 +59,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 					if( bWasTouchInProgress && m_bChariotTouchInProgress )
 					{
-						GameLogic.PlayGameAudio( (uint)SFX_CHARIOT_TOUCH, false );
+						GameLogic.PlayGameAudio( SFX_CHARIOT_TOUCH, false );
 					}
 				}
 
@@ -120,11 +119,11 @@ public partial class SGGameLogic : MonoBehaviour
 						{
 							if( !m_bKilnHatchRotateInProgress )
 							{
-								if( !GameLogic.IsGameAudioPlaying( (uint)SFX_KILNHATCH_MOVE ) )
+								if( !GameLogic.IsGameAudioPlaying( SFX_KILNHATCH_MOVE ) )
 								{
-									GameLogic.PlayGameAudio( (uint)SFX_KILNHATCH_MOVE, true );
+									GameLogic.PlayGameAudio( SFX_KILNHATCH_MOVE, true );
 								}
-								GameLogic.SetGameAudioVolume( (uint)SFX_KILNHATCH_MOVE, 0f );
+								GameLogic.SetGameAudioVolume( SFX_KILNHATCH_MOVE, 0f );
 							}
 
 							m_bKilnHatchRotateInProgress = true;
@@ -181,8 +180,8 @@ public partial class SGGameLogic : MonoBehaviour
 								// speed over 360, so a rebound at 180 plays at half volume.
 								m_fKilnHatchVelocity = Mathf.Clamp( m_fKilnHatchVelocity, -360f, 360f );
 								
-								GameLogic.PlayGameAudio( (uint)SFX_KILNHATCH_HIT, false );
-								GameLogic.SetGameAudioVolume( (uint)SFX_KILNHATCH_HIT, Mathf.Clamp01( Mathf.Abs( m_fKilnHatchVelocity ) / 360f ) );
+								GameLogic.PlayGameAudio( SFX_KILNHATCH_HIT, false );
+								GameLogic.SetGameAudioVolume( SFX_KILNHATCH_HIT, Mathf.Clamp01( Mathf.Abs( m_fKilnHatchVelocity ) / 360f ) );
 							}
 							
 							m_fKilnHatchTargetRotation += m_fKilnHatchVelocity * fDeltaTime;
@@ -195,7 +194,7 @@ public partial class SGGameLogic : MonoBehaviour
 						// 1. That volume is scaled by how far the kiln-inside view has come in.
 						fTempNewRotation = Mathf.Lerp( m_fKilnHatchCurrentRotation, m_fKilnHatchTargetRotation, Mathf.Clamp01( fDeltaTime * 16f ) );
 
-						GameLogic.SetGameAudioVolume( (uint)SFX_KILNHATCH_MOVE, Mathf.Clamp01( Mathf.Abs( m_fKilnHatchCurrentRotation - fTempNewRotation ) / 4f ) * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
+						GameLogic.SetGameAudioVolume( SFX_KILNHATCH_MOVE, Mathf.Clamp01( Mathf.Abs( m_fKilnHatchCurrentRotation - fTempNewRotation ) / 4f ) * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
 
 						// Lastly, update return values to refer as local variables in handling Unity engine native transitions
 						m_fKilnHatchCurrentRotation = fTempNewRotation;
@@ -357,11 +356,11 @@ public partial class SGGameLogic : MonoBehaviour
 						{
 							if( !m_bKilnHatchRotateInProgress )
 							{
-								if( !GameLogic.IsGameAudioPlaying( (uint)SFX_KILNHATCH_MOVE ) )
+								if( !GameLogic.IsGameAudioPlaying( SFX_KILNHATCH_MOVE ) )
 								{
-									GameLogic.PlayGameAudio( (uint)SFX_KILNHATCH_MOVE, true );
+									GameLogic.PlayGameAudio( SFX_KILNHATCH_MOVE, true );
 								}
-								GameLogic.SetGameAudioVolume( (uint)SFX_KILNHATCH_MOVE, 0f );
+								GameLogic.SetGameAudioVolume( SFX_KILNHATCH_MOVE, 0f );
 							}
 
 							m_bKilnHatchRotateInProgress = true;
@@ -412,8 +411,8 @@ public partial class SGGameLogic : MonoBehaviour
 
 								m_fKilnHatchVelocity = Mathf.Clamp( m_fKilnHatchVelocity, -360f, 360f );
 
-								GameLogic.PlayGameAudio( (uint)SFX_KILNHATCH_HIT, false );
-								GameLogic.SetGameAudioVolume( (uint)SFX_KILNHATCH_HIT, Mathf.Clamp01( Mathf.Abs( m_fKilnHatchVelocity ) / 360f ) );
+								GameLogic.PlayGameAudio( SFX_KILNHATCH_HIT, false );
+								GameLogic.SetGameAudioVolume( SFX_KILNHATCH_HIT, Mathf.Clamp01( Mathf.Abs( m_fKilnHatchVelocity ) / 360f ) );
 							}
 
 							m_fKilnHatchTargetRotation += m_fKilnHatchVelocity * fDeltaTime;
@@ -423,7 +422,7 @@ public partial class SGGameLogic : MonoBehaviour
 						m_fKilnHatchTargetRotation = Mathf.Clamp( m_fKilnHatchTargetRotation, fTempPos, fTempRotation );
 						fTempNewRotation = Mathf.Lerp( m_fKilnHatchCurrentRotation, m_fKilnHatchTargetRotation, Mathf.Clamp01( fDeltaTime * 16f ) );
 						
-						GameLogic.SetGameAudioVolume( (uint)SFX_KILNHATCH_MOVE, Mathf.Clamp01( Mathf.Abs( m_fKilnHatchCurrentRotation - fTempNewRotation ) / 4f ) * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
+						GameLogic.SetGameAudioVolume( SFX_KILNHATCH_MOVE, Mathf.Clamp01( Mathf.Abs( m_fKilnHatchCurrentRotation - fTempNewRotation ) / 4f ) * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
 
 						// Lastly, update return values to refer as local variables in handling Unity engine native transitions
 						m_fKilnHatchCurrentRotation = fTempNewRotation;
@@ -460,8 +459,8 @@ public partial class SGGameLogic : MonoBehaviour
 									// units or more plays at full volume.
 									if( ( fTempPos < KILNLOCK_HOLDKEY_THRESHOLD ) && ( m_fKilnUpperLockTargetPos > KILNLOCK_HOLDKEY_THRESHOLD ) )
 									{
-										GameLogic.PlayGameAudio( (uint)SFX_KILNLOCK_HIT, false );
-										GameLogic.SetGameAudioVolume( (uint)SFX_KILNLOCK_HIT, Mathf.Clamp01( Mathf.Abs( m_fKilnUpperLockTargetPos - fTempPos ) / 16f ) );
+										GameLogic.PlayGameAudio( SFX_KILNLOCK_HIT, false );
+										GameLogic.SetGameAudioVolume( SFX_KILNLOCK_HIT, Mathf.Clamp01( Mathf.Abs( m_fKilnUpperLockTargetPos - fTempPos ) / 16f ) );
 									}
 									
 									m_fKilnUpperLockTargetPos = Mathf.Clamp( m_fKilnUpperLockTargetPos, 0f, KILNLOCK_HOLDKEY_THRESHOLD );
@@ -469,11 +468,11 @@ public partial class SGGameLogic : MonoBehaviour
 
 								if( !m_bKilnUpperLockInProgress )
 								{
-									if( !GameLogic.IsGameAudioPlaying( (uint)SFX_KILN_MOVE_UPPERLOCK ) )
+									if( !GameLogic.IsGameAudioPlaying( SFX_KILN_MOVE_UPPERLOCK ) )
 									{
-										GameLogic.PlayGameAudio( (uint)SFX_KILN_MOVE_UPPERLOCK, true );
+										GameLogic.PlayGameAudio( SFX_KILN_MOVE_UPPERLOCK, true );
 									}
-									GameLogic.SetGameAudioVolume( (uint)SFX_KILN_MOVE_UPPERLOCK, 0f );
+									GameLogic.SetGameAudioVolume( SFX_KILN_MOVE_UPPERLOCK, 0f );
 								}
 								
 								m_bKilnUpperLockInProgress = true;
@@ -488,7 +487,7 @@ public partial class SGGameLogic : MonoBehaviour
 							fTempNewPos = Mathf.Lerp( m_hKilnPartArray[3].hTransitionData.vPosition.y, m_fKilnUpperLockTargetPos, Mathf.Clamp01( fDeltaTime * SCROLL_EDGE_PADDING ) );
 							fTempFloat = Mathf.Clamp01( Mathf.Abs( m_hKilnPartArray[3].hTransitionData.vPosition.y - fTempNewPos ) / 4f );
 
-							GameLogic.SetGameAudioVolume( (uint)SFX_KILN_MOVE_UPPERLOCK, fTempFloat * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
+							GameLogic.SetGameAudioVolume( SFX_KILN_MOVE_UPPERLOCK, fTempFloat * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
 
 							// Lastly, update return values to refer as local variables in handling Unity engine native transitions
 							m_hKilnPartArray[3].hTransitionData.vPosition.y = fTempNewPos;
@@ -524,11 +523,11 @@ public partial class SGGameLogic : MonoBehaviour
 								{
 									if( m_nKilnUpperKeyAnimFrame == 0 )
 									{
-										GameLogic.PlayGameAudio( (uint)SFX_KILNKEY_PRESS, false );
+										GameLogic.PlayGameAudio( SFX_KILNKEY_PRESS, false );
 									}
 									else if( m_nKilnUpperKeyAnimFrame == 2 )
 									{
-										GameLogic.PlayGameAudio( (uint)SFX_KILNKEY_RELEASE, false );
+										GameLogic.PlayGameAudio( SFX_KILNKEY_RELEASE, false );
 									}
 								}
 
@@ -567,8 +566,8 @@ public partial class SGGameLogic : MonoBehaviour
 								{
 									if( ( fTempPos > -23f ) && ( m_fKilnLowerLockTargetPos < -23f ) )
 									{
-										GameLogic.PlayGameAudio( (uint)SFX_KILNLOCK_HIT, false );
-										GameLogic.SetGameAudioVolume( (uint)SFX_KILNLOCK_HIT, Mathf.Clamp01( Mathf.Abs( m_fKilnLowerLockTargetPos - fTempPos ) / 16f ) );
+										GameLogic.PlayGameAudio( SFX_KILNLOCK_HIT, false );
+										GameLogic.SetGameAudioVolume( SFX_KILNLOCK_HIT, Mathf.Clamp01( Mathf.Abs( m_fKilnLowerLockTargetPos - fTempPos ) / 16f ) );
 									}
 									
 									m_fKilnLowerLockTargetPos = Mathf.Clamp( m_fKilnLowerLockTargetPos, -23f, 0f );
@@ -576,11 +575,11 @@ public partial class SGGameLogic : MonoBehaviour
 
 								if( !m_bKilnLowerLockInProgress )
 								{
-									if( !GameLogic.IsGameAudioPlaying( (uint)SFX_KILN_MOVE_LOWERLOCK ) )
+									if( !GameLogic.IsGameAudioPlaying( SFX_KILN_MOVE_LOWERLOCK ) )
 									{
-										GameLogic.PlayGameAudio( (uint)SFX_KILN_MOVE_LOWERLOCK, true );
+										GameLogic.PlayGameAudio( SFX_KILN_MOVE_LOWERLOCK, true );
 									}
-									GameLogic.SetGameAudioVolume( (uint)SFX_KILN_MOVE_LOWERLOCK, 0f );
+									GameLogic.SetGameAudioVolume( SFX_KILN_MOVE_LOWERLOCK, 0f );
 								}
 								
 								m_bKilnLowerLockInProgress = true;
@@ -595,7 +594,7 @@ public partial class SGGameLogic : MonoBehaviour
 							fTempNewPos = Mathf.Lerp( m_hKilnPartArray[4].hTransitionData.vPosition.y, m_fKilnLowerLockTargetPos, Mathf.Clamp01( fDeltaTime * SCROLL_EDGE_PADDING ) );
 							fTempFloat = Mathf.Clamp01( Mathf.Abs( m_hKilnPartArray[4].hTransitionData.vPosition.y - fTempNewPos ) / 4f );
 							
-							GameLogic.SetGameAudioVolume( (uint)SFX_KILN_MOVE_LOWERLOCK, fTempFloat * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
+							GameLogic.SetGameAudioVolume( SFX_KILN_MOVE_LOWERLOCK, fTempFloat * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
 
 							// Lastly, update return values to refer as local variables in handling Unity engine native transitions
 							m_hKilnPartArray[4].hTransitionData.vPosition.y = fTempNewPos;
@@ -627,11 +626,11 @@ public partial class SGGameLogic : MonoBehaviour
 								{
 									if( m_nKilnLowerKeyAnimFrame == 0 )
 									{
-										GameLogic.PlayGameAudio( (uint)SFX_KILNKEY_PRESS, false );
+										GameLogic.PlayGameAudio( SFX_KILNKEY_PRESS, false );
 									}
 									else if( m_nKilnLowerKeyAnimFrame == 2 )
 									{
-										GameLogic.PlayGameAudio( (uint)SFX_KILNKEY_RELEASE, false );
+										GameLogic.PlayGameAudio( SFX_KILNKEY_RELEASE, false );
 									}
 								}
 
@@ -737,7 +736,7 @@ public partial class SGGameLogic : MonoBehaviour
 								
 								GameUtils.GameObjectHandler.SetMeshVertexAlphaColor( m_hWindmillGhost, 1f );
 								
-								GameLogic.PlayGameAudio( (uint)SFX_WINDMILL_GHOST, false );
+								GameLogic.PlayGameAudio( SFX_WINDMILL_GHOST, false );
 								
 								GameLogic.RequestCutscene( 0f );
 							}
@@ -978,7 +977,7 @@ public partial class SGGameLogic : MonoBehaviour
 							// until its found flag 16 is set.
 							if( ( m_fChariotOffsetX > 200f ) && ( ( m_nPuzzleFlags & 16 ) == 0 ) )
 							{
-								GameLogic.PlayGameAudio( (uint)SFX_JINGLE_FOUND_NEW_MYLING, false );
+								GameLogic.PlayGameAudio( SFX_JINGLE_FOUND_NEW_MYLING, false );
 								
 								m_hMylingArray[3].GotoState( 1 );
 							}
@@ -1294,7 +1293,7 @@ public partial class SGGameLogic : MonoBehaviour
 										
 										m_hMylingFireArray[i].GotoState( 5 );
 
-										GameLogic.PlayGameAudio( SFX_FIRE_TEASE_01 + (uint)i, false );
+										GameLogic.PlayGameAudio( SFX_FIRE_TEASE_01 + i, false );
 										
 										break;
 									}

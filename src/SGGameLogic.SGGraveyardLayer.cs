@@ -25,11 +25,6 @@ public partial class SGGameLogic : MonoBehaviour
 		private const int PART_COUNT = 3;
 
 
-		private struct ITEMHOLDER
-		{
-			public int[] m_hItemFlags;
-			public SGGameUtils.SGGameObject[] m_hItemArray;
-		}
 
 
 		#region SGGraveyardLayer variable members

@@ -46,6 +46,19 @@ public partial class SGGameLogic : MonoBehaviour {
 		public const int MFS_TeaseEscape = 5;
 		public const int MFS_TeaseRespawn = 6;
 
+		// Names Update (SGGameLogic.38.cs) gives the same states...
+		private static class STATE
+		{
+			public const int NOTCREATED = -1;
+			public const int IDLE = MFS_Spawn;
+			public const int FLYIN = MFS_Idle;
+			public const int CAUGHT = MFS_Caught;
+			public const int IGNITE = MFS_TeaseSpawn;
+			public const int BURNING = MFS_TeaseIdle;
+			public const int LEAVE = MFS_TeaseEscape;
+			public const int RESPAWN = MFS_TeaseRespawn;
+		}
+
 		//==========================================================================
 		// Private Static Members
 		//==========================================================================

@@ -132,7 +132,7 @@ public partial class SGGameLogic
 					// the outro.
 					if (this.m_nCodeLockCorrectCount == 8)
 					{
-						base.GotoState(1);
+						this.GotoState(1);
 					}
 				}
 			}
@@ -354,15 +354,15 @@ public partial class SGGameLogic
 			case 1:
 				if (this.m_fStateTime > 2f)
 				{
-					base.GotoState(2);
+					this.GotoState(2);
 				}
 				break;
 			case 2:
-				if (base.IsAnimationTriggerFinished(0))
+				if (this.IsAnimationTriggerFinished(0))
 				{
 					this.m_hPartArray[0].hRenderer.enabled = false;
 				}
-				if (base.IsAnimationTriggerFinished(1))
+				if (this.IsAnimationTriggerFinished(1))
 				{
 					for (int m = 18; m < 28; m++)
 					{
@@ -373,16 +373,16 @@ public partial class SGGameLogic
 						this.m_hPartArray[n].hRenderer.enabled = false;
 					}
 				}
-				if (base.IsAnimationTriggerActive(2))
+				if (this.IsAnimationTriggerActive(2))
 				{
-					float fMaterialOpacity = 1f - base.GetAnimationTriggerInterpolator(2);
+					float fMaterialOpacity = 1f - this.GetAnimationTriggerInterpolator(2);
 					SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hPartArray[1], fMaterialOpacity);
 				}
-				else if (base.IsAnimationTriggerFinished(2))
+				else if (this.IsAnimationTriggerFinished(2))
 				{
 					SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hPartArray[1], 0f);
 				}
-				if (base.IsAnimationTriggerFinished(3))
+				if (this.IsAnimationTriggerFinished(3))
 				{
 					this.m_hPartArray[1].hRenderer.enabled = false;
 					for (int num8 = 28; num8 < 44; num8++)
@@ -392,7 +392,7 @@ public partial class SGGameLogic
 				}
 				if (this.m_fStateTime > 2.8f)
 				{
-					base.GotoState(3);
+					this.GotoState(3);
 				}
 				break;
 			}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Steamworks;
 
 public partial class SGGameLogic : MonoBehaviour
 {
@@ -168,9 +167,9 @@ public partial class SGGameLogic : MonoBehaviour
             }
 
             //--- sound stops
-            GameLogic.StopGameAudio(SGEpisode.MUSIC_SECOND_CREDITS);
-            GameLogic.StopGameAudio(SGEpisode.SFX_FUTUREBOX_SCROLL);
-            GameLogic.StopGameAudio(SGEpisode.MUSIC_AMBIENCE_INSIDEBOX);
+            GameLogic.StopGameAudio(MUSIC_SECOND_CREDITS);
+            GameLogic.StopGameAudio(SFX_FUTUREBOX_SCROLL);
+            GameLogic.StopGameAudio(MUSIC_AMBIENCE_INSIDEBOX);
         }
         
         public override void LoadState()
@@ -643,7 +642,7 @@ public partial class SGGameLogic : MonoBehaviour
                         if (m_hPartArray[PART_NOTE].hRenderer.enabled)
                         {
                             m_hPartArray[PART_NOTE].hRenderer.enabled = false;
-                            GameLogic.PlayGameAudio(SGEpisode.SFX_FUTUREBOX_OUTRO);
+                            GameLogic.PlayGameAudio(SFX_FUTUREBOX_OUTRO);
                         }
 
                         float fTime = m_fStateTime - 1.0f;                        

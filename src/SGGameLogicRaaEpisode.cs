@@ -3,8 +3,116 @@ using Random = UnityEngine.Random;
 
 public partial class SGGameLogic : MonoBehaviour
 {
+	// Names GotoState and its helpers use for the episode's states and animation triggers, in the
+	// order of SGRaaEpisode.STATE_* and SGRaaEpisode.ANIMTRIGGER_*.
+	public static class SGRaaState
+	{
+		public const int Sleeping = SGRaaEpisode.STATE_ExitCabin;
+		public const int WakeUp = SGRaaEpisode.STATE_FindKey;
+		public const int RaaKeyIntro = SGRaaEpisode.STATE_StealIntro;
+		public const int StealPartsAnim = SGRaaEpisode.STATE_StealScene;
+		public const int StealPartsFull = SGRaaEpisode.STATE_StealOutro;
+		public const int ComeToMyHouse = SGRaaEpisode.STATE_Listen;
+		public const int ShowDollToRaa = SGRaaEpisode.STATE_Follow;
+		public const int FlowerPath = SGRaaEpisode.STATE_FlowerPath;
+		public const int OwlsIntro = SGRaaEpisode.STATE_Entrance;
+		public const int OwlsKnockout = SGRaaEpisode.STATE_OwlPuzzle;
+		public const int TransitionToRaaForest = SGRaaEpisode.STATE_OpenEntrance;
+		public const int RaaForestIntro = SGRaaEpisode.STATE_TreeIntro;
+		public const int TreePuzzle = SGRaaEpisode.STATE_TreePuzzle;
+		public const int RaaHouseIntro = SGRaaEpisode.STATE_RaaOutro;
+		public const int OutroFill = SGRaaEpisode.STATE_TreeOutro;
+		public const int OutroWaits = SGRaaEpisode.STATE_KeyIdle;
+		public const int OutroWater = SGRaaEpisode.STATE_WaterKey;
+		public const int OutroTree = SGRaaEpisode.STATE_Complete;
+	}
+	
+	public enum SGRaaEpisodeAnimTriggers
+	{
+		RaaSkeleton_Break = SGRaaEpisode.ANIMTRIGGER_STEAL_SCENE_FADEIN,
+		RaaSkeleton_Break_Delay = SGRaaEpisode.ANIMTRIGGER_STEAL_KEYSPRITE,
+		RaaAppear_Trigger = SGRaaEpisode.ANIMTRIGGER_STEAL_BORDERS,
+		RaaBlink_Trigger = SGRaaEpisode.ANIMTRIGGER_STEAL_RAAFACE_FADEIN,
+		RaaShiver_Skeleton = SGRaaEpisode.ANIMTRIGGER_STEAL_RAAFACE_FADEOUT,
+		RaaShiver_Rise = SGRaaEpisode.ANIMTRIGGER_STEAL_KEY_FADEOUT,
+		RaaShiver_Look = SGRaaEpisode.ANIMTRIGGER_STEAL_SCENE_FADEOUT,
+		RaaMockingMouth_Trigger = SGRaaEpisode.ANIMTRIGGER_TREEOUTRO_KEYSPRITE,
+		RaaMockingFace_Trigger = SGRaaEpisode.ANIMTRIGGER_TREEOUTRO_FADEIN_DROPS,
+		RaaMockingWings_Trigger = SGRaaEpisode.ANIMTRIGGER_TREEOUTRO_FADEOUT_KEY,
+		RaaLight_FadeIn = SGRaaEpisode.ANIMTRIGGER_TREEOUTRO_FADEOUT_DROPS,
+		RaaLight_Shine = SGRaaEpisode.ANIMTRIGGER_TREEOUTRO_SPLASH_01,
+		RaaMockingFace_Stay = SGRaaEpisode.ANIMTRIGGER_TREEOUTRO_SPLASH_02,
+		RaaMockingFace_Cringing = SGRaaEpisode.ANIMTRIGGER_TREEOUTRO_SPLASH_03,
+		RaaMockingFace_Disappear = SGRaaEpisode.ANIMTRIGGER_TREEOUTRO_SPLASH_04,
+		RaaLight_FadingOut = SGRaaEpisode.ANIMTRIGGER_TREEOUTRO_SPLASH_05
+	}
+	
+	// Rooms the creature walks through (9 to 11) and rooms the player may be in while its music
+	// plays. The player rooms are matched to DecideRaaMusicVolume by path distance from the
+	// creature's room (same room 1.0, one step 0.5, two 0.3, three 0.2, four 0.1); the flat
+	// entries take far rooms and the silent ones the shed and cellar insides.
+	public enum SGRaaRoomPresets
+	{
+		RaaExitDoorCloseLookInside = ROOM_WOODS_10,
+		RaaOwlPuzzleExit = ROOM_WOODS_11,
+		RaaExitDoorOpenPanLookInside = ROOM_WOODS_12
+	}
+	
+	public enum SGGameScenes
+	{
+		EntranceLookOut = ROOM_WOODS_01,
+		FrontGarden = ROOM_WOODS_03,
+		BackGarden = ROOM_WOODS_04,
+		MiniPuzzle = ROOM_WOODS_05,
+		Menu = ROOM_WOODS_06,
+		LeftSlice = ROOM_WOODS_07,
+		RightSlice = ROOM_WOODS_08,
+		Storage = ROOM_WOODS_09,
+		RaaMiniPuzzleNoise = ROOM_WOODS_10,
+		OwlPuzzle = ROOM_WOODS_11,
+		OwlPuzzleNoise = ROOM_WOODS_12,
+		RaaOutro = ROOM_WOODS_13,
+		RaaWoods = ROOM_RIVER_01,
+		RaasHouse = ROOM_GATE_01,
+		RaaForest = ROOM_RAATREE_01,
+		Tent = ROOM_SHED_01,
+		TentLookOut = ROOM_CELLAR_01
+	}
+	
+	// Tree outro parts that state 14 of Update leaves on key 0 (leaf parts 1 to 4 and 20).
+	public enum SGRaaOutroParts
+	{
+		KEY21 = 12,
+		KEY22 = 13,
+		KEY23_BLUE = 14,
+		KEY24 = 15,
+		BLOODSPLASH = 31
+	}
+	
+	// Key of the tree outro animation reached when state 14 of Update stops applying it (4.5 s at
+	// 60 keys a second).
+	public enum SGRaaOutroKeys
+	{
+		HOLD = 270
+	}
+	
 	public partial class SGRaaEpisode : SGEpisode
 	{
+		// Audio the episode plays, under the ids of SGGameLogic's MUSIC_* and SFX_* constants.
+		private enum SGGAMEAUDIOLIST
+		{
+			SFX_RAAKEY_DISAPPEAR = SGGameLogic.MUSIC_STEALINTRO,
+			SFX_STEAL_USED_OBJECT = SGGameLogic.MUSIC_STEALSCENE,
+			SFX_JINGLE_FLOWERPATH = SGGameLogic.SFX_JINGLE_FLOWERPATH,
+			MUSIC_RAA = SGGameLogic.MUSIC_RAA,
+			MUSIC_AMBIENCE_WOODS = SGGameLogic.MUSIC_AMBIENCE_WOODS,
+			MUSIC_AMBIENCE_RAATREE = SGGameLogic.MUSIC_AMBIENCE_RAATREE,
+			SFX_RAAWOODS_INTRO = SGGameLogic.SFX_RAAWOODS_INTRO,
+			SFX_RAAWOODS_OUTRO_WATER = SGGameLogic.SFX_RAAWOODS_OUTRO_WATER,
+			SFX_RAATREE_PUZZLE_LOOP_01 = SGGameLogic.SFX_RAATREE_PUZZLE_LOOP_01,
+			SFX_RAA_PUZZLE_APPEAR = SGGameLogic.SFX_RAA_PUZZLE_APPEAR
+		}
+		
 		protected override void GotoState(int nState)
 		{
 			switch (nState)
@@ -23,13 +131,13 @@ public partial class SGGameLogic : MonoBehaviour
 						GameLogic.SaveProgress(true, true);
 						GameLogic.RequestState(SGGameLogic.GAMESTATE_Play);
 					}
-					m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.IDLE_NEARBY);
+					m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.SCARYDOLL_STATE_IDLE);
 					break;
 				}
 				case SGGameLogic.SGRaaState.RaaKeyIntro:
 				{
 					GameLogic.RequestCutscene(0, 2.0f);
-					m_hRaaKey.GotoState(SGGameLogic.SGRaaKey.INTRO);
+					m_hRaaKey.GotoState(SGGameLogic.SGRaaKey.RAAKEY_STATE_STEALINTRO);
 					GameLogic.PlayGameAudio((int)SGGAMEAUDIOLIST.SFX_RAAKEY_DISAPPEAR, false);
 					break;
 				}
@@ -37,21 +145,21 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					GameLogic.ResetActiveRoom();
 					m_hRaaKey.ApplyScaleFactor(1.0f);
-					m_hRaaKey.GotoState(SGGameLogic.SGRaaKey.DISABLED);
+					m_hRaaKey.GotoState(SGGameLogic.SGRaaKey.RAAKEY_STATE_STEALSCENE);
 					// Every stolen-part renderer is turned on for the animation and turned off
 					// again in StealPartsFull.
-					for (int i = 0; i < (int)SGGameLogic.SGRaaParts.COUNT; i++)
+					for (int i = 0; i < STEALPART_COUNT; i++)
 					{
 						m_hStealPartInstArray[i].hRenderer.enabled = true;
 					}
 					m_hStealPartAnimArray[0].ClearAnimationTriggerFlags();
-					GameLogic.SetVignette(SGGameLogic.SGVignettePreset.DarkGreen);
-					GameLogic.SetSceneMaterialColorScaler((int)SGGameLogic.SGSceneMaterialGroups.RaasHouse, 0.0f);
-					// The skeleton starts fully transparent, and the creature and doll start with
-					// zero vertex colour, so they can be faded in by the animation.
-					GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hStealPartInstArray[(int)SGGameLogic.SGRaaParts.RaaSkeleton], 0.0f);
-					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hStealPartInstArray[(int)SGGameLogic.SGRaaParts.AmbushRaa], 0.0f);
-					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hStealPartInstArray[(int)SGGameLogic.SGRaaParts.ScaryDoll], 0.0f);
+					GameLogic.SetVignette(VIGNETTETYPE_PROLOGUE);
+					GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_CHARACTERS_05, 0.0f);
+					// The face starts fully transparent, and the two borders start with zero vertex
+					// colour, so they can be faded in by the animation.
+					GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hStealPartInstArray[STEALPART_RAAFACE], 0.0f);
+					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hStealPartInstArray[STEALPART_LEFTBORDER], 0.0f);
+					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hStealPartInstArray[STEALPART_RIGHTBORDER], 0.0f);
 					GameLogic.ResetGameCameraCustomTransform();
 					GameLogic.PlayGameAudio((int)SGGAMEAUDIOLIST.SFX_STEAL_USED_OBJECT, false);
 					break;
@@ -59,11 +167,11 @@ public partial class SGGameLogic : MonoBehaviour
 				case SGGameLogic.SGRaaState.StealPartsFull:
 				{
 					GameLogic.SetActiveRoom((int)SGGameLogic.SGGameScenes.RaasHouse, true, 0.0f);
-					GameLogic.SetVignette(SGGameLogic.SGVignettePreset.AdditiveWhite);
+					GameLogic.SetVignette(VIGNETTETYPE_DEFAULT);
 					GameLogic.ApplyVignetteFade(0.0f);
 					GameLogic.ApplyGameViewFade(0.0f);
 					GameLogic.ApplyColorCorrectionFade(0.0f);
-					for (int i = 0; i < (int)SGGameLogic.SGRaaParts.COUNT; i++)
+					for (int i = 0; i < STEALPART_COUNT; i++)
 					{
 						m_hStealPartInstArray[i].hRenderer.enabled = false;
 					}
@@ -77,8 +185,8 @@ public partial class SGGameLogic : MonoBehaviour
 					{
 						GameLogic.RequestState(SGGameLogic.GAMESTATE_Play);
 					}
-					m_hRaa.GotoState(SGGameLogic.SGRaa.ENTRANCE);
-					m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.IDLE_NEARBY);
+					m_hRaa.GotoState(SGGameLogic.SGRaa.RAA_STATE_IDLE);
+					m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.SCARYDOLL_STATE_IDLE);
 					break;
 				}
 				case SGGameLogic.SGRaaState.ShowDollToRaa:
@@ -90,15 +198,15 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 					else
 					{
-						m_hRaa.GotoState(SGGameLogic.SGRaa.ENTRANCE);
-						m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.IDLE_NEARBY);
+						m_hRaa.GotoState(SGGameLogic.SGRaa.RAA_STATE_IDLE);
+						m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.SCARYDOLL_STATE_IDLE);
 					}
 					break;
 				}
 				case SGGameLogic.SGRaaState.FlowerPath:
 				{
 					m_nFlowerPathEffectIndex = -1;
-					for (int i = 0; i < (int)SGGameLogic.SGFlowerPathParts.COUNT; i++)
+					for (int i = 0; i < FLOWERPATH_PART_COUNT; i++)
 					{
 						GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hFlowerPathInstArray[i], 0.0f);
 					}
@@ -111,8 +219,8 @@ public partial class SGGameLogic : MonoBehaviour
 					{
 						GameLogic.RequestState(SGGameLogic.GAMESTATE_Play, false);
 					}
-					m_hLeftOwl.GotoState(SGGameLogic.SGRaaOwl.IDLE_FLYING);
-					m_hRightOwl.GotoState(SGGameLogic.SGRaaOwl.IDLE_FLYING);
+					m_hLeftOwl.GotoState(SGGameLogic.SGRaaOwl.RAAOWL_STATE_IDLE);
+					m_hRightOwl.GotoState(SGGameLogic.SGRaaOwl.RAAOWL_STATE_IDLE);
 					GameLogic.StopGameAudio((int)SGGAMEAUDIOLIST.MUSIC_RAA, true);
 					break;
 				}
@@ -125,9 +233,9 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 					else
 					{
-						m_hLeftOwl.GotoState(SGGameLogic.SGRaaOwl.IDLE_FLYING);
-						m_hRightOwl.GotoState(SGGameLogic.SGRaaOwl.IDLE_FLYING);
-						m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.IDLE_NEARBY);
+						m_hLeftOwl.GotoState(SGGameLogic.SGRaaOwl.RAAOWL_STATE_IDLE);
+						m_hRightOwl.GotoState(SGGameLogic.SGRaaOwl.RAAOWL_STATE_IDLE);
+						m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.SCARYDOLL_STATE_IDLE);
 					}
 					// The owl puzzle input restarts empty every time the state is entered,
 					// including on a restore. The value -1 marks an unused slot among the 8.
@@ -148,8 +256,8 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 					else
 					{
-						m_hLeftOwl.GotoState(SGGameLogic.SGRaaOwl.IDLE_FLYING);
-						m_hRightOwl.GotoState(SGGameLogic.SGRaaOwl.IDLE_FLYING);
+						m_hLeftOwl.GotoState(SGGameLogic.SGRaaOwl.RAAOWL_STATE_IDLE);
+						m_hRightOwl.GotoState(SGGameLogic.SGRaaOwl.RAAOWL_STATE_IDLE);
 					}
 					break;
 				}
@@ -159,31 +267,31 @@ public partial class SGGameLogic : MonoBehaviour
 					{
 						m_hFireFlyArray[i].Spawn(Random.Range(-DeviceSpecific.GAMESCENE_HALFWIDTH, DeviceSpecific.GAMESCENE_HALFWIDTH));
 					}
-					for (int i = 0; i < (int)SGGameLogic.SGRaaTreeFog.COUNT; i++)
+					for (int i = 0; i < RAATREE_FOG_TOTALCOUNT; i++)
 					{
 						m_hRaaTreeFogArray[i].ApplyFade(1.0f);
 					}
-					for (int i = 0; i < (int)SGGameLogic.SGParticleLayers.COUNT; i++)
+					for (int i = 0; i < PARTICLE_LAYER_COUNT; i++)
 					{
 						m_hParticleLayerArray[i].ApplyFade(1.0f);
 					}
 					SGCustomFogLayer.SetAllInstanceColorScaler(1.0f);
-					m_hLeftOwl.GotoState(SGGameLogic.SGRaaOwl.INTRO_DISAPPEAR);
-					m_hRightOwl.GotoState(SGGameLogic.SGRaaOwl.INTRO_DISAPPEAR);
-					m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.IDLE_AWAY);
+					m_hLeftOwl.GotoState(SGGameLogic.SGRaaOwl.RAAOWL_STATE_HIDDEN);
+					m_hRightOwl.GotoState(SGGameLogic.SGRaaOwl.RAAOWL_STATE_HIDDEN);
+					m_hScaryDoll.GotoState(SGGameLogic.SGScaryDoll.SCARYDOLL_STATE_HIDDEN);
 
 					GameLogic.ResetActiveRoom();
 					GameLogic.SetActiveRoom((int)SGGameScenes.RaaForest, true, 0.0f);
 					GameLogic.ApplyGameViewFade(1.0f);
-					GameLogic.SetVignette(SGVignettePreset.AdditiveColor01);
-					GameLogic.SetSceneMaterialColorScaler((int)SGGameLogic.SGSceneMaterialGroups.RaaForest, 1.0f);
+					GameLogic.SetVignette(VIGNETTETYPE_RAAWOODS);
+					GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_RAATREE_01, 1.0f);
 					// The shake offsets are zeroed and the camera reset so the forest does not
 					// start off-centre from a shake left over earlier.
 					m_fGameWorldShakeX = 0.0f;
 					m_fGameWorldShakeY = 0.0f;
 					GameLogic.ResetGameCameraCustomTransform();
 					
-					for (int i = 0; i < (int)SGGameLogic.SGRaaIntroParts.COUNT; i++)
+					for (int i = 0; i < TREEINTROPART_COUNT; i++)
 					{
 						// Intro parts go back to their start positions and zero colour, so
 						// replaying the intro always begins from the same frame.
@@ -219,7 +327,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fTimeSinceWrongPath = 1.0f;
 					GameLogic.PlayGameAudio((int)SGGAMEAUDIOLIST.SFX_RAATREE_PUZZLE_LOOP_01, true);
 					GameLogic.SetGameAudioVolume((int)SGGAMEAUDIOLIST.SFX_RAATREE_PUZZLE_LOOP_01, m_fTreePuzzleCurrentLoopVolume);
-					for (int i = 0; i < (int)SGGameLogic.SGRaaIntroParts.COUNT; i++)
+					for (int i = 0; i < TREEINTROPART_COUNT; i++)
 					{
 						// The intro batch entries are released before the paths are built for
 						// stage 0.
@@ -246,23 +354,23 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 					else
 					{
-						m_hRaa.GotoState(SGGameLogic.SGRaa.ENTRANCE);
+						m_hRaa.GotoState(SGGameLogic.SGRaa.RAA_STATE_IDLE);
 						for (int i = 0; i < 12; i++)
 						{
 							m_hFireFlyArray[i].Spawn(Random.Range(-DeviceSpecific.GAMESCENE_HALFWIDTH, DeviceSpecific.GAMESCENE_HALFWIDTH));
 							m_hFireFlyArray[i].ApplyFade(0.0f);
 						}
-						for (int i = 0; i < (int)SGGameLogic.SGRaaTreeFog.COUNT; i++)
+						for (int i = 0; i < RAATREE_FOG_TOTALCOUNT; i++)
 						{
 							m_hRaaTreeFogArray[i].ApplyFade(0.0f);
 						}
-						for (int i = 0; i < (int)SGGameLogic.SGParticleLayers.COUNT; i++)
+						for (int i = 0; i < PARTICLE_LAYER_COUNT; i++)
 						{
 							m_hParticleLayerArray[i].ApplyFade(0.0f);
 						}
 
-						GameLogic.SetVignette(SGGameLogic.SGVignettePreset.AdditiveColor01);
-						GameLogic.SetSceneMaterialColorScaler((int)SGGameLogic.SGSceneMaterialGroups.RaaForest, 1.0f);
+						GameLogic.SetVignette(VIGNETTETYPE_RAAWOODS);
+						GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_RAATREE_01, 1.0f);
 					}
 					break;
 				}
@@ -278,13 +386,13 @@ public partial class SGGameLogic : MonoBehaviour
 					GameLogic.ResetActiveRoom();
 					GameLogic.SetActiveRoom((int)SGGameLogic.SGGameScenes.RaaOutro, true, 0.0f);
 					GameLogic.SetPortalWorldVisible(false);
-					GameLogic.SetVignette(SGGameLogic.SGVignettePreset.AdditiveWhite);
+					GameLogic.SetVignette(VIGNETTETYPE_DEFAULT);
 					GameLogic.ApplyGameViewFade(0.0f);
 					GameLogic.ApplyVignetteFade(0.0f);
 					GameLogic.ApplyColorCorrectionFade(0.0f);
-					// The whole game-audio category is muted for the outro, which affects every
-					// game sound and not only this episode's.
-					GameUtils.AudioHandler.SetAudioCategoryVolume((int)SGGAMEAUDIOCATEGORYLIST.GAMEAUDIO, 0.0f);
+					// The in-game ambience category is muted for the outro, which affects every
+					// ambience and not only this episode's.
+					GameUtils.AudioHandler.SetAudioCategoryVolume(AUDIOCATEGORY_INGAME_AMBIENCE, 0.0f);
 
 					if (m_nState == SGGameLogic.SGRaaState.RaaHouseIntro)
 					{
@@ -315,7 +423,7 @@ public partial class SGGameLogic : MonoBehaviour
 					{
 						GameLogic.RequestState(SGGameLogic.GAMESTATE_Play, false);
 					}
-					// The key and blood parts are skipped because they are animated separately.
+					// The parts that state 14 of Update leaves alone are skipped here as well.
 					// All the other parts are snapped to the HOLD key while keeping their original
 					// depth.
 					for(int i = 0; i < TREEOUTROPART_COUNT; ++i)
@@ -357,8 +465,8 @@ public partial class SGGameLogic : MonoBehaviour
 			// Solutions are stored as one flat array with COUNT entries per stage. The current
 			// stage's entries start at m_nTreePuzzleCorrectCount * COUNT. For example, with a
 			// COUNT of 4, stage 2 reads indices 8 to 11.
-			int nOffset = m_nTreePuzzleCorrectCount * (int)SGGameLogic.SGTreePuzzlePaths.COUNT;		
-			for (int i = 0; i < (int)SGGameLogic.SGTreePuzzlePaths.COUNT; i++)
+			int nOffset = m_nTreePuzzleCorrectCount * TREEPUZZLE_PATH_COUNT;		
+			for (int i = 0; i < TREEPUZZLE_PATH_COUNT; i++)
 			{
 				m_hTreePuzzlePathArray[i].Setup(m_nTreePuzzleCorrectCount, m_hTreePuzzleSolution[nOffset + i]);
 			}
@@ -734,7 +842,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// on FlowerPath, any fade is cancelled. The volume then drains at 0.125 per
 				// second, taking 8 seconds from 1.0 to 0. The stored value keeps falling below
 				// zero, and only the value sent to the mixer is clamped.
-				if (((m_nLastKnownRaaRoomIndex == (int)SGGameLogic.SGRaaRoomPresets.RaaExitDoorOpenPanLookInside) && (m_hRaa.GetCurrentState() == SGRaa.TRIGGERREACHED)) || (m_nState == SGGameLogic.SGRaaState.FlowerPath))
+				if (((m_nLastKnownRaaRoomIndex == (int)SGGameLogic.SGRaaRoomPresets.RaaExitDoorOpenPanLookInside) && (m_hRaa.GetCurrentState() == SGRaa.RAA_STATE_PATHWALK)) || (m_nState == SGGameLogic.SGRaaState.FlowerPath))
 				{
 					m_bRaaMusicFadeInProgress = false;
 					m_fRaaMusicCurrentVolume -= fDeltaTime * 0.125f;

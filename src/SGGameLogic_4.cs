@@ -1,7 +1,6 @@
 #define USE_PUZZLE_MOVEMENT_CONSTRAINT
 using UnityEngine;
 #if !UNITY_STANDALONE_WIN
-using Steamworks;
 #endif
 
 public partial class SGGameLogic : MonoBehaviour
@@ -260,7 +259,7 @@ public partial class SGGameLogic : MonoBehaviour
 
         public void OnChangeActiveRoom(int nRoomIndex)
         {
-            if (nRoomIndex == (int)SCENEROOM.ORIENTED_INTERSECTION && m_nState != 7)
+            if (nRoomIndex == ROOM_RIVER_01 && m_nState != 7)
             {
                 switch (m_nState)
                 {

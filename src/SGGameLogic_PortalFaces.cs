@@ -29,9 +29,9 @@ public partial class SGGameLogic: MonoBehaviour
 				m_fCurrentTransitionAnimTime += fDeltaTime;
 
 				// Update only certain transition data specific to our animation
-				if(m_nCurrentTransitionAnimState == (int)TRANSANIM_OUTRO)
+				if(m_nCurrentTransitionAnimState == (int)TRANSANIM_IDLE)
 				{
-					// We're doing the outro asset animation, this only affects certain parts
+					// We're doing the looping idle animation, this only affects certain parts
 					for(int i=(int)PART_HIGHLIGHT01; i<=(int)PART_HIGHLIGHT03; i++)
 					{
 						// Animations are stored flat, one row of TRANSANIM_COUNT slots per part,
@@ -40,7 +40,7 @@ public partial class SGGameLogic: MonoBehaviour
 						int nTransIndex = m_nCurrentTransitionAnimState+(i*(int)TRANSANIM_COUNT);
 						if(m_hTransitionAnimation2DArray[nTransIndex] != null)
 						{
-							// The extra true argument is passed only for the outro; the shared
+							// The extra true argument loops the idle animation; the shared
 							// m_hCurrentTransitionData is overwritten here and then patched per
 							// part below, so it must not be read between parts.
 							m_hTransitionAnimation2DArray[nTransIndex].ApplyValues(m_fCurrentTransitionAnimTime, m_hCurrentTransitionData, true);
@@ -286,17 +286,17 @@ public partial class SGGameLogic: MonoBehaviour
 				SGGameLogic.SGPortalPuzzle.GameLogic.SetGameAudioVolume(SFX_PORTALFACES_02, fPortalFacesParticleAudioMult);
 				
 				// Wait a few bits before starting this animation, gives the player a bit of time to prepare :)
-				if(m_fStateTime > 3.0f && m_nCurrentTransitionAnimState != (int)TRANSANIM_VALUE1)
+				if(m_fStateTime > 3.0f && m_nCurrentTransitionAnimState != (int)TRANSANIM_OUTRO)
 				{
 					// Start the exit animation
-					ChangeTransitionAnim((int)TRANSANIM_VALUE1);
+					ChangeTransitionAnim((int)TRANSANIM_OUTRO);
 					
 					// Play audio sample
 					SGGameLogic.SGPortalPuzzle.GameLogic.PlayGameAudio(SFX_PORTALFACES_EXPLODE, false);
 				}
 				
 				// Update active animation triggers
-				if(IsAnimationTriggerFinished((int)ANIMTRIGGER_FADOUT_FACEBLACK01))
+				if(IsAnimationTriggerFinished((int)ANIMTRIGGER_OUTRO_WIREFRAME))
 				{
 					// Despawn the part
 					m_hPartArray[(int)PART_BORDER04].hRenderer.enabled = false;
@@ -304,12 +304,12 @@ public partial class SGGameLogic: MonoBehaviour
 				
 				// Each trigger only hides a part; nothing re-enables it here, so it stays hidden
 				// until reset.
-				if(IsAnimationTriggerFinished((int)ANIMTRIGGER_FADOUT_FACEBLACK02))
+				if(IsAnimationTriggerFinished((int)ANIMTRIGGER_OUTRO_INVSPACE))
 				{
 					// Despawn the part
 					m_hPartArray[(int)PART_BORDER02].hRenderer.enabled = false;
 				}
-				if(IsAnimationTriggerFinished((int)ANIMTRIGGER_FADEOUT_FACEBLACK))
+				if(IsAnimationTriggerFinished((int)ANIMTRIGGER_OUTRO_BG_PARTS))
 				{
 					// Despawn the highlights
 					m_hPartArray[(int)PART_HIGHLIGHT01].hRenderer.enabled = false;
@@ -385,7 +385,7 @@ public partial class SGGameLogic: MonoBehaviour
 			}
 			
 			// Update particle data always in update since I can't predict when the particles will stop or not
-			for(int i=0; i<(int)PARTICLE_COUNT; i++)
+			for(int i=0; i<(int)TOTAL_PARTICLE_COUNT; i++)
 			{
 				// Particles keep counting down in every active state; they respawn only while
 				// running, otherwise they are hidden when their time runs out.

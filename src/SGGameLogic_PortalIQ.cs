@@ -15,6 +15,10 @@ public partial class SGGameLogic: MonoBehaviour
 		public const int PORTALIQ_STATE_SEQUENCE = 1;
 		public const int PORTALIQ_STATE_OUTRO = 2;
 		public const int PORTALIQ_STATE_COMPLETE = 3;
+		private const int STATE_IDLE = PORTALIQ_STATE_INTRO;
+		private const int STATE_INIT = PORTALIQ_STATE_SEQUENCE;
+		private const int STATE_OUTRO = PORTALIQ_STATE_OUTRO;
+		private const int STATE_FINISHED = PORTALIQ_STATE_COMPLETE;
 		
 		// PARTS
 		private const int PART_CABIN = 0;
@@ -41,6 +45,9 @@ public partial class SGGameLogic: MonoBehaviour
 		/// Equals PART_BLURSTAR_01 plus TOTAL_STAR_COUNT; the arrays are sized from it.
 		/// </summary>
 		private const int PART_COUNT = 23;
+		private const int PART_HELIX = PART_CABIN;
+		private const int PART_STAR01 = PART_STAR_01;
+		private const int PART_STAR01OVERLAY = PART_BLURSTAR_01;
 
 		// TRANSITION ANIMATIONS
 		private const int TRANSANIM_OUTRO = 0;
@@ -180,7 +187,7 @@ public partial class SGGameLogic: MonoBehaviour
 
 			// Grab the portal instance
 			SGGameUtils.SGGameObject hWorldInstance = SGGameLogic.SGPortalPuzzle.GameLogic.GetPortalWorldInstance();
-			m_hParent = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaMeshHierarchy("portal_iq", SGGameLogic.SGPortalPuzzle.GameLogic.GetSceneMaterial((int)SGMatInfo.MAT_PORTALIQ), (int)SGMatInfo.MAT_PORTALIQ, true);
+			m_hParent = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaMeshHierarchy("portal_iq", SGGameLogic.SGPortalPuzzle.GameLogic.GetSceneMaterial(SCENEMATERIAL_PORTAL_04), SCENEMATERIAL_PORTAL_04, true);
 			m_hParent.hTransform.parent = hWorldInstance.hTransform;
 			// The parent is turned 180 degrees around y, and the cabin and background turn again
 			// inside it.
@@ -188,7 +195,7 @@ public partial class SGGameLogic: MonoBehaviour
 
 			// Create all the parts required for this puzzle
 			m_hPartArray = new SGGameUtils.SGGameObject[PART_COUNT];
-			m_hPartArray[PART_CABIN] = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX+(int)SGMatInfo.MAT_PORTALIQ,
+			m_hPartArray[PART_CABIN] = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_PORTAL_04,
 																																		 new Vector3(0.0f, 0.0f, 1.0f),
 																																		 new Vector3(224.0f, 160.0f, 1.0f),
 																																		 Vector3.zero);
@@ -199,7 +206,7 @@ public partial class SGGameLogic: MonoBehaviour
 			// The background parent is found in the imported hierarchy, so it must be loaded
 			// before PART_BG is parented to it.
 			m_hPartArray[PART_BG_PARENT] = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaFind("portalworld/portal_iq/spacehexagon");
-			m_hPartArray[PART_BG] = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX+(int)SGMatInfo.MAT_PORTALIQ,
+			m_hPartArray[PART_BG] = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_PORTAL_04,
 																																	 new Vector3(0.0f, 0.0f, 0.0f),
 																																	 new Vector3(368.0f, 320.0f, 1.0f),
 																																	 Vector3.zero);
@@ -298,7 +305,7 @@ public partial class SGGameLogic: MonoBehaviour
 			m_hStarSelectEffectArray = new SGGameUtils.SGGameObject[TOTAL_STAR_COUNT];
 			for(int i=0; i<TOTAL_STAR_COUNT; i++)
 			{
-				m_hStarSelectEffectArray[i] = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler((int)SGSpriteInfo.SPRITE_EFFECTS01, Vector3.zero, new Vector3(64.0f, 64.0f, 1.0f), Vector3.zero, true, false);
+				m_hStarSelectEffectArray[i] = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SGGameUtils.SGBatchHandler.BATCH_PORTALEFFECT, Vector3.zero, new Vector3(64.0f, 64.0f, 1.0f), Vector3.zero, true, false);
 				// All six effects use the same region of the effects sprite sheet.
 				SGGameLogic.SGPortalPuzzle.GameUtils.BatchHandler.UpdateBatchUVData(m_hStarSelectEffectArray[i].nBatchID, m_hStarSelectEffectArray[i].nBatchIndex, 0.0625f, 0.0625f, 0.53125f, 0.84375f);
 				SGGameLogic.SGPortalPuzzle.GameUtils.BatchHandler.InvalidateBatchData(m_hStarSelectEffectArray[i].nBatchID, m_hStarSelectEffectArray[i].nBatchIndex);

@@ -690,6 +690,7 @@ public partial class SGGameLogic
     public const int PORTALFACES_STATE_SPIN = 0;
     public const int PORTALFACES_STATE_EXPLODE = 1;
     public const int PORTALFACES_STATE_COMPLETE = 2;
+    private enum SGPortalFacesState { RUNNING = PORTALFACES_STATE_SPIN, PARTICLE_OUT = PORTALFACES_STATE_EXPLODE, COMPLETE = PORTALFACES_STATE_COMPLETE }
 
     private const int PART_CUBE = 0;
     private const int PART_CUBE_PARENT = 1;
@@ -707,6 +708,17 @@ public partial class SGGameLogic
     /// PART_PARTICLE_01 = 9 + 20 = 29.
     /// </summary>
     private const int PART_COUNT = 40; //9 + 20 +  11 particles
+    private const int PART_BACKGROUND = PART_CUBE;
+    private const int PART_BACKGROUND_PARENT = PART_CUBE_PARENT;
+    private const int PART_BORDER01 = PART_INVSPACE;
+    private const int PART_BORDER02 = PART_INVSPACE_PARENT;
+    private const int PART_BORDER03 = PART_WIREFRAME;
+    private const int PART_BORDER04 = PART_WIREFRAME_PARENT;
+    private const int PART_HIGHLIGHT01 = PART_BG_01;
+    private const int PART_HIGHLIGHT02 = PART_BG_02;
+    private const int PART_HIGHLIGHT03 = PART_BG_03;
+    private const int PART_FACE01 = PART_FACE_01;
+    private const int PART_PARTICLE01 = PART_PARTICLE_01;
 
     private const int TRANSANIM_IDLE = 0;
     private const int TRANSANIM_OUTRO = 1;
@@ -717,6 +729,7 @@ public partial class SGGameLogic
     private const int ANIMTRIGGER_OUTRO_BG_PARTS = 2;
     private const int ANIMTRIGGER_OUTRO_FACES = 3;
     private const int ANIMTRIGGER_COUNT = 4;
+    private const int ANIMTRIGGER_FADEOUT_PARTICLE = ANIMTRIGGER_OUTRO_FACES;
 
     private float m_fTimeSinceInput;
     private float m_fVisibleFaceInterpolator;

@@ -1923,7 +1923,7 @@ public class SGGameUtils : MonoBehaviour
             return CreateSGGameObjectViaResource(sResourceName, Vector3.zero, Vector3.one, Vector3.zero);
         }
 
-        public SGGameObject CreateSGGameObjectViaResource(string sResourceName, Vector3 vPos, Vector3 vScale, Vector3 vRotation)
+        public SGGameObject CreateSGGameObjectViaResource(string sResourceName, Vector3 vPos, Vector3 vScale, Vector3 vRotation = default)
         {
             SGGameObject	hObj	= null;
             string sPath			= "prefabs/";
@@ -1972,7 +1972,7 @@ public class SGGameUtils : MonoBehaviour
             return hObj;
         }
 
-        public SGGameObject CreateSGGameObjectViaBatchHandler(int nBatchID, Vector3 vPos, Vector3 vScale, Vector3 vRotation, bool bPrecalc, bool bIncludeScale)
+        public SGGameObject CreateSGGameObjectViaBatchHandler(int nBatchID, Vector3 vPos, Vector3 vScale, Vector3 vRotation, bool bPrecalc = false, bool bIncludeScale = false)
         {
             return CreateSGGameObjectViaBatchHandler(nBatchID, vPos, vScale, vRotation, bPrecalc, bIncludeScale, false, Vector3.zero);
         }

@@ -183,7 +183,7 @@ public partial class SGGameLogic : MonoBehaviour
 				
 				// The transition animation state is reset every frame while the creature is hidden
 				// in its room.
-				m_nCurrentTransitionAnimState = (int)SGMyling.ANIM_STATE.ANIM_STATE_START_TRANSITION;
+				m_nCurrentTransitionAnimState = TRANSANIM_IDLE;
 			}
 			
 			if( m_nVisibilityState == 3 )

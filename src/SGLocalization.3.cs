@@ -4,6 +4,27 @@ public partial class SGLocalization
     : MonoBehaviour
 {
 	/// <summary>
+	/// Fills TEXT from the text table localization/text in Resources: one entry a line, in tag
+	/// order from 0, laid out in blocks of TEXTTAG_COUNT entries a language as UID2ID reads them.
+	/// Called once at boot, before any text is read.
+	/// </summary>
+	public static void Init()
+	{
+		TEXT = new string[TEXTTAG_COUNT * LANGUAGEID_COUNT];
+		
+		TextAsset hTextAsset = (TextAsset)Resources.Load("localization/text", typeof(TextAsset));
+		if (hTextAsset != null)
+		{
+			string[] hLineArray = hTextAsset.text.Split('\n');
+			for (int i = 0; i < hLineArray.Length && i < TEXT.Length; i++)
+			{
+				TEXT[i] = hLineArray[i].TrimEnd('\r');
+			}
+		}
+		Resources.UnloadAsset(hTextAsset);
+	}
+	
+	/// <summary>
 	/// This selects which language block later lookups index into. It only updates the stored ID
 	/// and reloads no text.
 	/// </summary>

@@ -18,6 +18,12 @@ public partial class SGGameLogic : MonoBehaviour
 		const int TEARSTATE_FallDown			= 2;
 		const int TEARSTATE_FallUp				= 3;
 		const int TEARSTATE_Grounded			= 4;
+		// Names Update (SGGameLogic.SGMylingTear.cs) gives the same states
+		const int MTS_Hidden					= TEARSTATE_Hidden;
+		const int MTS_Spawning					= TEARSTATE_Respawn;
+		const int MTS_FallingDown				= TEARSTATE_FallDown;
+		const int MTS_RisingUp					= TEARSTATE_FallUp;
+		const int MTS_GroundCollide				= TEARSTATE_Grounded;
 
 		/// <summary>
 		/// -1 means no state yet; the constructor's Hide sets the first real state.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ObdatorGame2;
 
 public partial class SGGameLogic : MonoBehaviour
 {

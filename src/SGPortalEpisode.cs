@@ -12,7 +12,7 @@ public partial class SGGameLogic : MonoBehaviour
 					{
 						m_fPortalTimeScaler = 1.0f;
 						m_fPortalFlickerScaler = 1.0f;
-						m_hGrimFinale.GotoState(SGGrimFinale.STATE_INIT);
+						m_hGrimFinale.GotoState(SGGrimFinale.GRIMFINALE_STATE_CRACK);
 						for (int i = 0; i < (int)MATERIAL_INDEX.MAX; i++)
 							m_hPortalItemArray[i].hRenderer.enabled = true;
 						// The sweeper starts at a random angle between 56 and 74 degrees each time

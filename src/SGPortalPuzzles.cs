@@ -125,8 +125,8 @@ public partial class SGPortalIQ : SGGameLogic.SGPortalPuzzle {
 			SetPartSprite(PART_HELIX, (int)(SGGameLogic.SGPortalPuzzle.GameLogic.GetTotalGameTime()/0.125f)%4);
 			SetPartSprite(PART_BG, (int)(SGGameLogic.SGPortalPuzzle.GameLogic.GetTotalGameTime()/0.125f)%8);
 			
-			m_hPartArray[PART_VORTEX].hTransform.Rotate(0,0,fDeltaTime*4);
-			m_hPartArray[PART_VORTEXOVERLAY].hTransform.Rotate(0,0,fDeltaTime*4);			
+			m_hPartArray[PART_BG_PARENT].hTransform.Rotate(0,0,fDeltaTime*4);
+			m_hPartArray[PART_STAR_PARENT].hTransform.Rotate(0,0,fDeltaTime*4);			
 			
 			for(int i=0; i<6; ++i) {
 				m_hPartArray[PART_STAR01 + i].hTransform.Rotate(0, 0, fDeltaTime * -4);			

@@ -1,4 +1,6 @@
 using UnityEngine;
+using SGGameObject = SGGameUtils.SGGameObject;
+using SGTransitionAnimation2D = SGGameUtils.SGTransitionAnimation2D;
 
 public partial class SGGameLogic : MonoBehaviour
 {
@@ -126,7 +128,7 @@ public partial class SGGameLogic : MonoBehaviour
 							{
 								m_nCurrentLetterIndex ++;
 								
-								if(!CoreLogic.GameProfile.IsAchievementCompleted(ECheevo.OLD_YEAR_WALK))
+								if(!CoreLogic.GameProfile.IsAchievementCompleted(SGSteamHelper.ACHIEVEMENT_LOGOTYPE))
 								{
 									// The achievement requires letters 1 to 3 fully shown while
 									// letters 0 and 4 to 7 show no part at all. It is checked only
@@ -146,7 +148,7 @@ public partial class SGGameLogic : MonoBehaviour
 										
 										if(zero_visible)
 										{
-											GameLogic.SaveAndPostAchievement(ECheevo.OLD_YEAR_WALK);
+											GameLogic.SaveAndPostAchievement(SGSteamHelper.ACHIEVEMENT_LOGOTYPE);
 										}
 									}
 								}
@@ -267,24 +269,24 @@ public partial class SGGameLogic : MonoBehaviour
 		private const float KEY_TO_WATER_TOTALTIME = 4.0f;
 		private const float TREEPUZZLE_WRONGPATH_RESUME_TIME = 1.0f;
 		
-		private const int STATE_ExitCabin = 0;
-		private const int STATE_FindKey = 1;
-		private const int STATE_StealIntro = 2;
-		private const int STATE_StealScene = 3;
-		private const int STATE_StealOutro = 4;
-		private const int STATE_Listen = 5;
-		private const int STATE_Follow = 6;
-		private const int STATE_FlowerPath = 7;
-		private const int STATE_Entrance = 8;
-		private const int STATE_OwlPuzzle = 9;
-		private const int STATE_OpenEntrance = 10;
-		private const int STATE_TreeIntro = 11;
-		private const int STATE_TreePuzzle = 12;
-		private const int STATE_RaaOutro = 13;
-		private const int STATE_TreeOutro = 14;
-		private const int STATE_KeyIdle = 15;
-		private const int STATE_WaterKey = 16;
-		private const int STATE_Complete = 17;
+		public const int STATE_ExitCabin = 0;
+		public const int STATE_FindKey = 1;
+		public const int STATE_StealIntro = 2;
+		public const int STATE_StealScene = 3;
+		public const int STATE_StealOutro = 4;
+		public const int STATE_Listen = 5;
+		public const int STATE_Follow = 6;
+		public const int STATE_FlowerPath = 7;
+		public const int STATE_Entrance = 8;
+		public const int STATE_OwlPuzzle = 9;
+		public const int STATE_OpenEntrance = 10;
+		public const int STATE_TreeIntro = 11;
+		public const int STATE_TreePuzzle = 12;
+		public const int STATE_RaaOutro = 13;
+		public const int STATE_TreeOutro = 14;
+		public const int STATE_KeyIdle = 15;
+		public const int STATE_WaterKey = 16;
+		public const int STATE_Complete = 17;
 		
 		/// <summary>
 		/// Progress flags are distinct powers of two, so they can be combined with OR and tested
@@ -365,22 +367,22 @@ public partial class SGGameLogic : MonoBehaviour
 		/// </summary>
 		private const int WATERKEYPART_COUNT = WATERKEYPART_DROP_01 + WATERKEYPART_DROP_COUNT;
 		
-		private const int ANIMTRIGGER_STEAL_SCENE_FADEIN = 0;
-		private const int ANIMTRIGGER_STEAL_KEYSPRITE = 1;
-		private const int ANIMTRIGGER_STEAL_BORDERS = 2;
-		private const int ANIMTRIGGER_STEAL_RAAFACE_FADEIN = 3;
-		private const int ANIMTRIGGER_STEAL_RAAFACE_FADEOUT = 4;
-		private const int ANIMTRIGGER_STEAL_KEY_FADEOUT = 5;
-		private const int ANIMTRIGGER_STEAL_SCENE_FADEOUT = 6;
-		private const int ANIMTRIGGER_TREEOUTRO_KEYSPRITE = 7;
-		private const int ANIMTRIGGER_TREEOUTRO_FADEIN_DROPS = 8;
-		private const int ANIMTRIGGER_TREEOUTRO_FADEOUT_KEY = 9;
-		private const int ANIMTRIGGER_TREEOUTRO_FADEOUT_DROPS = 10;
-		private const int ANIMTRIGGER_TREEOUTRO_SPLASH_01 = 11;
-		private const int ANIMTRIGGER_TREEOUTRO_SPLASH_02 = 12;
-		private const int ANIMTRIGGER_TREEOUTRO_SPLASH_03 = 13;
-		private const int ANIMTRIGGER_TREEOUTRO_SPLASH_04 = 14;
-		private const int ANIMTRIGGER_TREEOUTRO_SPLASH_05 = 15;
+		public const int ANIMTRIGGER_STEAL_SCENE_FADEIN = 0;
+		public const int ANIMTRIGGER_STEAL_KEYSPRITE = 1;
+		public const int ANIMTRIGGER_STEAL_BORDERS = 2;
+		public const int ANIMTRIGGER_STEAL_RAAFACE_FADEIN = 3;
+		public const int ANIMTRIGGER_STEAL_RAAFACE_FADEOUT = 4;
+		public const int ANIMTRIGGER_STEAL_KEY_FADEOUT = 5;
+		public const int ANIMTRIGGER_STEAL_SCENE_FADEOUT = 6;
+		public const int ANIMTRIGGER_TREEOUTRO_KEYSPRITE = 7;
+		public const int ANIMTRIGGER_TREEOUTRO_FADEIN_DROPS = 8;
+		public const int ANIMTRIGGER_TREEOUTRO_FADEOUT_KEY = 9;
+		public const int ANIMTRIGGER_TREEOUTRO_FADEOUT_DROPS = 10;
+		public const int ANIMTRIGGER_TREEOUTRO_SPLASH_01 = 11;
+		public const int ANIMTRIGGER_TREEOUTRO_SPLASH_02 = 12;
+		public const int ANIMTRIGGER_TREEOUTRO_SPLASH_03 = 13;
+		public const int ANIMTRIGGER_TREEOUTRO_SPLASH_04 = 14;
+		public const int ANIMTRIGGER_TREEOUTRO_SPLASH_05 = 15;
 		private const int ANIMTRIGGER_COUNT = ANIMTRIGGER_TREEOUTRO_SPLASH_05 + 1; // == 16
 		
 		private static SGCoreLogic CoreLogic; // reference to core logic

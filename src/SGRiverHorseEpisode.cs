@@ -1,5 +1,7 @@
 using System;
 using UnityEngine;
+using SGGameObject = SGGameUtils.SGGameObject;
+using SGTransitionAnimation2D = SGGameUtils.SGTransitionAnimation2D;
 
 public partial class SGGameLogic : MonoBehaviour
 {
@@ -31,6 +33,19 @@ public partial class SGGameLogic : MonoBehaviour
         private const int STATE_FireUnleashed = 9;
         private const int STATE_FireTransition = 10;
         private const int STATE_Complete = 11;
+        // Names GotoState (SGGameLogic.20.cs) gives the same states.
+        private const int EPISODE_STATE_RESET = STATE_Pull;
+        private const int EPISODE_STATE_SETUP = STATE_PresentKey;
+        private const int EPISODE_STATE_PLAY = STATE_FindMyling;
+        private const int EPISODE_STATE_MYLING_NOM_START = STATE_CaughtMyling;
+        private const int EPISODE_STATE_MYLING_NOM_END = STATE_MylingEscaped;
+        private const int EPISODE_STATE_MYLING_RETURN_CUTSCENE = STATE_MylingReturned;
+        private const int EPISODE_STATE_RETREAT = STATE_Retreat;
+        private const int EPISODE_STATE_UNLEASH = STATE_KeyOnSurface;
+        private const int EPISODE_STATE_TORCH = STATE_FirePuzzle;
+        private const int EPISODE_STATE_ENCASE_REQUEST = STATE_FireUnleashed;
+        private const int EPISODE_STATE_ENCASE_END = STATE_FireTransition;
+        private const int EPISODE_STATE_ENCASE_CUTSCENE_END = STATE_Complete;
         
         private const int FLAG_KEY_PRESENTED = 1 << 0;
         private const int FLAG_FOUND_WINDMILL_MYLING = 1 << 1;
@@ -68,6 +83,7 @@ public partial class SGGameLogic : MonoBehaviour
         private const int MYLING_KILN = 2;
         private const int MYLING_OLDCHARIOT = 3;
         private const int MYLING_COUNT = 4;
+        private const int MYLING_MAX = MYLING_COUNT;
         private SGMyling[] m_hMylingArray;
         private int m_nCaughtMylingIndex = -1;
         private bool m_bCaughtMylingFire;
@@ -521,7 +537,7 @@ public partial class SGGameLogic : MonoBehaviour
         public override void OnChangeActiveRoom(int nRoomIndex)
         {
             if (IsEpisodeActive()) {
-                if (GameLogic.GetActiveRoomIndex() == SGGameLogic.ROOM_REVOLVING) {
+                if (GameLogic.GetActiveRoomIndex() == SGGameLogic.ROOM_WINDMILL_02) {
                     m_bResetWindmillGearAngle = true;
                 }
                 m_hRiverHorse.OnChangeActiveRoom(nRoomIndex);
@@ -536,14 +552,14 @@ public partial class SGGameLogic : MonoBehaviour
                 if (m_nState == STATE_FireUnleashed) {
                     // Entering the cellar with the fire in hand ends the fire carry; otherwise the
                     // master fire follows the player between rooms.
-                    if (nRoomIndex == SGGameLogic.ROOM_CELLAR && m_bCaughtMylingFire) {
+                    if (nRoomIndex == SGGameLogic.ROOM_CELLAR_01 && m_bCaughtMylingFire) {
                         GotoState(STATE_FireTransition);
                     } else {
                         m_hMylingFireArray[MYLING_FIRE_MASTER_INDEX].OnChangeActiveRoom(nRoomIndex);
                     }
                 }
                 // Carrying a caught myling into the basement counts as returning it.
-                if (m_nState == STATE_CaughtMyling && nRoomIndex == SGGameLogic.ROOM_BASEMENT) {
+                if (m_nState == STATE_CaughtMyling && nRoomIndex == SGGameLogic.ROOM_RIVER_01) {
                     GotoState(STATE_MylingReturned);
                 }
             }
@@ -551,7 +567,7 @@ public partial class SGGameLogic : MonoBehaviour
             // Chariot visibility is set only on entering the foyer; in other rooms sound channel
             // 256 is stopped instead while the chariot is visible.
             bool bShowChariot = GameLogic.EpisodeHandler.IsChariotVisible();
-            if (nRoomIndex == SGGameLogic.ROOM_FOYER) {
+            if (nRoomIndex == SGGameLogic.ROOM_WOODS_12) {
                 for (int i = 0; i < CHARIOTPART_COUNT; ++i) {
                     m_hChariotPartArray[i].hRenderer.enabled = bShowChariot;
                 }
@@ -561,7 +577,7 @@ public partial class SGGameLogic : MonoBehaviour
             
             // Kiln motion loops are stopped whenever the player leaves the kiln so they cannot
             // keep playing elsewhere.
-            if (nRoomIndex != SGGameLogic.ROOM_KILN) {
+            if (nRoomIndex != SGGameLogic.ROOM_KILN_01) {
                 GameLogic.StopGameAudio(SFX_KILNHATCH_MOVE, true);
                 GameLogic.StopGameAudio(SFX_KILN_MOVE_UPPERLOCK, true);
                 GameLogic.StopGameAudio(SFX_KILN_MOVE_LOWERLOCK, true);
@@ -653,7 +669,7 @@ public partial class SGGameLogic : MonoBehaviour
 
             int nRoomIndex = GameLogic.GetActiveRoomIndex();
             switch (nRoomIndex) {
-                case SGGameLogic.ROOM_FOYER:
+                case SGGameLogic.ROOM_WOODS_12:
                     // The chariot is tappable only with no touch down, no myling held, and after
                     // its first showing, or once the episode is finished, and only in the two
                     // chariot states that accept input.
@@ -672,13 +688,13 @@ public partial class SGGameLogic : MonoBehaviour
                         }
                     }
                     break;
-                case SGGameLogic.ROOM_REVOLVING:
+                case SGGameLogic.ROOM_WINDMILL_02:
                     if (m_nState != STATE_CaughtMyling && !GameLogic.EpisodeHandler.IsWindmillActive()) {
                         bIsWorldPosInteractable = GameLogic.IsPointsWithinRadius(m_vWindmillGearPos.x, m_vWindmillGearPos.y,
                                                                                  vWorldPos.x, vWorldPos.y, 192.0f);
                     }
                     break;
-                case SGGameLogic.ROOM_BASEMENT:
+                case SGGameLogic.ROOM_RIVER_01:
                     // The head box is offered only in the pull state while the horse is within 400
                     // units of x 20 and in its state 0; the box is shifted by the room scroll so
                     // it stays under the drawn head.
@@ -693,7 +709,7 @@ public partial class SGGameLogic : MonoBehaviour
                         }
                     }
                     break;
-                case SGGameLogic.ROOM_KILN:
+                case SGGameLogic.ROOM_KILN_01:
                     Rect rKilnRect = new Rect();
                     rKilnRect.x = m_hKilnPartArray[KILNPART_HATCH].hRenderer.bounds.min.x;
                     rKilnRect.y = -84.0f;

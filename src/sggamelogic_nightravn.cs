@@ -251,8 +251,8 @@ public partial class SGGameLogic : MonoBehaviour
 			
 			// create hierarchy of inner objects
 			m_hParent = GameUtils.GameObjectHandler.CreateSGGameObjectViaMeshHierarchy(
-				"nightravn", GameLogic.GetSceneMaterial(SGGameLogic.SGSceneMaterialIndex.BACKPUZZLES)
-				, (int)SGGameLogic.SGSceneMaterialIndex.BACKPUZZLES);
+				"nightravn", GameLogic.GetSceneMaterial(SGGameLogic.SCENEMATERIAL_WOODS_04)
+				, SGGameLogic.SCENEMATERIAL_WOODS_04);
 			// Parented under the puzzle node so the local positions set below are relative to it.
 			m_hParent.hTransform.parent = PuzzleNode.transform;
 			m_hPartArray = new SGGameUtils.SGGameObject[PART_COUNT];
