@@ -126,6 +126,8 @@ namespace Host
 				"fx_snowlayer_box", "fx_raa_0", "fx_raa_1", "fx_raa_2", "fx_grim", "fx_summer_0", "fx_summer_1" })
 				Quad(sLayer, hGameWorld);
 			new GameObject("puzzle").transform.parent = hGameWorld.transform;
+			for (int i = 0; i < 3; i++)
+				Quad("env_fog_" + i, hGameWorld);
 
 			GameObject hPortalWorld = new GameObject("portalworld");
 			Quad("spacebatch", hPortalWorld);
@@ -153,12 +155,7 @@ namespace Host
 		{
 			GameObject hObject = new GameObject(sName, typeof(MeshFilter), typeof(MeshRenderer));
 			if (hParent != null) hObject.transform.parent = hParent.transform;
-			Mesh hMesh = new Mesh { name = sName };
-			hMesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) };
-			hMesh.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
-			hMesh.colors = new[] { Color.white, Color.white, Color.white, Color.white };
-			hMesh.triangles = new[] { 0, 2, 1, 1, 2, 3 };
-			hObject.GetComponent<MeshFilter>().sharedMesh = hMesh;
+			hObject.GetComponent<MeshFilter>().sharedMesh = StandIn.BlankQuad(sName);
 			hObject.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/SGDefault"));
 			return hObject;
 		}

@@ -137,17 +137,22 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>A prefab file lists, one a line, the component classes of the prefab's root (the
-		/// blank art of a prefab the project doesn't ship); without one, the prefab is a bare object.
+		/// <summary>Blank art for a prefab the project doesn't ship: its root carries the component classes
+		/// its prefab file lists, one a line, or, without a file, a mesh filter and a renderer, as a sprite
+		/// has; a mesh filter holds a blank quad, a renderer a blank material.
 		/// The prefab itself stays out of the scene, as an asset does.</summary>
 		static GameObject LoadPrefab(string sPath, string sFile)
 		{
 			if (s_hPrefabs.TryGetValue(sPath, out GameObject hPrefab) && hPrefab) return hPrefab;
 			hPrefab = new GameObject(Path.GetFileName(sPath));
 			Scene.s_hObjects.Remove(hPrefab);
-			if (sFile != null)
-				foreach (string sLine in File.ReadAllLines(sFile))
-					if (sLine.Trim().Length > 0 && !sLine.TrimStart().StartsWith("#")) hPrefab.AddComponent(sLine.Trim());
+			string[] sComponents = sFile != null ? File.ReadAllLines(sFile) : new[] { "MeshFilter", "MeshRenderer" };
+			foreach (string sLine in sComponents)
+				if (sLine.Trim().Length > 0 && !sLine.TrimStart().StartsWith("#")) hPrefab.AddComponent(sLine.Trim());
+			MeshFilter hFilter = hPrefab.GetComponent<MeshFilter>();
+			if (hFilter != null) hFilter.sharedMesh = StandIn.BlankQuad(hPrefab.name);
+			Renderer hRenderer = hPrefab.GetComponent<Renderer>();
+			if (hRenderer != null) hRenderer.sharedMaterial = new Material(Shader.Find("Custom/SGDefault")) { name = hPrefab.name };
 			return s_hPrefabs[sPath] = hPrefab;
 		}
 		public static void UnloadAsset(Object o) { }
@@ -261,6 +266,16 @@ namespace UnityEngine
 			LogWriter?.Invoke(sType, sText);
 		}
 
+		/// <summary>Blank art: a unit quad of four white vertices, two triangles facing the camera.</summary>
+		public static Mesh BlankQuad(string sName)
+		{
+			Mesh hMesh = new Mesh { name = sName };
+			hMesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) };
+			hMesh.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
+			hMesh.colors = new[] { Color.white, Color.white, Color.white, Color.white };
+			hMesh.triangles = new[] { 0, 2, 1, 1, 2, 3 };
+			return hMesh;
+		}
 		public static void RegisterScene(string sScene, Action hBuilder) { Application.s_hSceneBuilders[sScene] = hBuilder; }
 		public static void SetDisplay(Resolution hDesktop, Resolution[] hModes)
 		{

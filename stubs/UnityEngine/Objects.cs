@@ -44,7 +44,7 @@ namespace UnityEngine
 		{
 			if (o is GameObject hObject) return hObject.Clone();
 			if (o is Component hComponent) return hComponent.gameObject.Clone().GetComponent(hComponent.GetType());
-			Object hCopy = (Object)o.MemberwiseClone();
+			Object hCopy = o is Material hMaterial ? new Material(hMaterial) : (Object)o.MemberwiseClone();
 			hCopy.m_bDestroyed = false;
 			hCopy.name = o.name + "(Clone)";
 			return hCopy;
@@ -373,9 +373,10 @@ namespace UnityEngine
 		internal static readonly List<GameObject> s_hObjects = new List<GameObject>();
 		internal static readonly List<Object> s_hDestroyQueue = new List<Object>();
 
+		/// <summary>Looks in the assemblies loaded beside the engine (the game's own).</summary>
 		internal static Type FindComponentType(string sType)
 		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			foreach (Assembly a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Component).Assembly).Assemblies)
 			{
 				Type t = a.GetType(sType) ?? a.GetType("UnityEngine." + sType);
 				if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
