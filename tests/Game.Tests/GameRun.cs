@@ -75,6 +75,40 @@ namespace Game.Tests
 			return hObject.GetType().GetMethod("GetComponent", new[] { typeof(string) }).Invoke(hObject, new object[] { sComponent });
 		}
 
+		/// <summary>A signed-in start, run through the prologue into play in the first episode.</summary>
+		public static GameRun BootToPlay()
+		{
+			GameRun hRun = new GameRun(true).Run(3000);
+			Assert.Equal(SGGameLogic.GAMESTATE_Play, (int)hRun.GameLogic.GetCurrentState());
+			return hRun;
+		}
+
+		/// <summary>Moves on to episode nEpisode as the episode handler does when the one before it
+		/// finishes, and runs nFrames frames.</summary>
+		public void BeginEpisode(int nEpisode, int nFrames = 600)
+		{
+			object hHandler = GameLogic.EpisodeHandler;
+			hHandler.GetType().GetField("m_nCurrentEpisode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hHandler, nEpisode);
+			Call(hHandler, "OnEpisodeChange", false);
+			RunFrames(nFrames);
+		}
+
+		public dynamic Episode(int nEpisode) { return GameLogic.EpisodeHandler.GetEpisodeInstance(nEpisode); }
+
+		/// <summary>Calls a method of any visibility by name.</summary>
+		public static object Call(object hObject, string sMethod, params object[] args)
+		{
+			for (Type t = hObject.GetType(); t != null; t = t.BaseType)
+			{
+				MethodInfo m = t.GetMethod(sMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Array.ConvertAll(args, a => a.GetType()), null);
+				if (m != null) return m.Invoke(hObject, args);
+			}
+			throw new MissingMethodException(hObject.GetType().Name, sMethod);
+		}
+
+		/// <summary>A slot of the saved profile (SGGameProfile.PARAM_*).</summary>
+		public int ProfileParam(int nSlot) { return (int)CoreLogic.GameProfile.GetParam(nSlot); }
+
 		public dynamic GameLogic { get { return Component("core", "SGGameLogic"); } }
 		public dynamic CoreLogic { get { return Component("core", "SGCoreLogic"); } }
 
