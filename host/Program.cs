@@ -29,13 +29,16 @@ namespace Host
 			for (int i = 0; i + 1 < args.Length; i++)
 				if (args[i] == "--frames") nMaxFrames = int.Parse(args[i + 1], CultureInfo.InvariantCulture);
 			Run(Console.In, Console.IsInputRedirected, nMaxFrames);
+			// Stopping at the frame limit ends the program too.
+			if (!StandIn.QuitRequested) StandIn.SendQuit();
 			return 0;
 		}
 
 		/// <summary>Boots the game and runs its frames until it quits or nMaxFrames have run (a negative
 		/// number: no limit). With bScript the input is a script, read in step with the frames: the events
 		/// up to each "wait" apply before the frames it asks for, and after its end the game runs on. Else
-		/// the input is a person's, read as it comes, and the frames keep real time. Returns the frames run.</summary>
+		/// the input is a person's, read as it comes, and the frames keep real time. The scripts get
+		/// OnApplicationQuit here only when the game quit. Returns the frames run.</summary>
 		public static int Run(TextReader hInput, bool bScript, int nMaxFrames)
 		{
 			StandIn.SetDisplay(DESKTOP, DISPLAY_MODES);
@@ -68,7 +71,9 @@ namespace Host
 					if (nAhead > 0) Thread.Sleep(nAhead);
 				}
 			}
-			StandIn.SendQuit();
+			// The quit message goes out when the game asked to quit; a run stopped at the frame limit
+			// stays a live game (a caller may run on), and Main ends it.
+			if (StandIn.QuitRequested) StandIn.SendQuit();
 			return nFrames;
 		}
 
