@@ -1,0 +1,206 @@
+using System;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The night ravn episode (SGNightRavnEpisode, episode index 5): the cellar hatch opened
+	/// with the fire, the bird woken and tapped until it drops the key, the key carried to the gate's
+	/// keyhole, the gate opened. Its flags are saved to profile slot PARAM_EPISODEFLAGS_06.</summary>
+	public class NightRavnEpisodeTests
+	{
+		const int NIGHTRAVN = SGGameLogic.SGEpisodeHandler.EPISODE_06_NIGHTRAVN;
+		const int FLAGS_SLOT = SGCoreLogic.SGGameProfile.PARAM_EPISODEFLAGS_06;
+		const int FLAG_CELLARHATCH_OPENED = 1, FLAG_BIRD_AWAKENED = 2, FLAG_FOUND_RAVNKEY = 4;
+		const int STATE_DeadBird = 0, STATE_TapToPuke = 2, STATE_FlyAway = 3, STATE_GateKey = 4, STATE_KeyInGate = 5, STATE_OpenGate = 6, STATE_Complete = 7;
+
+		/// <summary>The chain in order, through the player's input as the episode's Update reads it:
+		/// into the cellar, the fire carried to the hatch and the hatch block dragged open (not while
+		/// the fire is away from it), down the ladder, the bird touched awake and tapped until it drops
+		/// the key, the key held and carried along the paths up to the gate and into its keyhole, the
+		/// gate opening. After each step: the state reached and its flag kept and saved; at the end the
+		/// episode is finished and the next one begins.</summary>
+		[Fact]
+		public void TheEpisodeRunsFromTheCellarHatchToTheOpenGateSavingEachStep()
+		{
+			using (GameRun hRun = GameRun.BootToPlay())
+			{
+				hRun.BeginEpisode(NIGHTRAVN, 60);
+				dynamic hEpisode = hRun.Episode(NIGHTRAVN);
+				dynamic hGameLogic = hRun.GameLogic;
+				dynamic hFire = GameRun.Field(hEpisode, "m_hCellarFire");
+				dynamic hBird = GameRun.Field(hEpisode, "m_hNightRavn");
+				dynamic hKey = GameRun.Field(hEpisode, "m_hRavnKey");
+				dynamic hBlock = ((object[])GameRun.Field(hEpisode, "m_hCellarPuzzlePartArray"))[1];
+				Assert.Equal(STATE_DeadBird, State(hEpisode));
+
+				// Into the cellar from where the episode puts the player (room 2 at 2240).
+				GameRun.Call(hGameLogic, "SetActiveRoom", 2, true, 2240f);
+				TakePath(hRun, "W");
+				Assert.Equal(24, (int)hGameLogic.GetActiveRoomIndex());
+
+				// The hatch block does not move while the fire is away from it; with the fire carried
+				// next to it, it is dragged across and the hatch opens.
+				Drag(hRun, (float)hFire.GetCurrentPosX(), (float)hFire.GetCurrentPosY(), 300f, 100f);
+				DragBlock(hRun, hBlock);
+				Assert.Equal(0f, (float)GameRun.Field(hEpisode, "m_fCellarHatchBlockOffsetX"));
+				Assert.False((bool)hEpisode.IsCellarHatchOpen());
+				Drag(hRun, (float)hFire.GetCurrentPosX(), (float)hFire.GetCurrentPosY(), 120f, 100f);
+				DragBlock(hRun, hBlock);
+				Assert.True(RunUntil(hRun, () => (bool)hEpisode.IsCellarHatchOpen(), 300));
+				Assert.True(RunUntil(hRun, () => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
+				AssertStep(hRun, hEpisode, STATE_DeadBird, FLAG_CELLARHATCH_OPENED);
+
+				// Down the ladder at the hatch (the path at 2048; the stand-in's blank art has the
+				// hatch itself at 0).
+				GameRun.Call(hGameLogic, "SetActiveRoomScrollOffsetX", -2048f);
+				TakePath(hRun, "W");
+				Assert.Equal(25, (int)hGameLogic.GetActiveRoomIndex());
+
+				// The bird is touched awake and, still touched, starts to rise. It stands at 1140 in
+				// the room, past the stand-in's walkable band (its blank art makes the room narrow),
+				// so the player is put in front of it.
+				GameRun.Call(hGameLogic, "SetActiveRoom", 25, true, -1140f);
+				Press(hRun, (float)hBird.GetRelativeWorldPosX(), (float)hBird.GetBirdPositionY() + 14f);
+				Assert.True(RunUntil(hRun, () => (int)hBird.GetCurrentState() == SGGameLogic.SGNightRavn.NIGHTRAVN_STATE_PUKE, 120));
+				Release(hRun);
+				AssertStep(hRun, hEpisode, STATE_TapToPuke, FLAG_BIRD_AWAKENED);
+				Assert.True((bool)hGameLogic.EpisodeHandler.IsNightRavnRising());
+
+				// Tapped until it drops the key; then it flies away.
+				for (int i = 0; i < 120 && State(hEpisode) == STATE_TapToPuke; i++)
+				{
+					Press(hRun, (float)hBird.GetRelativeWorldPosX(), (float)hBird.GetBirdPositionY() + 14f);
+					hRun.RunFrames(2);
+					Release(hRun);
+					hRun.RunFrames(4);
+				}
+				Assert.Equal(STATE_FlyAway, State(hEpisode));
+				Assert.True((bool)hKey.IsActive());
+				Assert.True(RunUntil(hRun, () => State(hEpisode) == STATE_GateKey, 900));
+				AssertStep(hRun, hEpisode, STATE_GateKey, FLAG_FOUND_RAVNKEY);
+
+				// The key is picked up where it lies and held along the paths: up the ladder, out of
+				// the cellar, into room 3 and on to the gate. (Back in play the stand-in's narrow
+				// cellar pulls the camera into its band, so the key comes to rest just past the
+				// screen's edge; it is picked up there.)
+				Assert.True(RunUntil(hRun, () => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
+				hRun.RunFrames(60);
+				Press(hRun, (float)hKey.GetRelativeWorldPosX(), (float)hKey.GetRelativeWorldPosY());
+				hRun.RunFrames(2);
+				Assert.True((bool)hKey.IsSelected());
+				(float Scroll, string Key)[] hPaths = { (-260f, "S"), (0f, "S"), (-1670f, "W"), (1812f, "W") };
+				foreach ((float fScroll, string sKey) in hPaths)
+				{
+					GameRun.Call(hGameLogic, "SetActiveRoomScrollOffsetX", fScroll);
+					TakePath(hRun, sKey);
+					Assert.True((bool)hKey.IsSelected());
+					Assert.Equal((int)hGameLogic.GetActiveRoomIndex(), (int)hKey.GetCurrentRoomIndex());
+				}
+				Assert.Equal(18, (int)hGameLogic.GetActiveRoomIndex());
+
+				// At the gate the key is drawn to the keyhole; the gate opens and the episode ends.
+				GameRun.Call(hGameLogic, "SetActiveRoomScrollOffsetX", 0f);
+				hRun.RunFrames(2);
+				dynamic hHole = GameRun.Field(hEpisode, "m_hGateKeyHole").hTransform.position;
+				MoveHeld(hRun, (float)hKey.GetRelativeWorldPosX(), (float)hKey.GetRelativeWorldPosY(), (float)hHole.x, (float)hHole.y);
+				Assert.True(RunUntil(hRun, () => State(hEpisode) == STATE_KeyInGate, 30));
+				Release(hRun);
+				Assert.True(RunUntil(hRun, () => State(hEpisode) == STATE_OpenGate, 300));
+				Assert.True(RunUntil(hRun, () => (bool)hEpisode.IsEpisodeFinished(), 900));
+				Assert.Equal(STATE_Complete, State(hEpisode));
+				Assert.True((bool)hGameLogic.EpisodeHandler.IsGateOpen());
+				Assert.Equal(FLAG_CELLARHATCH_OPENED | FLAG_BIRD_AWAKENED | FLAG_FOUND_RAVNKEY, hRun.ProfileParam(FLAGS_SLOT));
+				Assert.True(RunUntil(hRun, () => (int)hGameLogic.EpisodeHandler.GetCurrentEpisode() == SGGameLogic.SGEpisodeHandler.EPISODE_07_GRIM, 120));
+				Assert.Equal(SGGameLogic.SGEpisodeHandler.EPISODE_07_GRIM, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODE));
+				Assert.Empty(hRun.Errors);
+			}
+		}
+
+		static int State(dynamic hEpisode) { return (int)GameRun.Field(hEpisode, "m_nState"); }
+
+		/// <summary>The state reached, and its flag both held by the episode and saved to its profile slot.</summary>
+		static void AssertStep(GameRun hRun, dynamic hEpisode, int nState, int nFlag)
+		{
+			Assert.Equal(nState, State(hEpisode));
+			Assert.Equal(nFlag, (int)GameRun.Field(hEpisode, "m_nPuzzleFlags") & nFlag);
+			Assert.Equal(nFlag, hRun.ProfileParam(FLAGS_SLOT) & nFlag);
+		}
+
+		/// <summary>Holds the key (W into the scene, S out of it) until the room changes, then lets go
+		/// and runs on until play resumes.</summary>
+		static void TakePath(GameRun hRun, string sKey)
+		{
+			int nRoom = (int)hRun.GameLogic.GetActiveRoomIndex();
+			Key(hRun, sKey, true);
+			bool bMoved = RunUntil(hRun, () => (int)hRun.GameLogic.GetActiveRoomIndex() != nRoom, 600);
+			Key(hRun, sKey, false);
+			Assert.True(bMoved, "no path taken from room " + nRoom);
+			Assert.True(RunUntil(hRun, () => (int)hRun.GameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play && !(bool)hRun.GameLogic.IsRoomTransitionInProgress(), 600));
+		}
+
+		/// <summary>Presses at a point of the game scene and drags to another, then lets go.</summary>
+		static void Drag(GameRun hRun, float fFromX, float fFromY, float fToX, float fToY)
+		{
+			Press(hRun, fFromX, fFromY);
+			hRun.RunFrames(2);
+			MoveHeld(hRun, fFromX, fFromY, fToX, fToY);
+			hRun.RunFrames(10);
+			Release(hRun);
+			hRun.RunFrames(2);
+		}
+
+		/// <summary>Drags the hatch block (its touch zone lies 8 below it) 240 to the right.</summary>
+		static void DragBlock(GameRun hRun, dynamic hBlock)
+		{
+			float fX = (float)hBlock.hTransform.position.x, fY = (float)hBlock.hTransform.position.y - 8f;
+			Drag(hRun, fX, fY, fX + 240f, fY);
+		}
+
+		/// <summary>Moves the held button from one point to another over 30 frames.</summary>
+		static void MoveHeld(GameRun hRun, float fFromX, float fFromY, float fToX, float fToY)
+		{
+			for (int i = 1; i <= 30; i++)
+			{
+				Mouse(hRun, fFromX + (fToX - fFromX) * i / 30f, fFromY + (fToY - fFromY) * i / 30f);
+				hRun.RunFrames(1);
+			}
+		}
+
+		static void Press(GameRun hRun, float fX, float fY)
+		{
+			Mouse(hRun, fX, fY);
+			hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SetMouseButton").Invoke(null, new object[] { 0, true });
+		}
+
+		static void Release(GameRun hRun)
+		{
+			hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SetMouseButton").Invoke(null, new object[] { 0, false });
+		}
+
+		/// <summary>Puts the mouse on a point of the game scene (its coordinates, 0 at the centre).</summary>
+		static void Mouse(GameRun hRun, float fX, float fY)
+		{
+			Type hScreen = hRun.Type(("UnityEngine", "UnityEngine.Screen"));
+			float x = (float)hRun.GameLogic.ConvertWorldPosXToNormScreenPosX(fX) * (int)hScreen.GetProperty("width").GetValue(null);
+			float y = (float)hRun.GameLogic.ConvertWorldPosYToNormScreenPosY(fY) * (int)hScreen.GetProperty("height").GetValue(null);
+			hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SetMousePosition").Invoke(null, new object[] { x, y });
+		}
+
+		static void Key(GameRun hRun, string sKey, bool bDown)
+		{
+			object hKeyCode = Enum.Parse(hRun.Type(("UnityEngine", "UnityEngine.KeyCode")), sKey);
+			hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SetKey").Invoke(null, new object[] { hKeyCode, bDown });
+		}
+
+		/// <summary>Runs frames until the condition holds (checked before each), at most nMaxFrames.</summary>
+		static bool RunUntil(GameRun hRun, Func<bool> hCondition, int nMaxFrames)
+		{
+			for (int i = 0; i < nMaxFrames; i++)
+			{
+				if (hCondition()) return true;
+				hRun.RunFrames(1);
+			}
+			return hCondition();
+		}
+	}
+}
