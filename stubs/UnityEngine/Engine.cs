@@ -66,7 +66,6 @@ namespace UnityEngine
 	public class AsyncOperation
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public static class Application
@@ -74,7 +73,6 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Action> s_hSceneBuilders = new Dictionary<string, Action>();
 		internal static bool s_bQuitRequested;
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		/// <summary>UNITY_PERSISTENT_DATA_PATH when set, else a folder under the user's home.</summary>
 		public static string persistentDataPath
 		{
@@ -97,7 +95,6 @@ namespace UnityEngine
 			hOperation.isDone = true;
 			return hOperation;
 		}
-		public static void LoadLevelAdditive(string sScene) { LoadLevelAdditiveAsync(sScene); }
 	}
 
 	public class TextAsset : Object
@@ -202,7 +199,6 @@ namespace UnityEngine
 	{
 		public int frequency = 44100;
 		public int samples;
-		public int channels = 1;
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 	}
 
@@ -212,8 +208,8 @@ namespace UnityEngine
 	{
 		static readonly List<AudioSource> s_hPlaying = new List<AudioSource>();
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, pan, minDistance = 1f, maxDistance = 500f;
-		public bool loop, mute, playOnAwake = true;
+		public float volume = 1f, pitch = 1f, pan;
+		public bool loop;
 		public float time;
 		public bool isPlaying { get; private set; }
 		public int timeSamples
@@ -242,7 +238,6 @@ namespace UnityEngine
 	public class AudioLowPassFilter : Behaviour
 	{
 		public float cutoffFrequency = 5000f;
-		public float lowpassResonaceQ = 1f;
 	}
 
 	/// <summary>Not part of the engine's API: what the host (the program playing the engine's part) uses

@@ -9,24 +9,13 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Epsilon = float.Epsilon;
-		public const float Infinity = float.PositiveInfinity;
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int n) { return Math.Abs(n); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Atan(float f) { return (float)Math.Atan(f); }
-		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Log(float f) { return (float)Math.Log(f); }
-		public static float Log(float f, float b) { return (float)Math.Log(f, b); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Clamp(float f, float min, float max) { return f < min ? min : (f > max ? max : f); }
 		public static int Clamp(int n, int min, int max) { return n < min ? min : (n > max ? max : n); }
@@ -36,10 +25,6 @@ namespace UnityEngine
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float InverseLerp(float a, float b, float v) { return a != b ? Clamp01((v - a) / (b - a)) : 0f; }
-		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-		public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
-		public static bool Approximately(float a, float b) { return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), 1.1754944E-38f * 8f); }
 	}
 
 	public struct Vector2
@@ -47,17 +32,12 @@ namespace UnityEngine
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-		public static Vector2 one { get { return new Vector2(1f, 1f); } }
-		public float this[int i] { get { return i == 0 ? x : y; } set { if (i == 0) x = value; else y = value; } }
 		public float sqrMagnitude { get { return x * x + y * y; } }
 		public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
 		public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
 		public void Normalize() { float m = magnitude; if (m > 1E-05f) { x /= m; y /= m; } else { x = y = 0f; } }
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
-		public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y)); }
-		public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y)); }
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
@@ -83,33 +63,16 @@ namespace UnityEngine
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-		public float this[int i] { get { return i == 0 ? x : (i == 1 ? y : z); } set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
 		public Vector3 normalized { get { Vector3 v = this; v.Normalize(); return v; } }
 		public void Normalize() { float m = magnitude; if (m > 1E-05f) { x /= m; y /= m; z /= m; } else { x = y = z = 0f; } }
-		public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
-		/// <summary>Spherical interpolation: the direction turns at a steady rate, the length moves linearly.</summary>
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float fLenA = a.magnitude, fLenB = b.magnitude;
-			if (fLenA < 1E-05f || fLenB < 1E-05f) return Lerp(a, b, t);
-			Vector3 vA = a / fLenA, vB = b / fLenB;
-			float fDot = Mathf.Clamp(Dot(vA, vB), -1f, 1f);
-			float fAngle = (float)Math.Acos(fDot) * t;
-			Vector3 vRel = vB - vA * fDot;
-			if (vRel.sqrMagnitude < 1E-10f) return Lerp(a, b, t);
-			vRel.Normalize();
-			return (vA * Mathf.Cos(fAngle) + vRel * Mathf.Sin(fAngle)) * (fLenA + (fLenB - fLenA) * t);
-		}
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -128,8 +91,6 @@ namespace UnityEngine
 		public float x, y, z, w;
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 		public Vector4(float x, float y, float z) : this(x, y, z, 0f) { }
-		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
-		public static Vector4 one { get { return new Vector4(1f, 1f, 1f, 1f); } }
 		public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
 		public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
 		public static Vector4 operator *(Vector4 a, float f) { return new Vector4(a.x * f, a.y * f, a.z * f, a.w * f); }
@@ -148,7 +109,6 @@ namespace UnityEngine
 			float fHalf = fDegrees * Mathf.Deg2Rad * 0.5f, fSin = Mathf.Sin(fHalf);
 			return new Quaternion(vAxis.x * fSin, vAxis.y * fSin, vAxis.z * fSin, Mathf.Cos(fHalf));
 		}
-		public static Quaternion AngleAxis(float fDegrees, Vector3 vAxis) { return AxisAngle(vAxis.normalized, fDegrees); }
 		/// <summary>Rotation about z, then x, then y, as the engine composes Euler angles.</summary>
 		public static Quaternion Euler(float x, float y, float z)
 		{
@@ -222,8 +182,6 @@ namespace UnityEngine
 	{
 		// Column-major as the engine stores it: mRC is row R, column C.
 		public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
 		public float this[int nRow, int nColumn]
 		{
 			get { return this[nRow + nColumn * 4]; }
@@ -288,7 +246,6 @@ namespace UnityEngine
 		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 		public static Color Lerp(Color a, Color b, float t) { t = Mathf.Clamp01(t); return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
 		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
 		public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
@@ -375,7 +332,6 @@ namespace UnityEngine
 	{
 		static System.Random s_hRandom = new System.Random();
 		public static int seed { set { s_hRandom = new System.Random(value); } }
-		public static void InitState(int nSeed) { s_hRandom = new System.Random(nSeed); }
 		public static float value { get { return (float)s_hRandom.NextDouble(); } }
 		/// <summary>Integers: min inclusive, max exclusive (min when max is not above it). Floats: both inclusive.</summary>
 		public static int Range(int min, int max) { return max > min ? s_hRandom.Next(min, max) : min; }

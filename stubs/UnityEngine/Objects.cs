@@ -35,8 +35,6 @@ namespace UnityEngine
 
 		/// <summary>Destroyed at the end of the frame, as the engine does.</summary>
 		public static void Destroy(Object o) { if (!IsNull(o)) Scene.s_hDestroyQueue.Add(o); }
-		public static void Destroy(Object o, float fDelay) { Destroy(o); }
-		public static void DestroyImmediate(Object o) { if (!IsNull(o)) o.DestroyNow(); }
 		internal virtual void DestroyNow() { m_bDestroyed = true; }
 
 		/// <summary>A deep copy: a game object is copied with its children and components.</summary>
@@ -57,7 +55,6 @@ namespace UnityEngine
 			hTransform.rotation = qRotation;
 			return hCopy;
 		}
-		public static void DontDestroyOnLoad(Object o) { }
 		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 	}
 
@@ -68,7 +65,6 @@ namespace UnityEngine
 		public Transform transform { get { return m_hGameObject.transform; } }
 		public Renderer renderer { get { return m_hGameObject.renderer; } }
 		public Collider collider { get { return m_hGameObject.collider; } }
-		public Camera camera { get { return m_hGameObject.GetComponent<Camera>(); } }
 		public override string name { get { return m_hGameObject.name; } set { m_hGameObject.name = value; } }
 		public string tag { get { return m_hGameObject.tag; } set { m_hGameObject.tag = value; } }
 		public Component GetComponent(Type hType) { return m_hGameObject.GetComponent(hType); }
@@ -126,9 +122,6 @@ namespace UnityEngine
 			m_bAwoken = true;
 			SendMessageToSelf("Awake");
 		}
-		public void Invoke(string sMethod, float fDelay) { SendMessageToSelf(sMethod); }
-		public void SendMessage(string sMethod) { m_hGameObject.SendMessage(sMethod); }
-		public static void print(object o) { Debug.Log(o); }
 	}
 
 	public class GameObject : Object
@@ -152,20 +145,11 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 		public bool activeSelf { get { return m_bActive; } }
 		public bool activeInHierarchy { get { return m_bActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		/// <summary>The older engine's flag: reads as activeInHierarchy, writes the object and its children.</summary>
-		public bool active { get { return activeInHierarchy; } set { SetActiveRecursively(value); } }
 		public void SetActive(bool bActive)
 		{
 			m_bActive = bActive;
-			if (activeInHierarchy) AwakenTree();
-		}
-		public void SetActiveRecursively(bool bActive)
-		{
-			m_bActive = bActive;
-			foreach (Transform hChild in transform.m_hChildren.ToArray()) hChild.gameObject.SetActiveRecursively(bActive);
 			if (activeInHierarchy) AwakenTree();
 		}
 		void AwakenTree()
@@ -208,12 +192,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public T[] GetComponents<T>() where T : Component { return m_hComponents.OfType<T>().ToArray(); }
-		public void SendMessage(string sMethod)
-		{
-			foreach (MonoBehaviour hBehaviour in m_hComponents.OfType<MonoBehaviour>().ToArray()) hBehaviour.SendMessageToSelf(sMethod);
-		}
-		public bool CompareTag(string sTag) { return tag == sTag; }
 
 		/// <summary>Finds an active object by name, or by a path of names separated by '/' (a leading
 		/// '/' asks for a root object).</summary>
@@ -231,10 +209,6 @@ namespace UnityEngine
 				if (i < 0 && (!bRoot || t.parent == null)) return hObject;
 			}
 			return null;
-		}
-		public static GameObject FindWithTag(string sTag)
-		{
-			return Scene.s_hObjects.FirstOrDefault(o => !o.m_bDestroyed && o.tag == sTag && o.activeInHierarchy);
 		}
 
 		internal override void DestroyNow()
@@ -296,8 +270,6 @@ namespace UnityEngine
 
 		public int childCount { get { return m_hChildren.Count; } }
 		public System.Collections.IEnumerator GetEnumerator() { return m_hChildren.ToArray().GetEnumerator(); }
-		public Transform GetChild(int i) { return m_hChildren[i]; }
-		public Transform root { get { return m_hParent == null ? this : m_hParent.root; } }
 		/// <summary>Reparenting keeps the world position, rotation and scale, as the engine does.</summary>
 		public Transform parent
 		{
@@ -318,7 +290,6 @@ namespace UnityEngine
 			}
 		}
 		static float Divide(float a, float b) { return b != 0f ? a / b : a; }
-		public void SetParent(Transform hParent) { parent = hParent; }
 		public Matrix4x4 localToWorldMatrix
 		{
 			get
@@ -339,10 +310,6 @@ namespace UnityEngine
 		}
 		public Vector3 lossyScale { get { return m_hParent != null ? Vector3.Scale(m_hParent.lossyScale, localScale) : localScale; } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 TransformPoint(Vector3 v) { return localToWorldMatrix.MultiplyPoint3x4(v); }
 		public Vector3 InverseTransformPoint(Vector3 v)
 		{

@@ -40,16 +40,11 @@ namespace UnityEngine
 			foreach (var kv in hSource.m_hProperties) m_hProperties[kv.Key] = kv.Value;
 		}
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string sName, Color c) { m_hProperties[sName] = c; }
 		public void SetFloat(string sName, float f) { m_hProperties[sName] = f; }
 		public void SetTexture(string sName, Texture t) { m_hProperties[sName] = t; }
 		public void SetVector(string sName, Vector4 v) { m_hProperties[sName] = v; }
-		public Color GetColor(string sName) { return m_hProperties.TryGetValue(sName, out object o) && o is Color c ? c : Color.white; }
-		public float GetFloat(string sName) { return m_hProperties.TryGetValue(sName, out object o) && o is float f ? f : 0f; }
 		public Texture GetTexture(string sName) { return m_hProperties.TryGetValue(sName, out object o) ? o as Texture : null; }
-		public Vector4 GetVector(string sName) { return m_hProperties.TryGetValue(sName, out object o) && o is Vector4 v ? v : Vector4.zero; }
-		public bool HasProperty(string sName) { return m_hProperties.ContainsKey(sName); }
 	}
 
 	public class Texture : Object
@@ -72,7 +67,6 @@ namespace UnityEngine
 			m_hPixels = new Color[Math.Max(0, nWidth * nHeight)];
 		}
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_hPixels[y * width + x] = c; }
-		public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? m_hPixels[y * width + x] : Color.clear; }
 		public void Apply() { }
 	}
 
@@ -88,7 +82,6 @@ namespace UnityEngine
 		public static void ReleaseTemporary(RenderTexture t) { }
 		public bool Create() { return true; }
 		public void Release() { }
-		public bool IsCreated() { return true; }
 	}
 
 	public class Mesh : Object
@@ -98,7 +91,6 @@ namespace UnityEngine
 		public Vector2[] uv = new Vector2[0];
 		public Vector2[] uv2 = new Vector2[0];
 		public Color[] colors = new Color[0];
-		public Vector3[] normals = new Vector3[0];
 		public Bounds bounds;
 		public Vector3[] vertices { get { return (Vector3[])m_hVertices.Clone(); } set { m_hVertices = (Vector3[])(value ?? new Vector3[0]).Clone(); } }
 		/// <summary>Assigning triangles recalculates the bounds, as the engine does.</summary>
@@ -111,10 +103,8 @@ namespace UnityEngine
 			foreach (Vector3 v in m_hVertices) { vMin = Vector3.Min(vMin, v); vMax = Vector3.Max(vMax, v); }
 			Bounds b = new Bounds(); b.SetMinMax(vMin, vMax); bounds = b;
 		}
-		public void RecalculateNormals() { normals = Enumerable.Repeat(new Vector3(0f, 0f, -1f), m_hVertices.Length).ToArray(); }
 		public void Optimize() { }
 		public void MarkDynamic() { }
-		public void Clear() { m_hVertices = new Vector3[0]; m_hTriangles = new int[0]; uv = uv2 = new Vector2[0]; colors = new Color[0]; normals = new Vector3[0]; bounds = new Bounds(); }
 		internal Vector3[] RawVertices { get { return m_hVertices; } }
 		internal int[] RawTriangles { get { return m_hTriangles; } }
 	}
@@ -137,7 +127,7 @@ namespace UnityEngine
 		}
 		static Mesh CopyMesh(Mesh h)
 		{
-			Mesh c = new Mesh { name = h.name + " Instance", vertices = h.vertices, uv = (Vector2[])h.uv.Clone(), uv2 = (Vector2[])h.uv2.Clone(), colors = (Color[])h.colors.Clone(), normals = (Vector3[])h.normals.Clone() };
+			Mesh c = new Mesh { name = h.name + " Instance", vertices = h.vertices, uv = (Vector2[])h.uv.Clone(), uv2 = (Vector2[])h.uv2.Clone(), colors = (Color[])h.colors.Clone() };
 			c.triangles = h.triangles;
 			c.bounds = h.bounds;
 			return c;
@@ -162,7 +152,6 @@ namespace UnityEngine
 			}
 			set { m_hMaterial = value; m_bInstanced = true; }
 		}
-		public Material[] sharedMaterials { get { return m_hMaterial != null ? new[] { m_hMaterial } : new Material[0]; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
 		/// <summary>The world-space box around the object's mesh.</summary>
 		public Bounds bounds
 		{
@@ -184,7 +173,6 @@ namespace UnityEngine
 			}
 			return b;
 		}
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -299,18 +287,12 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
-		public float depth;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = Color.black;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
-		public RenderTexture targetTexture;
-		public int cullingMask = -1;
 
 		static IEnumerable<Camera> Enabled()
 		{
-			return Scene.s_hObjects.Where(o => !o.m_bDestroyed && o.activeInHierarchy).SelectMany(o => o.m_hComponents.OfType<Camera>()).Where(c => c.enabled).OrderBy(c => c.depth);
+			return Scene.s_hObjects.Where(o => !o.m_bDestroyed && o.activeInHierarchy).SelectMany(o => o.m_hComponents.OfType<Camera>()).Where(c => c.enabled);
 		}
 		/// <summary>The first enabled camera tagged MainCamera.</summary>
 		public static Camera main { get { return Enabled().FirstOrDefault(c => c.tag == "MainCamera"); } }
@@ -339,12 +321,8 @@ namespace UnityEngine
 	{
 		public string text = "";
 		public int fontSize;
-		public float characterSize = 1f;
-		public float lineSpacing = 1f;
-		public float offsetZ;
 		public TextAnchor anchor = TextAnchor.UpperLeft;
 		public TextAlignment alignment = TextAlignment.Left;
-		public Color color = Color.white;
 	}
 
 	public static class Graphics
@@ -357,7 +335,6 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static bool supportsImageEffects { get { return true; } }
-		public static bool supportsRenderTextures { get { return true; } }
 		/// <summary>Megabytes of video memory the stand-in reports; the host may set it.</summary>
 		public static int graphicsMemorySize = 1024;
 	}
