@@ -63,10 +63,10 @@ namespace Game.Tests
 				// y -32, 80 apart (resolution, display mode, quality, walking speed), then apply at
 				// (0, -340). Walking speed goes back from normal to slow (2), quality on from high to
 				// low (1).
-				Play(hRun, "key down Alpha5", "wait 1", "key up Alpha5", "wait 30");
-				Play(hRun, Click(hRun, -96f, 208f - 32f - 240f));
-				Play(hRun, Click(hRun, 96f, 208f - 32f - 160f));
-				Play(hRun, Click(hRun, 0f, 208f - 340f));
+				hRun.Input("key down Alpha5", "wait 1", "key up Alpha5", "wait 30");
+				hRun.Tap(-96f, 208f - 32f - 240f);
+				hRun.Tap(96f, 208f - 32f - 160f);
+				hRun.Tap(0f, 208f - 340f);
 
 				Assert.Equal(2, SavedParam(hRun, SGCoreLogic.SGGameProfile.PARAM_SETTINGS_WALK));
 				Assert.Equal(1, SavedParam(hRun, SGCoreLogic.SGGameProfile.PARAM_SETTINGS_QUALITY));
@@ -105,9 +105,9 @@ namespace Game.Tests
 
 				// Hints are the fourth entry of the main menu; the first hint's button is 140 below
 				// the menu's parent at (0, 208).
-				Play(hRun, "key down Alpha4", "wait 1", "key up Alpha4", "wait 30");
-				Play(hRun, Click(hRun, 0f, 208f - 140f));
-				Play(hRun, "wait 40", "key down Escape", "wait 1", "key up Escape", "wait 30");
+				hRun.Input("key down Alpha4", "wait 1", "key up Alpha4", "wait 30");
+				hRun.Tap(0f, 208f - 140f);
+				hRun.Input("wait 40", "key down Escape", "wait 1", "key up Escape", "wait 30");
 				Assert.Equal(1, (int)hSession.GetHintUsedCount());
 				Assert.Equal(0, (int)hSession.GetMapUsedCount());
 				hSendFocus.Invoke(null, new object[] { false });
@@ -126,8 +126,8 @@ namespace Game.Tests
 
 				// The map is the first entry of the main menu; showing it counts.
 				hRun.BeginEpisode(SGGameLogic.SGEpisodeHandler.EPISODE_04_RAA);
-				Play(hRun, "key down Alpha1", "wait 1", "key up Alpha1", "wait 30");
-				Play(hRun, "wait 40", "key down Escape", "wait 1", "key up Escape", "wait 30");
+				hRun.Input("key down Alpha1", "wait 1", "key up Alpha1", "wait 30");
+				hRun.Input("wait 40", "key down Escape", "wait 1", "key up Escape", "wait 30");
 				Assert.Equal(1, (int)hSession.GetMapUsedCount());
 				hSendFocus.Invoke(null, new object[] { false });
 				Assert.Equal(1, SavedParam(hRun, SGCoreLogic.SGGameProfile.PARAM_GAMESESSION_MAP));
@@ -234,28 +234,6 @@ namespace Game.Tests
 
 		//------------------------------------------------------------------------------------------
 		// Helpers
-
-		/// <summary>Applies host input events (Host.Program.ApplyEvent), running the frames each
-		/// "wait" asks for.</summary>
-		static void Play(GameRun hRun, params string[] sEvents)
-		{
-			MethodInfo hApply = hRun.Type(("Host", "Host.Program")).GetMethod("ApplyEvent");
-			foreach (string sEvent in sEvents)
-			{
-				int nWait = (int)hApply.Invoke(null, new object[] { sEvent });
-				if (nWait > 0) hRun.RunFrames(nWait);
-			}
-		}
-
-		/// <summary>A left click at a point of the game scene (world units from its centre), as
-		/// pixels of the screen the game runs on.</summary>
-		static string[] Click(GameRun hRun, float fWorldX, float fWorldY)
-		{
-			dynamic hDevice = hRun.Component("device", "SGDeviceSpecific");
-			float fPixelX = (fWorldX / (float)hDevice.GAMESCENE_WIDTH + 0.5f) * (int)hDevice.SCREENWIDTH;
-			float fPixelY = (fWorldY / (float)hDevice.GAMESCENE_HEIGHT + 0.5f) * (int)hDevice.SCREENHEIGHT;
-			return new[] { FormattableString.Invariant($"mouse {fPixelX} {fPixelY}"), "wait 2", "button down 0", "wait 2", "button up 0", "wait 2" };
-		}
 
 		/// <summary>A slot of the profile file on disk (gamedata.bin: a version, then (1000 + slot,
 		/// value) pairs).</summary>

@@ -28,7 +28,7 @@ namespace Game.Tests
 				hRun.BeginEpisode(SGGameLogic.SGEpisodeHandler.EPISODE_09_FUTURE, 60);
 				dynamic hFuture = hRun.Episode(SGGameLogic.SGEpisodeHandler.EPISODE_09_FUTURE);
 				Func<int> FutureState = () => (int)GameRun.Field(hFuture, "m_nState");
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 900));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 900));
 				Assert.Equal(26, (int)hGameLogic.GetActiveRoomIndex());
 				Assert.Equal(FUTURE_SUMMER, FutureState());
 
@@ -36,7 +36,7 @@ namespace Game.Tests
 				// screen wide, so a second into play the walk's end is the episode's own step to its outro.
 				hRun.RunFrames(60);
 				GameRun.Call(hFuture, "GotoState", FUTURE_PREPARE_OUTRO);
-				Assert.True(RunUntil(hRun, () => FutureState() == FUTURE_PREPARE_CREDITS, 1800));
+				Assert.True(hRun.RunUntil(() => FutureState() == FUTURE_PREPARE_CREDITS, 1800));
 				hRun.RunFrames(2);
 				Assert.Equal(SGGameLogic.GAMESTATE_Credits, (int)hGameLogic.GetCurrentState());
 				Assert.Equal(1, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODEFLAGS_09));
@@ -45,36 +45,36 @@ namespace Game.Tests
 				Assert.Equal(nEarned, Achievements(hRun));
 				Assert.Equal(new[] { "1002", "1003", "1004", "1005" }, StoredAchievements(hRun));
 
-				Assert.True(RunUntil(hRun, () => FutureState() == FUTURE_CREDITS, 300));
+				Assert.True(hRun.RunUntil(() => FutureState() == FUTURE_CREDITS, 300));
 				Assert.True(hGameLogic.EpisodeHandler.IsCreditsRolling());
-				Assert.True(RunUntil(hRun, () => FutureState() == FUTURE_MESSAGE, 81 * 60 + 60));
+				Assert.True(hRun.RunUntil(() => FutureState() == FUTURE_MESSAGE, 81 * 60 + 60));
 				Assert.Equal(3, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODEFLAGS_09));
 				Assert.True(hGameLogic.EpisodeHandler.IsFutureMessage());
 				Assert.False(hGameLogic.EpisodeHandler.IsFutureBoxCodeVisible());
 				// Eleven messages are delivered; 3 s after the last a click ends the message.
-				Assert.True(RunUntil(hRun, () => (int)GameRun.Field(hFuture, "m_nActiveMessageIndex") == 10, 80 * 60));
+				Assert.True(hRun.RunUntil(() => (int)GameRun.Field(hFuture, "m_nActiveMessageIndex") == 10, 80 * 60));
 				hRun.RunFrames(200);
 				Assert.True(hGameLogic.EpisodeHandler.IsFutureMessage());
-				Click(hRun);
-				Assert.True(RunUntil(hRun, () => FutureState() == FUTURE_WALK_AGAIN, 60));
+				hRun.Tap(0f, 0f);
+				Assert.True(hRun.RunUntil(() => FutureState() == FUTURE_WALK_AGAIN, 60));
 				Assert.True(hGameLogic.EpisodeHandler.IsFutureBoxCodeVisible());
 				Assert.Equal(1, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODEFLAGS_10));
 				Assert.False(((dynamic)GameRun.Field(hFuture, "m_hRestartText")).IsHidden());
 
 				// A click in the prompt's first 2 s is not taken; one after it restarts the game 4 s later.
 				hRun.RunFrames(60);
-				Click(hRun);
+				hRun.Tap(0f, 0f);
 				Assert.False((bool)GameRun.Field(hFuture, "m_bRestartRequested"));
 				hRun.RunFrames(90);
-				Click(hRun);
+				hRun.Tap(0f, 0f);
 				Assert.True((bool)GameRun.Field(hFuture, "m_bRestartRequested"));
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.EpisodeHandler.GetCurrentEpisode() == SGGameLogic.SGEpisodeHandler.EPISODE_01_INTRO, 300));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.EpisodeHandler.GetCurrentEpisode() == SGGameLogic.SGEpisodeHandler.EPISODE_01_INTRO, 300));
 				Assert.Equal(SGGameLogic.SGEpisodeHandler.EPISODE_01_INTRO, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODE));
 				Assert.Equal(0, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODEFLAGS_09));
 
 				// The next game keeps the box code, which lets the box be opened in the daytime woods;
 				// the opened box's outro asks for the box episode.
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 4000));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 4000));
 				Assert.Equal(SGGameLogic.SGEpisodeHandler.EPISODE_02_DAYTIME, (int)hGameLogic.EpisodeHandler.GetCurrentEpisode());
 				Assert.True(hGameLogic.EpisodeHandler.IsFutureBoxCodeVisible());
 				hGameLogic.EpisodeHandler.RequestBoxEpisode();
@@ -89,21 +89,21 @@ namespace Game.Tests
 				// The article, once zoomed in (5 s), is dragged up until the knife shows.
 				hRun.RunFrames(5 * 60 + 10);
 				for (int i = 0; i < 8 && BoxState() == BOX_ARTICLE; i++)
-					Drag(hRun, 960f, 100f, 960f, 1000f, 45);
+					hRun.Drag(0f, -234.7f, 0f, 245.3f, 45);
 				Assert.Equal(BOX_KNIFE, BoxState());
 				Assert.True(hGameLogic.EpisodeHandler.IsCreditsRolling());
-				Assert.True(RunUntil(hRun, () => BoxState() == BOX_CREDITS, 10 * 60));
-				Assert.True(RunUntil(hRun, () => BoxState() == BOX_WALK_AGAIN, 92 * 60));
+				Assert.True(hRun.RunUntil(() => BoxState() == BOX_CREDITS, 10 * 60));
+				Assert.True(hRun.RunUntil(() => BoxState() == BOX_WALK_AGAIN, 92 * 60));
 				Assert.True(hGameLogic.EpisodeHandler.IsWalkAgain());
 
 				// Here a click is taken only after 3 s.
 				hRun.RunFrames(150);
-				Click(hRun);
+				hRun.Tap(0f, 0f);
 				Assert.False((bool)GameRun.Field(hBox, "m_bRestartRequested"));
 				hRun.RunFrames(60);
-				Click(hRun);
+				hRun.Tap(0f, 0f);
 				Assert.True((bool)GameRun.Field(hBox, "m_bRestartRequested"));
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.EpisodeHandler.GetCurrentEpisode() == SGGameLogic.SGEpisodeHandler.EPISODE_01_INTRO, 300));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.EpisodeHandler.GetCurrentEpisode() == SGGameLogic.SGEpisodeHandler.EPISODE_01_INTRO, 300));
 				hRun.RunFrames(60);
 				Assert.Equal(SGGameLogic.GAMESTATE_Prologue, (int)hGameLogic.GetCurrentState());
 				Assert.Equal(SGGameLogic.SGEpisodeHandler.EPISODE_01_INTRO, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODE));
@@ -128,7 +128,7 @@ namespace Game.Tests
 				Assert.Equal(FUTURE_SUMMER, (int)GameRun.Field(hFuture, "m_nState"));
 
 				GameRun.Call(hFuture, "GotoState", FUTURE_PREPARE_OUTRO);
-				Assert.True(RunUntil(hRun, () => (int)GameRun.Field(hFuture, "m_nState") == FUTURE_PREPARE_CREDITS, 1800));
+				Assert.True(hRun.RunUntil(() => (int)GameRun.Field(hFuture, "m_nState") == FUTURE_PREPARE_CREDITS, 1800));
 				hRun.RunFrames(2);
 				Assert.Equal(1 << SGSteamHelper.ACHIEVEMENT_NO_CLUES | 1 << SGSteamHelper.ACHIEVEMENT_CHEAT_WALK, Achievements(hRun));
 				Assert.Equal(new[] { "1002", "1005" }, StoredAchievements(hRun));
@@ -165,46 +165,6 @@ namespace Game.Tests
 					hWriter.Write(ahSlot.Where(h => h.Slot == i).Select(h => h.Value).FirstOrDefault());
 				}
 			}
-		}
-
-		static void Input(GameRun hRun, string sEvent)
-		{
-			hRun.Type(("Host", "Host.Program")).GetMethod("ApplyEvent").Invoke(null, new object[] { sEvent });
-		}
-
-		/// <summary>A click in the middle of the screen.</summary>
-		static void Click(GameRun hRun)
-		{
-			Input(hRun, "mouse 960 540");
-			Input(hRun, "button down 0");
-			hRun.RunFrames(2);
-			Input(hRun, "button up 0");
-			hRun.RunFrames(2);
-		}
-
-		/// <summary>A press moved evenly from one screen pixel to another over nFrames frames.</summary>
-		static void Drag(GameRun hRun, float x0, float y0, float x1, float y1, int nFrames)
-		{
-			Input(hRun, FormattableString.Invariant($"mouse {x0} {y0}"));
-			Input(hRun, "button down 0");
-			hRun.RunFrames(1);
-			for (int i = 1; i <= nFrames; i++)
-			{
-				Input(hRun, FormattableString.Invariant($"mouse {x0 + (x1 - x0) * i / nFrames} {y0 + (y1 - y0) * i / nFrames}"));
-				hRun.RunFrames(1);
-			}
-			Input(hRun, "button up 0");
-			hRun.RunFrames(1);
-		}
-
-		static bool RunUntil(GameRun hRun, Func<bool> bDone, int nMaxFrames)
-		{
-			for (int i = 0; i < nMaxFrames; i++)
-			{
-				if (bDone()) return true;
-				hRun.RunFrames(1);
-			}
-			return bDone();
 		}
 	}
 }

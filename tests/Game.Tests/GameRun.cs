@@ -106,6 +106,96 @@ namespace Game.Tests
 			throw new MissingMethodException(hObject.GetType().Name, sMethod);
 		}
 
+		/// <summary>Runs frames until the condition holds, at most nMaxFrames; the condition is checked
+		/// once before each frame and once after the last.</summary>
+		public bool RunUntil(Func<bool> hCondition, int nMaxFrames)
+		{
+			for (int i = 0; !hCondition(); i++)
+			{
+				if (i == nMaxFrames) return false;
+				RunFrames(1);
+			}
+			return true;
+		}
+
+		/// <summary>Player input as the host takes it (Host.Program.ApplyEvent), running the frames each
+		/// "wait" asks for.</summary>
+		public void Input(params string[] asEvent)
+		{
+			MethodInfo hApply = Type(("Host", "Host.Program")).GetMethod("ApplyEvent");
+			foreach (string sEvent in asEvent)
+			{
+				int nWait = (int)hApply.Invoke(null, new object[] { sEvent });
+				if (nWait > 0) RunFrames(nWait);
+			}
+		}
+
+		/// <summary>Moves the mouse onto a point of the game scene (its units, 0 at the centre), as pixels
+		/// of the screen the game runs on.</summary>
+		public void Mouse(float fX, float fY)
+		{
+			Type hScreen = Type(("UnityEngine", "UnityEngine.Screen"));
+			float x = (float)GameLogic.ConvertWorldPosXToNormScreenPosX(fX) * (int)hScreen.GetProperty("width").GetValue(null);
+			float y = (float)GameLogic.ConvertWorldPosYToNormScreenPosY(fY) * (int)hScreen.GetProperty("height").GetValue(null);
+			Input(FormattableString.Invariant($"mouse {x} {y}"));
+		}
+
+		public void Button(bool bDown) { Input(bDown ? "button down 0" : "button up 0"); }
+
+		public void Key(string sKey, bool bDown) { Input((bDown ? "key down " : "key up ") + sKey); }
+
+		/// <summary>A left click at a point of the game scene.</summary>
+		public void Tap(float fX, float fY)
+		{
+			Mouse(fX, fY);
+			Button(true);
+			RunFrames(2);
+			Button(false);
+			RunFrames(2);
+		}
+
+		/// <summary>A press at one point of the game scene moved evenly to another over nFrames frames.</summary>
+		public void Drag(float fFromX, float fFromY, float fToX, float fToY, int nFrames)
+		{
+			Mouse(fFromX, fFromY);
+			Button(true);
+			RunFrames(2);
+			for (int i = 1; i <= nFrames; i++)
+			{
+				Mouse(fFromX + (fToX - fFromX) * i / nFrames, fFromY + (fToY - fFromY) * i / nFrames);
+				RunFrames(1);
+			}
+			Button(false);
+			RunFrames(2);
+		}
+
+		/// <summary>Holds the key (W into the scene, S out of it) until the room changes, then lets go
+		/// and runs on until play resumes.</summary>
+		public void TakePath(string sKey)
+		{
+			int nRoom = (int)GameLogic.GetActiveRoomIndex();
+			Key(sKey, true);
+			bool bMoved = RunUntil(() => (int)GameLogic.GetActiveRoomIndex() != nRoom, 600);
+			Key(sKey, false);
+			Assert.True(bMoved, "no path taken from room " + nRoom);
+			Assert.True(RunUntil(() => (int)GameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play && !(bool)GameLogic.IsRoomTransitionInProgress(), 600));
+		}
+
+		/// <summary>Walks into a room as the game's room change does.</summary>
+		public void EnterRoom(int nRoom, float fScrollOffsetX = 0f)
+		{
+			Call((object)GameLogic, "SetActiveRoom", nRoom, true, fScrollOffsetX);
+		}
+
+		public static int State(object hEpisode) { return (int)Field(hEpisode, "m_nState"); }
+
+		/// <summary>The flags are held by the episode and saved to its profile slot.</summary>
+		public void AssertSaved(object hEpisode, int nSlot, int nFlags)
+		{
+			Assert.Equal(nFlags, (int)Field(hEpisode, "m_nPuzzleFlags") & nFlags);
+			Assert.Equal(nFlags, ProfileParam(nSlot) & nFlags);
+		}
+
 		/// <summary>A slot of the saved profile (SGGameProfile.PARAM_*).</summary>
 		public int ProfileParam(int nSlot) { return (int)CoreLogic.GameProfile.GetParam(nSlot); }
 

@@ -31,68 +31,71 @@ namespace Game.Tests
 				dynamic hBird = GameRun.Field(hEpisode, "m_hNightRavn");
 				dynamic hKey = GameRun.Field(hEpisode, "m_hRavnKey");
 				dynamic hBlock = ((object[])GameRun.Field(hEpisode, "m_hCellarPuzzlePartArray"))[1];
-				Assert.Equal(STATE_DeadBird, State(hEpisode));
+				Assert.Equal(STATE_DeadBird, GameRun.State(hEpisode));
 
 				// Into the cellar from where the episode puts the player (room 2 at 2240).
 				GameRun.Call(hGameLogic, "SetActiveRoom", 2, true, 2240f);
-				TakePath(hRun, "W");
+				hRun.TakePath("W");
 				Assert.Equal(24, (int)hGameLogic.GetActiveRoomIndex());
 
 				// The hatch block does not move while the fire is away from it; with the fire carried
 				// next to it, it is dragged across and the hatch opens.
-				Drag(hRun, (float)hFire.GetCurrentPosX(), (float)hFire.GetCurrentPosY(), 300f, 100f);
+				hRun.Drag((float)hFire.GetCurrentPosX(), (float)hFire.GetCurrentPosY(), 300f, 100f, 30);
 				DragBlock(hRun, hBlock);
 				Assert.Equal(0f, (float)GameRun.Field(hEpisode, "m_fCellarHatchBlockOffsetX"));
 				Assert.False((bool)hEpisode.IsCellarHatchOpen());
-				Drag(hRun, (float)hFire.GetCurrentPosX(), (float)hFire.GetCurrentPosY(), 120f, 100f);
+				hRun.Drag((float)hFire.GetCurrentPosX(), (float)hFire.GetCurrentPosY(), 120f, 100f, 30);
 				DragBlock(hRun, hBlock);
-				Assert.True(RunUntil(hRun, () => (bool)hEpisode.IsCellarHatchOpen(), 300));
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
+				Assert.True(hRun.RunUntil(() => (bool)hEpisode.IsCellarHatchOpen(), 300));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
 				AssertStep(hRun, hEpisode, STATE_DeadBird, FLAG_CELLARHATCH_OPENED);
 
 				// Down the ladder at the hatch (the path at 2048; the stand-in's blank art has the
 				// hatch itself at 0).
 				GameRun.Call(hGameLogic, "SetActiveRoomScrollOffsetX", -2048f);
-				TakePath(hRun, "W");
+				hRun.TakePath("W");
 				Assert.Equal(25, (int)hGameLogic.GetActiveRoomIndex());
 
 				// The bird is touched awake and, still touched, starts to rise. It stands at 1140 in
 				// the room, past the stand-in's walkable band (its blank art makes the room narrow),
 				// so the player is put in front of it.
 				GameRun.Call(hGameLogic, "SetActiveRoom", 25, true, -1140f);
-				Press(hRun, (float)hBird.GetRelativeWorldPosX(), (float)hBird.GetBirdPositionY() + 14f);
-				Assert.True(RunUntil(hRun, () => (int)hBird.GetCurrentState() == SGGameLogic.SGNightRavn.NIGHTRAVN_STATE_PUKE, 120));
-				Release(hRun);
+				hRun.Mouse((float)hBird.GetRelativeWorldPosX(), (float)hBird.GetBirdPositionY() + 14f);
+				hRun.Button(true);
+				Assert.True(hRun.RunUntil(() => (int)hBird.GetCurrentState() == SGGameLogic.SGNightRavn.NIGHTRAVN_STATE_PUKE, 120));
+				hRun.Button(false);
 				AssertStep(hRun, hEpisode, STATE_TapToPuke, FLAG_BIRD_AWAKENED);
 				Assert.True((bool)hGameLogic.EpisodeHandler.IsNightRavnRising());
 
 				// Tapped until it drops the key; then it flies away.
-				for (int i = 0; i < 120 && State(hEpisode) == STATE_TapToPuke; i++)
+				for (int i = 0; i < 120 && GameRun.State(hEpisode) == STATE_TapToPuke; i++)
 				{
-					Press(hRun, (float)hBird.GetRelativeWorldPosX(), (float)hBird.GetBirdPositionY() + 14f);
+					hRun.Mouse((float)hBird.GetRelativeWorldPosX(), (float)hBird.GetBirdPositionY() + 14f);
+					hRun.Button(true);
 					hRun.RunFrames(2);
-					Release(hRun);
+					hRun.Button(false);
 					hRun.RunFrames(4);
 				}
-				Assert.Equal(STATE_FlyAway, State(hEpisode));
+				Assert.Equal(STATE_FlyAway, GameRun.State(hEpisode));
 				Assert.True((bool)hKey.IsActive());
-				Assert.True(RunUntil(hRun, () => State(hEpisode) == STATE_GateKey, 900));
+				Assert.True(hRun.RunUntil(() => GameRun.State(hEpisode) == STATE_GateKey, 900));
 				AssertStep(hRun, hEpisode, STATE_GateKey, FLAG_FOUND_RAVNKEY);
 
 				// The key is picked up where it lies and held along the paths: up the ladder, out of
 				// the cellar, into room 3 and on to the gate. (Back in play the stand-in's narrow
 				// cellar pulls the camera into its band, so the key comes to rest just past the
 				// screen's edge; it is picked up there.)
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
 				hRun.RunFrames(60);
-				Press(hRun, (float)hKey.GetRelativeWorldPosX(), (float)hKey.GetRelativeWorldPosY());
+				hRun.Mouse((float)hKey.GetRelativeWorldPosX(), (float)hKey.GetRelativeWorldPosY());
+				hRun.Button(true);
 				hRun.RunFrames(2);
 				Assert.True((bool)hKey.IsSelected());
 				(float Scroll, string Key)[] hPaths = { (-260f, "S"), (0f, "S"), (-1670f, "W"), (1812f, "W") };
 				foreach ((float fScroll, string sKey) in hPaths)
 				{
 					GameRun.Call(hGameLogic, "SetActiveRoomScrollOffsetX", fScroll);
-					TakePath(hRun, sKey);
+					hRun.TakePath(sKey);
 					Assert.True((bool)hKey.IsSelected());
 					Assert.Equal((int)hGameLogic.GetActiveRoomIndex(), (int)hKey.GetCurrentRoomIndex());
 				}
@@ -103,57 +106,31 @@ namespace Game.Tests
 				hRun.RunFrames(2);
 				dynamic hHole = GameRun.Field(hEpisode, "m_hGateKeyHole").hTransform.position;
 				MoveHeld(hRun, (float)hKey.GetRelativeWorldPosX(), (float)hKey.GetRelativeWorldPosY(), (float)hHole.x, (float)hHole.y);
-				Assert.True(RunUntil(hRun, () => State(hEpisode) == STATE_KeyInGate, 30));
-				Release(hRun);
-				Assert.True(RunUntil(hRun, () => State(hEpisode) == STATE_OpenGate, 300));
-				Assert.True(RunUntil(hRun, () => (bool)hEpisode.IsEpisodeFinished(), 900));
-				Assert.Equal(STATE_Complete, State(hEpisode));
+				Assert.True(hRun.RunUntil(() => GameRun.State(hEpisode) == STATE_KeyInGate, 30));
+				hRun.Button(false);
+				Assert.True(hRun.RunUntil(() => GameRun.State(hEpisode) == STATE_OpenGate, 300));
+				Assert.True(hRun.RunUntil(() => (bool)hEpisode.IsEpisodeFinished(), 900));
+				Assert.Equal(STATE_Complete, GameRun.State(hEpisode));
 				Assert.True((bool)hGameLogic.EpisodeHandler.IsGateOpen());
 				Assert.Equal(FLAG_CELLARHATCH_OPENED | FLAG_BIRD_AWAKENED | FLAG_FOUND_RAVNKEY, hRun.ProfileParam(FLAGS_SLOT));
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.EpisodeHandler.GetCurrentEpisode() == SGGameLogic.SGEpisodeHandler.EPISODE_07_GRIM, 120));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.EpisodeHandler.GetCurrentEpisode() == SGGameLogic.SGEpisodeHandler.EPISODE_07_GRIM, 120));
 				Assert.Equal(SGGameLogic.SGEpisodeHandler.EPISODE_07_GRIM, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODE));
 				Assert.Empty(hRun.Errors);
 			}
 		}
 
-		static int State(dynamic hEpisode) { return (int)GameRun.Field(hEpisode, "m_nState"); }
-
 		/// <summary>The state reached, and its flag both held by the episode and saved to its profile slot.</summary>
 		static void AssertStep(GameRun hRun, dynamic hEpisode, int nState, int nFlag)
 		{
-			Assert.Equal(nState, State(hEpisode));
-			Assert.Equal(nFlag, (int)GameRun.Field(hEpisode, "m_nPuzzleFlags") & nFlag);
-			Assert.Equal(nFlag, hRun.ProfileParam(FLAGS_SLOT) & nFlag);
-		}
-
-		/// <summary>Holds the key (W into the scene, S out of it) until the room changes, then lets go
-		/// and runs on until play resumes.</summary>
-		static void TakePath(GameRun hRun, string sKey)
-		{
-			int nRoom = (int)hRun.GameLogic.GetActiveRoomIndex();
-			Key(hRun, sKey, true);
-			bool bMoved = RunUntil(hRun, () => (int)hRun.GameLogic.GetActiveRoomIndex() != nRoom, 600);
-			Key(hRun, sKey, false);
-			Assert.True(bMoved, "no path taken from room " + nRoom);
-			Assert.True(RunUntil(hRun, () => (int)hRun.GameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play && !(bool)hRun.GameLogic.IsRoomTransitionInProgress(), 600));
-		}
-
-		/// <summary>Presses at a point of the game scene and drags to another, then lets go.</summary>
-		static void Drag(GameRun hRun, float fFromX, float fFromY, float fToX, float fToY)
-		{
-			Press(hRun, fFromX, fFromY);
-			hRun.RunFrames(2);
-			MoveHeld(hRun, fFromX, fFromY, fToX, fToY);
-			hRun.RunFrames(10);
-			Release(hRun);
-			hRun.RunFrames(2);
+			Assert.Equal(nState, GameRun.State(hEpisode));
+			hRun.AssertSaved(hEpisode, FLAGS_SLOT, nFlag);
 		}
 
 		/// <summary>Drags the hatch block (its touch zone lies 8 below it) 240 to the right.</summary>
 		static void DragBlock(GameRun hRun, dynamic hBlock)
 		{
 			float fX = (float)hBlock.hTransform.position.x, fY = (float)hBlock.hTransform.position.y - 8f;
-			Drag(hRun, fX, fY, fX + 240f, fY);
+			hRun.Drag(fX, fY, fX + 240f, fY, 30);
 		}
 
 		/// <summary>Moves the held button from one point to another over 30 frames.</summary>
@@ -161,46 +138,9 @@ namespace Game.Tests
 		{
 			for (int i = 1; i <= 30; i++)
 			{
-				Mouse(hRun, fFromX + (fToX - fFromX) * i / 30f, fFromY + (fToY - fFromY) * i / 30f);
+				hRun.Mouse(fFromX + (fToX - fFromX) * i / 30f, fFromY + (fToY - fFromY) * i / 30f);
 				hRun.RunFrames(1);
 			}
-		}
-
-		static void Press(GameRun hRun, float fX, float fY)
-		{
-			Mouse(hRun, fX, fY);
-			hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SetMouseButton").Invoke(null, new object[] { 0, true });
-		}
-
-		static void Release(GameRun hRun)
-		{
-			hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SetMouseButton").Invoke(null, new object[] { 0, false });
-		}
-
-		/// <summary>Puts the mouse on a point of the game scene (its coordinates, 0 at the centre).</summary>
-		static void Mouse(GameRun hRun, float fX, float fY)
-		{
-			Type hScreen = hRun.Type(("UnityEngine", "UnityEngine.Screen"));
-			float x = (float)hRun.GameLogic.ConvertWorldPosXToNormScreenPosX(fX) * (int)hScreen.GetProperty("width").GetValue(null);
-			float y = (float)hRun.GameLogic.ConvertWorldPosYToNormScreenPosY(fY) * (int)hScreen.GetProperty("height").GetValue(null);
-			hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SetMousePosition").Invoke(null, new object[] { x, y });
-		}
-
-		static void Key(GameRun hRun, string sKey, bool bDown)
-		{
-			object hKeyCode = Enum.Parse(hRun.Type(("UnityEngine", "UnityEngine.KeyCode")), sKey);
-			hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SetKey").Invoke(null, new object[] { hKeyCode, bDown });
-		}
-
-		/// <summary>Runs frames until the condition holds (checked before each), at most nMaxFrames.</summary>
-		static bool RunUntil(GameRun hRun, Func<bool> hCondition, int nMaxFrames)
-		{
-			for (int i = 0; i < nMaxFrames; i++)
-			{
-				if (hCondition()) return true;
-				hRun.RunFrames(1);
-			}
-			return hCondition();
 		}
 	}
 }

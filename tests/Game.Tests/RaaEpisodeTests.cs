@@ -35,10 +35,10 @@ namespace Game.Tests
 				// At the gate the key is stolen.
 				GameRun.Call(hGameLogic, "SetActiveRoom", 18, true, 0f);
 				hRun.RunFrames(1);
-				Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_StealIntro, State(hEpisode));
+				Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_StealIntro, GameRun.State(hEpisode));
 				Assert.True((bool)hGameLogic.EpisodeHandler.IsRaaStealScene());
 				GameRun.Call(hEpisode, "GotoState", SGGameLogic.SGRaaEpisode.STATE_StealScene);
-				Assert.True(RunUntil(hRun, () => State(hEpisode) == SGGameLogic.SGRaaEpisode.STATE_StealOutro, 60));
+				Assert.True(hRun.RunUntil(() => GameRun.State(hEpisode) == SGGameLogic.SGRaaEpisode.STATE_StealOutro, 60));
 				AssertStep(hRun, hEpisode, SGGameLogic.SGRaaEpisode.STATE_StealOutro, FLAG_STOLEN_KEY);
 
 				// Listening for Raa, the scary doll back in the shed; Raa found in its first room (the
@@ -46,9 +46,9 @@ namespace Game.Tests
 				GameRun.Call(hEpisode, "GotoState", SGGameLogic.SGRaaEpisode.STATE_Listen);
 				Assert.Equal(SGGameLogic.SGRaa.RAA_STATE_IDLE, (int)hRaa.GetCurrentState());
 				Assert.Equal(SGGameLogic.SGScaryDoll.SCARYDOLL_STATE_IDLE, (int)GameRun.Field(hEpisode, "m_hScaryDoll").GetCurrentState());
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
 				GameRun.Call(hGameLogic, "SetActiveRoom", 9, true, -4578f);
-				Assert.True(RunUntil(hRun, () => State(hEpisode) == SGGameLogic.SGRaaEpisode.STATE_Follow, 600));
+				Assert.True(hRun.RunUntil(() => GameRun.State(hEpisode) == SGGameLogic.SGRaaEpisode.STATE_Follow, 600));
 				AssertStep(hRun, hEpisode, SGGameLogic.SGRaaEpisode.STATE_Follow, FLAG_FOUND_RAA);
 				Assert.True((bool)hGameLogic.EpisodeHandler.IsFollowingRaa());
 
@@ -61,25 +61,25 @@ namespace Game.Tests
 				for (int nRoom = 9; nRoom <= 11; nRoom++)
 				{
 					int nNext = nRoom + 1;
-					Assert.True(RunUntil(hRun, () => (int)hRaa.GetCurrentRoomIndex() == nNext && (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 1200), "Raa did not leave room " + nRoom);
+					Assert.True(hRun.RunUntil(() => (int)hRaa.GetCurrentRoomIndex() == nNext && (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 1200), "Raa did not leave room " + nRoom);
 					GameRun.Call(hGameLogic, "SetActiveRoomScrollOffsetX", hPathScroll[nRoom - 9]);
-					TakePath(hRun, "W");
+					hRun.TakePath("W");
 					Assert.Equal(nNext, (int)hGameLogic.GetActiveRoomIndex());
 				}
 				Assert.True((bool)hGameLogic.EpisodeHandler.IsRaaWoodsOpen());
-				Assert.True(RunUntil(hRun, () => State(hEpisode) == SGGameLogic.SGRaaEpisode.STATE_OwlPuzzle, 900));
+				Assert.True(hRun.RunUntil(() => GameRun.State(hEpisode) == SGGameLogic.SGRaaEpisode.STATE_OwlPuzzle, 900));
 				AssertStep(hRun, hEpisode, SGGameLogic.SGRaaEpisode.STATE_OwlPuzzle, FLAG_RAA_ENTERED_TREE);
 
 				// The owls: a song too many first, then the eight of the solution; only the last
 				// eight songs count, so the puzzle is solved on the eighth and not before.
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 300));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 300));
 				dynamic hLeftOwl = GameRun.Field(hEpisode, "m_hLeftOwl"), hRightOwl = GameRun.Field(hEpisode, "m_hRightOwl");
 				dynamic[] hSongs = { hRightOwl, hLeftOwl, hRightOwl, hLeftOwl, hRightOwl, hRightOwl, hRightOwl, hLeftOwl, hLeftOwl };
 				for (int i = 0; i < hSongs.Length; i++)
 				{
-					Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_OwlPuzzle, State(hEpisode));
+					Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_OwlPuzzle, GameRun.State(hEpisode));
 					dynamic hOwlPos = GameRun.Field(hSongs[i], "m_hParent").hTransitionData.vPosition;
-					Tap(hRun, (float)hOwlPos.x, (float)hOwlPos.y + 8f);
+					hRun.Tap((float)hOwlPos.x, (float)hOwlPos.y + 8f);
 					hRun.RunFrames(30);
 				}
 				AssertStep(hRun, hEpisode, SGGameLogic.SGRaaEpisode.STATE_OpenEntrance, FLAG_SOLVED_OWL_PUZZLE);
@@ -89,7 +89,7 @@ namespace Game.Tests
 				AssertStep(hRun, hEpisode, SGGameLogic.SGRaaEpisode.STATE_TreeIntro, FLAG_SEEN_RAA_WOODS);
 				Assert.Equal(21, (int)hGameLogic.GetActiveRoomIndex());
 				GameRun.Call(hEpisode, "GotoState", SGGameLogic.SGRaaEpisode.STATE_TreePuzzle);
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
 
 				// The tree paths: a right one, a wrong one (back to the start), then the five right
 				// ones in a row.
@@ -99,13 +99,13 @@ namespace Game.Tests
 				Assert.Equal(0, (int)GameRun.Field(hEpisode, "m_nTreePuzzleCorrectCount"));
 				for (int i = 0; i < 5; i++)
 				{
-					Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_TreePuzzle, State(hEpisode));
+					Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_TreePuzzle, GameRun.State(hEpisode));
 					WalkTreePath(hRun, hEpisode, true);
 				}
 				AssertStep(hRun, hEpisode, SGGameLogic.SGRaaEpisode.STATE_RaaOutro, FLAG_SOLVED_RAA_PUZZLE);
 
 				// Raa's outro plays out, then the tree outro, which only waits out its time.
-				Assert.True(RunUntil(hRun, () => State(hEpisode) == SGGameLogic.SGRaaEpisode.STATE_TreeOutro, 900));
+				Assert.True(hRun.RunUntil(() => GameRun.State(hEpisode) == SGGameLogic.SGRaaEpisode.STATE_TreeOutro, 900));
 				AssertStep(hRun, hEpisode, SGGameLogic.SGRaaEpisode.STATE_TreeOutro, FLAG_SEEN_RAA_OUTRO);
 				GameRun.Call(hEpisode, "GotoState", SGGameLogic.SGRaaEpisode.STATE_KeyIdle);
 				Assert.True((bool)hGameLogic.EpisodeHandler.IsKeyOutsideTree());
@@ -113,25 +113,22 @@ namespace Game.Tests
 				// The water key is touched; the episode finishes and the next one begins.
 				dynamic hKeyPos = GameRun.Field(hEpisode, "m_hWaterKeyParent").hTransitionData.vPosition;
 				hRun.RunFrames(2);
-				Tap(hRun, (float)hKeyPos.x, (float)hKeyPos.y);
-				Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_WaterKey, State(hEpisode));
-				Assert.True(RunUntil(hRun, () => (bool)hEpisode.IsEpisodeFinished(), 300));
-				Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_Complete, State(hEpisode));
-				Assert.True(RunUntil(hRun, () => (int)hGameLogic.EpisodeHandler.GetCurrentEpisode() == SGGameLogic.SGEpisodeHandler.EPISODE_05_RIVERHORSE, 120));
+				hRun.Tap((float)hKeyPos.x, (float)hKeyPos.y);
+				Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_WaterKey, GameRun.State(hEpisode));
+				Assert.True(hRun.RunUntil(() => (bool)hEpisode.IsEpisodeFinished(), 300));
+				Assert.Equal(SGGameLogic.SGRaaEpisode.STATE_Complete, GameRun.State(hEpisode));
+				Assert.True(hRun.RunUntil(() => (int)hGameLogic.EpisodeHandler.GetCurrentEpisode() == SGGameLogic.SGEpisodeHandler.EPISODE_05_RIVERHORSE, 120));
 				Assert.Equal(SGGameLogic.SGEpisodeHandler.EPISODE_05_RIVERHORSE, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODE));
 				Assert.Equal(255, hRun.ProfileParam(FLAGS_SLOT));
 				Assert.Empty(hRun.Errors);
 			}
 		}
 
-		static int State(dynamic hEpisode) { return (int)GameRun.Field(hEpisode, "m_nState"); }
-
 		/// <summary>The state reached, and its flag both held by the episode and saved to its profile slot.</summary>
 		static void AssertStep(GameRun hRun, dynamic hEpisode, int nState, int nFlag)
 		{
-			Assert.Equal(nState, State(hEpisode));
-			Assert.Equal(nFlag, (int)GameRun.Field(hEpisode, "m_nPuzzleFlags") & nFlag);
-			Assert.Equal(nFlag, hRun.ProfileParam(FLAGS_SLOT) & nFlag);
+			Assert.Equal(nState, GameRun.State(hEpisode));
+			hRun.AssertSaved(hEpisode, FLAGS_SLOT, nFlag);
 		}
 
 		/// <summary>Stands at one of the tree paths of the current stage, right or wrong as asked,
@@ -149,54 +146,11 @@ namespace Game.Tests
 				int nRoom = (int)hRun.GameLogic.GetActiveRoomIndex();
 				GameRun.Call(hRun.GameLogic, "SetActiveRoomScrollOffsetX", hPosition[i]);
 				hRun.RunFrames(2);
-				TakePath(hRun, "W");
+				hRun.TakePath("W");
 				Assert.NotEqual(nRoom, (int)hRun.GameLogic.GetActiveRoomIndex());
 				return;
 			}
 			throw new InvalidOperationException("no " + (bCorrect ? "right" : "wrong") + " tree path at stage " + nStage);
-		}
-
-		/// <summary>Holds the key (W into the scene, S out of it) until the room changes, then lets go
-		/// and runs on until play resumes.</summary>
-		static void TakePath(GameRun hRun, string sKey)
-		{
-			int nRoom = (int)hRun.GameLogic.GetActiveRoomIndex();
-			Key(hRun, sKey, true);
-			bool bMoved = RunUntil(hRun, () => (int)hRun.GameLogic.GetActiveRoomIndex() != nRoom, 600);
-			Key(hRun, sKey, false);
-			Assert.True(bMoved, "no path taken from room " + nRoom);
-			Assert.True(RunUntil(hRun, () => (int)hRun.GameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play && !(bool)hRun.GameLogic.IsRoomTransitionInProgress(), 600));
-		}
-
-		/// <summary>A click at a point of the game scene (its coordinates, 0 at the centre).</summary>
-		static void Tap(GameRun hRun, float fX, float fY)
-		{
-			Type hScreen = hRun.Type(("UnityEngine", "UnityEngine.Screen"));
-			float x = (float)hRun.GameLogic.ConvertWorldPosXToNormScreenPosX(fX) * (int)hScreen.GetProperty("width").GetValue(null);
-			float y = (float)hRun.GameLogic.ConvertWorldPosYToNormScreenPosY(fY) * (int)hScreen.GetProperty("height").GetValue(null);
-			Type hStandIn = hRun.Type(("UnityEngine", "UnityEngine.StandIn"));
-			hStandIn.GetMethod("SetMousePosition").Invoke(null, new object[] { x, y });
-			hStandIn.GetMethod("SetMouseButton").Invoke(null, new object[] { 0, true });
-			hRun.RunFrames(2);
-			hStandIn.GetMethod("SetMouseButton").Invoke(null, new object[] { 0, false });
-			hRun.RunFrames(2);
-		}
-
-		static void Key(GameRun hRun, string sKey, bool bDown)
-		{
-			object hKeyCode = Enum.Parse(hRun.Type(("UnityEngine", "UnityEngine.KeyCode")), sKey);
-			hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SetKey").Invoke(null, new object[] { hKeyCode, bDown });
-		}
-
-		/// <summary>Runs frames until the condition holds (checked before each), at most nMaxFrames.</summary>
-		static bool RunUntil(GameRun hRun, Func<bool> hCondition, int nMaxFrames)
-		{
-			for (int i = 0; i < nMaxFrames; i++)
-			{
-				if (hCondition()) return true;
-				hRun.RunFrames(1);
-			}
-			return hCondition();
 		}
 	}
 }
