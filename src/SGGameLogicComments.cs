@@ -622,6 +622,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                     // trigger outro
                     if (m_fCurrentScrollOffsetY > KNIFE_OUTRO_TRIGGER_SCROLLOFFSET) GotoState(STATE_Knife);
+                    m_bLastFrameTouchInProgress = GameUtils.InputHandler.IsTouchInProgress();
                     break;
                 
                 case STATE_Knife:

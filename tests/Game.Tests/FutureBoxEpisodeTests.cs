@@ -86,8 +86,25 @@ namespace Game.Tests
 				Assert.Equal(SGGameLogic.SGEpisodeHandler.EPISODE_10_BOX, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODE));
 				Assert.Equal(1, hRun.ProfileParam(SGCoreLogic.SGGameProfile.PARAM_EPISODEFLAGS_10));
 
-				// The article, once zoomed in (5 s), is dragged up until the knife shows.
+				// The article, once zoomed in (5 s), stretches past its top when dragged down and springs
+				// back when let go; a steady drag up builds speed far past one frame's move (10 a frame,
+				// times 20); then it is dragged up until the knife shows.
 				hRun.RunFrames(5 * 60 + 10);
+				Func<string, float> Scroll = sField => (float)GameRun.Field(hBox, sField);
+				hRun.Drag(0f, 0f, 0f, -60f, 10);
+				Assert.True(Scroll("m_fCurrentScrollOffsetY") < 28f);
+				hRun.RunFrames(120);
+				Assert.Equal(32f, Scroll("m_fCurrentScrollOffsetY"), 0);
+				hRun.Mouse(0f, -200f);
+				hRun.Button(true);
+				for (int i = 1; i <= 10; i++)
+				{
+					hRun.RunFrames(1);
+					hRun.Mouse(0f, -200f + 10f * i);
+				}
+				hRun.RunFrames(1);
+				Assert.True(Scroll("m_fScrollVelocityY") > 400f);
+				hRun.Button(false);
 				for (int i = 0; i < 8 && BoxState() == BOX_ARTICLE; i++)
 					hRun.Drag(0f, -234.7f, 0f, 245.3f, 45);
 				Assert.Equal(BOX_KNIFE, BoxState());
