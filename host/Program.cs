@@ -78,7 +78,8 @@ namespace Host
 		}
 
 		/// <summary>One event a line: "key down|up KEYCODE", "mouse X Y" (pixels from the bottom left),
-		/// "button down|up N" (0 left, 1 right, 2 middle) or "wait FRAMES". Returns the frames to wait.</summary>
+		/// "button down|up N" (0 left, 1 right, 2 middle), "focus lost|back" (the window's focus) or
+		/// "wait FRAMES". Returns the frames to wait.</summary>
 		public static int ApplyEvent(string sLine)
 		{
 			string[] s = sLine.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -89,6 +90,11 @@ namespace Host
 				if (s[0] == "mouse" && s.Length == 3)
 				{
 					StandIn.SetMousePosition(float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture));
+					return 0;
+				}
+				if (s[0] == "focus" && s.Length == 2 && (s[1] == "lost" || s[1] == "back"))
+				{
+					StandIn.SendFocus(s[1] == "back");
 					return 0;
 				}
 				if ((s[0] == "key" || s[0] == "button") && s.Length == 3 && (s[1] == "down" || s[1] == "up"))
@@ -105,17 +111,33 @@ namespace Host
 			return 0;
 		}
 
-		/// <summary>The boot scene: the boot and device scripts and the main camera.</summary>
+		/// <summary>The boot scene: the boot and device scripts, the main camera and the post-effects
+		/// camera with its post effects.</summary>
 		public static void BuildBootScene()
 		{
 			new GameObject("boot").AddComponent(typeof(SGBoot));
 			new GameObject("maincamera", typeof(Camera)).tag = "MainCamera";
+			// The boot's first step sizes the cameras tagged PostFXCamera, so this one stands here; the
+			// game initialises its post effects once the game scene is loaded.
+			GameObject hPostFX = new GameObject("postfxcamera", typeof(Camera));
+			hPostFX.tag = "PostFXCamera";
+			((SGPostFastBloom)hPostFX.AddComponent(typeof(SGPostFastBloom))).bloomShader = Shader.Find("Hidden/SGPostFastBloom");
+			((SGPostFastBlur)hPostFX.AddComponent(typeof(SGPostFastBlur))).blurShader = Shader.Find("Hidden/SGPostFastBlur");
+			((SGPostFisheye)hPostFX.AddComponent(typeof(SGPostFisheye))).fishEyeShader = Shader.Find("Hidden/SGPostFisheye");
+			((SGPostVignette)hPostFX.AddComponent(typeof(SGPostVignette))).vignetteShader = Shader.Find("Hidden/SGPostVignette");
+			SGPostColorCorrection hColorCorrection = (SGPostColorCorrection)hPostFX.AddComponent(typeof(SGPostColorCorrection));
+			hColorCorrection.colorCorrectionShader = Shader.Find("Hidden/SGPostColorCorrection");
+			// Straight curves: each channel passes through unchanged.
+			hColorCorrection.redChannel = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+			hColorCorrection.greenChannel = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+			hColorCorrection.blueChannel = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+			Quad("rt_gameview", hPostFX);
 			// Created last: its Awake finds "boot", which the engine loads with it.
 			new GameObject("device").AddComponent(typeof(SGDeviceSpecific));
 		}
 
 		/// <summary>The scene "game" that SGBoot loads: the core scripts, the UI and loading quads, the
-		/// game and portal worlds with their batch layers, and the cameras with their post effects.</summary>
+		/// game and portal worlds with their batch layers, and the game camera.</summary>
 		public static void BuildGameScene()
 		{
 			GameObject hCore = new GameObject("core", typeof(SGGameUI), typeof(SGGameUtils), typeof(SGCoreLogic), typeof(SGGameLogic), typeof(SGSteamHelper));
@@ -139,20 +161,6 @@ namespace Host
 			Quad("effectbatch", hPortalWorld);
 
 			new GameObject("gamecamera", typeof(Camera)).tag = "GameCamera";
-
-			GameObject hPostFX = new GameObject("postfxcamera", typeof(Camera));
-			hPostFX.tag = "PostFXCamera";
-			((SGPostFastBloom)hPostFX.AddComponent(typeof(SGPostFastBloom))).bloomShader = Shader.Find("Hidden/SGPostFastBloom");
-			((SGPostFastBlur)hPostFX.AddComponent(typeof(SGPostFastBlur))).blurShader = Shader.Find("Hidden/SGPostFastBlur");
-			((SGPostFisheye)hPostFX.AddComponent(typeof(SGPostFisheye))).fishEyeShader = Shader.Find("Hidden/SGPostFisheye");
-			((SGPostVignette)hPostFX.AddComponent(typeof(SGPostVignette))).vignetteShader = Shader.Find("Hidden/SGPostVignette");
-			SGPostColorCorrection hColorCorrection = (SGPostColorCorrection)hPostFX.AddComponent(typeof(SGPostColorCorrection));
-			hColorCorrection.colorCorrectionShader = Shader.Find("Hidden/SGPostColorCorrection");
-			// Straight curves: each channel passes through unchanged.
-			hColorCorrection.redChannel = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
-			hColorCorrection.greenChannel = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
-			hColorCorrection.blueChannel = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
-			Quad("rt_gameview", hPostFX);
 		}
 
 		/// <summary>An object with a blank unit quad (four white vertices) and a renderer.</summary>

@@ -29,7 +29,7 @@ namespace Game.Tests
 				Assert.Equal(17, SavedParam(hRun, SGCoreLogic.SGGameProfile.PARAM_ROOM));
 
 				// Losing focus in play saves progress to disk (SGCoreLogic.OnApplicationFocus).
-				hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SendFocus").Invoke(null, new object[] { false });
+				hRun.Input("focus lost");
 				nSessionTime = SavedParam(hRun, SGCoreLogic.SGGameProfile.PARAM_GAMESESSION_TIME);
 				Assert.True(nSessionTime > 0);
 				Assert.Empty(hRun.Errors);
@@ -101,7 +101,6 @@ namespace Game.Tests
 			{
 				dynamic hSession = hRun.CoreLogic.GameSession;
 				dynamic hProfile = hRun.CoreLogic.GameProfile;
-				MethodInfo hSendFocus = hRun.Type(("UnityEngine", "UnityEngine.StandIn")).GetMethod("SendFocus");
 
 				// Hints are the fourth entry of the main menu; the first hint's button is 140 below
 				// the menu's parent at (0, 208).
@@ -110,7 +109,7 @@ namespace Game.Tests
 				hRun.Input("wait 40", "key down Escape", "wait 1", "key up Escape", "wait 30");
 				Assert.Equal(1, (int)hSession.GetHintUsedCount());
 				Assert.Equal(0, (int)hSession.GetMapUsedCount());
-				hSendFocus.Invoke(null, new object[] { false });
+				hRun.Input("focus lost");
 				Assert.Equal(1, SavedParam(hRun, SGCoreLogic.SGGameProfile.PARAM_GAMESESSION_HINT));
 
 				// The future episode's outro runs on into its credits, where the achievements are
@@ -129,7 +128,7 @@ namespace Game.Tests
 				hRun.Input("key down Alpha1", "wait 1", "key up Alpha1", "wait 30");
 				hRun.Input("wait 40", "key down Escape", "wait 1", "key up Escape", "wait 30");
 				Assert.Equal(1, (int)hSession.GetMapUsedCount());
-				hSendFocus.Invoke(null, new object[] { false });
+				hRun.Input("focus lost");
 				Assert.Equal(1, SavedParam(hRun, SGCoreLogic.SGGameProfile.PARAM_GAMESESSION_MAP));
 				Assert.Equal(1, SavedParam(hRun, SGCoreLogic.SGGameProfile.PARAM_GAMESESSION_HINT));
 				Assert.Empty(hRun.Errors);

@@ -29,6 +29,9 @@ namespace Game.Tests
 				Assert.Equal(SGGameLogic.GAMESTATE_Play, (int)hGameLogic.GetCurrentState());
 				Assert.Equal(SGGameLogic.SGEpisodeHandler.EPISODE_02_DAYTIME, (int)hGameLogic.EpisodeHandler.GetCurrentEpisode());
 				Assert.All((object[])GameRun.Field(hGameLogic, "m_hRoomArray"), Assert.NotNull);
+				// The boot's first step sized the post-effects camera as the main camera.
+				dynamic hPostFXCamera = hRun.Component("postfxcamera", "Camera");
+				Assert.Equal((float)hRun.Component("device", "SGDeviceSpecific").ORTHOGRAPHICSIZE, (float)hPostFXCamera.orthographicSize);
 			}
 		}
 	}
