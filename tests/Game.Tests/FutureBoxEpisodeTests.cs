@@ -32,10 +32,9 @@ namespace Game.Tests
 				Assert.Equal(26, (int)hGameLogic.GetActiveRoomIndex());
 				Assert.Equal(FUTURE_SUMMER, FutureState());
 
-				// Stina lies near scroll -4940 in the summer field; with blank art the room is only a
-				// screen wide, so a second into play the walk's end is the episode's own step to its outro.
-				hRun.RunFrames(60);
-				GameRun.Call(hFuture, "GotoState", FUTURE_PREPARE_OUTRO);
+				// Stina lies near scroll -4940 in the summer field: walked to, the episode turns to its outro.
+				hRun.WalkTo(-4940f);
+				Assert.Equal(FUTURE_PREPARE_OUTRO, FutureState());
 				Assert.True(hRun.RunUntil(() => FutureState() == FUTURE_PREPARE_CREDITS, 1800));
 				hRun.RunFrames(2);
 				Assert.Equal(SGGameLogic.GAMESTATE_Credits, (int)hGameLogic.GetCurrentState());
@@ -127,7 +126,7 @@ namespace Game.Tests
 				Assert.Equal(SGGameLogic.GAMESTATE_Play, (int)hRun.GameLogic.GetCurrentState());
 				Assert.Equal(FUTURE_SUMMER, (int)GameRun.Field(hFuture, "m_nState"));
 
-				GameRun.Call(hFuture, "GotoState", FUTURE_PREPARE_OUTRO);
+				hRun.WalkTo(-4940f);
 				Assert.True(hRun.RunUntil(() => (int)GameRun.Field(hFuture, "m_nState") == FUTURE_PREPARE_CREDITS, 1800));
 				hRun.RunFrames(2);
 				Assert.Equal(1 << SGSteamHelper.ACHIEVEMENT_NO_CLUES | 1 << SGSteamHelper.ACHIEVEMENT_CHEAT_WALK, Achievements(hRun));

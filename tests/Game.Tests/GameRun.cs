@@ -181,6 +181,19 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => (int)GameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play && !(bool)GameLogic.IsRoomTransitionInProgress(), 600));
 		}
 
+		/// <summary>Walks (A left, D right) in the active room towards the scroll offset fScrollOffsetX and
+		/// lets go where the walk's momentum carries on to it, then runs on until the walk has stopped.</summary>
+		public void WalkTo(float fScrollOffsetX)
+		{
+			Func<float> Remaining = () => fScrollOffsetX - (float)GameLogic.GetActiveRoomScrollOffsetX();
+			string sKey = Remaining() > 0f ? "A" : "D";
+			Key(sKey, true);
+			bool bReached = RunUntil(() => Math.Abs(Remaining()) <= Math.Abs((float)Field(GameLogic, "m_fScrollVelocityX")) / 3f, 3000);
+			Key(sKey, false);
+			Assert.True(bReached, "no walk to " + fScrollOffsetX + " in room " + GameLogic.GetActiveRoomIndex() + ", stopped at " + GameLogic.GetActiveRoomScrollOffsetX());
+			RunFrames(90);
+		}
+
 		/// <summary>Walks into a room as the game's room change does.</summary>
 		public void EnterRoom(int nRoom, float fScrollOffsetX = 0f)
 		{

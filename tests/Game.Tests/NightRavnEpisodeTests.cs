@@ -52,14 +52,13 @@ namespace Game.Tests
 
 				// Down the ladder at the hatch (the path at 2048; the stand-in's blank art has the
 				// hatch itself at 0).
-				GameRun.Call(hGameLogic, "SetActiveRoomScrollOffsetX", -2048f);
+				hRun.WalkTo(-2048f);
 				hRun.TakePath("W");
 				Assert.Equal(25, (int)hGameLogic.GetActiveRoomIndex());
 
-				// The bird is touched awake and, still touched, starts to rise. It stands at 1140 in
-				// the room, past the stand-in's walkable band (its blank art makes the room narrow),
-				// so the player is put in front of it.
-				GameRun.Call(hGameLogic, "SetActiveRoom", 25, true, -1140f);
+				// The bird, at 1140 in the room, is walked to, touched awake and, still touched,
+				// starts to rise.
+				hRun.WalkTo(-1140f);
 				hRun.Mouse((float)hBird.GetRelativeWorldPosX(), (float)hBird.GetBirdPositionY() + 14f);
 				hRun.Button(true);
 				Assert.True(hRun.RunUntil(() => (int)hBird.GetCurrentState() == SGGameLogic.SGNightRavn.NIGHTRAVN_STATE_PUKE, 120));
@@ -82,9 +81,7 @@ namespace Game.Tests
 				AssertStep(hRun, hEpisode, STATE_GateKey, FLAG_FOUND_RAVNKEY);
 
 				// The key is picked up where it lies and held along the paths: up the ladder, out of
-				// the cellar, into room 3 and on to the gate. (Back in play the stand-in's narrow
-				// cellar pulls the camera into its band, so the key comes to rest just past the
-				// screen's edge; it is picked up there.)
+				// the cellar, into room 3 and on to the gate.
 				Assert.True(hRun.RunUntil(() => (int)hGameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play, 60));
 				hRun.RunFrames(60);
 				hRun.Mouse((float)hKey.GetRelativeWorldPosX(), (float)hKey.GetRelativeWorldPosY());
@@ -94,7 +91,7 @@ namespace Game.Tests
 				(float Scroll, string Key)[] hPaths = { (-260f, "S"), (0f, "S"), (-1670f, "W"), (1812f, "W") };
 				foreach ((float fScroll, string sKey) in hPaths)
 				{
-					GameRun.Call(hGameLogic, "SetActiveRoomScrollOffsetX", fScroll);
+					hRun.WalkTo(fScroll);
 					hRun.TakePath(sKey);
 					Assert.True((bool)hKey.IsSelected());
 					Assert.Equal((int)hGameLogic.GetActiveRoomIndex(), (int)hKey.GetCurrentRoomIndex());
@@ -102,8 +99,7 @@ namespace Game.Tests
 				Assert.Equal(18, (int)hGameLogic.GetActiveRoomIndex());
 
 				// At the gate the key is drawn to the keyhole; the gate opens and the episode ends.
-				GameRun.Call(hGameLogic, "SetActiveRoomScrollOffsetX", 0f);
-				hRun.RunFrames(2);
+				hRun.WalkTo(0f);
 				dynamic hHole = GameRun.Field(hEpisode, "m_hGateKeyHole").hTransform.position;
 				MoveHeld(hRun, (float)hKey.GetRelativeWorldPosX(), (float)hKey.GetRelativeWorldPosY(), (float)hHole.x, (float)hHole.y);
 				Assert.True(hRun.RunUntil(() => GameRun.State(hEpisode) == STATE_KeyInGate, 30));
