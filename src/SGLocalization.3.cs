@@ -18,7 +18,7 @@ public partial class SGLocalization
 			string[] hLineArray = hTextAsset.text.Split('\n');
 			for (int i = 0; i < hLineArray.Length && i < TEXT.Length; i++)
 			{
-				TEXT[i] = hLineArray[i].TrimEnd('\r');
+				TEXT[i] = hLineArray[i].TrimEnd('\r').Replace("\\n", "\n");
 			}
 		}
 		Resources.UnloadAsset(hTextAsset);

@@ -152,19 +152,25 @@ namespace UnityEngine
 			}
 			set { m_hMaterial = value; m_bInstanced = true; }
 		}
-		/// <summary>The world-space box around the object's mesh.</summary>
+		/// <summary>The world-space box around the object's mesh, or around its text's lines.</summary>
 		public Bounds bounds
 		{
 			get
 			{
 				MeshFilter hFilter = gameObject.GetComponent<MeshFilter>();
+				TextMesh hText = gameObject.GetComponent<TextMesh>();
+				if (hFilter == null && hText != null) return WorldBounds(transform, hText.LocalBounds());
 				return WorldBounds(transform, hFilter != null ? hFilter.sharedMesh : null);
 			}
 		}
 		internal static Bounds WorldBounds(Transform transform, Mesh hMesh)
 		{
 			if (hMesh == null) return new Bounds(transform.position, Vector3.zero);
-			Bounds hLocal = hMesh.bounds, b = new Bounds();
+			return WorldBounds(transform, hMesh.bounds);
+		}
+		static Bounds WorldBounds(Transform transform, Bounds hLocal)
+		{
+			Bounds b = new Bounds();
 			for (int i = 0; i < 8; i++)
 			{
 				Vector3 vCorner = hLocal.center + Vector3.Scale(hLocal.extents, new Vector3((i & 1) != 0 ? 1 : -1, (i & 2) != 0 ? 1 : -1, (i & 4) != 0 ? 1 : -1));
@@ -323,6 +329,17 @@ namespace UnityEngine
 		public int fontSize;
 		public TextAnchor anchor = TextAnchor.UpperLeft;
 		public TextAlignment alignment = TextAlignment.Left;
+
+		/// <summary>The box the text's lines take in the object's own space: each line a tenth of the
+		/// font size high, each character half as wide as a line is high, placed by the anchor.</summary>
+		internal Bounds LocalBounds()
+		{
+			if (string.IsNullOrEmpty(text)) return new Bounds();
+			string[] asLine = text.Split('\n');
+			float fLine = fontSize * 0.1f, fWidth = asLine.Max(s => s.Length) * fLine * 0.5f, fHeight = asLine.Length * fLine;
+			int nAnchor = (int)anchor;
+			return new Bounds(new Vector3((1 - nAnchor % 3) * fWidth * 0.5f, (nAnchor / 3 - 1) * fHeight * 0.5f, 0f), new Vector3(fWidth, fHeight, 0f));
+		}
 	}
 
 	public static class Graphics

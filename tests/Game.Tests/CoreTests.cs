@@ -156,7 +156,7 @@ namespace Game.Tests
 					nTags++;
 					string sTag = f.Name.Substring(1);
 					string s = sText[(int)hUID2ID.Invoke(null, new[] { f.GetValue(null) })];
-					if (s == null || s.Split(" | ")[0] != sTag) hWrong.Add(sTag + " -> " + s);
+					if (s == null || s.Split(" | ")[0].TrimEnd('\n') != sTag) hWrong.Add(sTag + " -> " + s);
 				}
 				Assert.True(nTags > 300);
 				Assert.Empty(hWrong);
