@@ -144,6 +144,9 @@ namespace Game.Tests
 
 		public void Key(string sKey, bool bDown) { Input((bDown ? "key down " : "key up ") + sKey); }
 
+		/// <summary>A key pressed for a frame and let go.</summary>
+		public void Press(string sKey) { Input("key down " + sKey, "wait 1", "key up " + sKey, "wait 1"); }
+
 		/// <summary>A left click at a point of the game scene.</summary>
 		public void Tap(float fX, float fY)
 		{
@@ -179,6 +182,21 @@ namespace Game.Tests
 			Key(sKey, false);
 			Assert.True(bMoved, "no path taken from room " + nRoom);
 			Assert.True(RunUntil(() => (int)GameLogic.GetCurrentState() == SGGameLogic.GAMESTATE_Play && !(bool)GameLogic.IsRoomTransitionInProgress(), 600));
+		}
+
+		/// <summary>Walks a route of paths: in each room holds A or D until the player stands at the
+		/// path's X (the scroll offset is minus that X), then takes the path with its key.</summary>
+		public void Walk(params (string Key, float X)[] hRoute)
+		{
+			foreach (var (sKey, fX) in hRoute)
+			{
+				string sWalk = -fX > (float)GameLogic.GetActiveRoomScrollOffsetX() ? "A" : "D";
+				Key(sWalk, true);
+				bool bThere = RunUntil(() => Math.Abs((float)GameLogic.GetActiveRoomScrollOffsetX() + fX) < 100f, 1200);
+				Key(sWalk, false);
+				Assert.True(bThere, "path at " + fX + " not reached in room " + (int)GameLogic.GetActiveRoomIndex());
+				TakePath(sKey);
+			}
 		}
 
 		/// <summary>Walks into a room as the game's room change does.</summary>
