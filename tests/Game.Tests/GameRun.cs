@@ -144,6 +144,9 @@ namespace Game.Tests
 
 		public void Key(string sKey, bool bDown) { Input((bDown ? "key down " : "key up ") + sKey); }
 
+		/// <summary>A key pressed for a frame and let go.</summary>
+		public void Press(string sKey) { Input("key down " + sKey, "wait 1", "key up " + sKey, "wait 1"); }
+
 		/// <summary>A left click at a point of the game scene.</summary>
 		public void Tap(float fX, float fY)
 		{
@@ -192,6 +195,17 @@ namespace Game.Tests
 			Key(sKey, false);
 			Assert.True(bReached, "no walk to " + fScrollOffsetX + " in room " + GameLogic.GetActiveRoomIndex() + ", stopped at " + GameLogic.GetActiveRoomScrollOffsetX());
 			RunFrames(90);
+		}
+
+		/// <summary>Walks a route of paths: in each room walks to the path's X (the scroll offset is minus
+		/// that X), then takes the path with its key.</summary>
+		public void Walk(params (string Key, float X)[] hRoute)
+		{
+			foreach (var (sKey, fX) in hRoute)
+			{
+				WalkTo(-fX);
+				TakePath(sKey);
+			}
 		}
 
 		/// <summary>Walks into a room as the game's room change does.</summary>
