@@ -29,11 +29,11 @@ namespace Game.Tests
 		{
 			m_hRun.Walk(DaytimeEpisodeTests.TO_STINA[..2]);
 			Assert.Equal(5, (int)m_hRun.GameLogic.GetActiveRoomIndex());
-			dynamic hMap = Menu(SGGameLogic.SGCompanion.MENUID_MAP);
+			dynamic hMap = m_hRun.CompanionMenu(SGGameLogic.SGCompanion.MENUID_MAP);
 			object hPath = ((Array)GameRun.Field(hMap, "m_hPinPointPathArray")).GetValue(2);
 			int nPoint = Array.IndexOf((float[])GameRun.Field(hPath, "m_hWorldCoordDataArray"), -(float)m_hRun.GameLogic.GetActiveRoomScrollOffsetX());
 			dynamic vPoint = ((Array)GameRun.Field(hPath, "m_hPinPointPositionArray")).GetValue(nPoint);
-			Open(m_hRun, "Alpha1");
+			m_hRun.OpenBook("Alpha1");
 			dynamic hPin = GameRun.Field(hMap, "m_hPinPoint");
 			Assert.True((bool)hPin.hRenderer.enabled);
 			Assert.Equal(((float)vPoint.x, -210f + (float)vPoint.y), ((float)hPin.hTransitionData.vPosition.x, (float)hPin.hTransitionData.vPosition.y));
@@ -46,8 +46,8 @@ namespace Game.Tests
 		[Fact]
 		public void TheEncyclopediaPagesThroughItsFactsAndWraps()
 		{
-			dynamic hEncyclopedia = Menu(SGGameLogic.SGCompanion.MENUID_ENCYCLOPEDIA);
-			Open(m_hRun, "Alpha2");
+			dynamic hEncyclopedia = m_hRun.CompanionMenu(SGGameLogic.SGCompanion.MENUID_ENCYCLOPEDIA);
+			m_hRun.OpenBook("Alpha2");
 			Assert.Equal(0, (int)GameRun.Field(hEncyclopedia, "m_nActivePageID"));
 			m_hRun.Tap(-140f, MENU_Y - 50f);
 			m_hRun.RunFrames(30);
@@ -67,9 +67,9 @@ namespace Game.Tests
 		[Fact]
 		public void TheJournalRefusesAWrongCodeAndOpensTheNotesForTheRightOne()
 		{
-			dynamic hJournal = Menu(SGGameLogic.SGCompanion.MENUID_JOURNAL);
+			dynamic hJournal = m_hRun.CompanionMenu(SGGameLogic.SGCompanion.MENUID_JOURNAL);
 			object hLogin = ((Array)GameRun.Field(hJournal, "m_hPageArray")).GetValue(0);
-			Open(m_hRun, "Alpha3");
+			m_hRun.OpenBook("Alpha3");
 			m_hRun.Tap(0f, MENU_Y - 216f);
 			Assert.True((bool)GameRun.Field(hLogin, "m_bAccessDenied"));
 			m_hRun.RunFrames(40);
@@ -90,9 +90,9 @@ namespace Game.Tests
 		[Fact]
 		public void HintsAreRevealedOnlyInOrder()
 		{
-			bool[] hRevealed = (bool[])GameRun.Field(GameRun.Field(Menu(SGGameLogic.SGCompanion.MENUID_HINTS), "m_hHintPage"), "m_hHintRevealed");
+			bool[] hRevealed = (bool[])GameRun.Field(GameRun.Field(m_hRun.CompanionMenu(SGGameLogic.SGCompanion.MENUID_HINTS), "m_hHintPage"), "m_hHintRevealed");
 			dynamic hSession = m_hRun.CoreLogic.GameSession;
-			Open(m_hRun, "Alpha4");
+			m_hRun.OpenBook("Alpha4");
 			m_hRun.Tap(0f, MENU_Y - 240f);
 			Assert.Equal((false, false, 0), (hRevealed[0], hRevealed[1], (int)hSession.GetHintUsedCount()));
 			m_hRun.Tap(0f, MENU_Y - 140f);
@@ -109,13 +109,13 @@ namespace Game.Tests
 		{
 			using (GameRun hRun = GameRun.BootToPlay())
 			{
-				Open(hRun, "Escape");
+				hRun.OpenBook("Escape");
 				hRun.Tap(0f, MENU_Y - 240f);
 				AssertClosed(hRun);
 				Assert.Equal(SGGameLogic.GAMESTATE_Play, (int)hRun.GameLogic.GetCurrentState());
 				Assert.False(hRun.QuitRequested);
 
-				Open(hRun, "Alpha6");
+				hRun.OpenBook("Alpha6");
 				string sSave = Path.Combine(hRun.SaveFolder, "gamedata.bin");
 				File.Delete(sSave);
 				hRun.Tap(0f, MENU_Y - 140f);
@@ -127,15 +127,6 @@ namespace Game.Tests
 
 		//------------------------------------------------------------------------------------------
 		// Helpers
-
-		dynamic Menu(int nID) { return ((Array)GameRun.Field(GameRun.Field(m_hRun.GameLogic, "m_hCompanion"), "m_hMenuArray")).GetValue(nID); }
-
-		/// <summary>Opens the book with the key and waits out its half second guard against closing.</summary>
-		static void Open(GameRun hRun, string sKey)
-		{
-			hRun.Input("key down " + sKey, "wait 1", "key up " + sKey, "wait 40");
-			Assert.True((bool)GameRun.Field(hRun.GameLogic, "m_bCompanionActive"));
-		}
 
 		/// <summary>Waits until the book has closed and the main menu takes keys again.</summary>
 		static void AssertClosed(GameRun hRun)

@@ -161,7 +161,7 @@ namespace Game.Tests
 				Assert.True(nTags > 300);
 				Assert.Empty(hWrong);
 
-				object hJournal = ((Array)GameRun.Field(GameRun.Field(hRun.GameLogic, "m_hCompanion"), "m_hMenuArray")).GetValue(SGGameLogic.SGCompanion.MENUID_JOURNAL);
+				object hJournal = hRun.CompanionMenu(SGGameLogic.SGCompanion.MENUID_JOURNAL);
 				Array hNotes = (Array)GameRun.Field(hJournal, "m_hNoteEntryDataArray");
 				Assert.Equal(SGGameLogic.SGJournalMenu.NOTE_ENTRY_COUNT, hNotes.Length);
 				for (int i = 0; i < hNotes.Length; i++)

@@ -147,6 +147,16 @@ namespace Game.Tests
 		/// <summary>A key pressed for a frame and let go.</summary>
 		public void Press(string sKey) { Input("key down " + sKey, "wait 1", "key up " + sKey, "wait 1"); }
 
+		/// <summary>Opens the companion book with the key and waits out its half second guard against closing.</summary>
+		public void OpenBook(string sKey)
+		{
+			Input("key down " + sKey, "wait 1", "key up " + sKey, "wait 40");
+			Assert.True((bool)Field(GameLogic, "m_bCompanionActive"));
+		}
+
+		/// <summary>A menu of the companion book (SGGameLogic.SGCompanion.MENUID_*).</summary>
+		public dynamic CompanionMenu(int nID) { return ((Array)Field(Field(GameLogic, "m_hCompanion"), "m_hMenuArray")).GetValue(nID); }
+
 		/// <summary>A left click at a point of the game scene.</summary>
 		public void Tap(float fX, float fY)
 		{
