@@ -60,7 +60,7 @@ public partial class SGEncyclopediaFactPage : SGCompanionContentPage
 		m_hFactTextArray[2] = new SGGameUI.SGTextRect();
 		// The body text is left-aligned and starts 200 units left of center. The name and
 		// description above it are centered.
-		m_hFactTextArray[2].Init(fTextWorldPosX - 200f, fTextWorldPosY, SFX_NIGHTRAVN_LOOP_02, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
+		m_hFactTextArray[2].Init(fTextWorldPosX - 200f, fTextWorldPosY, 400, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
 		m_hFactTextArray[2].SetText(SGLocalization.TEXT[SGLocalization.GetUID(SGLocalization.SGT_ENCYCLOPEDIA_FACTTEXT_01) + stableIDOffset]);
 
 		fTextWorldPosY -= m_hFactTextArray[2].GetTextWorldHeight();
