@@ -148,7 +148,8 @@ public class SGDeviceSpecific : MonoBehaviour
 		}
 		
 		if ( bReinitSetup ) // use native resolution setup
-		{	// find matching resolution
+		{	m_nCurrentResolutionIndex = -1;
+			// find matching resolution
 			for ( int i=0; i<m_nValidResolutionCount; ++i )
 			{	if ( m_hResolutionArray[i].nWidth == Screen.currentResolution.width )
 				{	if ( m_hResolutionArray[i].nHeight == Screen.currentResolution.height )
