@@ -860,7 +860,7 @@ public partial class SGGameLogic : MonoBehaviour
                     
                     if (m_fTimeSinceEpisodeChangePending < 0.5f)
                     {
-                        m_fLoadingCurrentAlpha = m_fTimeSinceEpisodeChangePending / COMPANION_HIGHLIGHT_ALPHA;
+                        m_fLoadingCurrentAlpha = m_fTimeSinceEpisodeChangePending / 0.5f;
                         GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hLoading, m_fLoadingCurrentAlpha);
                     }
                     else
