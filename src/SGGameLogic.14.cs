@@ -630,7 +630,7 @@ public partial class SGGameLogic : MonoBehaviour {
 				{
 					// Hiding fades down from the last volume reached while showing, instead of
 					// restarting the fade from a fixed level.
-					SGCompanionMenu.GameLogic.SetGameAudioVolume(SFX_COMPANION_MYLING_VOICE,(1.0f-fInterpolator)*m_fMylingVoiceVolume);
+					SGCompanionMenu.GameLogic.SetGameAudioVolume(SFX_COMPANION_MYLING_VOICE,fInterpolator*m_fMylingVoiceVolume);
 				}
 			}
         }
