@@ -299,7 +299,7 @@ public partial class SGGameLogic : MonoBehaviour
 				m_hFactTextArray[0].SetTextRotation(2.0f);
 				m_hFactTextArray[1].SetTextRotation(-4.0f);
 				m_hFactTextArray[1].SetPosition(8.0f, m_hFactTextArray[1].GetPositionY()-10.0f);
-				m_hFactTextArray[2].SetText(SGLocalization.TEXT[SGLocalization.GetUID(SGLocalization.SGT_ENCYCLOPEDIA_FACTTEXT_04_BLOOD_03)]);
+				m_hFactTextArray[2].SetText(SGLocalization.TEXT[SGLocalization.GetUID(SGLocalization.SGT_ENCYCLOPEDIA_FACTTEXT_04_BLOOD_01)]);
 				// Each list entry starts below the previous one by its rendered height plus 16
 				// units, so the layout adapts to localized text length.
 				for(int nFactTextIndex = 2; nFactTextIndex < FACTTEXT_COUNT; ++nFactTextIndex)
