@@ -464,7 +464,7 @@ public partial class SGGameLogic : MonoBehaviour
 					for (int i = 0; i < m_nLayerItemCount; i++)
 					{
 						m_hLayerItemArray[i].hTransitionData.vPosition.x = m_hLayerItemArray[i].vTransitionInitialPos.x;
-						m_hLayerItemArray[i].hTransitionData.vPosition.x += (Mathf.Sign(hPath.GetDistance(m_hLayerItemArray[i].vTransitionInitialPos.x))) * fSpreadValue;
+						m_hLayerItemArray[i].hTransitionData.vPosition.x += (Mathf.Sign(hPath.GetDistance(m_hLayerItemArray[i].vTransitionInitialPos.x / LAYER_PARALLAX_SCALER[4]))) * fSpreadValue;
 					}
 
 					break;
