@@ -145,11 +145,11 @@ public partial class SGGameLogic : MonoBehaviour
 
                 hItemHolderArray[i].m_hItemArray = GameUtils.GameObjectHandler.CreateSGGameObjectsViaMeshCollection(("room_" + ENV_PREFIX_TABLE[nEnvType] + (nIndexOffset + 1).ToString("d2")), "layer3" + i, ref MATERIAL_INDEX_TABLE, MATERIAL_RESOURCE_PREFIX);
 
-                // A layer with no mesh collection is skipped, leaving its flags null; the copy
-                // loop further down reads the flag length for every layer, so each of the six
-                // layers must exist.
+                // A layer with no mesh collection is skipped with empty flags, so the copy
+                // loop further down adds nothing for it.
                 if(hItemHolderArray[i].m_hItemArray == null)
                 {
+                    hItemHolderArray[i].m_hItemFlags = new int[0];
                     continue;
                 }
 
