@@ -257,8 +257,8 @@ public partial class SGGameLogic : MonoBehaviour
             for ( int i = 0 ; i < 3 ; i++ )
             {
                 // m_hItemArray can be null when a mesh collection returned nothing (see the check
-                // above); this loop reads its Length without checking.
-                int nItemCount = m_hItemHolderArray[i].m_hItemArray.Length;
+                // above); such a holder contributes no items.
+                int nItemCount = ( m_hItemHolderArray[i].m_hItemArray != null ) ? m_hItemHolderArray[i].m_hItemArray.Length : 0;
                 for ( int j = 0 ; j < nItemCount ; j++ )
                 {
                     m_hLayerItemFlags[nIndex] = m_hItemHolderArray[i].m_hItemFlags[j];
@@ -653,6 +653,10 @@ public partial class SGGameLogic : MonoBehaviour
             // frame 4 starts at 0.25. V and the frame size stay fixed, so only the column changes.
             float fDoorU = nAnimFrame * 0.0625f;
             float fDoorV = 0.90625f;
+            if ( m_hDoor == null )
+            {
+                return;
+            }
             SGGameLogic.SGRoom.GameUtils.GameObjectHandler.SetPolygonUV( m_hDoor.hMesh , 0.0625f , 0.09375f , fDoorU , fDoorV );
         }
 
