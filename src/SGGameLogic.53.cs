@@ -12,10 +12,11 @@ public partial class SGGameLogic : MonoBehaviour
 		/// <summary>
 		/// Configures a pooled effect by ID: timings, base alpha, sprite size, UV cell, initial
 		/// alpha and colour. The current time is reset to 0 so Update restarts the fade timeline.
-		/// An ID outside 0 to 40 changes nothing except the base alpha and scale factor below.
+		/// An ID outside 0 to 40 changes nothing except the scale factor and the base alpha.
 		/// </summary>
 		public void Spawn(int nID, float fX, float fY, float fScaleFactor, float fAlpha)
 		{
+			m_fCurrentScaleFactor	=	fScaleFactor;
 			switch (nID)
 			{
 			case 0:	// Start spark
@@ -440,7 +441,6 @@ public partial class SGGameLogic : MonoBehaviour
 			// The caller's alpha scales the per-type base alpha, so an fAlpha of 0.5 on a 0.5-base
 			// effect gives 0.25.
 			m_fBaseAlpha		*= fAlpha;
-			m_fCurrentScaleFactor	=	fScaleFactor;
 		}
 		/// <summary>
 		/// Sets the position, initial scale and UV cell, and uploads the starting colour value and
