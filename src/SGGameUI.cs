@@ -76,7 +76,7 @@ public partial class SGGameUI : MonoBehaviour
             if (l_nInstanceCount < MAX_TEXTRECT_INSTANCES)
             {
                 // The static registry only grows; Release does not remove the entry, and
-                // OnResolutionChange still touches released labels.
+                // OnResolutionChange skips released labels.
                 l_hInstanceArray[l_nInstanceCount++] = this;
             }
             else
@@ -140,6 +140,10 @@ public partial class SGGameUI : MonoBehaviour
         {
             for (int i = 0; i < l_nInstanceCount; ++i)
             {
+                if (l_hInstanceArray[i].m_hTextInst == null || l_hInstanceArray[i].m_hTextMesh == null)
+                {
+                    continue;
+                }
                 // Must mirror the size and scale formulas in Init; any custom SetTextScale factor
                 // is lost here.
                 l_hInstanceArray[i].m_hTextMesh.fontSize = (int)((GameUI.DeviceSpecific.SCREENDPI_FACTOR * l_hInstanceArray[i].m_nTextSize) + 0.5f);
@@ -324,11 +328,9 @@ public partial class SGGameUI : MonoBehaviour
                         {
                             sCurWord += sText[i];
                         }
-                        else if (i > 0)
+                        else if (sCurWord.Length > 0)
                         {
-                            // Consecutive spaces store the empty current word, which can shift
-                            // later words or run past the array; input is expected to use single
-                            // spaces.
+                            // Only non-empty words are stored, so consecutive spaces are skipped.
                             sWordArray[nWordIndex++] = sCurWord;
                             sCurWord = "";
                         }
