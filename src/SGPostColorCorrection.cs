@@ -65,18 +65,19 @@ public class SGPostColorCorrection : MonoBehaviour
 		// TWEEN ANIMATION
 		if ( redChannel!=null && greenChannel!=null && blueChannel!=null )
 		{
-			// Samples each curve in steps of 1/255 and writes column floor(i·255). For example, i
+			// Samples each curve in steps of 1/255 and writes column x, where i = x/255. For example, i
 			// = 128/255 lands in column 128.
-			for (float i = 0.0f; i <= 1.0f; i += 1.0f/255.0f)
+			for (int x = 0; x <= 255; x++)
 			{
+				float i = x / 255.0f;
 				// Curves may go outside 0..1, and the texture stores only that range.
 				float rCh = Mathf.Clamp(redChannel.Evaluate(i), 0.0f, 1.0f);
 				float gCh = Mathf.Clamp(greenChannel.Evaluate(i), 0.0f, 1.0f);
 				float bCh = Mathf.Clamp(blueChannel.Evaluate(i), 0.0f, 1.0f);
 
-				rgbChannelTex.SetPixel((int) Mathf.Floor(i*255.0f), 0, new Color(rCh, rCh, rCh) );
-				rgbChannelTex.SetPixel((int) Mathf.Floor(i*255.0f), 1, new Color(gCh, gCh, gCh) );
-				rgbChannelTex.SetPixel((int) Mathf.Floor(i*255.0f), 2, new Color(bCh, bCh, bCh) );
+				rgbChannelTex.SetPixel(x, 0, new Color(rCh, rCh, rCh) );
+				rgbChannelTex.SetPixel(x, 1, new Color(gCh, gCh, gCh) );
+				rgbChannelTex.SetPixel(x, 2, new Color(bCh, bCh, bCh) );
 			}
 			
 			//******************************************
