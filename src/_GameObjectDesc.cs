@@ -202,9 +202,9 @@ public class _GameObjectDesc : MonoBehaviour
 			//******************************************
 			// VALIDATE ANIMATION SEQUENCES
 			int cNumAnimationSequences = 0;
-			for ( int cIndex=0;cIndex<MAX_SPRITEANIM_SEQUENCES;cIndex++ )
+			for ( int cIndex=0;cIndex<MAX_SPRITEANIM_SEQUENCES && cIndex<spriteAnimationSequences.Length;cIndex++ )
 			{
-				if (spriteAnimationSequences[cIndex].Length > 0)
+				if (!string.IsNullOrEmpty(spriteAnimationSequences[cIndex]))
 				{
 					cNumAnimationSequences ++;
 				}
