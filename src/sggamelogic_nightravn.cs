@@ -613,7 +613,7 @@ public partial class SGGameLogic : MonoBehaviour
 		{
 			// Reported relative to the parent so callers get the bird height independent of where
 			// the parent was moved.
-			return( m_hPartArray[PART_BIRD].hTransitionData.vPosition.y - m_hParent.hTransitionData.vPosition.y );
+			return( m_hPartArray[PART_BIRD].hTransitionData.vPosition.y );
 		}
 		
 		// - GetCurrentKeyTransform
