@@ -230,9 +230,8 @@ public partial class SGGameLogic : MonoBehaviour
 			int nCopyCount = 0;
 			for(int i=0; i<2; i++)
 			{
-				// Assumes both variations loaded; a null item array from either sub-layer would
-				// fail here.
-				int nItemCount = m_hItemHolderArray[i].m_hItemArray.Length;
+				// A sub-layer whose mesh collection returned nothing contributes no items.
+				int nItemCount = (m_hItemHolderArray[i].m_hItemArray != null) ? m_hItemHolderArray[i].m_hItemArray.Length : 0;
 				for(int j=0; j<nItemCount; j++)
 				{
 					m_hLayerItemFlags[nCopyCount] = m_hItemHolderArray[i].m_hItemFlags[j];
