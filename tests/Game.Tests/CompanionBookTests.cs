@@ -61,6 +61,17 @@ namespace Game.Tests
 			Close(m_hRun);
 		}
 
+		/// <summary>A fact page's body text wraps word by word within its 400 units; a run of spaces
+		/// parts two words as one space does.</summary>
+		[Fact]
+		public void AFactTextKeepsEveryWordPartedByARunOfSpaces()
+		{
+			object hPage = ((Array)GameRun.Field(m_hRun.CompanionMenu(SGGameLogic.SGCompanion.MENUID_ENCYCLOPEDIA), "m_hPageArray")).GetValue(1);
+			dynamic hText = ((Array)GameRun.Field(hPage, "m_hFactTextArray")).GetValue(2);
+			hText.SetText("one  two three");
+			Assert.Equal("one two three", (string)GameRun.Field(hText, "m_hTextMesh").text);
+		}
+
 		/// <summary>Key 3 opens the login page: the sign-in button (0, -216) with empty fields is
 		/// refused, so is the right user (field at (0, -80)) with a wrong password (field at
 		/// (0, -160), Return); the right password opens the notes' index page.</summary>
