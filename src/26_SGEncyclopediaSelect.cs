@@ -85,7 +85,7 @@ public class SGEncyclopediaSelect : SGCompanionContentPage
 
 			m_hAboutTextArray = new SGGameUI.SGTextRect[ABOUTTEXT_COUNT];
 			m_hAboutTextArray[0] = new SGGameUI.SGTextRect();
-			m_hAboutTextArray[0].Init(fTextWorldPosX, fTextWorldPosY, SFX_NIGHTRAVN_LOOP_02, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
+			m_hAboutTextArray[0].Init(fTextWorldPosX, fTextWorldPosY, 400, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
 			m_hAboutTextArray[0].SetText(SGLocalization.TEXT[SGLocalization.SGT_ENCYCLOPEDIA_ABOUT_01]);
 
 			// The about texts are stacked downward, each by the height of the one above. There is
@@ -94,20 +94,20 @@ public class SGEncyclopediaSelect : SGCompanionContentPage
 			fTextWorldPosY -= 16f;
 
 			m_hAboutTextArray[1] = new SGGameUI.SGTextRect();
-			m_hAboutTextArray[1].Init(fTextWorldPosX, fTextWorldPosY, SFX_NIGHTRAVN_LOOP_02, 0, 16, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
+			m_hAboutTextArray[1].Init(fTextWorldPosX, fTextWorldPosY, 400, 0, 16, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
 			m_hAboutTextArray[1].SetText(SGLocalization.TEXT[SGLocalization.SGT_ENCYCLOPEDIA_ABOUT_02]);
 
 			fTextWorldPosY  -= m_hAboutTextArray[1].GetTextWorldHeight();
 
 			m_hAboutTextArray[2] = new SGGameUI.SGTextRect();
-			m_hAboutTextArray[2].Init(fTextWorldPosX, fTextWorldPosY, SFX_NIGHTRAVN_LOOP_02, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
+			m_hAboutTextArray[2].Init(fTextWorldPosX, fTextWorldPosY, 400, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
 			m_hAboutTextArray[2].SetText(SGLocalization.TEXT[SGLocalization.SGT_ENCYCLOPEDIA_ABOUT_03]);
 
 			fTextWorldPosY -= m_hAboutTextArray[2].GetTextWorldHeight();
 			fTextWorldPosY -= 16f;
 
 			m_hAboutTextArray[3] = new SGGameUI.SGTextRect();
-			m_hAboutTextArray[3].Init(fTextWorldPosX, fTextWorldPosY, SFX_NIGHTRAVN_LOOP_02, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
+			m_hAboutTextArray[3].Init(fTextWorldPosX, fTextWorldPosY, 400, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
 			m_hAboutTextArray[3].SetText(SGLocalization.TEXT[SGLocalization.SGT_ENCYCLOPEDIA_ABOUT_04]);
 
 			fTextWorldPosY -= m_hAboutTextArray[3].GetTextWorldHeight();

@@ -118,7 +118,7 @@ public partial class SGGameLogic : MonoBehaviour
 			for(int nFactTextIndex = 2; nFactTextIndex < FACTTEXT_COUNT; ++nFactTextIndex)
 			{
 				m_hFactTextArray[nFactTextIndex] = new SGGameUI.SGTextRect();
-				m_hFactTextArray[nFactTextIndex].Init(fOrigTextRectOffsetX-200.0f, fOrigTextRectOffsetY, SFX_NIGHTRAVN_LOOP_02, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
+				m_hFactTextArray[nFactTextIndex].Init(fOrigTextRectOffsetX-200.0f, fOrigTextRectOffsetY, 400, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
 				m_hFactTextArray[nFactTextIndex].SetText(SGLocalization.TEXT[SGLocalization.GetUID(SGLocalization.SGT_ENCYCLOPEDIA_FACTTEXT_04_BLOOD_01)+(nFactTextIndex-2)]);
 			}
 

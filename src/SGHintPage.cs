@@ -93,7 +93,7 @@ public partial class SGGameLogic : MonoBehaviour
 				float x2 = this.m_hParent.hTransitionData.vPosition.x + num2;
 				float num4 = this.m_hParent.hTransitionData.vPosition.y + num3;
 				this.m_hButtonTextArray[i] = new global::SGGameUI.SGTextRect();
-				this.m_hButtonTextArray[i].Init(x2, num4 - 26f, SFX_NIGHTRAVN_LOOP_02, 0, 12, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+				this.m_hButtonTextArray[i].Init(x2, num4 - 26f, 400, 0, 12, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
 				this.m_hButtonTextArray[i].SetCustomRenderLayer(8);
 				this.m_hButtonTextArray[i].SetCustomDepth(COMPANION_TEXT_DEFAULT_Z);
 				this.m_hButtonTextArray[i].SetTextColorSingleValue(COMPANION_TEXT_BASE_COLORVALUE);

@@ -49,7 +49,7 @@ public partial class SGGameLogic : MonoBehaviour
 			for (int i = 0; i < 8; i++)
 			{
 				this.m_hNoteTextArray[i] = new global::SGGameUI.SGTextRect();
-				this.m_hNoteTextArray[i].Init(num, 0f, SFX_NIGHTRAVN_LOOP_02, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
+				this.m_hNoteTextArray[i].Init(num, 0f, 400, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
 				this.m_hNoteTextArray[i].SetCustomRenderLayer(8);
 				this.m_hNoteTextArray[i].SetTextColorSingleValue(COMPANION_TEXT_BASE_COLORVALUE);
 				this.m_hNoteTextArray[i].SetCustomDepth(COMPANION_TEXT_DEFAULT_Z);
