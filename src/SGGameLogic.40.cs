@@ -359,7 +359,7 @@ public partial class SGGameLogic
 						m_hPartArray[i].hRenderer.enabled = true;
 						GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], 1);
 					}
-					// The head, heart, collar and coats start the intro at colour 0 while the body
+					// The head, collar and coats start the intro at colour 0 while the body, heart
 					// and background start at 1.
 					for (int i = 3; i <= 6; i++)
 					{
