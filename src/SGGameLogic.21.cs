@@ -271,19 +271,19 @@ public partial class SGGameLogic : MonoBehaviour
 			// Each trigger registers a frame range and the returned handle is stored by trigger
 			// id, so later lookups go through this table rather than the raw id.
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_KEY_SPRITEANIM] =
-				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(90, GAMEMUSIC);
+				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(90, 100);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_KEY_FADEOUT] =
 				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(0, 150);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_KEYHOLE_DISAPPEAR] =
-				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(SFX_RUNNING_04, SFX_GRIM_HITHEART_04);
+				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(210, 270);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OPENGATE_01] =
-				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(SFX_GRIM_HITHEART_04, SFX_KILNKEY_PRESS);
+				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(270, 500);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OPENGATE_02] =
-				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(SFX_KILNKEY_PRESS, 550);
+				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(500, 550);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_KEYHOLE_DISAPPEAR_AUDIO] =
-				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(SFX_RUNNING_03, SFX_RUNNING_04);
+				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(209, 210);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_GATE_OPEN_AUDIO] =
-				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(SFX_GRIM_HITHEART_03, SFX_GRIM_HITHEART_04);
+				m_hOpenGateTriggerAnim.RegisterAnimationTrigger(269, 270);
 
 			// The four cellar triggers alternate fade out and fade in over frames 0-8, 8-16, 50-70
 			// and 70-149 of the hatch animation; each range begins where the previous pair ends.

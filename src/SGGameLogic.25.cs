@@ -369,16 +369,16 @@ public partial class SGPortalEpisode : SGEpisode
             // animation. The ANIMTRIGGER_* constants index this table, and the dispatch methods
             // below rely on the same split.
             m_hAnimationTriggerIndexTable = new int[11];
-            m_hAnimationTriggerIndexTable[0] = m_hPortalWarpTransitionAnim.RegisterAnimationTrigger(0, SFX_RIVERHORSE_INTRO_MYLING_01);
-            m_hAnimationTriggerIndexTable[1] = m_hPortalWarpTransitionAnim.RegisterAnimationTrigger(SFX_RUNNING_03, SFX_RIVERHORSE_INTRO_MYLING_01);
+            m_hAnimationTriggerIndexTable[0] = m_hPortalWarpTransitionAnim.RegisterAnimationTrigger(0, 219);
+            m_hAnimationTriggerIndexTable[1] = m_hPortalWarpTransitionAnim.RegisterAnimationTrigger(209, 219);
             m_hAnimationTriggerIndexTable[2] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(52, 174);
-            m_hAnimationTriggerIndexTable[3] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(174, SFX_RAATREE_PUZZLE_LOOP_03);
-            m_hAnimationTriggerIndexTable[4] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(SFX_RAATREE_PUZZLE_LOOP_03, SFX_PORTALIQ_SEQUENCE_03);
-            m_hAnimationTriggerIndexTable[5] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(SFX_PORTALIQ_SEQUENCE_03, 540);
+            m_hAnimationTriggerIndexTable[3] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(174, 296);
+            m_hAnimationTriggerIndexTable[4] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(296, 418);
+            m_hAnimationTriggerIndexTable[5] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(418, 540);
             m_hAnimationTriggerIndexTable[6] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(570, 936);
             m_hAnimationTriggerIndexTable[7] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(0, 540);
-            m_hAnimationTriggerIndexTable[8] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(540, SFX_COMPANION_LOGIN_IN_PROGRESS);
-            m_hAnimationTriggerIndexTable[9] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(SFX_COMPANION_LOGIN_IN_PROGRESS, 936);
+            m_hAnimationTriggerIndexTable[8] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(540, 708);
+            m_hAnimationTriggerIndexTable[9] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(708, 936);
             m_hAnimationTriggerIndexTable[10] = m_hPortalOutroTransitionAnim.RegisterAnimationTrigger(564, 912);
             // These audio ranges are inclusive, and UnloadContent must free exactly the same
             // ranges.

@@ -279,25 +279,25 @@ public partial class SGGameLogic : MonoBehaviour
 			// The table needs 30 slots: 9 outro, 7 intro, 11 delivery and 3 outro-of-message
 			// triggers. The id ranges in the lookup switches below depend on this layout.
 			m_hAnimationTriggerIndexTable						=  new int[30];
-			m_hAnimationTriggerIndexTable[0]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(SFX_PORTALIQ_SEQUENCE_04,	    SFX_PORTALIQ_SEQUENCE_05);
-			m_hAnimationTriggerIndexTable[1]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(SFX_GRAVEYARD_STONE_MOVE,	SFX_NIGHTRAVN_LOOP_02);
-			m_hAnimationTriggerIndexTable[2]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(SFX_FIRE_TEASE_03,		SFX_PORTALIQ_SEQUENCE_05);
-			m_hAnimationTriggerIndexTable[3]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(GAMESFX,	    SFX_NIGHTRAVN_LOOP_02);
-			m_hAnimationTriggerIndexTable[4]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(SFX_RAATREE_PUZZLE_SING_02,	SFX_PORTALIQ_SEQUENCE_05);
+			m_hAnimationTriggerIndexTable[0]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(419,	    420);
+			m_hAnimationTriggerIndexTable[1]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(240,	400);
+			m_hAnimationTriggerIndexTable[2]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(380,		420);
+			m_hAnimationTriggerIndexTable[3]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(200,	    400);
+			m_hAnimationTriggerIndexTable[4]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(300,	420);
 			m_hAnimationTriggerIndexTable[5]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(00,  80);
-			m_hAnimationTriggerIndexTable[6]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(30,  MUSIC_CHURCH);
+			m_hAnimationTriggerIndexTable[6]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(30,  110);
 			m_hAnimationTriggerIndexTable[7]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(60,  140);
 			m_hAnimationTriggerIndexTable[8]					=  m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 0)].RegisterAnimationTrigger(90,  170);
 			m_hAnimationTriggerIndexTable[9]					=  m_hFutureMessageAnimation2DArray[0].RegisterAnimationTrigger(2,   4);
 			m_hAnimationTriggerIndexTable[10]					=  m_hFutureMessageAnimation2DArray[0].RegisterAnimationTrigger(21,  24);
 			m_hAnimationTriggerIndexTable[11]					=  m_hFutureMessageAnimation2DArray[0].RegisterAnimationTrigger(28,  30);
-			m_hAnimationTriggerIndexTable[12]					=  m_hFutureMessageAnimation2DArray[0].RegisterAnimationTrigger(SCENEMATERIAL_JOURNAL_04,  54);
+			m_hAnimationTriggerIndexTable[12]					=  m_hFutureMessageAnimation2DArray[0].RegisterAnimationTrigger(40,  54);
 			m_hAnimationTriggerIndexTable[13]					=  m_hFutureMessageAnimation2DArray[0].RegisterAnimationTrigger(62,  68);
 			m_hAnimationTriggerIndexTable[14]					=  m_hFutureMessageAnimation2DArray[0].RegisterAnimationTrigger(80,  90);
-			m_hAnimationTriggerIndexTable[15]					=  m_hFutureMessageAnimation2DArray[0].RegisterAnimationTrigger(95,  MUSIC_CHURCH);
+			m_hAnimationTriggerIndexTable[15]					=  m_hFutureMessageAnimation2DArray[0].RegisterAnimationTrigger(95,  110);
 
 			int nMessageDeliveryDelay				= 60;
-			int nMessageDeliveryDelayLength			= SFX_GRAVEYARD_STONE_MOVE;
+			int nMessageDeliveryDelayLength			= 240;
 			int nMessageDeliveryDelayCounter		= 90;
 
 			for(int i=0; i< 11; ++i )

@@ -82,7 +82,7 @@ public partial class SGGameLogic : MonoBehaviour
             this.m_hAnimationTriggerIndexTable = new int[4];
             this.m_hAnimationTriggerIndexTable[0] = this.m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_OUTRO_DESTRUCT_01_PIECE_01, 0)].RegisterAnimationTrigger(0, 170);
             this.m_hAnimationTriggerIndexTable[1] = this.m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_OUTRO_DESTRUCT_01_PIECE_01, 0)].RegisterAnimationTrigger(0, 60);
-            this.m_hAnimationTriggerIndexTable[2] = this.m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_OUTRO_DESTRUCT_01_PIECE_01, 0)].RegisterAnimationTrigger(60, MUSIC_AMBIENCE_CELLAR);
+            this.m_hAnimationTriggerIndexTable[2] = this.m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_OUTRO_DESTRUCT_01_PIECE_01, 0)].RegisterAnimationTrigger(60, 120);
             this.m_hAnimationTriggerIndexTable[3] = this.m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_OUTRO_DESTRUCT_01_PIECE_01, 0)].RegisterAnimationTrigger(169, 170);
             
             ResetContent();

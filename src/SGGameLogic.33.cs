@@ -120,22 +120,22 @@ public partial class SGGameLogic : MonoBehaviour
 			// Trigger slots in this table are referenced by position, so new registrations must go
 			// at the end to keep existing indices stable.
 			m_hAnimationTriggerIndexTable[0] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 4)].RegisterAnimationTrigger(60, 180);
-			m_hAnimationTriggerIndexTable[1] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 5)].RegisterAnimationTrigger(195, SFX_RAATREE_PUZZLE_SING_17);
-			m_hAnimationTriggerIndexTable[2] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 5)].RegisterAnimationTrigger(SFX_RIVERHORSE_OUTRO_MYLING, SFX_RIVERHORSE_OUTRO_PURPLEMYLING_01);
+			m_hAnimationTriggerIndexTable[1] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 5)].RegisterAnimationTrigger(195, 315);
+			m_hAnimationTriggerIndexTable[2] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 5)].RegisterAnimationTrigger(224, 225);
 			m_hAnimationTriggerIndexTable[3] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(148, 168);
-			m_hAnimationTriggerIndexTable[4] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_KEY_TOUCH, SFX_GRIM_HITHEART_03);
-			m_hAnimationTriggerIndexTable[5] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_GRIM_HITHEART_03, SFX_GRIM_HITHEART_04);
-			m_hAnimationTriggerIndexTable[6] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_GRIM_DEFEATED, SFX_GRIM_HEARTBEAT);
-			m_hAnimationTriggerIndexTable[7] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_GRIM_HITHEART_03, SFX_GRIM_HITHEART_04);
-			m_hAnimationTriggerIndexTable[8] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_GRIM_HITHEART_06, SFX_GRIM_HITHEART_07);
-			m_hAnimationTriggerIndexTable[9] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_GRIM_HITHEART_07, SFX_GRIM_HITHEART_08);
-			m_hAnimationTriggerIndexTable[10] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_GRIM_HITHEART_08, SFX_NIGHTRAVN_AWAKEN);
-			m_hAnimationTriggerIndexTable[11] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_NIGHTRAVN_INTERACT_01, SFX_NIGHTRAVN_INTERACT_02);
-			m_hAnimationTriggerIndexTable[12] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_NIGHTRAVN_INTERACT_03, SFX_NIGHTRAVN_INTERACT_04);
-			m_hAnimationTriggerIndexTable[13] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_RAATREE_PUZZLE_LOOP_01, SFX_RAATREE_PUZZLE_LOOP_02);
-			m_hAnimationTriggerIndexTable[14] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_RAATREE_PUZZLE_SING_03, SFX_RAATREE_PUZZLE_SING_04);
+			m_hAnimationTriggerIndexTable[4] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(249, 269);
+			m_hAnimationTriggerIndexTable[5] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(269, 270);
+			m_hAnimationTriggerIndexTable[6] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(265, 266);
+			m_hAnimationTriggerIndexTable[7] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(269, 270);
+			m_hAnimationTriggerIndexTable[8] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(272, 273);
+			m_hAnimationTriggerIndexTable[9] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(273, 274);
+			m_hAnimationTriggerIndexTable[10] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(274, 275);
+			m_hAnimationTriggerIndexTable[11] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(281, 282);
+			m_hAnimationTriggerIndexTable[12] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(283, 284);
+			m_hAnimationTriggerIndexTable[13] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(294, 295);
+			m_hAnimationTriggerIndexTable[14] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(301, 302);
 			m_hAnimationTriggerIndexTable[15] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(147, 148);
-			m_hAnimationTriggerIndexTable[16] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(SFX_KEY_TOUCH, SFX_KEY_HOLD);
+			m_hAnimationTriggerIndexTable[16] = m_hTransitionAnimation2DArray[GetTransAnimIndex(0, 7)].RegisterAnimationTrigger(249, 250);
 
 			// Resetting last means ResetContent sees every array above already filled.
 			ResetContent();

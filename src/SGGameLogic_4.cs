@@ -167,33 +167,33 @@ public partial class SGGameLogic : MonoBehaviour
             m_hAnimationTriggerIndexTable[1] = m_hTransitionAnimation2DArray[GetTransAnimIndex(6, 2)].RegisterAnimationTrigger(25, 55);
             m_hAnimationTriggerIndexTable[2] = m_hTransitionAnimation2DArray[GetTransAnimIndex(6, 2)].RegisterAnimationTrigger(145, 175);
 
-            m_hAnimationTriggerIndexTable[3] = m_hTransitionAnimation2DArray[GetTransAnimIndex(7, 2)].RegisterAnimationTrigger(SFX_RIVERHORSE_INTRO_MYLING_01, SFX_RIVERHORSE_INTRO_MYLING_02);
-            m_hAnimationTriggerIndexTable[7] = m_hTransitionAnimation2DArray[GetTransAnimIndex(7, 2)].RegisterAnimationTrigger(SFX_GRAVEYARD_STONEOUTRO_HORSE, SFX_GRIM_HITHEART_06);
+            m_hAnimationTriggerIndexTable[3] = m_hTransitionAnimation2DArray[GetTransAnimIndex(7, 2)].RegisterAnimationTrigger(219, 220);
+            m_hAnimationTriggerIndexTable[7] = m_hTransitionAnimation2DArray[GetTransAnimIndex(7, 2)].RegisterAnimationTrigger(242, 272);
 
-            m_hAnimationTriggerIndexTable[4] = m_hTransitionAnimation2DArray[GetTransAnimIndex(8, 2)].RegisterAnimationTrigger(SFX_NIGHTRAVN_WINGFLAP_02, SFX_NIGHTRAVN_WINGFLAP_03);
-            m_hAnimationTriggerIndexTable[8] = m_hTransitionAnimation2DArray[GetTransAnimIndex(8, 2)].RegisterAnimationTrigger(SFX_RAATREE_PUZZLE_SING_04, SFX_WINDMILL_DOORKNOCK_02);
+            m_hAnimationTriggerIndexTable[4] = m_hTransitionAnimation2DArray[GetTransAnimIndex(8, 2)].RegisterAnimationTrigger(279, 280);
+            m_hAnimationTriggerIndexTable[8] = m_hTransitionAnimation2DArray[GetTransAnimIndex(8, 2)].RegisterAnimationTrigger(302, 332);
 
-            m_hAnimationTriggerIndexTable[5] = m_hTransitionAnimation2DArray[GetTransAnimIndex(9, 2)].RegisterAnimationTrigger(SFX_CHANGE_CONVERSATION_TEXT, SFX_LOGOLETTER_PART_01);
-            m_hAnimationTriggerIndexTable[9] = m_hTransitionAnimation2DArray[GetTransAnimIndex(9, 2)].RegisterAnimationTrigger(SFX_LOGOLETTER_PART_23, SFX_CELLAR_CLIMB_01);
+            m_hAnimationTriggerIndexTable[5] = m_hTransitionAnimation2DArray[GetTransAnimIndex(9, 2)].RegisterAnimationTrigger(339, 340);
+            m_hAnimationTriggerIndexTable[9] = m_hTransitionAnimation2DArray[GetTransAnimIndex(9, 2)].RegisterAnimationTrigger(362, 392);
 
-            m_hAnimationTriggerIndexTable[6] = m_hTransitionAnimation2DArray[GetTransAnimIndex(10, 2)].RegisterAnimationTrigger(SFX_NIGHTRAVN_LOOP_01, SFX_NIGHTRAVN_LOOP_02);
-            m_hAnimationTriggerIndexTable[10] = m_hTransitionAnimation2DArray[GetTransAnimIndex(10, 2)].RegisterAnimationTrigger(SFX_PORTALIQ_WRONG_SEQUENCE, SFX_GRASS_WALK_03);
+            m_hAnimationTriggerIndexTable[6] = m_hTransitionAnimation2DArray[GetTransAnimIndex(10, 2)].RegisterAnimationTrigger(399, 400);
+            m_hAnimationTriggerIndexTable[10] = m_hTransitionAnimation2DArray[GetTransAnimIndex(10, 2)].RegisterAnimationTrigger(422, 452);
 
-            m_hAnimationTriggerIndexTable[11] = m_hTransitionAnimation2DArray[GetTransAnimIndex(7, 3)].RegisterAnimationTrigger(MUSIC_AMBIENCE_WINDMILL, MUSIC_AMBIENCE_RAATREE);
+            m_hAnimationTriggerIndexTable[11] = m_hTransitionAnimation2DArray[GetTransAnimIndex(7, 3)].RegisterAnimationTrigger(118, 119);
 
             m_hAnimationTriggerIndexTable[12] = m_hTransitionAnimation2DArray[GetTransAnimIndex(8, 3)].RegisterAnimationTrigger(152, 153);
 
             m_hAnimationTriggerIndexTable[13] = m_hTransitionAnimation2DArray[GetTransAnimIndex(9, 3)].RegisterAnimationTrigger(182, 183);
 
-            m_hAnimationTriggerIndexTable[14] = m_hTransitionAnimation2DArray[GetTransAnimIndex(10, 3)].RegisterAnimationTrigger(SFX_RUNNING_06, SFX_RUNNING_07);
+            m_hAnimationTriggerIndexTable[14] = m_hTransitionAnimation2DArray[GetTransAnimIndex(10, 3)].RegisterAnimationTrigger(212, 213);
 
             m_hAnimationTriggerIndexTable[15] = m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 3)].RegisterAnimationTrigger(184, 185);
 
-            m_hAnimationTriggerIndexTable[16] = m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 3)].RegisterAnimationTrigger(SFX_FUTUREBOX_SNAP_04, SFX_KILN_MOVE_UPPERLOCK);
+            m_hAnimationTriggerIndexTable[16] = m_hTransitionAnimation2DArray[GetTransAnimIndex(1, 3)].RegisterAnimationTrigger(475, 505);
 
             m_hAnimationTriggerIndexTable[17] = m_hTransitionAnimation2DArray[GetTransAnimIndex(6, 3)].RegisterAnimationTrigger(535, 536);
             m_hAnimationTriggerIndexTable[18] = m_hTransitionAnimation2DArray[GetTransAnimIndex(6, 3)].RegisterAnimationTrigger(531, 691);
-            m_hAnimationTriggerIndexTable[19] = m_hTransitionAnimation2DArray[GetTransAnimIndex(6, 3)].RegisterAnimationTrigger(SFX_RAATREE_PUZZLE_SING_02, 880);
+            m_hAnimationTriggerIndexTable[19] = m_hTransitionAnimation2DArray[GetTransAnimIndex(6, 3)].RegisterAnimationTrigger(300, 880);
             m_hAnimationTriggerIndexTable[20] = m_hTransitionAnimation2DArray[GetTransAnimIndex(6, 3)].RegisterAnimationTrigger(619, 620);
             m_hAnimationTriggerIndexTable[21] = m_hTransitionAnimation2DArray[GetTransAnimIndex(6, 3)].RegisterAnimationTrigger(639, 640);
 

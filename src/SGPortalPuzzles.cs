@@ -554,9 +554,9 @@ public partial class SGPortalKosmo : SGGameLogic.SGPortalPuzzle {
 		m_hAnimationTriggerIndexTable				= new int[ANIMTRIGGER_COUNT];
 		// All outro triggers are registered on the background's outro animation, and the trigger
 		// queries below read from that same animation.
-		m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_HIDE_BG]		= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_BG, TRANSANIM_OUTRO)].RegisterAnimationTrigger(SCENEMATERIAL_JOURNAL_03, SCENEMATERIAL_JOURNAL_04);
+		m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_HIDE_BG]		= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_BG, TRANSANIM_OUTRO)].RegisterAnimationTrigger(39, 40);
 		m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_HIDE_ITEMS]		= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_BG, TRANSANIM_OUTRO)].RegisterAnimationTrigger(49, 50);
-		m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_BLACK_PLANET]	= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_BG, TRANSANIM_OUTRO)].RegisterAnimationTrigger(SCENEMATERIAL_JOURNAL_04, 80);
+		m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_BLACK_PLANET]	= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_BG, TRANSANIM_OUTRO)].RegisterAnimationTrigger(40, 80);
 		m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_PIECES]			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_BG, TRANSANIM_OUTRO)].RegisterAnimationTrigger(89, 90);
 		
 		// Runs last, because it needs the part array, transition data and dirty flags created

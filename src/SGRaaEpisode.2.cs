@@ -295,17 +295,17 @@ public partial class SGGameLogic : MonoBehaviour
 			// indices are kept in this table, and entries 0 to 6 and 7 to 15 belong to the steal
 			// and water key animations respectively.
 			m_hAnimationTriggerIndexTable			= new int[16];
-			m_hAnimationTriggerIndexTable[ 0] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( 0, GAMEMUSIC );
-			m_hAnimationTriggerIndexTable[ 1] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( GAMEMUSIC, 140 );
+			m_hAnimationTriggerIndexTable[ 0] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( 0, 100 );
+			m_hAnimationTriggerIndexTable[ 1] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( 100, 140 );
 			m_hAnimationTriggerIndexTable[ 2] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( 160, 600 );
-			m_hAnimationTriggerIndexTable[ 3] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( 80, SFX_RAATREE_PUZZLE_SING_02 );
-			m_hAnimationTriggerIndexTable[ 4] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( SFX_RAATREE_PUZZLE_SING_02, 620 );
+			m_hAnimationTriggerIndexTable[ 3] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( 80, 300 );
+			m_hAnimationTriggerIndexTable[ 4] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( 300, 620 );
 			m_hAnimationTriggerIndexTable[ 5] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( 680, 800 );
 			m_hAnimationTriggerIndexTable[ 6] = m_hStealPartAnimArray[0].RegisterAnimationTrigger( 940, 1050 );
 			
 			m_hAnimationTriggerIndexTable[ 7] = m_hWaterKeyPartAnimArray[0].RegisterAnimationTrigger( 5, 20 );
 			m_hAnimationTriggerIndexTable[ 8] = m_hWaterKeyPartAnimArray[0].RegisterAnimationTrigger( 9, 10 );
-			m_hAnimationTriggerIndexTable[ 9] = m_hWaterKeyPartAnimArray[0].RegisterAnimationTrigger( 20, SCENEMATERIAL_JOURNAL_04 );
+			m_hAnimationTriggerIndexTable[ 9] = m_hWaterKeyPartAnimArray[0].RegisterAnimationTrigger( 20, 40 );
 			m_hAnimationTriggerIndexTable[10] = m_hWaterKeyPartAnimArray[0].RegisterAnimationTrigger( 65, 140 );
 			m_hAnimationTriggerIndexTable[11] = m_hWaterKeyPartAnimArray[0].RegisterAnimationTrigger( 44, 68 );
 			m_hAnimationTriggerIndexTable[12] = m_hWaterKeyPartAnimArray[0].RegisterAnimationTrigger( 52, 76 );

@@ -382,8 +382,8 @@ public partial class SGGameLogic : MonoBehaviour
 				.RegisterAnimationTrigger(94, 95);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_04]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.MUSIC_AMBIENCE_RIVER
-				, SGGameLogic.MUSIC_AMBIENCE_WINDMILL);
+				.RegisterAnimationTrigger(117
+				, 118);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_05]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
 				.RegisterAnimationTrigger(127, 128);
@@ -401,42 +401,42 @@ public partial class SGGameLogic : MonoBehaviour
 				.RegisterAnimationTrigger(192, 193);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_10]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_WALK_06, SGGameLogic.SFX_RUNNING_01);
+				.RegisterAnimationTrigger(206, 207);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_11]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_RUNNING_08, SGGameLogic.SFX_CHARIOT_GHOST);
+				.RegisterAnimationTrigger(214, 215);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_12]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_GRAVEYARD_STONEOUTRO_ALLSTONES
-				, SGGameLogic.SFX_GRAVEYARD_STONEOUTRO_EFFECT);
+				.RegisterAnimationTrigger(245
+				, 246);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_13]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_GATE_UNLOCK
-				, SGGameLogic.SFX_GATE_LOCK_DISAPPEAR);
+				.RegisterAnimationTrigger(252
+				, 253);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_14]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_GRIM_HITHEART_03
-				, SGGameLogic.SFX_GRIM_HITHEART_04);
+				.RegisterAnimationTrigger(269
+				, 270);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_15]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_NIGHTRAVN_KEY_APPEAR
-				, SGGameLogic.SFX_NIGHTRAVN_WINGFLAP_01);
+				.RegisterAnimationTrigger(277
+				, 278);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_16]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_RAATREE_PUZZLE_SING_06
-				, SGGameLogic.SFX_RAATREE_PUZZLE_SING_07);
+				.RegisterAnimationTrigger(304
+				, 305);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_17]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_RAATREE_PUZZLE_SING_13
-				, SGGameLogic.SFX_RAATREE_PUZZLE_SING_14);
+				.RegisterAnimationTrigger(311
+				, 312);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_18]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_RAAWOODS_OUTRO_LEAVES
-				, SGGameLogic.SFX_RAAWOODS_OUTRO_KEY);
+				.RegisterAnimationTrigger(336
+				, 337);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_19]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_LEFTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_LOGOLETTER_PART_05
-				, SGGameLogic.SFX_LOGOLETTER_PART_06);
+				.RegisterAnimationTrigger(344
+				, 345);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_BIRD_FOOTLOOSE]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_BIRD, TRANSANIM_OUTRO)]
 				.RegisterAnimationTrigger(86, 92);
@@ -444,34 +444,34 @@ public partial class SGGameLogic : MonoBehaviour
 			// post-puke animation triggers
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_KEY_AUDIO]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_KEY, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_FIRE_TEASE_02
-				, SGGameLogic.SFX_FIRE_TEASE_03);
+				.RegisterAnimationTrigger(379
+				, 380);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_AUDIO_01]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_RIGHTWING, TRANSANIM_OUTRO)]
 				.RegisterAnimationTrigger(54, 55);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_AUDIO_02]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_RIGHTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.MUSIC_AMBIENCE_RAATREE
-				, SGGameLogic.MUSIC_AMBIENCE_CELLAR);
+				.RegisterAnimationTrigger(119
+				, 120);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_AUDIO_03]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_RIGHTWING, TRANSANIM_OUTRO)]
 				.RegisterAnimationTrigger(179, 180);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_AUDIO_04]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_RIGHTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_GRAVEYARD_STONE_TOUCH
-				, SGGameLogic.SFX_GRAVEYARD_STONE_MOVE);
+				.RegisterAnimationTrigger(239
+				, 240);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_AUDIO_05]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_RIGHTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_RAATREE_PUZZLE_SING_11
-				, SGGameLogic.SFX_RAATREE_PUZZLE_SING_12);
+				.RegisterAnimationTrigger(309
+				, 310);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_AUDIO_06]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_RIGHTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_LOGOLETTER_PART_20
-				, SGGameLogic.SFX_LOGOLETTER_PART_21);
+				.RegisterAnimationTrigger(359
+				, 360);
 			m_hAnimationTriggerIndexTable[ANIMTRIGGER_OUTRO_WINGFLAP_AUDIO_07]
 			= m_hTransitionAnimation2DArray[GetTransAnimIndex(PART_RIGHTWING, TRANSANIM_OUTRO)]
-				.RegisterAnimationTrigger(SGGameLogic.SFX_PORTALIQ_SEQUENCE_04
-				, SGGameLogic.SFX_PORTALIQ_SEQUENCE_05);
+				.RegisterAnimationTrigger(419
+				, 420);
 			
 			////////////
 			// finalize
