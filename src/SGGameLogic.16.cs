@@ -77,8 +77,8 @@ public partial class SGGameLogic : MonoBehaviour
 					// Key codes are cast from int constants; A or the first alt key means back
 					// (button 0), the other pair means forward (button 2). The index button 1 has
 					// no key.
-					bool flag = Input.GetKeyDown(KeyCode.A) || Input.GetKeyDown((KeyCode)SFX_NIGHTRAVN_RISE);
-					bool flag2 = Input.GetKeyDown((KeyCode)GAMEMUSIC) || Input.GetKeyDown((KeyCode)SFX_NIGHTRAVN_AWAKEN);
+					bool flag = Input.GetKeyDown(KeyCode.A) || Input.GetKeyDown(KeyCode.LeftArrow);
+					bool flag2 = Input.GetKeyDown(KeyCode.D) || Input.GetKeyDown(KeyCode.RightArrow);
 					// Nav buttons only react on note pages (ids 2 and above).
 					if (this.m_nActivePageID >= 2)
 					{

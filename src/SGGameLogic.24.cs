@@ -1308,7 +1308,7 @@ public partial class SGGameLogic {
     				if( m_fStateTime > CHURCH_OUTRO_TOTALTIME) {
     					
     					// Check for input
-    					if( Input.GetKey((KeyCode)MUSIC_AMBIENCE_RAATREE) || Input.GetKey((KeyCode)SFX_GRIM_HITHEART_07) ) {
+    					if( Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.UpArrow) ) {
     						// This state only ends after the outro time and a key press.
     						GotoState(STATE_GrimIntro);
     					}

@@ -645,7 +645,7 @@ public partial class SGGameLogic : MonoBehaviour
 
             // The particle layer and fog are built once in the constructor, not in Reset, so they
             // live for the whole session.
-            m_hGrimParticleLayer = new SGGrimParticleLayer(12, -220f, COMPANION_BUTTON_THRESHOLD_Y, MUSIC_PORTAL, 16);
+            m_hGrimParticleLayer = new SGGrimParticleLayer(12, -220f, COMPANION_BUTTON_THRESHOLD_Y, 112, 16);
 
             GameObject levelRoot = GameObject.Find("puzzle");
             m_hGrimFogArray = new SGGameLogic.SGCustomFogLayer[GRIM_FOG_TOTALCOUNT];

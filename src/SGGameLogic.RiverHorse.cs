@@ -500,7 +500,7 @@ public partial class SGGameLogic : MonoBehaviour
 							{
 								m_fKilnUpperKeyValue = 1f;
 							}
-							else if( Input.GetKey( (KeyCode)MUSIC_AMBIENCE_RIVER ) )	// For testing with keyboard
+							else if( Input.GetKey( KeyCode.U ) )	// For testing with keyboard
 							{
 								m_fKilnUpperKeyValue += fDeltaTime * 10f;
 							}
@@ -607,7 +607,7 @@ public partial class SGGameLogic : MonoBehaviour
 							{
 								m_fKilnLowerKeyValue = 1f;
 							}
-							else if( Input.GetKey( (KeyCode)MUSIC_CHURCH ) )	// For testing with keyboard
+							else if( Input.GetKey( KeyCode.N ) )	// For testing with keyboard
 							{
 								m_fKilnLowerKeyValue += fDeltaTime * 10f;
 							}

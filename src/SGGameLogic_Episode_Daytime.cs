@@ -717,8 +717,8 @@ public partial class SGGameLogic : MonoBehaviour
 										
 										// Get movement inputs
 										
-										bool bKeyboardMoveInput = (Input.GetKey(KeyCode.A) || Input.GetKey((KeyCode)SFX_NIGHTRAVN_RISE));
-							            bool bControllerMoveInput = (Input.GetKey((KeyCode)GAMEMUSIC) || Input.GetKey((KeyCode)SFX_NIGHTRAVN_AWAKEN));
+										bool bKeyboardMoveInput = (Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow));
+							            bool bControllerMoveInput = (Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow));
 										
 										// Any movement?
 							            

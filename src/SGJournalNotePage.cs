@@ -112,10 +112,9 @@ public partial class SGGameLogic : MonoBehaviour
 			float num2 = -30f;
 			for (int i = 0; i < num; i++)
 			{
-				// Picture blocks are told apart from text blocks by comparing against GAMEMUSIC,
-				// so it has to match the image id base the entry uses; text indices are always
-				// below 100.
-				bool flag = this.m_hNoteEntryLookupTable[i] >= GAMEMUSIC;
+				// Picture blocks are told apart from text blocks by comparing against 100, the
+				// image id base the entries use; text indices are always below 100.
+				bool flag = this.m_hNoteEntryLookupTable[i] >= 100;
 				if (flag)
 				{
 					int nImageBlockCount = this.m_nImageBlockCount;
@@ -126,7 +125,7 @@ public partial class SGGameLogic : MonoBehaviour
 					this.m_hNoteImageArray[nImageBlockCount].hTransform.localPosition = this.m_hNoteImageArray[nImageBlockCount].hTransitionData.vPosition;
 					this.m_hNoteImageBGArray[nImageBlockCount].hTransitionData.vPosition.y = (this.m_hNoteImageBGArray[nImageBlockCount].vTransitionInitialPos.y = -163f + num2);
 					this.m_hNoteImageBGArray[nImageBlockCount].hTransform.localPosition = this.m_hNoteImageBGArray[nImageBlockCount].hTransitionData.vPosition;
-					int num4 = this.m_hNoteEntryLookupTable[i] - GAMEMUSIC;
+					int num4 = this.m_hNoteEntryLookupTable[i] - 100;
 					// Each material sheet holds 9 pictures in a 3x3 grid of 0.328125-wide cells,
 					// filled row by row from the top. Picture 13, for example, uses sheet +1, cell
 					// 4, which is the middle of the middle row: x = 0.015625 + 0.328125, y =
