@@ -183,7 +183,7 @@ public partial class SGGameLogic : MonoBehaviour {
             m_hSnowLayerArray = new SGSnowLayer[(int) SGEnvironmentTypes.ENVTYPE_LENGTH];
             m_hSnowLayerArray[0] = new SGSnowLayer(2,   32.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[0], 128, 0, 0, 0);
             m_hSnowLayerArray[1] = new SGSnowLayer(3,   32.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[0] + COMPANION_HIGHLIGHT_SCALEFACTOR, 96, 0, 0, 0);           
-            m_hSnowLayerArray[2] = new SGSnowLayer(4, -128.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[1] + COMPANION_HIGHLIGHT_SCALEFACTOR, SCENEMATERIAL_KNIFE, SCENEMATERIAL_KNIFE, 0, 0);
+            m_hSnowLayerArray[2] = new SGSnowLayer(4, -128.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[1] + COMPANION_HIGHLIGHT_SCALEFACTOR, 32, 32, 0, 0);
             m_hSnowLayerArray[3] = new SGSnowLayer(5, -128.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[1] + COMPANION_MENU_BASE_ALPHA, 16, 16, 0, 0);
             m_hSnowLayerArray[4] = new SGSnowLayer(6, -220.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[4] + COMPANION_HIGHLIGHT_SCALEFACTOR, 16, 16, 16, 0);
             m_hSnowLayerArray[5] = new SGSnowLayer(7, -220.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[5] + COMPANION_MENU_BASE_ALPHA, 0, 16, 12, 4);

@@ -110,7 +110,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_bContentInitiated = true;
 
             m_hIntroText = new SGGameUI.SGTextRect();
-            m_hIntroText.Init(0f, 0f, -1, 0, SCENEMATERIAL_KNIFE, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+            m_hIntroText.Init(0f, 0f, -1, 0, 32, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
             
             GameUtils.AudioHandler.LoadAudio(101);
             

@@ -282,14 +282,14 @@ public partial class SGPortalEpisode : SGEpisode
             for ( ;i < 2; i++)
 			{
                 m_hPortalOutroTextArray[i] = new SGGameUI.SGTextRect();
-                m_hPortalOutroTextArray[i].Init(0, 0, -1, 0, SCENEMATERIAL_MAP, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+                m_hPortalOutroTextArray[i].Init(0, 0, -1, 0, 42, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
 			}
             m_hPortalWarpTextArray = new SGGameUI.SGTextRect[3];
             i = 0;
             for ( ;i < 3; i++)
 			{
                 m_hPortalWarpTextArray[i] = new SGGameUI.SGTextRect();
-                m_hPortalWarpTextArray[i].Init(0, 0, -1, 0, SCENEMATERIAL_KNIFE, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+                m_hPortalWarpTextArray[i].Init(0, 0, -1, 0, 32, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
 			}
             m_hPortalWarpBG = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+25, new Vector3(0f, 0f, 450f), new Vector3(816f, 288f, 1f), Vector3.zero);
             // The outro background uses the same material as the warp background. Here it is

@@ -333,22 +333,22 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 			
 			m_hCreditsTextArray[ 0].Init(0,0,-1,0,26,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
-			m_hCreditsTextArray[ 1].Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
+			m_hCreditsTextArray[ 1].Init(0,0,-1,0,42,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
 			m_hCreditsTextArray[ 2].Init(0,0,-1,0,26,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
-			m_hCreditsTextArray[ 3].Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
+			m_hCreditsTextArray[ 3].Init(0,0,-1,0,42,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
 			m_hCreditsTextArray[ 4].Init(0,0,-1,0,26,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
-			m_hCreditsTextArray[ 5].Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
-			m_hCreditsTextArray[ 6].Init(0,0,-1,0,SCENEMATERIAL_KNIFE,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
+			m_hCreditsTextArray[ 5].Init(0,0,-1,0,42,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
+			m_hCreditsTextArray[ 6].Init(0,0,-1,0,32,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
 			m_hCreditsTextArray[ 7].Init(0,0,-1,0,26,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
-			m_hCreditsTextArray[ 8].Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
+			m_hCreditsTextArray[ 8].Init(0,0,-1,0,42,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
 			m_hCreditsTextArray[ 9].Init(0,0,-1,0,26,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
-			m_hCreditsTextArray[10].Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
+			m_hCreditsTextArray[10].Init(0,0,-1,0,42,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
 			m_hCreditsTextArray[11].Init(0,0,-1,0,26,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
-			m_hCreditsTextArray[12].Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.UpperCenter,TextAlignment.Center,Color.white);
+			m_hCreditsTextArray[12].Init(0,0,-1,0,42,TextAnchor.UpperCenter,TextAlignment.Center,Color.white);
 			m_hCreditsTextArray[13].Init(0,0,-1,0,26,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
-			m_hCreditsTextArray[14].Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
+			m_hCreditsTextArray[14].Init(0,0,-1,0,42,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
 			m_hCreditsTextArray[15].Init(0,0,-1,0,26,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
-			m_hCreditsTextArray[16].Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
+			m_hCreditsTextArray[16].Init(0,0,-1,0,42,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
 
 			for(int i=0; i < 17; ++i)
 			{
@@ -386,11 +386,11 @@ public partial class SGGameLogic : MonoBehaviour
 			for(int i=0; i < 3; ++i)
 			{
 				m_hFutureMessageTextArray[i] = new SGGameUI.SGTextRect();
-				m_hFutureMessageTextArray[i].Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.MiddleCenter,TextAlignment.Center,Color.black);
+				m_hFutureMessageTextArray[i].Init(0,0,-1,0,42,TextAnchor.MiddleCenter,TextAlignment.Center,Color.black);
 			}
 
 			m_hRestartText = new SGGameUI.SGTextRect();
-			m_hRestartText.Init(0,0,-1,0,SCENEMATERIAL_MAP,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
+			m_hRestartText.Init(0,0,-1,0,42,TextAnchor.MiddleCenter,TextAlignment.Center,Color.white);
 			m_hRestartText.SetText(SGLocalization.TEXT[SGLocalization.SGT_RESTART]);
 
 			GameUtils.AudioHandler.LoadAudio(MUSIC_CREDITS);

@@ -353,10 +353,10 @@ public partial class SGGameLogic : MonoBehaviour
                 m_nFutureMessageNoiseFrame = UnityEngine.Time.frameCount;
                 m_fFutureMessageNoiseTimer = UnityEngine.Random.Range(COMPANION_HIGHLIGHT_SCALEFACTOR, 0.3f);
 
-                // Range on ints excludes the upper bound, so the type lies in [0,
-                // SCENEMATERIAL_JOURNAL_01). A value that matches no branch below keeps the
+                // Range on ints excludes the upper bound, so the type lies in
+                // [0, 37). A value that matches no branch below keeps the
                 // previous UV and scale.
-                int nRandomTextureType = UnityEngine.Random.Range(0, SCENEMATERIAL_JOURNAL_01);
+                int nRandomTextureType = UnityEngine.Random.Range(0, 37);
 
                 if(nRandomTextureType < 7)
                 {
@@ -374,7 +374,7 @@ public partial class SGGameLogic : MonoBehaviour
                                                                 0.015625f, 0.03125f,
                                                                 0.5781250f + (float)(nRandomTextureType - 7) * 0.015625f, 0.875f);
                 }
-                else if(nRandomTextureType < SCENEMATERIAL_UI)
+                else if(nRandomTextureType < 35)
                 {
                     // Square
                     m_hFutureMessageNoise.hTransitionData.vScale.x = m_hFutureMessageNoise.hTransitionData.vScale.y = 16.0f;
@@ -382,7 +382,7 @@ public partial class SGGameLogic : MonoBehaviour
                                                                 0.015625f, 0.03125f,
                                                                 0.5781250f + (float)(nRandomTextureType - 21) * 0.015625f, 0.8125f);
                 }
-                else if(nRandomTextureType == SCENEMATERIAL_UI)
+                else if(nRandomTextureType == 35)
                 {
                     // Big noise
                     m_hFutureMessageNoise.hTransitionData.vScale.x = m_hFutureMessageNoise.hTransitionData.vScale.y = 112.0f;
@@ -390,7 +390,7 @@ public partial class SGGameLogic : MonoBehaviour
                                                                 0.109375f, 0.21875f,
                                                                 0.5781250f, 0.5625f);
                 }
-                else if(nRandomTextureType == SCENEMATERIAL_COMPANION)
+                else if(nRandomTextureType == 36)
                 {
                     // Crosshair
                     m_hFutureMessageNoise.hTransitionData.vScale.x = 80.0f;

@@ -246,7 +246,7 @@ public partial class SGGameLogic : MonoBehaviour
             // pushed to the effect material straight away so the two stay in sync.
             m_fKilnInWoodsTransitionAmbientColor = !bHidden ? 1 : 0;
 
-            GameLogic.EffectHandler.ApplyEffectTypeAlpha(SGGameLogic.SCENEMATERIAL_JOURNAL_04, m_fKilnInWoodsTransitionAmbientColor);
+            GameLogic.EffectHandler.ApplyEffectTypeAlpha(SGEffectHandler.EFFECTID_KILN_REDSMOKE, m_fKilnInWoodsTransitionAmbientColor);
         }
 
         public override void Show()
@@ -284,7 +284,7 @@ public partial class SGGameLogic : MonoBehaviour
             {
                 m_fKilnInWoodsTransitionAmbientColor = !bHide ? 1 : 0;
 
-                GameLogic.EffectHandler.ApplyEffectTypeAlpha(SGGameLogic.SCENEMATERIAL_JOURNAL_04, m_fKilnInWoodsTransitionAmbientColor);
+                GameLogic.EffectHandler.ApplyEffectTypeAlpha(SGEffectHandler.EFFECTID_KILN_REDSMOKE, m_fKilnInWoodsTransitionAmbientColor);
             }
         }
 
@@ -311,7 +311,7 @@ public partial class SGGameLogic : MonoBehaviour
                 m_fKilnInWoodsTransitionAmbientColor = 1;
             }
 
-            GameLogic.EffectHandler.ApplyEffectTypeAlpha(SGGameLogic.SCENEMATERIAL_JOURNAL_04, m_fKilnInWoodsTransitionAmbientColor);
+            GameLogic.EffectHandler.ApplyEffectTypeAlpha(SGEffectHandler.EFFECTID_KILN_REDSMOKE, m_fKilnInWoodsTransitionAmbientColor);
         }
 
         public override void Update(float fDeltaTime, float fScrollOffset, float fDeltaScrollOffset)
@@ -331,7 +331,7 @@ public partial class SGGameLogic : MonoBehaviour
                     m_fTimeSinceKilnRedSmokeSpawn = 0;
                     // The puff appears 146 units above and 64 units to the right of the kiln, with
                     // ±12 units of horizontal jitter.
-                    GameLogic.EffectHandler.SpawnEffect(SGGameLogic.SCENEMATERIAL_JOURNAL_04, m_hKilnInst.hTransform.position.x + 64 + UnityEngine.Random.Range(-12.0f, 12.0f), m_hKilnInst.hTransform.position.y + 146, 0.6f);
+                    GameLogic.EffectHandler.SpawnEffect(SGEffectHandler.EFFECTID_KILN_REDSMOKE, m_hKilnInst.hTransform.position.x + 64 + UnityEngine.Random.Range(-12.0f, 12.0f), m_hKilnInst.hTransform.position.y + 146, 0.6f);
                 }
             }
         }

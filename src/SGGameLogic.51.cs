@@ -203,12 +203,12 @@ public partial class SGGameLogic : MonoBehaviour
                     l_hUVOffsetArray[i] = new Vector2(0.96875f, 0.5f + (i - 4) * 0.0625f);
                 }
 
-                for (int i = 12; i < SCENEMATERIAL_NOTE; i++)
+                for (int i = 12; i < 31; i++)
                 {
                     l_hScaleArray[i] = new Vector2(32.0f, 32.0f);
                 }
 
-                for (int i = 12; i < SCENEMATERIAL_NOTE; i++)
+                for (int i = 12; i < 31; i++)
                 {
                     l_hUVTilingArray[i] = new Vector2(0.0625f, 0.125f);
                 }
@@ -223,38 +223,38 @@ public partial class SGGameLogic : MonoBehaviour
                 }
 
                 l_hUVOffsetArray[28] = new Vector2(0.59375f, 0.5f);
-                l_hUVOffsetArray[SCENEMATERIAL_CREDITS] = new Vector2(0.59375f, 0.625f);
-                l_hUVOffsetArray[SCENEMATERIAL_ARTICLE] = new Vector2(COMPANION_TEXT_BASE_COLORVALUE, 0.5f);
+                l_hUVOffsetArray[29] = new Vector2(0.59375f, 0.625f);
+                l_hUVOffsetArray[30] = new Vector2(COMPANION_TEXT_BASE_COLORVALUE, 0.5f);
 
-                l_hScaleArray[SCENEMATERIAL_NOTE] = new Vector2(48.0f, 48.0f);
-                l_hScaleArray[SCENEMATERIAL_KNIFE] = new Vector2(48.0f, 32.0f);
-                l_hScaleArray[SCENEMATERIAL_FINALE] = new Vector2(48.0f, 48.0f);
-                l_hScaleArray[SCENEMATERIAL_MISC] = new Vector2(64.0f, 64.0f);
-                l_hScaleArray[SCENEMATERIAL_UI] = new Vector2(48.0f, 48.0f);
-                l_hScaleArray[SCENEMATERIAL_COMPANION] = new Vector2(64.0f, 48.0f);
-                l_hScaleArray[SCENEMATERIAL_JOURNAL_01] = new Vector2(48.0f, 48.0f);
-                l_hScaleArray[SCENEMATERIAL_JOURNAL_02] = new Vector2(64.0f, 64.0f);
-                l_hScaleArray[SCENEMATERIAL_JOURNAL_03] = new Vector2(64.0f, 48.0f);
+                l_hScaleArray[31] = new Vector2(48.0f, 48.0f);
+                l_hScaleArray[32] = new Vector2(48.0f, 32.0f);
+                l_hScaleArray[33] = new Vector2(48.0f, 48.0f);
+                l_hScaleArray[34] = new Vector2(64.0f, 64.0f);
+                l_hScaleArray[35] = new Vector2(48.0f, 48.0f);
+                l_hScaleArray[36] = new Vector2(64.0f, 48.0f);
+                l_hScaleArray[37] = new Vector2(48.0f, 48.0f);
+                l_hScaleArray[38] = new Vector2(64.0f, 64.0f);
+                l_hScaleArray[39] = new Vector2(64.0f, 48.0f);
 
-                l_hUVTilingArray[SCENEMATERIAL_NOTE] = new Vector2(0.09375f, 0.1875f);
-                l_hUVTilingArray[SCENEMATERIAL_KNIFE] = new Vector2(0.09375f, 0.125f);
-                l_hUVTilingArray[SCENEMATERIAL_FINALE] = new Vector2(0.09375f, 0.1875f);
-                l_hUVTilingArray[SCENEMATERIAL_MISC] = new Vector2(0.125f, 0.25f);
-                l_hUVTilingArray[SCENEMATERIAL_UI] = new Vector2(0.09375f, 0.1875f);
-                l_hUVTilingArray[SCENEMATERIAL_COMPANION] = new Vector2(0.125f, 0.1875f);
-                l_hUVTilingArray[SCENEMATERIAL_JOURNAL_01] = new Vector2(0.09375f, 0.1875f);
-                l_hUVTilingArray[SCENEMATERIAL_JOURNAL_02] = new Vector2(0.125f, 0.25f);
-                l_hUVTilingArray[SCENEMATERIAL_JOURNAL_03] = new Vector2(0.125f, 0.1875f);
+                l_hUVTilingArray[31] = new Vector2(0.09375f, 0.1875f);
+                l_hUVTilingArray[32] = new Vector2(0.09375f, 0.125f);
+                l_hUVTilingArray[33] = new Vector2(0.09375f, 0.1875f);
+                l_hUVTilingArray[34] = new Vector2(0.125f, 0.25f);
+                l_hUVTilingArray[35] = new Vector2(0.09375f, 0.1875f);
+                l_hUVTilingArray[36] = new Vector2(0.125f, 0.1875f);
+                l_hUVTilingArray[37] = new Vector2(0.09375f, 0.1875f);
+                l_hUVTilingArray[38] = new Vector2(0.125f, 0.25f);
+                l_hUVTilingArray[39] = new Vector2(0.125f, 0.1875f);
 
-                l_hUVOffsetArray[SCENEMATERIAL_NOTE] = new Vector2(0.25f, 0.8125f);
-                l_hUVOffsetArray[SCENEMATERIAL_KNIFE] = new Vector2(0.25f, 0.6875f);
-                l_hUVOffsetArray[SCENEMATERIAL_FINALE] = new Vector2(0.25f, 0.5f);
-                l_hUVOffsetArray[SCENEMATERIAL_MISC] = new Vector2(0.59375f, COMPANION_TEXT_BASE_COLORVALUE);
-                l_hUVOffsetArray[SCENEMATERIAL_UI] = new Vector2(0.65625f, 0.5625f);
-                l_hUVOffsetArray[SCENEMATERIAL_COMPANION] = new Vector2(0.71875f, 0.8125f);
-                l_hUVOffsetArray[SCENEMATERIAL_JOURNAL_01] = new Vector2(COMPANION_TEXT_BASE_COLORVALUE, 0.625f);
-                l_hUVOffsetArray[SCENEMATERIAL_JOURNAL_02] = new Vector2(0.84375f, COMPANION_TEXT_BASE_COLORVALUE);
-                l_hUVOffsetArray[SCENEMATERIAL_JOURNAL_03] = new Vector2(0.84375f, 0.5625f);
+                l_hUVOffsetArray[31] = new Vector2(0.25f, 0.8125f);
+                l_hUVOffsetArray[32] = new Vector2(0.25f, 0.6875f);
+                l_hUVOffsetArray[33] = new Vector2(0.25f, 0.5f);
+                l_hUVOffsetArray[34] = new Vector2(0.59375f, COMPANION_TEXT_BASE_COLORVALUE);
+                l_hUVOffsetArray[35] = new Vector2(0.65625f, 0.5625f);
+                l_hUVOffsetArray[36] = new Vector2(0.71875f, 0.8125f);
+                l_hUVOffsetArray[37] = new Vector2(COMPANION_TEXT_BASE_COLORVALUE, 0.625f);
+                l_hUVOffsetArray[38] = new Vector2(0.84375f, COMPANION_TEXT_BASE_COLORVALUE);
+                l_hUVOffsetArray[39] = new Vector2(0.84375f, 0.5625f);
                 
             }
 

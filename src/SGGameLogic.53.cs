@@ -386,7 +386,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 					// The offset subtracted here sets the texture column of each burst ID. Each
 					// step moves 0.0625 in UV.
-					int		nType	= nID - SCENEMATERIAL_CREDITS;
+					int		nType	= nID - SGEffectHandler.EFFECTID_BOXCODE_01;
 					SetupBatchData(fX, fY, false, 64.0f, 64.0f, 0.0625f, 0.0625f, 0.421875f + nType * 0.0625f, 0.015625f, 0.0f, 1.0f);
 				}
 				break;

@@ -251,20 +251,20 @@ public partial class SGGameLogic : MonoBehaviour
                 m_hCreditsTextArray[i] = new SGGameUI.SGTextRect();
             }
             m_hCreditsTextArray[0].Init(0, 0, -1, 0, 26, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
-            m_hCreditsTextArray[1].Init(0, 0, -1, 0, SCENEMATERIAL_MAP, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+            m_hCreditsTextArray[1].Init(0, 0, -1, 0, 42, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
             m_hCreditsTextArray[2].Init(0, 0, -1, 0, 26, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
-            m_hCreditsTextArray[3].Init(0, 0, -1, 0, SCENEMATERIAL_MAP, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
-            m_hCreditsTextArray[4].Init(0, 0, -1, 0, SCENEMATERIAL_KNIFE, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+            m_hCreditsTextArray[3].Init(0, 0, -1, 0, 42, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+            m_hCreditsTextArray[4].Init(0, 0, -1, 0, 32, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
             m_hCreditsTextArray[5].Init(0, 0, -1, 0, 26, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
-            m_hCreditsTextArray[6].Init(0, 0, -1, 0, SCENEMATERIAL_MAP, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+            m_hCreditsTextArray[6].Init(0, 0, -1, 0, 42, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
             m_hCreditsTextArray[7].Init(0, 0, -1, 0, 26, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
-            m_hCreditsTextArray[8].Init(0, 0, -1, 0, SCENEMATERIAL_MAP, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+            m_hCreditsTextArray[8].Init(0, 0, -1, 0, 42, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
             m_hCreditsTextArray[9].Init(0, 0, -1, 0, 26, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
-            m_hCreditsTextArray[10].Init(0, 0, -1, 0, SCENEMATERIAL_MAP, TextAnchor.UpperCenter, TextAlignment.Center, Color.white);
+            m_hCreditsTextArray[10].Init(0, 0, -1, 0, 42, TextAnchor.UpperCenter, TextAlignment.Center, Color.white);
             m_hCreditsTextArray[11].Init(0, 0, -1, 0, 26, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
-            m_hCreditsTextArray[12].Init(0, 0, -1, 0, SCENEMATERIAL_MAP, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+            m_hCreditsTextArray[12].Init(0, 0, -1, 0, 42, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
             m_hCreditsTextArray[13].Init(0, 0, -1, 0, 26, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
-            m_hCreditsTextArray[14].Init(0, 0, -1, 0, SCENEMATERIAL_MAP, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+            m_hCreditsTextArray[14].Init(0, 0, -1, 0, 42, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
             // Maps each credits line to a localization entry. The first four map one-to-one; from
             // index 4 on, two entries are skipped. Example: i = 4 reads SGT_CREDITS_01 + 6, and i
             // = 14 reads + 16.
@@ -276,7 +276,7 @@ public partial class SGGameLogic : MonoBehaviour
 
             // restarting
             m_hRestartText = new SGGameUI.SGTextRect();
-            m_hRestartText.Init(0, 0, -1, 0, SCENEMATERIAL_MAP, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+            m_hRestartText.Init(0, 0, -1, 0, 42, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
             m_hRestartText.SetText(SGLocalization.TEXT[SGLocalization.SGT_RESTART]);
 
             //--- init sound(s)

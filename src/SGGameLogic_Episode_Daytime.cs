@@ -225,7 +225,7 @@ public partial class SGGameLogic : MonoBehaviour
 			m_hConversationText.Init
 			(
 				0.0f, 0.0f, -1, 0,
-				SCENEMATERIAL_KNIFE,
+				32,
 				TextAnchor.MiddleCenter, TextAlignment.Center,
 				Color.white
 			);

@@ -75,7 +75,7 @@ public partial class SGGameLogic : MonoBehaviour {
             m_hFutureBoxSnowLayerArray = new SGSnowLayer[FUTUREBOX_SNOW_LAYERCOUNT];
             // Two snow layers with different settings; both use COMPANION_BUTTON_THRESHOLD_Y for
             // their shared parameter.
-            m_hFutureBoxSnowLayerArray[0] = new SGSnowLayer(8, -32.0f, COMPANION_BUTTON_THRESHOLD_Y, 0.0f, 0, SCENEMATERIAL_KNIFE, SCENEMATERIAL_KNIFE, 0);
+            m_hFutureBoxSnowLayerArray[0] = new SGSnowLayer(8, -32.0f, COMPANION_BUTTON_THRESHOLD_Y, 0.0f, 0, 32, 32, 0);
             m_hFutureBoxSnowLayerArray[1] = new SGSnowLayer(7, -220.0f, COMPANION_BUTTON_THRESHOLD_Y, 0.0f, 0, 0, 0, 8);
             for(int i = 0; i < FUTUREBOX_SNOW_LAYERCOUNT; ++i) {
                 // The snow starts fully faded to match the hidden state set by Hide below.
@@ -517,7 +517,7 @@ public partial class SGGameLogic : MonoBehaviour {
                     GameLogic.PlayGameAudio(SFX_FUTUREBOX_CODE, false);
                     // The effect index is offset by the code index, so the effects must be laid
                     // out in the same order as m_hWheelCodeAngleArray.
-                    GameLogic.EffectHandler.SpawnEffect(SCENEMATERIAL_CREDITS+nCurrentCodeIndex, -40.0f, BASE_SCROLL_BETWEEN_STEPSOUNDS);
+                    GameLogic.EffectHandler.SpawnEffect(SGEffectHandler.EFFECTID_BOXCODE_01+nCurrentCodeIndex, -40.0f, BASE_SCROLL_BETWEEN_STEPSOUNDS);
                 }
                 // Sequence matching with restart: a correct code advances the count, and a wrong
                 // code that equals the first solution code restarts at 1 instead of 0. For

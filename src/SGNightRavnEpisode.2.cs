@@ -525,8 +525,8 @@ public partial class SGGameLogic : MonoBehaviour
                   if (IsAnimationTriggerFinished(5))
                   {
                      GameLogic.PlayGameAudio(SFX_GATE_LOCK_DISAPPEAR);
-                     GameLogic.EffectHandler.SpawnEffect(SCENEMATERIAL_JOURNAL_03, m_hGateKeyHole.hTransitionData.vPosition.x, m_hGateKeyHole.hTransitionData.vPosition.y + 8.0f);
-                     GameLogic.EffectHandler.SpawnEffect(SCENEMATERIAL_JOURNAL_03, m_hGateKeyHole.hTransitionData.vPosition.x + 4.0f, m_hGateKeyHole.hTransitionData.vPosition.y - 16.0f);
+                     GameLogic.EffectHandler.SpawnEffect(SGEffectHandler.EFFECTID_KEYHOLE_DISAPPEAR, m_hGateKeyHole.hTransitionData.vPosition.x, m_hGateKeyHole.hTransitionData.vPosition.y + 8.0f);
+                     GameLogic.EffectHandler.SpawnEffect(SGEffectHandler.EFFECTID_KEYHOLE_DISAPPEAR, m_hGateKeyHole.hTransitionData.vPosition.x + 4.0f, m_hGateKeyHole.hTransitionData.vPosition.y - 16.0f);
                   }
 
                   if (IsAnimationTriggerFinished(6))

@@ -36,7 +36,7 @@ public partial class SGGameLogic : MonoBehaviour
                     m_hNightRavn.GetCurrentKeyTransform(m_hGateKeyTransitionData);
                     m_hRavnKey.Activate(GameLogic.GetActiveRoomIndex(), GameLogic.GetActiveRoomScrollOffsetX(), m_hNightRavn.GetRelativeWorldPosX(), m_hNightRavn.GetRelativeWorldPosY());
                     m_hNightRavn.GotoState(4);
-                    GameLogic.EffectHandler.SpawnEffect(SCENEMATERIAL_JOURNAL_02, 0.0f, 40.0f);
+                    GameLogic.EffectHandler.SpawnEffect(SGEffectHandler.EFFECTID_NIGHTRAVN_FLY, 0.0f, 40.0f);
                     break;
                 case 4:
                     // Coming from 3 means the key was just dropped: save, then hand control back
