@@ -55,13 +55,13 @@ public partial class SGEncyclopediaMenu : SGCompanionMenu
                     float fVolume = 0f;
                     switch (m_nRequestedPageID)
                     {
-                        case 0: fVolume = COMPANION_HIGHLIGHT_SCALEFACTOR; break;
-                        case 1: fVolume = COMPANION_MENU_BASE_ALPHA; break;
+                        case 0: fVolume = 0.1f; break;
+                        case 1: fVolume = 0.2f; break;
                         case 2: fVolume = 0.3f; break;
                         case 3: fVolume = 0.4f; break;
                         case 4: fVolume = 0.5f; break;
                         case 5: fVolume = 0.35f; break;
-                        case 6: fVolume = COMPANION_MENU_BASE_ALPHA; break;
+                        case 6: fVolume = 0.2f; break;
                     }
 
                     float fCurrentVolume = Mathf.Lerp(m_fMylingVoiceVolume, fVolume, Mathf.Clamp01(fInterpolator));

@@ -131,7 +131,7 @@ public class SGEncyclopediaSelect : SGCompanionContentPage
 				m_hMylingBlood.hTransitionData.vPosition = m_hButtonArray[BTN_MYLING].hTransitionData.vPosition;
 				m_hMylingBlood.hTransitionData.vPosition.x -= 2f;
 				m_hMylingBlood.hTransitionData.vPosition.y += 21f;
-				m_hMylingBlood.hTransitionData.vPosition.z = COMPANION_HIGHLIGHT_SCALEFACTOR;
+				m_hMylingBlood.hTransitionData.vPosition.z = 0.1f;
 				m_hMylingBlood.hTransform.localPosition = m_hMylingBlood.vTransitionInitialPos = m_hMylingBlood.hTransitionData.vPosition;
 				m_hMylingBlood.hTransform.localScale = m_hMylingBlood.hTransitionData.vScale = m_hMylingBlood.vTransitionInitialScale =  new Vector3(80, 144, 1); 
 				m_hMylingBlood.hRenderer.enabled = false;

@@ -243,7 +243,7 @@ public partial class SGRaaEntranceLayer : SGLayer
 			
 			// The fade progress is clamped to 0..1, so the vertex colour never goes past its end
 			// values.
-			float fBlankItemColorTimeProgression = Mathf.Clamp01((fTransitionValue / COMPANION_HIGHLIGHT_SCALEFACTOR));
+			float fBlankItemColorTimeProgression = Mathf.Clamp01((fTransitionValue / 0.1f));
 			
 			for (int nLayerItemIndex = 0; nLayerItemIndex < m_nLayerItemCount; nLayerItemIndex++)
 			{
@@ -529,7 +529,7 @@ public class SGRaaTreeLayer : SGLayer
 			case 2:
 			{
 				// transform layer holder...
-				float fScaleValue = 0.6f + (SGGameLogic.SGLayer.GameUtils.GetSmoothInterpolator((1.0f - fTransitionValue) / 0.6f) * COMPANION_HIGHLIGHT_ALPHA);
+				float fScaleValue = 0.6f + (SGGameLogic.SGLayer.GameUtils.GetSmoothInterpolator((1.0f - fTransitionValue) / 0.6f) * 0.4f);
 				
 				// handle y rotation...
 				float fYRotation = (1.0f-fScaleValue) * -360.0f;
@@ -567,7 +567,7 @@ public class SGRaaTreeLayer : SGLayer
 				m_hLayerParent.hTransitionData.vPosition.y = (fTransitionValue * -56.0f);
 				m_hLayerParent.hTransform.localPosition = m_hLayerParent.hTransitionData.vPosition;
 				
-				m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = BASE_TIME_BETWEEN_STEPSOUNDS + ((1.0f-fTransitionValue) * COMPANION_MENU_BASE_ALPHA);
+				m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = BASE_TIME_BETWEEN_STEPSOUNDS + ((1.0f-fTransitionValue) * 0.2f);
 				m_hLayerParent.hTransform.localScale = m_hLayerParent.hTransitionData.vScale;
 			}
 			break;

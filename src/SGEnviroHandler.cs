@@ -181,12 +181,12 @@ public partial class SGGameLogic : MonoBehaviour {
             
             // snow layer initialization
             m_hSnowLayerArray = new SGSnowLayer[(int) SGEnvironmentTypes.ENVTYPE_LENGTH];
-            m_hSnowLayerArray[0] = new SGSnowLayer(2,   32.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[0], 128, 0, 0, 0);
-            m_hSnowLayerArray[1] = new SGSnowLayer(3,   32.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[0] + COMPANION_HIGHLIGHT_SCALEFACTOR, 96, 0, 0, 0);           
-            m_hSnowLayerArray[2] = new SGSnowLayer(4, -128.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[1] + COMPANION_HIGHLIGHT_SCALEFACTOR, 32, 32, 0, 0);
-            m_hSnowLayerArray[3] = new SGSnowLayer(5, -128.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[1] + COMPANION_MENU_BASE_ALPHA, 16, 16, 0, 0);
-            m_hSnowLayerArray[4] = new SGSnowLayer(6, -220.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[4] + COMPANION_HIGHLIGHT_SCALEFACTOR, 16, 16, 16, 0);
-            m_hSnowLayerArray[5] = new SGSnowLayer(7, -220.0f, COMPANION_BUTTON_THRESHOLD_Y, SGGameLogic.LAYER_PARALLAX_SCALER[5] + COMPANION_MENU_BASE_ALPHA, 0, 16, 12, 4);
+            m_hSnowLayerArray[0] = new SGSnowLayer(2,   32.0f, 220.0f, SGGameLogic.LAYER_PARALLAX_SCALER[0], 128, 0, 0, 0);
+            m_hSnowLayerArray[1] = new SGSnowLayer(3,   32.0f, 220.0f, SGGameLogic.LAYER_PARALLAX_SCALER[0] + 0.1f, 96, 0, 0, 0);           
+            m_hSnowLayerArray[2] = new SGSnowLayer(4, -128.0f, 220.0f, SGGameLogic.LAYER_PARALLAX_SCALER[1] + 0.1f, 32, 32, 0, 0);
+            m_hSnowLayerArray[3] = new SGSnowLayer(5, -128.0f, 220.0f, SGGameLogic.LAYER_PARALLAX_SCALER[1] + 0.2f, 16, 16, 0, 0);
+            m_hSnowLayerArray[4] = new SGSnowLayer(6, -220.0f, 220.0f, SGGameLogic.LAYER_PARALLAX_SCALER[4] + 0.1f, 16, 16, 16, 0);
+            m_hSnowLayerArray[5] = new SGSnowLayer(7, -220.0f, 220.0f, SGGameLogic.LAYER_PARALLAX_SCALER[5] + 0.2f, 0, 16, 12, 4);
 
             m_hSnowLayerParentArray = new SGGameUtils.SGGameObject[SNOW_LAYER_COUNT];
             // The snow parents are existing scene objects found by path, not new objects, so the
@@ -593,7 +593,7 @@ public partial class SGGameLogic : MonoBehaviour {
             
             if(bWoodSoundRoom) {
                 // The volume rises while in a wood room and is capped at 1.
-                m_fWoodSoundVolume = m_fWoodSoundVolume + fDeltaTime * COMPANION_MENU_BASE_ALPHA;
+                m_fWoodSoundVolume = m_fWoodSoundVolume + fDeltaTime * 0.2f;
                 m_fWoodSoundVolume = Mathf.Min(m_fWoodSoundVolume, 1.0f);                
                 
                 if(m_nNextWoodSoundIndex != -1) {
@@ -675,11 +675,11 @@ public partial class SGGameLogic : MonoBehaviour {
 
                     if(nDestBgndType == (int) SGEnvironmentTypes.ENVTYPE_NONE) {
                         for(int i = 0; i < SNOW_LAYER_COUNT; ++i) {
-                            m_hSnowLayerArray[i].ApplyFade(1.0f - Mathf.Clamp01(fTransitionValue / COMPANION_HIGHLIGHT_ALPHA));       // 1 -> 0
+                            m_hSnowLayerArray[i].ApplyFade(1.0f - Mathf.Clamp01(fTransitionValue / 0.4f));       // 1 -> 0
                         }
                         for(int i = 0; i < FOG_LAYER_COUNT; ++i) {
                             if(IsFogLayerVisible(m_nActiveBgndType, i)) {
-                                m_hFogLayerArray[i].ApplyFade(1.0f - Mathf.Clamp01(fTransitionValue / COMPANION_HIGHLIGHT_ALPHA));   // 1 -> 0
+                                m_hFogLayerArray[i].ApplyFade(1.0f - Mathf.Clamp01(fTransitionValue / 0.4f));   // 1 -> 0
                             }
                         }
                     } else {
@@ -699,13 +699,13 @@ public partial class SGGameLogic : MonoBehaviour {
                             // Only layers that the outgoing type shows and the destination hides
                             // fade out. Layers both types share stay as they are.
                             if(IsSnowLayerVisible(m_nActiveBgndType, i) && !IsSnowLayerVisible(nDestBgndType, i)) {
-                                m_hSnowLayerArray[i].ApplyFade(1.0f - Mathf.Clamp01(fTransitionValue / COMPANION_HIGHLIGHT_ALPHA));       // 1 -> 0
+                                m_hSnowLayerArray[i].ApplyFade(1.0f - Mathf.Clamp01(fTransitionValue / 0.4f));       // 1 -> 0
                             }
                         }
                         
                         for(int i = 0; i < FOG_LAYER_COUNT; ++i) {
                             if(IsFogLayerVisible(m_nActiveBgndType, i) && !IsFogLayerVisible(nDestBgndType, i)) {
-                                m_hFogLayerArray[i].ApplyFade(1.0f - Mathf.Clamp01(fTransitionValue / COMPANION_HIGHLIGHT_ALPHA));   // 1 -> 0
+                                m_hFogLayerArray[i].ApplyFade(1.0f - Mathf.Clamp01(fTransitionValue / 0.4f));   // 1 -> 0
                             }
                         }
                     }
@@ -727,12 +727,12 @@ public partial class SGGameLogic : MonoBehaviour {
                             for(int i = 0; i < SNOW_LAYER_COUNT; ++i) {
                                 // Fade-in only starts at a value of 0.6, a little after the swap
                                 // at 0.5, so new snow and fog appear after the new background.
-                                m_hSnowLayerArray[i].ApplyFade(Mathf.Clamp01((fTransitionValue - 0.6f) / COMPANION_HIGHLIGHT_ALPHA));       // 0 -> 1
+                                m_hSnowLayerArray[i].ApplyFade(Mathf.Clamp01((fTransitionValue - 0.6f) / 0.4f));       // 0 -> 1
                             }
                         
                             for(int i = 0; i < FOG_LAYER_COUNT; ++i) {
                                 if(IsFogLayerVisible(nDestBgndType, i)) {
-                                    m_hFogLayerArray[i].ApplyFade(Mathf.Clamp01((fTransitionValue - 0.6f) / COMPANION_HIGHLIGHT_ALPHA));     // 0 -> 1
+                                    m_hFogLayerArray[i].ApplyFade(Mathf.Clamp01((fTransitionValue - 0.6f) / 0.4f));     // 0 -> 1
                                 }
                             }
                         } else {
@@ -745,13 +745,13 @@ public partial class SGGameLogic : MonoBehaviour {
                             
                             for(int i = 0; i < SNOW_LAYER_COUNT; ++i) {
                                 if(IsSnowLayerVisible(nDestBgndType, i) && !IsSnowLayerVisible(m_nActiveBgndType, i)) {
-                                    m_hSnowLayerArray[i].ApplyFade(Mathf.Clamp01((fTransitionValue - 0.6f) / COMPANION_HIGHLIGHT_ALPHA));   // 0 -> 1
+                                    m_hSnowLayerArray[i].ApplyFade(Mathf.Clamp01((fTransitionValue - 0.6f) / 0.4f));   // 0 -> 1
                                 }
                             }
 
                             for(int i = 0; i < FOG_LAYER_COUNT; ++i) {
                                 if(IsFogLayerVisible(nDestBgndType, i) && !IsFogLayerVisible(m_nActiveBgndType, i)) {
-                                    m_hFogLayerArray[i].ApplyFade(Mathf.Clamp01((fTransitionValue - 0.6f) / COMPANION_HIGHLIGHT_ALPHA)); // 0 -> 1
+                                    m_hFogLayerArray[i].ApplyFade(Mathf.Clamp01((fTransitionValue - 0.6f) / 0.4f)); // 0 -> 1
                                 }
                             }
                         }

@@ -782,7 +782,7 @@ public partial class SGGameLogic : MonoBehaviour
                         m_nCurrentGearTickIndex = (m_nCurrentGearTickIndex + 1) % 6;
                         
                         GameLogic.PlayGameAudio(SFX_WINDMILL_WHEEL_01 + m_nCurrentGearTickIndex, false);
-                        GameLogic.SetGameAudioVolume(SFX_WINDMILL_WHEEL_01 + m_nCurrentGearTickIndex, COMPANION_HIGHLIGHT_SCALEFACTOR);
+                        GameLogic.SetGameAudioVolume(SFX_WINDMILL_WHEEL_01 + m_nCurrentGearTickIndex, 0.1f);
                     }
                 }
             }

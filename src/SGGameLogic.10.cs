@@ -161,13 +161,13 @@ public partial class SGGameLogic : MonoBehaviour
 							// The arrow fades out over the start of the motion and fades in again
 							// after 0.6. Its UVs are swapped only in the band in between, while it
 							// is invisible, and the dirty flag makes that swap happen only once.
-							if (m_fMinimizeInterpolator < COMPANION_HIGHLIGHT_ALPHA)
+							if (m_fMinimizeInterpolator < 0.4f)
 							{
-								GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hButtonArray[ARROW_BUTTONINDEX], 1.0f - Mathf.Clamp01(m_fMinimizeInterpolator) / COMPANION_HIGHLIGHT_ALPHA);
+								GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hButtonArray[ARROW_BUTTONINDEX], 1.0f - Mathf.Clamp01(m_fMinimizeInterpolator) / 0.4f);
 							}
 							else if (m_fMinimizeInterpolator > 0.6f)
 							{
-								GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hButtonArray[ARROW_BUTTONINDEX], (Mathf.Clamp01(m_fMinimizeInterpolator) - 0.6f) / COMPANION_HIGHLIGHT_ALPHA);
+								GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hButtonArray[ARROW_BUTTONINDEX], (Mathf.Clamp01(m_fMinimizeInterpolator) - 0.6f) / 0.4f);
 							}
 
 							//#critical # make change UVs
@@ -518,10 +518,10 @@ public partial class SGGameLogic : MonoBehaviour
 							if (!GameLogic.EpisodeHandler.IsCompanionMylingReturned())
 							{
 								m_hMylingBlood.hRenderer.enabled = true;
-								// The blood fades in at COMPANION_HIGHLIGHT_SCALEFACTOR per
+								// The blood fades in at 0.1 per
 								// second. Once the companion has returned it fades out at 0.5 per
 								// second and the renderer is switched off at zero.
-								m_fMylingBloodAlpha += fDeltaTime * COMPANION_HIGHLIGHT_SCALEFACTOR;
+								m_fMylingBloodAlpha += fDeltaTime * 0.1f;
 								m_fMylingBloodAlpha = Mathf.Clamp01(m_fMylingBloodAlpha);
 							}
 							else if (m_hMylingBlood.hRenderer.enabled)

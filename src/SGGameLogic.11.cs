@@ -619,7 +619,7 @@ using System.Runtime.InteropServices;
                                 m_fCurrentPageScrollVelocity = 0.0f;
                             }                         
                         }
-                        else if(Mathf.Abs(fScrollingInputDelta) > COMPANION_HIGHLIGHT_SCALEFACTOR)
+                        else if(Mathf.Abs(fScrollingInputDelta) > 0.1f)
                         {
                             bEnableVelocity = true;
                             fAcceleration = fScrollingInputDelta * -170.0f; 

@@ -82,9 +82,9 @@ public partial class SGGameLogic : MonoBehaviour {
             this.m_hPartArray[2].hTransform.parent = this.m_hParent.hTransform;
             this.m_hPartArray[2].hGameObject.layer = 8;
             this.m_hPartArray[2].hTransform.localScale = this.m_hPartArray[2].hTransitionData.vScale = this.m_hPartArray[2].vTransitionInitialScale = new Vector3(1026.0f, 80.0f, 1.0f);
-            // The depth of the top and bottom bars comes from COMPANION_HIGHLIGHT_SCALEFACTOR, not
-            // a literal, so changing that constant also moves these bars in z.
-            this.m_hPartArray[2].hTransform.localPosition = this.m_hPartArray[2].hTransitionData.vPosition = this.m_hPartArray[2].vTransitionInitialPos = new Vector3(0.0f, -64.0f, COMPANION_HIGHLIGHT_SCALEFACTOR);
+            // The top and bottom bars are both drawn at a depth of 0.1 on
+            // z.
+            this.m_hPartArray[2].hTransform.localPosition = this.m_hPartArray[2].hTransitionData.vPosition = this.m_hPartArray[2].vTransitionInitialPos = new Vector3(0.0f, -64.0f, 0.1f);
             this.m_hPartArray[2].hRenderer.enabled = false;
             // The height is -0.078125 here and +0.078125 on bg_gv_bottom, which is 80 texels and
             // matches the 80-unit height. The top starts at 0.9375 and the bottom at 0.859375, and
@@ -97,7 +97,7 @@ public partial class SGGameLogic : MonoBehaviour {
             this.m_hPartArray[3].hTransform.parent = this.m_hParent.hTransform;
             this.m_hPartArray[3].hGameObject.layer = 8;
             this.m_hPartArray[3].hTransform.localScale = this.m_hPartArray[3].hTransitionData.vScale = this.m_hPartArray[3].vTransitionInitialScale = new Vector3(1026.0f, 80.0f, 1.0f);
-            this.m_hPartArray[3].hTransform.localPosition = this.m_hPartArray[3].hTransitionData.vPosition = this.m_hPartArray[3].vTransitionInitialPos = new Vector3(0.0f, -352.0f, COMPANION_HIGHLIGHT_SCALEFACTOR);
+            this.m_hPartArray[3].hTransform.localPosition = this.m_hPartArray[3].hTransitionData.vPosition = this.m_hPartArray[3].vTransitionInitialPos = new Vector3(0.0f, -352.0f, 0.1f);
             this.m_hPartArray[3].hRenderer.enabled = false;
             SGCompanionMenu.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hPartArray[3].hMesh, 0.015625f, 0.078125f, 0.046875f, 0.859375f);
 

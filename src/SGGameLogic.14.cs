@@ -309,7 +309,7 @@ public partial class SGGameLogic : MonoBehaviour {
 			SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hMap, fInterpolator * MAP_BASE_ALPHA);
 			
             /* Fade in/out pin point */
-            float fInterpolator2 = !bShow ? Mathf.Clamp01((fInterpolator - COMPANION_TEXT_BASE_COLORVALUE) / 0.25f) : fInterpolator;
+            float fInterpolator2 = !bShow ? Mathf.Clamp01((fInterpolator - 0.75f) / 0.25f) : fInterpolator;
 			SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPinPoint, fInterpolator2 * PINPOINT_BASE_ALPHA);
 			SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPinPointCircle, fInterpolator2 * m_fPinPointCircleAlpha);
 			
@@ -342,7 +342,7 @@ public partial class SGGameLogic : MonoBehaviour {
 				vPinPointPos.y+=fPinPointMoveInterpolator*5.0f;
 				m_hPinPoint.hTransform.localPosition = vPinPointPos;	
 				/* Update pin point circle position*/
-				float fPinPointScaleInterpolator = Mathf.Clamp01((float)m_fPinPointTimer + COMPANION_HIGHLIGHT_ALPHA - (int)(m_fPinPointTimer + COMPANION_HIGHLIGHT_ALPHA));
+				float fPinPointScaleInterpolator = Mathf.Clamp01((float)m_fPinPointTimer + 0.4f - (int)(m_fPinPointTimer + 0.4f));
 				m_hPinPointCircle.hTransitionData.vScale.x = m_hPinPointCircle.vTransitionInitialScale.x * (1.0f + fPinPointScaleInterpolator);
 				m_hPinPointCircle.hTransitionData.vScale.y = m_hPinPointCircle.vTransitionInitialScale.y * (1.0f + fPinPointScaleInterpolator);
 				m_hPinPointCircle.hTransform.localScale = m_hPinPointCircle.hTransitionData.vScale;
@@ -608,7 +608,7 @@ public partial class SGGameLogic : MonoBehaviour {
 		public override void OnMenuTransitionUpdate(bool bShow, float fInterpolator) {
 			base.OnMenuTransitionUpdate(bShow, fInterpolator);
 		    /* Fade in/off text */
-            float fInterpolator2 = !bShow ? Mathf.Clamp01((fInterpolator - COMPANION_TEXT_BASE_COLORVALUE) / 0.25f) : fInterpolator;
+            float fInterpolator2 = !bShow ? Mathf.Clamp01((fInterpolator - 0.75f) / 0.25f) : fInterpolator;
             m_hPageArray[m_nActivePageID].OnPageTransitionUpdate(fInterpolator2);
 			
 			/* Fade in/off buttons */
@@ -621,9 +621,9 @@ public partial class SGGameLogic : MonoBehaviour {
 				if (bShow == true) 
 				{
 					// While showing, the volume follows the fade-in, scaled by
-					// COMPANION_HIGHLIGHT_SCALEFACTOR. The final value is kept so hiding can fade
+					// 0.1. The final value is kept so hiding can fade
 					// down from it.
-					m_fMylingVoiceVolume = fInterpolator * COMPANION_HIGHLIGHT_SCALEFACTOR ;
+					m_fMylingVoiceVolume = fInterpolator * 0.1f ;
 					SGCompanionMenu.GameLogic.SetGameAudioVolume(SFX_COMPANION_MYLING_VOICE,m_fMylingVoiceVolume);
 				}
 				else

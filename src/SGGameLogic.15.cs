@@ -452,7 +452,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// of the view, e.g. 48 units below the edge gives 0.5, so the creature lightens as
 				// it scrolls into sight.
 				fColorRoundDelta = Mathf.Clamp01((vMyWorldPosition.y+DeviceSpecific.GAMEVIEW_HEIGHT*0.5f+96.0f)/96.0f);
-				GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hMyling, COMPANION_MENU_BASE_ALPHA+fColorRoundDelta*BASE_TIME_BETWEEN_STEPSOUNDS);
+				GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hMyling, 0.2f+fColorRoundDelta*BASE_TIME_BETWEEN_STEPSOUNDS);
 
 				// The touch zone follows the animated world position every frame; the radius is
 				// scaled per device so the tap target stays the same physical size.
@@ -642,7 +642,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 			// When hiding, the page fades out over a window of 0.25 of the interpolator starting
 			// at the base text colour value, instead of following the menu directly.
-			float fPageTransitionInterpolator = bShow ? fInterpolator : Mathf.Clamp01((fInterpolator-COMPANION_TEXT_BASE_COLORVALUE)/0.25f) ;
+			float fPageTransitionInterpolator = bShow ? fInterpolator : Mathf.Clamp01((fInterpolator-0.75f)/0.25f) ;
 			m_hPageArray[m_nActivePageID].OnPageTransitionUpdate(fPageTransitionInterpolator);
 
 			for(int nButtonIndex = 0; nButtonIndex < BTN_COUNT; ++nButtonIndex)

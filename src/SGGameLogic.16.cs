@@ -161,7 +161,7 @@ public partial class SGGameLogic : MonoBehaviour
 								// base alpha, or at the highlight scale factor for disabled
 								// buttons.
 								this.m_hButtonAlpha[m] -= fDeltaTime * 2f;
-								this.m_hButtonAlpha[m] = Mathf.Max(this.m_hButtonAlpha[m], (!flag3) ? COMPANION_HIGHLIGHT_SCALEFACTOR : COMPANION_MENU_BASE_ALPHA);
+								this.m_hButtonAlpha[m] = Mathf.Max(this.m_hButtonAlpha[m], (!flag3) ? 0.1f : COMPANION_MENU_BASE_ALPHA);
 								SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[m], this.m_hButtonAlpha[m]);
 							}
 							// Once a switch starts, later buttons are skipped this frame so their

@@ -87,7 +87,7 @@ public partial class SGGameLogic : MonoBehaviour {
 						// the alpha the button had when it was pressed.
 						if (fTime < 0.25f) {
 							float fFadeOutAlpha = (
-								(1f - Mathf.Clamp01(fTime / COMPANION_MENU_BASE_ALPHA)) *
+								(1f - Mathf.Clamp01(fTime / 0.2f)) *
 								m_hButtonAlpha[nIndex]
 							);
 							m_hButtonTextArray[nIndex].SetTextAlphaColor(fFadeOutAlpha);
@@ -114,7 +114,7 @@ public partial class SGGameLogic : MonoBehaviour {
 							// The hint text fades back in after the 0.25 mark and is capped at
 							// 0.9, the same cap the hover highlight uses.
 							m_hButtonAlpha[nIndex] = Mathf.Clamp01(
-								(fTime - 0.25f) / COMPANION_TEXT_BASE_COLORVALUE)
+								(fTime - 0.25f) / 0.75f)
 							*
 							0.9f;
 							m_hButtonTextArray[nIndex].SetTextAlphaColor(m_hButtonAlpha[nIndex]);
@@ -126,12 +126,12 @@ public partial class SGGameLogic : MonoBehaviour {
 								float fFadeOutDelayNormalized = (
 									Mathf.Clamp01(
 										(fTime - WALKINGSPEED_SLOW) /
-										COMPANION_TEXT_BASE_COLORVALUE
+										0.75f
 									)
 								);
 
 								m_hButtonAlpha[nIndex + 1] = Mathf.Lerp(
-									COMPANION_HIGHLIGHT_SCALEFACTOR,
+									0.1f,
 									0.5f,
 									fFadeOutDelayNormalized
 								);
@@ -160,7 +160,7 @@ public partial class SGGameLogic : MonoBehaviour {
 					m_hButtonAlpha[nIndex] = Mathf.Max(
 						m_hButtonAlpha[nIndex],
 						(nIndex != 0 && !m_hHintRevealed[nIndex - 1])
-						? COMPANION_HIGHLIGHT_SCALEFACTOR
+						? 0.1f
 						: 0.5f
 					);
 					m_hButtonTextArray[nIndex].SetTextAlphaColor(m_hButtonAlpha[nIndex]);
@@ -460,7 +460,7 @@ public partial class SGGameLogic : MonoBehaviour {
 			// text and meshes do not fade on the same curve.
 			float fTextInterpolator = (bShow
 				? fInterpolator
-				: Mathf.Clamp01((fInterpolator - COMPANION_TEXT_BASE_COLORVALUE) / 0.25f)
+				: Mathf.Clamp01((fInterpolator - 0.75f) / 0.25f)
 			);
 
 			for (int nIndex = 0; nIndex < SETTINGTEXT_COUNT; ++nIndex) {
@@ -834,7 +834,7 @@ public partial class SGGameLogic : MonoBehaviour {
 
 			float fTextInterpolator = (bShow
 				? fInterpolator
-				: Mathf.Clamp01((fInterpolator - COMPANION_TEXT_BASE_COLORVALUE) / 0.25f)
+				: Mathf.Clamp01((fInterpolator - 0.75f) / 0.25f)
 			);
 
 			for (int nIndex = 0; nIndex < BTN_COUNT; ++nIndex) {

@@ -384,7 +384,7 @@ public partial class SGGameLogic : MonoBehaviour
                             {
                                 // Zoom grows for 5 s starting at 4 s, then after 9 s also rises by
                                 // 0.2 per second. Fade and ambience volume reach 0 at 13.5 s.
-                                float fZoom = 1f + GameUtils.GetSmoothInterpolator(Mathf.Min(m_fStateTime - 4f, 5f) * COMPANION_HIGHLIGHT_SCALEFACTOR);
+                                float fZoom = 1f + GameUtils.GetSmoothInterpolator(Mathf.Min(m_fStateTime - 4f, 5f) * 0.1f);
                                 if (m_fStateTime >= 9f)
                                 {
                                     fZoom += (m_fStateTime - 9f) * 0.2f;
@@ -463,15 +463,15 @@ public partial class SGGameLogic : MonoBehaviour
                                 GameLogic.EnviroHandler.ApplyBgndScaleFactor(4, fScale);
                                 float fBlur = Mathf.Clamp01(m_fTimeSinceWrongPath / 1f);
                                 // The blur rises to 3 until the fraction reaches
-                                // COMPANION_HIGHLIGHT_ALPHA, then falls by 3 per 0.6 of the
+                                // 0.4, then falls by 3 per 0.6 of the
                                 // fraction.
-                                if (fBlur < COMPANION_HIGHLIGHT_ALPHA)
+                                if (fBlur < 0.4f)
                                 {
-                                    GameLogic.ApplyGameViewBlur(fBlur / COMPANION_HIGHLIGHT_ALPHA * 3f);
+                                    GameLogic.ApplyGameViewBlur(fBlur / 0.4f * 3f);
                                 }
                                 else
                                 {
-                                    GameLogic.ApplyGameViewBlur(3f - (fBlur - COMPANION_HIGHLIGHT_ALPHA) / 0.6f * 3f);
+                                    GameLogic.ApplyGameViewBlur(3f - (fBlur - 0.4f) / 0.6f * 3f);
                                 }
                                 // The final frame snaps offset and scale to neutral, because the
                                 // eased value may stop just short of them.
@@ -629,8 +629,8 @@ public partial class SGGameLogic : MonoBehaviour
                                 {
                                     m_hWaterKeyEffects.Update(fDeltaTime, m_hWaterKeyParent);
                                 }
-                                // The scale grows from 0.6 over 2 s by COMPANION_HIGHLIGHT_ALPHA.
-                                float fKeyScale = 0.6f + Mathf.Clamp01((m_fStateTime - 20.5f) / 2f) * COMPANION_HIGHLIGHT_ALPHA;
+                                // The scale grows from 0.6 over 2 s by 0.4.
+                                float fKeyScale = 0.6f + Mathf.Clamp01((m_fStateTime - 20.5f) / 2f) * 0.4f;
                                 m_hWaterKeyParent.hTransitionData.vScale.x = (m_hWaterKeyParent.hTransitionData.vScale.y = fKeyScale);
                                 m_hWaterKeyParent.hTransform.localScale = m_hWaterKeyParent.hTransitionData.vScale;
                                 float fWobbleX = Mathf.Sin(GameLogic.GetTotalGameTime()) * 10f;

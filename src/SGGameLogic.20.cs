@@ -296,7 +296,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 				if (m_bHuntMusicFadeInProgress == true)
 				{
-					m_fHuntMusicBaseVolume += fDeltaTime * COMPANION_MENU_BASE_ALPHA;
+					m_fHuntMusicBaseVolume += fDeltaTime * 0.2f;
 					if (m_fHuntMusicBaseVolume > 1.0f)
 					{
 						// back to full volume

@@ -595,7 +595,7 @@ public partial class SGGameLogic : MonoBehaviour
 				else if (nRoomIndex != ROOM_CELLAR_01 &&
 					nRoomIndex != ROOM_CELLAR_02)
 				{
-					SetEpisodeMusicTargetVolume(1.0f, COMPANION_MENU_BASE_ALPHA);
+					SetEpisodeMusicTargetVolume(1.0f, 0.2f);
 				}
 			}
 			else if (IsEpisodeActive() && m_nState == STATE_GateKey)
@@ -614,7 +614,7 @@ public partial class SGGameLogic : MonoBehaviour
 				else if (nRoomIndex != ROOM_CELLAR_01 &&
 					nRoomIndex != ROOM_CELLAR_02)
 				{
-					SetEpisodeMusicTargetVolume(1.0f, COMPANION_MENU_BASE_ALPHA);
+					SetEpisodeMusicTargetVolume(1.0f, 0.2f);
 				}
 			}
 

@@ -383,11 +383,11 @@ public partial class SGGameLogic {
 						float fBlobScale = 96.0f + Mathf.Sin( GameLogic.GetTotalGameTime()*4.0f ) * GRAVESTONE_OUTRO_TOTALTIME;
 						
 						// Check for type of fade out
-						if( fTransitionFadeValue < COMPANION_MENU_BASE_ALPHA ) {
+						if( fTransitionFadeValue < 0.2f ) {
 							
 							// Below the threshold, the puzzle alpha falls linearly to 0 as the
 							// fade value falls to 0.
-							fPuzzleAlpha = fTransitionFadeValue / COMPANION_MENU_BASE_ALPHA;
+							fPuzzleAlpha = fTransitionFadeValue / 0.2f;
 							
 							// Apply universal transition fadeout (last)
 							GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_05,fPuzzleAlpha );
@@ -421,7 +421,7 @@ public partial class SGGameLogic {
 	    				} else {
 	    					
 	    					// Set initial puzzle alpha
-	    					fPuzzleAlpha = 1.0f - (fTransitionFadeValue - COMPANION_MENU_BASE_ALPHA) / BASE_TIME_BETWEEN_STEPSOUNDS;
+	    					fPuzzleAlpha = 1.0f - (fTransitionFadeValue - 0.2f) / BASE_TIME_BETWEEN_STEPSOUNDS;
 	    					
 	    					// Apply universal transition fadeout (first)
 							GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_05,1.0f );
@@ -517,9 +517,9 @@ public partial class SGGameLogic {
 			if( GameLogic.GetActiveRoomIndex() == 10 ) {
 				// Flicker updates only in room 10. The flicker value is a random brightness from
 				// BASE_TIME_BETWEEN_STEPSOUNDS up to 1, refreshed every
-				// COMPANION_HIGHLIGHT_SCALEFACTOR seconds.
+				// 0.1 seconds.
 				m_fRunePuzzleFlickerTimer += fDeltaTime;
-				if( m_fRunePuzzleFlickerTimer > COMPANION_HIGHLIGHT_SCALEFACTOR ) {
+				if( m_fRunePuzzleFlickerTimer > 0.1f ) {
 					m_fRunePuzzleFlickerTimer = 0.0f;
 					m_fRunePuzzleFlickerValue = Random.Range( BASE_TIME_BETWEEN_STEPSOUNDS,1.0f );
 				}
@@ -1034,12 +1034,12 @@ public partial class SGGameLogic {
     					float fAlpha = 1.0f;
     					
     					// The alpha rises up to the threshold and then falls.
-    					if( fMagnitude < COMPANION_MENU_BASE_ALPHA ) {
+    					if( fMagnitude < 0.2f ) {
    							// Below the threshold, alpha rises linearly to 1.
-   							fAlpha = Mathf.Clamp01(fMagnitude/COMPANION_MENU_BASE_ALPHA);
+   							fAlpha = Mathf.Clamp01(fMagnitude/0.2f);
    						} else {
    							// Above the threshold, alpha falls back toward 0.
-   							fAlpha = 1.0f-Mathf.Clamp01((fMagnitude-COMPANION_MENU_BASE_ALPHA)/BASE_TIME_BETWEEN_STEPSOUNDS);
+   							fAlpha = 1.0f-Mathf.Clamp01((fMagnitude-0.2f)/BASE_TIME_BETWEEN_STEPSOUNDS);
    						}
    						
     					// This assumes the effect array holds at least five entries.
@@ -1179,7 +1179,7 @@ public partial class SGGameLogic {
     					// Autoscroll towards block
 						if( Mathf.Abs( fDeltaScrollOffset ) > 1.0f ) {
      						// Fast scrolling asks for a block of vertical scroll.
-     						GameLogic.RequestBlockOfVerticalScroll( COMPANION_HIGHLIGHT_SCALEFACTOR );
+     						GameLogic.RequestBlockOfVerticalScroll( 0.1f );
      					}
     					
     					// Process rotation

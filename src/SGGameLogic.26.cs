@@ -39,7 +39,7 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 			else
 			{
-				float fSpeed = 1f + ((m_fPortalTimeScaler - 1f) * (m_fPortalTimeScaler - 1f)) * COMPANION_HIGHLIGHT_SCALEFACTOR;
+				float fSpeed = 1f + ((m_fPortalTimeScaler - 1f) * (m_fPortalTimeScaler - 1f)) * 0.1f;
 				m_hPortalItemArray[1].hTransform.Rotate(0f, 0f, -1f * fDeltaTime * fSpeed);
 			}
 
@@ -162,7 +162,7 @@ public partial class SGGameLogic : MonoBehaviour
 					if ((m_fStateTime < 3f) && (m_nCurrentPuzzleIndex > 0))
 					{
 						SetPortalMaterialColorScaler(Mathf.Clamp01(m_fStateTime/2.9f));
-						m_hSeamlessPortalMusic.SetVolume(COMPANION_HIGHLIGHT_ALPHA+Mathf.Clamp01(m_fStateTime/2.9f)*PORTAL_OUTROTEXT_BASEALPHA);
+						m_hSeamlessPortalMusic.SetVolume(0.4f+Mathf.Clamp01(m_fStateTime/2.9f)*PORTAL_OUTROTEXT_BASEALPHA);
 
 						// The world scale shrinks from 1.04 to 1.00 over 2.9 s along a smooth
 						// curve.
@@ -223,7 +223,7 @@ public partial class SGGameLogic : MonoBehaviour
 						{
 							m_hSeamlessPortalMusic.SetVolume(1f-GetAnimationTriggerInterpolator(0)*BASE_TIME_BETWEEN_STEPSOUNDS);
 
-							float fTargetPitch = PORTAL_OUTROTEXT_BASEALPHA+(float)m_nCurrentPuzzleIndex * COMPANION_HIGHLIGHT_SCALEFACTOR;
+							float fTargetPitch = PORTAL_OUTROTEXT_BASEALPHA+(float)m_nCurrentPuzzleIndex * 0.1f;
 							m_hSeamlessPortalMusic.SetPitch(Mathf.Clamp01(fTargetPitch + GetAnimationTriggerInterpolator(0) * 0.05f));
 						}
 						else
@@ -235,9 +235,9 @@ public partial class SGGameLogic : MonoBehaviour
 					{
 						if (m_nCurrentPuzzleIndex < 4)
 						{
-							m_hSeamlessPortalMusic.SetVolume(COMPANION_MENU_BASE_ALPHA);
+							m_hSeamlessPortalMusic.SetVolume(0.2f);
 
-							float fTargetPitch = Mathf.Clamp01(0.65f+(float)m_nCurrentPuzzleIndex * COMPANION_HIGHLIGHT_SCALEFACTOR);
+							float fTargetPitch = Mathf.Clamp01(0.65f+(float)m_nCurrentPuzzleIndex * 0.1f);
 							m_hSeamlessPortalMusic.SetPitch(fTargetPitch);
 						}
 						else
@@ -285,7 +285,7 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 
 					// background scale in and out
-					float fScaleTimer = (m_fStateTime/8.3f)*COMPANION_MENU_BASE_ALPHA;
+					float fScaleTimer = (m_fStateTime/8.3f)*0.2f;
 					m_hPortalWarpBG.hTransitionData.vScale.x
 					= m_hPortalWarpBG.vTransitionInitialScale.x * (1f+fScaleTimer);
 					m_hPortalWarpBG.hTransitionData.vScale.y
@@ -360,9 +360,9 @@ public partial class SGGameLogic : MonoBehaviour
 					// portal music
 					if (m_fStateTime < 8.1f)
 					{
-						m_hSeamlessPortalMusic.SetVolume(COMPANION_MENU_BASE_ALPHA+Mathf.Clamp01(m_fStateTime/8f)*COMPANION_MENU_BASE_ALPHA);
+						m_hSeamlessPortalMusic.SetVolume(0.2f+Mathf.Clamp01(m_fStateTime/8f)*0.2f);
 
-						float fTargetPitch = 0.65f+(float)m_nCurrentPuzzleIndex * COMPANION_HIGHLIGHT_SCALEFACTOR;
+						float fTargetPitch = 0.65f+(float)m_nCurrentPuzzleIndex * 0.1f;
 						m_hSeamlessPortalMusic.SetPitch(Mathf.Clamp01(fTargetPitch + Mathf.Clamp01(m_fStateTime/8f) * 0.05f));
 					}
 					else if (m_fStateTime > 8.3f)
@@ -393,8 +393,8 @@ public partial class SGGameLogic : MonoBehaviour
 						}
 						else
 						{
-							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPortalWarpSpace, (1f-(fMeshColorInterpolator-0.25f)/COMPANION_TEXT_BASE_COLORVALUE));
-							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPortalWarpBG, (1f-(fMeshColorInterpolator-0.25f)/COMPANION_TEXT_BASE_COLORVALUE));
+							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPortalWarpSpace, (1f-(fMeshColorInterpolator-0.25f)/0.75f));
+							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPortalWarpBG, (1f-(fMeshColorInterpolator-0.25f)/0.75f));
 						}
 					}
 					else if (IsAnimationTriggerFinished(0+7))
@@ -464,7 +464,7 @@ public partial class SGGameLogic : MonoBehaviour
 					float fScale = 1f+Mathf.Clamp01((m_fStateTime-BASE_TIME_BETWEEN_STEPSOUNDS)/15f);
 					// The text offset grows with the index of the current caption, so each later
 					// caption drifts further out.
-					float fScaledTextOffset = COMPANION_MENU_BASE_ALPHA+COMPANION_MENU_BASE_ALPHA*(float)m_nCurrentOutroTextIndex;
+					float fScaledTextOffset = 0.2f+0.2f*(float)m_nCurrentOutroTextIndex;
 
 					// offset
 					for (i = 0; i < 2; i++)
@@ -542,7 +542,7 @@ public partial class SGGameLogic : MonoBehaviour
 						// The final caption fades in over the first 35% of trigger 6.
 						if (fColorInterpolator < 0.35f)
 						{
-							fScaleInterpolator = 1f+fColorInterpolator/COMPANION_HIGHLIGHT_SCALEFACTOR;
+							fScaleInterpolator = 1f+fColorInterpolator/0.1f;
 							float fColorScaler = fColorInterpolator/(0.35f)*0.6f;
 							m_hPortalOutroTextArray[0].SetTextAlphaColor(fColorScaler);
 							m_hPortalOutroTextArray[1].SetTextAlphaColor(fColorScaler);

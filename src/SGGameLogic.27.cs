@@ -91,8 +91,8 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 
 			m_hParticleLayerArray = new SGSummerParticleLayer[2];
-			m_hParticleLayerArray[0] = new SGSummerParticleLayer(13, -128, COMPANION_BUTTON_THRESHOLD_Y, BASE_TIME_BETWEEN_STEPSOUNDS, 8, 0);
-			m_hParticleLayerArray[1] = new SGSummerParticleLayer(14, -220, COMPANION_BUTTON_THRESHOLD_Y, 1.1f, 0, 10);
+			m_hParticleLayerArray[0] = new SGSummerParticleLayer(13, -128, 220.0f, BASE_TIME_BETWEEN_STEPSOUNDS, 8, 0);
+			m_hParticleLayerArray[1] = new SGSummerParticleLayer(14, -220, 220.0f, 1.1f, 0, 10);
 
 			// The flies may range 160 units past each edge of the scene, so they can drift in from
 			// off screen.
@@ -324,7 +324,7 @@ public partial class SGGameLogic : MonoBehaviour
 			m_hCreditsLogo.hGameObject.name			= "creditslogo";
 			m_hCreditsLogo.hTransform.parent		= hPuzzleNode.transform;
 			// The logo's UVs select its region of the shared material 29 atlas.
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hCreditsLogo.hMesh, (352.0f/2048.0f),(1664.0f/4096.0f), COMPANION_TEXT_BASE_COLORVALUE,0);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hCreditsLogo.hMesh, (352.0f/2048.0f),(1664.0f/4096.0f), 0.75f,0);
 
 			m_hCreditsTextArray = new SGGameUI.SGTextRect[17];
 			for(int i=0; i < 17; ++i)

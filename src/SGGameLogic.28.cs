@@ -156,7 +156,7 @@ public partial class SGGameLogic : MonoBehaviour
                     // Clears the trigger flags so the intro animation's triggers fire again from
                     // the start on each entry.
                     m_hFutureMessageAnimation2DArray[(int)SGFUTURESCENEFUTUREMESSAGE.INTRO].ClearAnimationTriggerFlags();
-                    GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, COMPANION_MENU_BASE_ALPHA);
+                    GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.2f);
                 }
                 break;
                 case((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_MESSAGELOG):
@@ -237,9 +237,9 @@ public partial class SGGameLogic : MonoBehaviour
             m_fFutureMessageFlickerTimer -= fDeltaTime;
             if(m_fFutureMessageFlickerTimer < 0.0f)
             {
-                m_fFutureMessageFlickerTimer = COMPANION_HIGHLIGHT_SCALEFACTOR;
+                m_fFutureMessageFlickerTimer = 0.1f;
                 float fNewValue =   BASE_TIME_BETWEEN_STEPSOUNDS + 
-                                    UnityEngine.Random.value * COMPANION_MENU_BASE_ALPHA;
+                                    UnityEngine.Random.value * 0.2f;
                 // The blend factor is the frame time multiplied by 16, capped at 1. At 60 fps this
                 // is about 0.27, so the flicker eases toward each new random target.
                 m_fFutureMessageFlickerValue = Mathf.Lerp(m_fFutureMessageFlickerValue, fNewValue, Mathf.Clamp01(fDeltaTime * 16.0f));
@@ -248,7 +248,7 @@ public partial class SGGameLogic : MonoBehaviour
                 // Text opacity scaler
                 for(int i = 0; i < 2; ++ i)
                 {
-                    m_hFutureMessageTextArray[i].SetTextAlphaColor(COMPANION_HIGHLIGHT_SCALEFACTOR + UnityEngine.Random.value * 0.6f);
+                    m_hFutureMessageTextArray[i].SetTextAlphaColor(0.1f + UnityEngine.Random.value * 0.6f);
                 }
             }
             // Text garble search - position and log message
@@ -281,7 +281,7 @@ public partial class SGGameLogic : MonoBehaviour
                 float fModeRotSwitch = UnityEngine.Random.value;
                 // The same random value chooses one of three placements: rotated left, rotated
                 // right, or upright in the middle.
-                if(fModeRotSwitch < COMPANION_MENU_BASE_ALPHA)
+                if(fModeRotSwitch < 0.2f)
                 {
                     // Rotate 90, move to left third of screen
                     m_hFutureMessageTextArray[2].SetTextRotation(90.0f);
@@ -304,7 +304,7 @@ public partial class SGGameLogic : MonoBehaviour
                 }
                 // Now show text
                 m_hFutureMessageTextArray[2].Show();
-                m_hFutureMessageTextArray[2].SetTextAlphaColor(0.05f + UnityEngine.Random.value * COMPANION_HIGHLIGHT_SCALEFACTOR);
+                m_hFutureMessageTextArray[2].SetTextAlphaColor(0.05f + UnityEngine.Random.value * 0.1f);
             }
 
             // Hide text garble after a few frames
@@ -334,7 +334,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                 m_hFutureMessageLine.hRenderer.enabled = true;
                 m_hFutureMessageLine.hTransform.localPosition = m_hFutureMessageLine.hTransitionData.vPosition;
-                GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hFutureMessageLine, COMPANION_MENU_BASE_ALPHA + UnityEngine.Random.value * 0.6f);
+                GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hFutureMessageLine, 0.2f + UnityEngine.Random.value * 0.6f);
                 // Adjust line uv's as well
                 GameUtils.GameObjectHandler.SetPolygonUV(   m_hFutureMessageLine.hMesh,
                                                             0.015625f, 1.0f,
@@ -351,7 +351,7 @@ public partial class SGGameLogic : MonoBehaviour
             if(m_fFutureMessageNoiseTimer < 0.0f)
             {
                 m_nFutureMessageNoiseFrame = UnityEngine.Time.frameCount;
-                m_fFutureMessageNoiseTimer = UnityEngine.Random.Range(COMPANION_HIGHLIGHT_SCALEFACTOR, 0.3f);
+                m_fFutureMessageNoiseTimer = UnityEngine.Random.Range(0.1f, 0.3f);
 
                 // Range on ints excludes the upper bound, so the type lies in
                 // [0, 37). A value that matches no branch below keeps the
@@ -707,7 +707,7 @@ public partial class SGGameLogic : MonoBehaviour
                                 m_hFutureMessageBG.hRenderer.enabled = true;
                                 GameLogic.PlayGameAudio(SFX_FUTUREMESSAGE_INTRO, false);
                             }
-                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.5f + GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.CREDITS_LOGO) * COMPANION_MENU_BASE_ALPHA);
+                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.5f + GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.CREDITS_LOGO) * 0.2f);
                         }
                         // Background white out
                         if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.FLASH))
@@ -717,7 +717,7 @@ public partial class SGGameLogic : MonoBehaviour
                         // Black
                         if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD))
                         {
-                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.6f + GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD) * COMPANION_HIGHLIGHT_ALPHA);
+                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.6f + GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD) * 0.4f);
                         }
                         // Background white out
                         if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.OUTRO))
@@ -862,14 +862,14 @@ public partial class SGGameLogic : MonoBehaviour
                 {
                     m_hFutureMessageAnimation2DArray[(int)SGFUTURESCENEFUTUREMESSAGE.SWIPE].ApplyValues(m_fStateTime, m_hCurrentTransitionData, true);
                     // The restart prompt follows the swipe position, scaled down by
-                    // COMPANION_MENU_BASE_ALPHA.
-                    m_hRestartText.SetPosition(m_hCurrentTransitionData.vPosition * COMPANION_MENU_BASE_ALPHA);
+                    // 0.2.
+                    m_hRestartText.SetPosition(m_hCurrentTransitionData.vPosition * 0.2f);
 
                     // Restart text flicker
                     m_fFutureMessageFlickerTimer -= fDeltaTime;
                     if(m_fFutureMessageFlickerTimer < 0.0f)
                     {
-                        m_fFutureMessageFlickerTimer = COMPANION_HIGHLIGHT_SCALEFACTOR;
+                        m_fFutureMessageFlickerTimer = 0.1f;
                         // Text opacity scaler
                         float fNewVolume = WALKINGSPEED_SLOW + UnityEngine.Random.value * 0.3f;
 

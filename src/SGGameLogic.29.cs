@@ -42,7 +42,7 @@ public partial class SGGameLogic : MonoBehaviour
 			// and 270, so lines never begin bunched together.
 			m_fCurrentRotation = UnityEngine.Random.Range(m_nIndex * 90.0f, (m_nIndex * 90.0f) + 90.0f);
             // Higher indices draw more opaque; each step adds 0.15 to the base alpha.
-            GameUtils.BatchHandler.UpdateBatchAlphaColor(m_hInst.nBatchID, m_hInst.nBatchIndex, COMPANION_HIGHLIGHT_ALPHA + (m_nIndex * 0.15f));
+            GameUtils.BatchHandler.UpdateBatchAlphaColor(m_hInst.nBatchID, m_hInst.nBatchIndex, 0.4f + (m_nIndex * 0.15f));
 
         }
 		
@@ -146,7 +146,7 @@ public partial class SGGameLogic : MonoBehaviour
                 l_hUVOffsetArray[4] = new Vector2(0.609375f, 0.953125f); l_hUVOffsetArray[5] = new Vector2(0.609375f, 0.921875f); l_hUVOffsetArray[6] = new Vector2(0.640625f, 0.953125f); l_hUVOffsetArray[7] = new Vector2(0.640625f, 0.921875f);
                 l_hUVOffsetArray[8] = new Vector2(0.671875f, 0.96875f); l_hUVOffsetArray[9] = new Vector2(0.671875f, 0.953125f); l_hUVOffsetArray[10] = new Vector2(0.671875f, 0.9375f); l_hUVOffsetArray[11] = new Vector2(0.6875f, 0.953125f);
                 l_hUVOffsetArray[12] = new Vector2(0.6875f, 0.921875f); l_hUVOffsetArray[13] = new Vector2(0.71875f, 0.953125f); l_hUVOffsetArray[14] = new Vector2(0.71875f, 0.921875f); l_hUVOffsetArray[15] = new Vector2(0.734375f, 0.953125f);
-                l_hUVOffsetArray[16] = new Vector2(COMPANION_TEXT_BASE_COLORVALUE, 0.921875f); l_hUVOffsetArray[17] = new Vector2(0.765625f, 0.953125f); l_hUVOffsetArray[18] = new Vector2(0.78125f, 0.953125f);
+                l_hUVOffsetArray[16] = new Vector2(0.75f, 0.921875f); l_hUVOffsetArray[17] = new Vector2(0.765625f, 0.953125f); l_hUVOffsetArray[18] = new Vector2(0.78125f, 0.953125f);
 
             }
 					
@@ -159,7 +159,7 @@ public partial class SGGameLogic : MonoBehaviour
             // 0..18 and stays inside the tables.
             int nUVIndex = UnityEngine.Random.Range(0, NUMBER_OF_UV_SETUPS);
 
-            m_fBaseAlpha = UnityEngine.Random.Range(COMPANION_HIGHLIGHT_ALPHA, 1.0f);
+            m_fBaseAlpha = UnityEngine.Random.Range(0.4f, 1.0f);
 			
 			m_hInst.hTransitionData.vPosition.x = m_vPos.x = fX;
 			m_hInst.hTransitionData.vPosition.y = m_vPos.y = fY;
@@ -193,13 +193,13 @@ public partial class SGGameLogic : MonoBehaviour
 		}
 		
 		/// <summary>
-		/// Values below COMPANION_HIGHLIGHT_SCALEFACTOR hide the particle and stop its updates;
+		/// Values below 0.1 hide the particle and stop its updates;
 		/// above it, alpha rises linearly over a 0.9 span, clamped to 0..1, then scaled by the
 		/// per-spawn base alpha.
 		/// </summary>
 		public void ApplyFade(float fValue)
 		{
-            if (fValue < COMPANION_HIGHLIGHT_SCALEFACTOR)
+            if (fValue < 0.1f)
 			{
 				m_fAlpha = 0.0f;
 				m_bHidden = true;
@@ -209,7 +209,7 @@ public partial class SGGameLogic : MonoBehaviour
 			else
 			{
 				m_bHidden = false;
-                m_fAlpha = Mathf.Clamp01((fValue - COMPANION_HIGHLIGHT_SCALEFACTOR) / 0.9f);
+                m_fAlpha = Mathf.Clamp01((fValue - 0.1f) / 0.9f);
 				
 				GameUtils.BatchHandler.UpdateBatchAlphaColor(m_hInst.nBatchID, m_hInst.nBatchIndex, m_fAlpha * m_fBaseAlpha);
 			}			
@@ -435,7 +435,7 @@ public partial class SGGameLogic : MonoBehaviour
 					
 					GameUtils.BatchHandler.UpdateBatchUVData(m_hInst.nBatchID, m_hInst.nBatchIndex, 0.046875f, 0.046875f, 0.0625f, 0.75f - (nElementY * 0.046875f));
 					
-                    if (m_fTimeSinceSpawn < COMPANION_MENU_BASE_ALPHA)
+                    if (m_fTimeSinceSpawn < 0.2f)
 					{
                         GameUtils.BatchHandler.UpdateBatchAlphaColor(m_hInst.nBatchID, m_hInst.nBatchIndex, m_fTimeSinceSpawn * 5.0f);
 					}
@@ -457,7 +457,7 @@ public partial class SGGameLogic : MonoBehaviour
 					{
                         if (m_nState != ROCKETSTATE_EXPLODE_EFFECT_ONLY)
 						{
-                            if (m_fTimeSinceExplode < COMPANION_MENU_BASE_ALPHA)
+                            if (m_fTimeSinceExplode < 0.2f)
 							{
                                 // Four explosion frames of 0.05 seconds each, clamped to the last
                                 // frame until the rocket sprite is hidden.

@@ -350,7 +350,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Random.Range with float arguments is inclusive of both ends; the lower bound
 				// comes from a shared constant.
-				m_hParticleDataArray[nIndex].fTimeUntilRespawn = UnityEngine.Random.Range(COMPANION_HIGHLIGHT_SCALEFACTOR, 0.25f);
+				m_hParticleDataArray[nIndex].fTimeUntilRespawn = UnityEngine.Random.Range(0.1f, 0.25f);
 				// One random vector from insideUnitCircle, scaled by 80, is stored as the velocity
 				// and also used as the spawn point. For example, (0.5, -0.25) gives both a
 				// position and a velocity of (40, -20). The radius is at most 80 and z keeps its

@@ -305,7 +305,7 @@ public partial class SGGameLogic : MonoBehaviour
             // up from 0.25 while the vignette fades from full strength to zero.
             if (m_fTimeSincePieceChange < 0.5f)
             {
-                float fValue = 0.25f + m_fTimeSincePieceChange / 0.5f * COMPANION_TEXT_BASE_COLORVALUE;
+                float fValue = 0.25f + m_fTimeSincePieceChange / 0.5f * 0.75f;
                 SGGameLogic.SGPortalPuzzle.GameLogic.SetSceneMaterialColorScaler(28, fValue * SGGameLogic.SGPortalPuzzle.GameLogic.EpisodeHandler.GetPortalDisturbanceFlickerValue());
                 float fTimeScale = 1f - m_fTimeSincePieceChange / 0.5f;
                 SGGameLogic.SGPortalPuzzle.GameLogic.SetVignetteScriptParams(0f, fTimeScale * BASE_TIME_BETWEEN_STEPSOUNDS, fTimeScale * 2f);

@@ -193,7 +193,7 @@ public partial class SGGameLogic : MonoBehaviour
             {
                 // The glow alpha pulses around 0.3 and is multiplied by the key alpha, so the glow
                 // fades out together with the key.
-                float fAlphaBlob = 0.3f + Mathf.Sin(GameLogic.GetTotalGameTime() * 6.0f) * COMPANION_MENU_BASE_ALPHA;
+                float fAlphaBlob = 0.3f + Mathf.Sin(GameLogic.GetTotalGameTime() * 6.0f) * 0.2f;
 
                 GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hBlobInst, fAlphaBlob * m_fCurrentAlpha);
             }

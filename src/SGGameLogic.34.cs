@@ -634,7 +634,7 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 
 					fScalingFactor = GameUtils.GetSmoothInterpolator(fScalingFactor);
-					GameLogic.SetGameCameraCustomTransform(0.0f, fScalingFactor * 16.0f, 1.0f + (fScalingFactor * COMPANION_HIGHLIGHT_SCALEFACTOR));
+					GameLogic.SetGameCameraCustomTransform(0.0f, fScalingFactor * 16.0f, 1.0f + (fScalingFactor * 0.1f));
 					GameLogic.SetVignetteScriptParams(fScalingFactor * 2.0f, fScalingFactor * 0.5f, fScalingFactor * 1.2f);
 
 					if(IsAnimationTriggerActive(0)) {
@@ -663,7 +663,7 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 
 					fScalingFactor = GameUtils.GetSmoothInterpolator(fScalingFactor);
-					GameLogic.SetGameCameraCustomTransform(0.0f, fScalingFactor * 16.0f, 1.0f + (fScalingFactor * COMPANION_HIGHLIGHT_SCALEFACTOR));
+					GameLogic.SetGameCameraCustomTransform(0.0f, fScalingFactor * 16.0f, 1.0f + (fScalingFactor * 0.1f));
 					GameLogic.SetVignetteScriptParams(fScalingFactor * 2.0f, fScalingFactor * 0.5f, fScalingFactor * 1.2f);
 
 					if(IsAnimationTriggerFinished(2)) {
@@ -676,7 +676,7 @@ public partial class SGGameLogic : MonoBehaviour
 						// The tint darkens over the first 90% of the trigger. Only the last 10% is
 						// divided by the highlight factor and lowers the alpha.
 						float fColorInterpolator = 1.0f - Mathf.Clamp01(fInterpolator / 0.9f);
-						m_fCurrentAlpha = 1.0f - (Mathf.Clamp01(fInterpolator - 0.9f) / COMPANION_HIGHLIGHT_SCALEFACTOR);
+						m_fCurrentAlpha = 1.0f - (Mathf.Clamp01(fInterpolator - 0.9f) / 0.1f);
 						for(int i = 1; i < PART_COUNT; i++) {
 							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[i], m_fCurrentAlpha);
 							GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[i], fColorInterpolator);

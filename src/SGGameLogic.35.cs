@@ -139,7 +139,7 @@ public partial class SGGameLogic : MonoBehaviour
 				switch(nPartIndex)
 				{
 					case 1:
-						fU = SGGameLogic.COMPANION_TEXT_BASE_COLORVALUE + (nAnimFrame * 0.0625f);
+						fU = 0.75f + (nAnimFrame * 0.0625f);
 						fV = 0.953125f;
 						GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[nPartIndex].hMesh, 0.0625f, 0.046875f, fU, fV);
 						break;

@@ -56,7 +56,7 @@ public partial class SGGameLogic : MonoBehaviour
 					GameLogic.SetSceneMaterialColorScaler(17, shedInsideTransitionAmbientColor);
 					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[0], shedInsideTransitionAmbientColor);
 					float shedInsideTransitionValue = m_hShedInsideRoomInst.GetShedInsideTransitionValue();
-					m_hParent.hTransitionData.vScale.x = (m_hParent.hTransitionData.vScale.y = 0.9f + shedInsideTransitionValue * COMPANION_HIGHLIGHT_SCALEFACTOR);
+					m_hParent.hTransitionData.vScale.x = (m_hParent.hTransitionData.vScale.y = 0.9f + shedInsideTransitionValue * 0.1f);
 					m_hParent.hTransform.localScale = m_hParent.hTransitionData.vScale;
 				}
 			}

@@ -108,7 +108,7 @@ public partial class SGGameLogic : MonoBehaviour
                 if ((m_nEffectIndex == -1) && (m_nState != (int)STATE.IDLE))
                 {
                     m_vFireTargetDisplacement.x = Mathf.Clamp(m_vFireTargetDisplacement.x, -0.7f, WALKINGSPEED_SLOW);  // controls the maximum deviation from the middle to the side
-                    m_vFireTargetDisplacement.y = Mathf.Clamp(m_vFireTargetDisplacement.y, -0.4f, COMPANION_HIGHLIGHT_ALPHA);  // controls the maximum deviation up and down
+                    m_vFireTargetDisplacement.y = Mathf.Clamp(m_vFireTargetDisplacement.y, -0.4f, 0.4f);  // controls the maximum deviation up and down
 
                     m_vFireCurrentDisplacement.x = Mathf.Lerp(m_vFireCurrentDisplacement.x, m_vFireTargetDisplacement.x, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING)); // make before setting to zero
                     m_vFireTargetDisplacement.x = Mathf.Lerp(m_vFireTargetDisplacement.x, 0.0f, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
@@ -201,7 +201,7 @@ public partial class SGGameLogic : MonoBehaviour
                             // controls the fade out effect
                             if (m_fStateTime < 0.3f)
                             {
-                                float fFadeTowardsBlackValue = Mathf.Clamp01(1.0f - (m_fStateTime / COMPANION_HIGHLIGHT_SCALEFACTOR));
+                                float fFadeTowardsBlackValue = Mathf.Clamp01(1.0f - (m_fStateTime / 0.1f));
 
                                 m_fCurrentAlpha = Mathf.Clamp01(1.0f - (m_fStateTime / 0.25f));
 
@@ -276,7 +276,7 @@ public partial class SGGameLogic : MonoBehaviour
                 m_fFlickerTimer -= fDeltaTime;
                 if (m_fFlickerTimer < 0.0f)
                 {
-                    m_fFlickerTimer = COMPANION_HIGHLIGHT_SCALEFACTOR;
+                    m_fFlickerTimer = 0.1f;
                     m_fFlickerValue = WALKINGSPEED_SLOW + (UnityEngine.Random.value * 0.3f);
 
                     GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hInst, m_fCurrentAlpha * m_fFlickerValue);

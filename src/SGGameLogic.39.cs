@@ -397,7 +397,7 @@ public partial class SGGameLogic : MonoBehaviour
                 case 4:
                 {
                     //Handle vignette for ravn
-                    float stormOpacity = 1f - Mathf.Clamp01(m_fStateTime / COMPANION_TEXT_BASE_COLORVALUE);
+                    float stormOpacity = 1f - Mathf.Clamp01(m_fStateTime / 0.75f);
                     GameLogic.SetVignetteScriptParams(stormOpacity * 1f * NIGHTRAVN_PUKE_TOTALTIME, 
                         stormOpacity * 1.5f, stormOpacity * 2f);
 
@@ -468,21 +468,21 @@ public partial class SGGameLogic : MonoBehaviour
                     if(IsAnimationTriggerFinished(25))
                     {
                         GameLogic.PlayGameAudio(SFX_NIGHTRAVN_WINGFLAP_02, false);
-                        GameLogic.SetGameAudioVolume(SFX_NIGHTRAVN_WINGFLAP_02, COMPANION_HIGHLIGHT_ALPHA);
+                        GameLogic.SetGameAudioVolume(SFX_NIGHTRAVN_WINGFLAP_02, 0.4f);
                     }
 
                     //Bird sfx: wingflapping up good times
                     if(IsAnimationTriggerFinished(26))
                     {
                         GameLogic.PlayGameAudio(SFX_NIGHTRAVN_WINGFLAP_03, false);
-                        GameLogic.SetGameAudioVolume(SFX_NIGHTRAVN_WINGFLAP_03, COMPANION_HIGHLIGHT_ALPHA);
+                        GameLogic.SetGameAudioVolume(SFX_NIGHTRAVN_WINGFLAP_03, 0.4f);
                     }
 
                     //Bird sfx: wingflapping up good times
                     if(IsAnimationTriggerFinished(27))
                     {
                         GameLogic.PlayGameAudio(SFX_NIGHTRAVN_WINGFLAP_01, false);
-                        GameLogic.SetGameAudioVolume(SFX_NIGHTRAVN_WINGFLAP_01, COMPANION_MENU_BASE_ALPHA);
+                        GameLogic.SetGameAudioVolume(SFX_NIGHTRAVN_WINGFLAP_01, 0.2f);
                     }
 
                     // State 5 is terminal, and Update returns at once from then on.
@@ -645,7 +645,7 @@ public partial class SGGameLogic : MonoBehaviour
 
             // The particle layer and fog are built once in the constructor, not in Reset, so they
             // live for the whole session.
-            m_hGrimParticleLayer = new SGGrimParticleLayer(12, -220f, COMPANION_BUTTON_THRESHOLD_Y, 112, 16);
+            m_hGrimParticleLayer = new SGGrimParticleLayer(12, -220f, 220f, 112, 16);
 
             GameObject levelRoot = GameObject.Find("puzzle");
             m_hGrimFogArray = new SGGameLogic.SGCustomFogLayer[GRIM_FOG_TOTALCOUNT];

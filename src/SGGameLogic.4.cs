@@ -61,10 +61,10 @@ public partial class SGGameLogic : MonoBehaviour {
 	/// % of it.
 	/// </summary>
 	private void ApplyCompanionTransition(float fValue) {
-		if(fValue < COMPANION_HIGHLIGHT_SCALEFACTOR) {
+		if(fValue < 0.1f) {
 			BlurScriptInst.enabled = false;
 		} else {
-			BlurScriptInst.blurSize = Mathf.Clamp(m_fCurrentGameViewBlurSize + (fValue - COMPANION_HIGHLIGHT_SCALEFACTOR) * 6f, 0f, 4f);
+			BlurScriptInst.blurSize = Mathf.Clamp(m_fCurrentGameViewBlurSize + (fValue - 0.1f) * 6f, 0f, 4f);
 			if(!BlurScriptInst.enabled) {
 				BlurScriptInst.enabled = true;
 			}
@@ -82,12 +82,12 @@ public partial class SGGameLogic : MonoBehaviour {
 	}
 	
 	public void ApplyGameViewBlur(float fValue) {
-		if(fValue < COMPANION_HIGHLIGHT_SCALEFACTOR) {
+		if(fValue < 0.1f) {
 			BlurScriptInst.enabled = false;
 			m_fCurrentGameViewBlurSize = 0f;
 		} else {
 			// The game-view blur is stored so the companion transition can add to it.
-			BlurScriptInst.blurSize = m_fCurrentGameViewBlurSize = fValue - COMPANION_HIGHLIGHT_SCALEFACTOR;
+			BlurScriptInst.blurSize = m_fCurrentGameViewBlurSize = fValue - 0.1f;
 			if(!BlurScriptInst.enabled) {
 				BlurScriptInst.enabled = true;
 			}
@@ -452,7 +452,7 @@ public partial class SGGameLogic : MonoBehaviour {
 		UpdateActiveRoomBoundings();
 		
 		if(nRoomIndex == 19) {
-			SetSceneMaterialColorScaler(11, COMPANION_MENU_BASE_ALPHA);
+			SetSceneMaterialColorScaler(11, 0.2f);
 		}
 		
 		EnviroHandler.SetActiveBgnd(m_hRoomArray[m_nActiveRoomIndex].GetBgndType(), m_nActiveRoomIndex);
@@ -471,7 +471,7 @@ public partial class SGGameLogic : MonoBehaviour {
 				if(!IsGameAudioPlaying(MUSIC_AMBIENCE_WINDMILL)) {
 					PlayGameAudio(MUSIC_AMBIENCE_WINDMILL, true);
 				}
-				SetGameAudioVolume(MUSIC_AMBIENCE_WINDMILL, COMPANION_MENU_BASE_ALPHA);
+				SetGameAudioVolume(MUSIC_AMBIENCE_WINDMILL, 0.2f);
 			break;
 			case 8:
 				StopGameAudio(MUSIC_AMBIENCE_RIVER, true);

@@ -490,7 +490,7 @@ public partial class SGGameLogic : MonoBehaviour
                     // This starts at index 1, so part 0 is left out. Every part up to EYELEFTOPEN4
                     // fades from 0.25 upward.
                     for (int a = 1; a <= GRIM_PART_EYELEFTOPEN4; a++)
-                        GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[a], 0.25f + fStateAlpha * COMPANION_TEXT_BASE_COLORVALUE);
+                        GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[a], 0.25f + fStateAlpha * 0.75f);
 
                     // update coat control:
                     m_fCurrentLeftCoatMorphInterpolator = Mathf.Lerp(m_fCurrentLeftCoatMorphInterpolator, m_fTargetLeftCoatMorphInterpolator, Mathf.Clamp01(fDeltaTime * 8.0f));

@@ -194,7 +194,7 @@ public partial class SGGameLogic : MonoBehaviour
 					fCrushIntensity = 1f - Mathf.Clamp01(m_fTimeSinceClusterCrush / WALKINGSPEED_SLOW);
 					GameLogic.ApplyGameViewBlur(fCrushIntensity);
 					m_fTimeSinceShakeUpdate += fDeltaTime;
-					if (m_fTimeSinceShakeUpdate > COMPANION_HIGHLIGHT_SCALEFACTOR)
+					if (m_fTimeSinceShakeUpdate > 0.1f)
 					{
 						m_vClusterImpactTargetShake.x = UnityEngine.Random.Range(-4f, 4f);
 						m_vClusterImpactTargetShake.y = UnityEngine.Random.Range(-4f, 4f);

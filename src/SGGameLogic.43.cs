@@ -282,7 +282,7 @@ public partial class SGGameLogic : MonoBehaviour
 				case 2:
 				{
 					// fade & shift
-					float fArtScale = 0.6f + (GameUtils.GetSmoothInterpolator((1.0f - fTransitionValue) / 0.6f) * COMPANION_HIGHLIGHT_ALPHA);
+					float fArtScale = 0.6f + (GameUtils.GetSmoothInterpolator((1.0f - fTransitionValue) / 0.6f) * 0.4f);
 					// For example, fArtScale 0.6 gives (1 - 0.6) * -460 = -184, so the smaller art
 					// sinks to keep its base near the ground.
 					float fArtOffsetY = (1.0f - fArtScale) * -460;
@@ -312,7 +312,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_hLayerParent.hTransitionData.vPosition.y = fTransitionValue * -56.0f;
 					m_hLayerParent.hTransform.localPosition = m_hLayerParent.hTransitionData.vPosition;
 
-					m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = BASE_TIME_BETWEEN_STEPSOUNDS + ((1.0f - fTransitionValue) * COMPANION_MENU_BASE_ALPHA);
+					m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = BASE_TIME_BETWEEN_STEPSOUNDS + ((1.0f - fTransitionValue) * 0.2f);
 					m_hLayerParent.hTransform.localScale = m_hLayerParent.hTransitionData.vScale;
 
 					break;
@@ -706,7 +706,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// out over the first half.
 				m_fRaaEntranceTransitionValue = SGRoom.GameUtils.GetSmoothInterpolator(-((fTransitionValue - 0.5f) / 0.5f));
 				// Clamp01 keeps the ambient in the range 0 to 1 whatever the divisor.
-				m_fRaaEntranceTransitionAmbientColor = Mathf.Clamp01(m_fRaaEntranceTransitionValue / SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR);
+				m_fRaaEntranceTransitionAmbientColor = Mathf.Clamp01(m_fRaaEntranceTransitionValue / 0.1f);
 			}
 
 			// custom fog

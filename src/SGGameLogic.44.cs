@@ -404,7 +404,7 @@ public partial class SGGameLogic : MonoBehaviour
                     // Each strip gets a distinct red value (0, 0.25, 0.5, 0.75), which the shader
                     // can read per vertex to tell the strips apart; green alternates by odd index.
                     float fRChannel = i * 0.25f;
-                    float fGChannel = (i % 2 == 1) ? 0.25f : COMPANION_TEXT_BASE_COLORVALUE;
+                    float fGChannel = (i % 2 == 1) ? 0.25f : 0.75f;
 
                     for (int j = 0; j < nVertexCount; j++)
                     {

@@ -56,7 +56,7 @@ public partial class SGGameLogic : MonoBehaviour
             // The church hangs directly under the puzzle world object, so its position and scale
             // are independent of this layer's parent transforms.
             m_hChurchPartArray[0].vTransitionInitialPos = m_hChurchPartArray[0].hTransitionData.vPosition = new Vector3( 0.0f , -110.0f , 360.0f );
-            m_hChurchPartArray[0].vTransitionInitialScale = m_hChurchPartArray[0].hTransitionData.vScale = new Vector3( COMPANION_HIGHLIGHT_ALPHA , COMPANION_HIGHLIGHT_ALPHA , COMPANION_HIGHLIGHT_ALPHA );
+            m_hChurchPartArray[0].vTransitionInitialScale = m_hChurchPartArray[0].hTransitionData.vScale = new Vector3( 0.4f , 0.4f , 0.4f );
             // The initial scale is stored so the front transition can lerp from it back to
             // Vector3.one.
             m_hChurchPartArray[0].hTransform.localScale = m_hChurchPartArray[0].hTransitionData.vScale;
@@ -346,9 +346,9 @@ public partial class SGGameLogic : MonoBehaviour
                 m_hLayerParent.hTransitionData.vPosition.y = fTransitionValue * -320.0f;
                 m_hLayerParent.hTransform.localPosition = m_hLayerParent.hTransitionData.vPosition;
 
-                // Layer scale starts at BASE_TIME_BETWEEN_STEPSOUNDS + COMPANION_MENU_BASE_ALPHA
+                // Layer scale starts at BASE_TIME_BETWEEN_STEPSOUNDS + 0.2
                 // and shrinks to BASE_TIME_BETWEEN_STEPSOUNDS as the transition completes.
-                m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = BASE_TIME_BETWEEN_STEPSOUNDS + ( ( 1.0f - fTransitionValue ) * COMPANION_MENU_BASE_ALPHA );
+                m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = BASE_TIME_BETWEEN_STEPSOUNDS + ( ( 1.0f - fTransitionValue ) * 0.2f );
                 m_hLayerParent.hTransform.localScale = m_hLayerParent.hTransitionData.vScale;
 
                 m_hChurchPartArray[0].hTransitionData.vPosition.y = m_hChurchPartArray[0].vTransitionInitialPos.y + ( fTransitionValue * -600.0f );
@@ -379,9 +379,9 @@ public partial class SGGameLogic : MonoBehaviour
 
                 //We delay the appearance of the church.
                 float fChurchDelta;
-                // Once past COMPANION_MENU_BASE_ALPHA, the church offset snaps to a fixed -64
+                // Once past 0.2, the church offset snaps to a fixed -64
                 // instead of continuing the linear -320 slope.
-                if ( fTransitionValue > COMPANION_MENU_BASE_ALPHA )
+                if ( fTransitionValue > 0.2f )
                 {
                     fChurchDelta = -64.0f;
                 }
@@ -712,9 +712,9 @@ public partial class SGGameLogic : MonoBehaviour
             m_fWindmillTransitionAmbientColor = 1.0f - Mathf.Clamp01( fTransitionValue / 0.3f );
 
             // Frame index scales transition progress so the door steps through frames 0..4 over
-            // the first COMPANION_MENU_BASE_ALPHA of the transition; the clamp holds it at frame 4
+            // the first 0.2 of the transition; the clamp holds it at frame 4
             // for the rest. With a value of 0.5, progress 0.25 gives (int)(0.25 / 0.5 * 5) = 2.
-            int fAnimFrame = Mathf.Clamp( ( int ) ( fTransitionValue / COMPANION_MENU_BASE_ALPHA * 5 ) , 0 , 4 );
+            int fAnimFrame = Mathf.Clamp( ( int ) ( fTransitionValue / 0.2f * 5 ) , 0 , 4 );
             SetWindmillDoorSprite( fAnimFrame );
 
             if ( m_bWindmillRoomHidden == false )

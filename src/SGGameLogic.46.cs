@@ -115,7 +115,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// The ambient fade divides the remaining half of the transition by a shared
 				// constant and clamps, so it can reach zero before fTransitionValue hits 0.5 when
 				// that constant is below 0.5.
-				this.m_fWindmillInsideTransitionAmbientColor = Mathf.Clamp01((0.5f - fTransitionValue) / SGGameLogic.COMPANION_MENU_BASE_ALPHA);
+				this.m_fWindmillInsideTransitionAmbientColor = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
 			}
 			for (int i = 0; i < 2; i++)
 			{
@@ -168,7 +168,7 @@ public partial class SGGameLogic : MonoBehaviour
 				break;
 			case 1:
 				num = -10f;
-				this.m_fTransitionScaleFactor = SGGameLogic.COMPANION_HIGHLIGHT_ALPHA;
+				this.m_fTransitionScaleFactor = 0.4f;
 				break;
 			case 2:
 				num = -20f;
@@ -240,7 +240,7 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hLayerParent.hTransform.localScale = this.m_hLayerParent.hTransitionData.vScale;
 				// Culling is applied after the new scale so that visibility uses the scaled layer.
 				this.ApplyTransitionCulling(hPath);
-				float num = Mathf.Clamp01((0.5f - fTransitionValue) / SGGameLogic.COMPANION_MENU_BASE_ALPHA);
+				float num = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
 				for (int i = 0; i < this.m_nLayerItemCount; i++)
 				{
 					// Flag 8 marks items already tinted, so items culled later in the transition
@@ -405,7 +405,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					// The shed decal only starts to move after 0.25, measured from its initial
 					// position so it does not drift over repeated frames.
-					float num2 = Mathf.Max(fTransitionValue - 0.25f, 0f) * SGGameLogic.COMPANION_BUTTON_THRESHOLD_Y;
+					float num2 = Mathf.Max(fTransitionValue - 0.25f, 0f) * 220f;
 					this.m_hShedInst.hTransitionData.vPosition.y = this.m_hShedInst.vTransitionInitialPos.y + num2;
 					this.m_hShedInst.hTransform.localPosition = this.m_hShedInst.hTransitionData.vPosition;
 				}
@@ -535,7 +535,7 @@ public partial class SGGameLogic : MonoBehaviour
 			// Turns hidden at exactly 0.5, unlike the windmill interior's strict comparison.
 			this.m_bShedInsideRoomHidden = (fTransitionValue >= 0.5f);
 			this.m_fShedInsideTransitionValue = Mathf.Clamp01(0.5f - fTransitionValue) * 2f;
-			this.m_fShedInsideTransitionAmbientColor = Mathf.Clamp01((0.5f - fTransitionValue) / SGGameLogic.COMPANION_MENU_BASE_ALPHA);
+			this.m_fShedInsideTransitionAmbientColor = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
 			for (int i = 0; i < 2; i++)
 			{
 				this.m_hShedInsideFogArray[i].ApplyFade(this.m_fShedInsideTransitionAmbientColor);
@@ -580,11 +580,11 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 			case 0:
 				num = 100f;
-				this.m_fTransitionScaleFactor = SGGameLogic.COMPANION_MENU_BASE_ALPHA;
+				this.m_fTransitionScaleFactor = 0.2f;
 				break;
 			case 1:
 				num = 60f;
-				this.m_fTransitionScaleFactor = SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR;
+				this.m_fTransitionScaleFactor = 0.1f;
 				break;
 			}
 			this.m_hLayerParent.vTransitionInitialPos.z = (this.m_hLayerParent.hTransitionData.vPosition.z = num);
@@ -630,7 +630,7 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hLayerParent.hTransitionData.vScale.x = (this.m_hLayerParent.hTransitionData.vScale.y = 1f - fTransitionValue * this.m_fTransitionScaleFactor);
 				this.m_hLayerParent.hTransform.localScale = this.m_hLayerParent.hTransitionData.vScale;
 				this.ApplyTransitionCulling(hPath);
-				float num = Mathf.Clamp01((0.5f - fTransitionValue) / SGGameLogic.COMPANION_MENU_BASE_ALPHA);
+				float num = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
 				// Layer 1 items slide outward from the centre by their own side: 40 units at the
 				// start, shrinking to 0 at the midpoint.
 				float num2 = (0.5f - fTransitionValue) * 80f;

@@ -297,9 +297,9 @@ public partial class SGGameLogic : MonoBehaviour
 			// 0.25 it is 0.5.
 			this.m_fCellarInsideTransitionValue = Mathf.Clamp01(0.5f - fTransitionValue) * 2.0f;
 			// Ambient colour runs on the same 0.5 - t curve but is divided by
-			// COMPANION_MENU_BASE_ALPHA and clamped, so with a divisor below 0.5 it stays at 1 for
+			// 0.2 and clamped, so with a divisor below 0.5 it stays at 1 for
 			// the early part of the transition.
-			this.m_fCellarInsideTransitionAmbientColor = Mathf.Clamp01((0.5f - fTransitionValue) / SGGameLogic.COMPANION_MENU_BASE_ALPHA);
+			this.m_fCellarInsideTransitionAmbientColor = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
 			if(this.m_bCellarInsideRoomHidden)
 			{
 				// Colour correction 1 rises from 0 at the halfway point to 1 at the end; at 0.75
@@ -612,11 +612,11 @@ public partial class SGGameLogic : MonoBehaviour
 				return;
 			}
 			
-			// Layers move only until the value reaches COMPANION_MENU_BASE_ALPHA; the value is
+			// Layers move only until the value reaches 0.2; the value is
 			// rescaled to 0..1 across that span and smoothed, and after that every item is hidden.
-			if(fTransitionValue < SGGameLogic.COMPANION_MENU_BASE_ALPHA)
+			if(fTransitionValue < 0.2f)
 			{
-				fTransitionValue = SGGameLogic.SGLayer.GameUtils.GetSmoothInterpolator(fTransitionValue / SGGameLogic.COMPANION_MENU_BASE_ALPHA);
+				fTransitionValue = SGGameLogic.SGLayer.GameUtils.GetSmoothInterpolator(fTransitionValue / 0.2f);
 				switch(this.m_nLayerIndex)
 				{
 					case 2:
@@ -747,9 +747,9 @@ public partial class SGGameLogic : MonoBehaviour
 				SGGameLogic.SGRoom.GameUtils.AudioHandler.SetAudioCategoryVolume(102, fAudioCategoryVolume);
 				
 				// Box scaling starts at 0.3 and its input reaches 1 at 0.5: at 0.4 the input is
-				// 0.5, and the final scale is 1 + COMPANION_MENU_BASE_ALPHA.
+				// 0.5, and the final scale is 1 + 0.2.
 				float fBoxInWoodsScaleFactor = SGGameLogic.SGRoom.GameUtils.GetSmoothInterpolator(Mathf.Max(fTransitionValue - 0.3f, 0.0f) * 5.0f);
-				this.m_hBoxInWoodsInst.hTransitionData.vScale.x = this.m_hBoxInWoodsInst.hTransitionData.vScale.y = 1.0f + fBoxInWoodsScaleFactor * SGGameLogic.COMPANION_MENU_BASE_ALPHA;
+				this.m_hBoxInWoodsInst.hTransitionData.vScale.x = this.m_hBoxInWoodsInst.hTransitionData.vScale.y = 1.0f + fBoxInWoodsScaleFactor * 0.2f;
 				this.m_hBoxInWoodsInst.hTransform.localScale = this.m_hBoxInWoodsInst.hTransitionData.vScale;
 			}
 		}	

@@ -94,12 +94,12 @@ public partial class SGGameLogic : MonoBehaviour
                 {
                     // Vertical scrolling stays blocked while the wheel is dragged or still
                     // resetting, so the same gesture does not also scroll the scene.
-                    GameLogic.RequestBlockOfVerticalScroll(COMPANION_HIGHLIGHT_SCALEFACTOR);
+                    GameLogic.RequestBlockOfVerticalScroll(0.1f);
                 }
             }
             else
             {
-                GameLogic.RequestBlockOfVerticalScroll(COMPANION_HIGHLIGHT_SCALEFACTOR);
+                GameLogic.RequestBlockOfVerticalScroll(0.1f);
             }
 
             // Spin speed decays toward 0 with a time constant of about 1/4 second. The displayed
@@ -152,7 +152,7 @@ public partial class SGGameLogic : MonoBehaviour
             if (fTransitionValue <= 0.5f)
             {
                 //fade
-                m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = 1 - fTransitionValue * COMPANION_MENU_BASE_ALPHA;
+                m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = 1 - fTransitionValue * 0.2f;
                 m_hLayerParent.hTransform.localScale = m_hLayerParent.hTransitionData.vScale;
 
                 //descend
@@ -458,10 +458,10 @@ public partial class SGGameLogic : MonoBehaviour
             m_hKilnInsideFogArray = new SGCustomFogLayer[KILNINSIDE_FOG_TOTALCOUNT];
             // The first two fog layers take the last argument as true and the other two take it as
             // false. Their offsets and speeds are mirrored in pairs.
-            m_hKilnInsideFogArray[0] = new SGCustomFogLayer(m_hRoomParent.hGameObject, "kilninsidefog", 0.5f, 0.5f, 120.0f, -100.0f, 1.0f, COMPANION_HIGHLIGHT_ALPHA, Color.white, true);
-            m_hKilnInsideFogArray[1] = new SGCustomFogLayer(m_hRoomParent.hGameObject, "kilninsidefog", -0.5f, -0.5f, 100.0f, -100.0f, 1.0f, COMPANION_HIGHLIGHT_ALPHA, Color.white, true);
-            m_hKilnInsideFogArray[2] = new SGCustomFogLayer(m_hRoomParent.hGameObject, "kilninsidefog", 0.25f, 0.5f, -70.0f, -100.0f, 1.0f, COMPANION_HIGHLIGHT_ALPHA, Color.white, false);
-            m_hKilnInsideFogArray[3] = new SGCustomFogLayer(m_hRoomParent.hGameObject, "kilninsidefog", -0.25f, -0.5f, -90.0f, -100.0f, 1.0f, COMPANION_HIGHLIGHT_ALPHA, Color.white, false);
+            m_hKilnInsideFogArray[0] = new SGCustomFogLayer(m_hRoomParent.hGameObject, "kilninsidefog", 0.5f, 0.5f, 120.0f, -100.0f, 1.0f, 0.4f, Color.white, true);
+            m_hKilnInsideFogArray[1] = new SGCustomFogLayer(m_hRoomParent.hGameObject, "kilninsidefog", -0.5f, -0.5f, 100.0f, -100.0f, 1.0f, 0.4f, Color.white, true);
+            m_hKilnInsideFogArray[2] = new SGCustomFogLayer(m_hRoomParent.hGameObject, "kilninsidefog", 0.25f, 0.5f, -70.0f, -100.0f, 1.0f, 0.4f, Color.white, false);
+            m_hKilnInsideFogArray[3] = new SGCustomFogLayer(m_hRoomParent.hGameObject, "kilninsidefog", -0.25f, -0.5f, -90.0f, -100.0f, 1.0f, 0.4f, Color.white, false);
 
             Hide();
         }
@@ -536,7 +536,7 @@ public partial class SGGameLogic : MonoBehaviour
             }
             else
             {
-                m_fKilnInsideTransitionAmbientColor = Mathf.Clamp01((0.5f - fTransitionValue) / COMPANION_MENU_BASE_ALPHA);
+                m_fKilnInsideTransitionAmbientColor = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
             }
 
             for (int i = 0; i < KILNINSIDE_FOG_TOTALCOUNT; i++)
@@ -579,23 +579,23 @@ public partial class SGGameLogic : MonoBehaviour
                     fInitialPositionZ = 250.0f;
                     // Each layer's scale factor controls how much it shrinks over the first half
                     // of the back transition. This gives different parallax depths.
-                    m_fTransitionScaleFactor = COMPANION_MENU_BASE_ALPHA;
+                    m_fTransitionScaleFactor = 0.2f;
                     break;
                 case 1:
                     fInitialPositionZ = 180.0f;
-                    m_fTransitionScaleFactor = COMPANION_MENU_BASE_ALPHA;
+                    m_fTransitionScaleFactor = 0.2f;
                     break;
                 case 2:
                     fInitialPositionZ = 170.0f;
-                    m_fTransitionScaleFactor = COMPANION_MENU_BASE_ALPHA;
+                    m_fTransitionScaleFactor = 0.2f;
                     break;
                 case 3:
                     fInitialPositionZ = 150.0f;
-                    m_fTransitionScaleFactor = COMPANION_MENU_BASE_ALPHA;
+                    m_fTransitionScaleFactor = 0.2f;
                     break;
                 case 4:
                     fInitialPositionZ = 140.0f;
-                    m_fTransitionScaleFactor = COMPANION_MENU_BASE_ALPHA;
+                    m_fTransitionScaleFactor = 0.2f;
                     break;
                 case 5:
                     fInitialPositionZ = 138.0f;
@@ -607,7 +607,7 @@ public partial class SGGameLogic : MonoBehaviour
                     break;
                 case 7:
                     fInitialPositionZ = 134.0f;
-                    m_fTransitionScaleFactor = COMPANION_HIGHLIGHT_ALPHA;
+                    m_fTransitionScaleFactor = 0.4f;
                     break;
             }
 
@@ -720,7 +720,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                 // Darkening reaches full black at fTransitionValue 0.5. For example, with a factor
                 // of 0.5 the value at 0.25 is 0.5.
-                float fBlackOutValue = Mathf.Clamp01((0.5f - fTransitionValue) / COMPANION_MENU_BASE_ALPHA);
+                float fBlackOutValue = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
 
                 for (int j = 0; j < m_nLayerItemCount; j++)
                 {

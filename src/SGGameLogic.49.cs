@@ -381,7 +381,7 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_fSpawnDelay = 0f;
 			this.m_fPingPongScaler = UnityEngine.Random.Range(1f, 2f);
 			this.m_fPendulumTimer = UnityEngine.Random.Range(0f, 3.14159274f);
-			this.m_fBaseAlpha = UnityEngine.Random.Range(SGGameLogic.COMPANION_HIGHLIGHT_ALPHA, 1f);
+			this.m_fBaseAlpha = UnityEngine.Random.Range(0.4f, 1f);
 			this.m_fRotationSpeed = UnityEngine.Random.Range(60f, 100f);
 			this.m_fHorizontalMovement = UnityEngine.Random.Range(-24f, SGGameLogic.SCROLL_EDGE_PADDING);
 			if (UnityEngine.Random.value < 0.5f)
@@ -431,7 +431,7 @@ public partial class SGGameLogic : MonoBehaviour
 		{
 			// Below this threshold the flake is dropped from the batch once and marked hidden, so
 			// Update skips it until a later fade brings it back above the threshold.
-			if (fValue < SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR)
+			if (fValue < 0.1f)
 			{
 				this.m_fAlpha = 0f;
 				if (!this.m_bHidden)
@@ -444,7 +444,7 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_bHidden = false;
 			// Alpha ramps from 0 at the threshold to full over 0.9 of fade input, then is clamped
 			// to 1.
-			this.m_fAlpha = Mathf.Clamp01((fValue - SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR) / 0.9f);
+			this.m_fAlpha = Mathf.Clamp01((fValue - 0.1f) / 0.9f);
 			SGGameLogic.SGSnowFlake.GameUtils.BatchHandler.UpdateBatchAlphaColor(this.m_hInst.nBatchID, this.m_hInst.nBatchIndex, this.m_fBaseAlpha * this.m_fAlpha);
 		}
 		public void OnTransitionBegin(bool bFront, float fPathOffsetX, float fParallaxScaler)
@@ -501,8 +501,8 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 			// Both push and boost are weakened for slower parallax layers, with the scaler clamped
 			// to at most 1.
-			this.m_vTransitionDir *= Mathf.Clamp(fParallaxScaler, SGGameLogic.COMPANION_HIGHLIGHT_ALPHA, 1f);
-			this.m_fTransitionScaleBoost *= Mathf.Clamp(fParallaxScaler, SGGameLogic.COMPANION_HIGHLIGHT_ALPHA, 1f);
+			this.m_vTransitionDir *= Mathf.Clamp(fParallaxScaler, 0.4f, 1f);
+			this.m_fTransitionScaleBoost *= Mathf.Clamp(fParallaxScaler, 0.4f, 1f);
 		}
 		public void Update(float fDeltaTime, float fDeltaOffset)
 		{
@@ -581,7 +581,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// Distance above the bottom edge as a 0..1 fraction, e.g. 32 units above gives
 				// 0.5.
 				float num3 = Mathf.Abs(this.m_fMinY - this.m_vPos.y) / 64f;
-				SGGameLogic.SGSnowFlake.GameUtils.BatchHandler.UpdateBatchAlphaColor(this.m_hInst.nBatchID, this.m_hInst.nBatchIndex, this.m_fBaseAlpha * this.m_fAlpha * Mathf.Clamp01((num3 - SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR) / 0.9f));
+				SGGameLogic.SGSnowFlake.GameUtils.BatchHandler.UpdateBatchAlphaColor(this.m_hInst.nBatchID, this.m_hInst.nBatchIndex, this.m_fBaseAlpha * this.m_fAlpha * Mathf.Clamp01((num3 - 0.1f) / 0.9f));
 			}
 		}
 	}

@@ -207,7 +207,7 @@ public partial class SGGameLogic : MonoBehaviour
     
     // Early fade runs over the start of the transition. 1 means fully visible, and it is also
     // returned when no transition is running.
-    return (1.0f - GameUtils.GetSmoothInterpolator(m_fCurrentTransitionValue/COMPANION_HIGHLIGHT_ALPHA));
+    return (1.0f - GameUtils.GetSmoothInterpolator(m_fCurrentTransitionValue/0.4f));
   }
 
   public float GetRoomTransitionLateFadeValue()
@@ -218,7 +218,7 @@ public partial class SGGameLogic : MonoBehaviour
     }
     
     // Late fade ignores the first 0.6 of the transition value and only starts dimming after that.
-    return (1.0f - GameUtils.GetSmoothInterpolator(Mathf.Clamp01(m_fCurrentTransitionValue - 0.6f)/COMPANION_HIGHLIGHT_ALPHA));
+    return (1.0f - GameUtils.GetSmoothInterpolator(Mathf.Clamp01(m_fCurrentTransitionValue - 0.6f)/0.4f));
   }
 
   public float GetInputWorldPosX()
@@ -414,8 +414,8 @@ public partial class SGGameLogic : MonoBehaviour
     float fX     = m_vGameCameraCustomTransform.x + m_fGameWorldCurrentShakeX;
     float fY     = m_vGameCameraCustomTransform.y + m_fGameWorldCurrentShakeY;
     // Rotation sums the shake rotation, the view rotation and the scaled walking sway, then clamps
-    // it to the range [-0.4, COMPANION_HIGHLIGHT_ALPHA].
-    float fAngle = Mathf.Clamp(m_fGameWorldCurrentRotation + m_fGameViewRotation + m_fWalkingRotationValue*COMPANION_HIGHLIGHT_ALPHA, -0.4f, COMPANION_HIGHLIGHT_ALPHA);
+    // it to the range [-0.4, 0.4].
+    float fAngle = Mathf.Clamp(m_fGameWorldCurrentRotation + m_fGameViewRotation + m_fWalkingRotationValue*0.4f, -0.4f, 0.4f);
     m_hGameCamera.transform.localRotation = Quaternion.Euler(0, 0, fAngle);
     m_hGameCamera.transform.localPosition = new Vector3(fX, fY, m_hGameCamera.transform.localPosition.z);
 
@@ -533,18 +533,18 @@ public partial class SGGameLogic : MonoBehaviour
     if (m_fSceneFlickerTimer < 0.0f)
     {
       // A new flicker target is chosen only when the timer expires, not every frame.
-      m_fSceneFlickerTimer = COMPANION_HIGHLIGHT_SCALEFACTOR;
+      m_fSceneFlickerTimer = 0.1f;
     
       float fTargetFlickerValue = 1.0f;
       // About three times in four a flicker uses the first base value. The summer field (26) and the
       // prologue always use it.
       if (Random.value > 0.25f || m_nActiveRoomIndex == ROOM_SUMMER_01 || EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_01_INTRO)
       {
-        fTargetFlickerValue = BASE_TIME_BETWEEN_STEPSOUNDS + (Random.value * COMPANION_MENU_BASE_ALPHA);
+        fTargetFlickerValue = BASE_TIME_BETWEEN_STEPSOUNDS + (Random.value * 0.2f);
       }
       else 
       {
-        fTargetFlickerValue = 0.6f + (Random.value * COMPANION_MENU_BASE_ALPHA);
+        fTargetFlickerValue = 0.6f + (Random.value * 0.2f);
       }
 
       // This is one lerp step per timer expiry, not a per-frame ease. At 60 fps, dt*16 is about
@@ -569,12 +569,12 @@ public partial class SGGameLogic : MonoBehaviour
     {
       // The X and Y shake axes use independent timers and targets, so the motion is not
       // diagonal-locked.
-      m_fGameWorldShakeXTimer  = Random.Range(COMPANION_HIGHLIGHT_SCALEFACTOR, 0.3f);
+      m_fGameWorldShakeXTimer  = Random.Range(0.1f, 0.3f);
       m_fGameWorldTargetShakeX = Random.Range(-0.5f, 0.5f);
     }
     if (m_fGameWorldShakeYTimer < 0.0f)
     {
-      m_fGameWorldShakeYTimer  = Random.Range(COMPANION_HIGHLIGHT_SCALEFACTOR, 0.3f);
+      m_fGameWorldShakeYTimer  = Random.Range(0.1f, 0.3f);
       m_fGameWorldTargetShakeY = Random.Range(-0.5f, 0.5f);
     }
 
@@ -632,10 +632,10 @@ public partial class SGGameLogic : MonoBehaviour
         m_hPathForwardUI.hTransitionData.vPosition.x = -m_hPathArray[nPath].GetDistance(-m_fCurrentScrollOffsetX);
 
         float fAlphaMod = 1.0f - Mathf.Abs(fAccessibility);
-        if (m_bTransitionInProgress && m_fCurrentTransitionValue > COMPANION_HIGHLIGHT_ALPHA)
+        if (m_bTransitionInProgress && m_fCurrentTransitionValue > 0.4f)
         {
           // Past the threshold the arrow fades out over a quarter of a unit of transition value.
-          fAlphaMod *= Mathf.Clamp01(1.0f - ((m_fCurrentTransitionValue-COMPANION_HIGHLIGHT_ALPHA)*4.0f));
+          fAlphaMod *= Mathf.Clamp01(1.0f - ((m_fCurrentTransitionValue-0.4f)*4.0f));
         }
         GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPathForwardUI, fAlphaMod*m_fGlobalPathColorScaler);
       }
@@ -660,9 +660,9 @@ public partial class SGGameLogic : MonoBehaviour
         m_hPathReverseUI.hTransitionData.vPosition.x = -m_hPathArray[nPath].GetDistance(-m_fCurrentScrollOffsetX);
 
         float fAlphaMod = 1.0f - Mathf.Abs(fAccessibility);
-        if (m_bTransitionInProgress && m_fCurrentTransitionValue > COMPANION_HIGHLIGHT_ALPHA)
+        if (m_bTransitionInProgress && m_fCurrentTransitionValue > 0.4f)
         {
-          fAlphaMod *= Mathf.Clamp01(1.0f - ((m_fCurrentTransitionValue-COMPANION_HIGHLIGHT_ALPHA)*4.0f));
+          fAlphaMod *= Mathf.Clamp01(1.0f - ((m_fCurrentTransitionValue-0.4f)*4.0f));
         }
         GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPathReverseUI, fAlphaMod*m_fGlobalPathColorScaler);
       }

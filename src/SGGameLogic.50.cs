@@ -20,11 +20,11 @@ public partial class SGGameLogic : MonoBehaviour
 			// field default.
 			switch (m_nLayerIndex) {
 			case 0:
-				m_fParallaxScaler = LAYER_PARALLAX_SCALER [0] + COMPANION_HIGHLIGHT_SCALEFACTOR;
+				m_fParallaxScaler = LAYER_PARALLAX_SCALER [0] + 0.1f;
 				break;
 			
 			case 1:
-				m_fParallaxScaler = -LAYER_PARALLAX_SCALER [1] - COMPANION_HIGHLIGHT_SCALEFACTOR;
+				m_fParallaxScaler = -LAYER_PARALLAX_SCALER [1] - 0.1f;
 				break;
 
 			case 2:

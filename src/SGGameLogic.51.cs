@@ -11,9 +11,9 @@ public partial class SGGameLogic : MonoBehaviour
             // type's block of UV setups.
             m_nUVIndex = UnityEngine.Random.Range(m_nFirstUVSetup, m_nFirstUVSetup + TYPE_UV_SETUP_COUNT[m_nType]);
             m_fSpawnDelay = 0.0f;
-            m_fBaseAlpha = UnityEngine.Random.Range(COMPANION_HIGHLIGHT_SCALEFACTOR, COMPANION_HIGHLIGHT_ALPHA);
+            m_fBaseAlpha = UnityEngine.Random.Range(0.1f, 0.4f);
 
-            m_fPingPongScaler = UnityEngine.Random.Range(COMPANION_MENU_BASE_ALPHA, BASE_TIME_BETWEEN_STEPSOUNDS);
+            m_fPingPongScaler = UnityEngine.Random.Range(0.2f, BASE_TIME_BETWEEN_STEPSOUNDS);
             // Random start phase keeps particles spawned in the same frame from swaying in step.
             m_fPendulumTimer = UnityEngine.Random.Range(0.0f, Mathf.PI);
 
@@ -45,13 +45,13 @@ public partial class SGGameLogic : MonoBehaviour
         }
         
         /// <summary>
-        /// Values below COMPANION_HIGHLIGHT_SCALEFACTOR hide the particle and drop it from the
+        /// Values below 0.1 hide the particle and drop it from the
         /// batch; Update then skips it entirely, including respawn, until a later ApplyFade reaches
         /// the threshold.
         /// </summary>
         public void ApplyFade(float fValue)
         {
-            if(fValue < COMPANION_HIGHLIGHT_SCALEFACTOR)
+            if(fValue < 0.1f)
             {
                 m_fAlpha = 0.0f;
                 m_bHidden = true;
@@ -62,7 +62,7 @@ public partial class SGGameLogic : MonoBehaviour
                 m_bHidden = false;
                 // Remaps the value above the threshold onto 0..1 over a span of 0.9, clamped,
                 // before the per-spawn base alpha is applied.
-                m_fAlpha = Mathf.Clamp01((fValue - COMPANION_HIGHLIGHT_SCALEFACTOR) / 0.90f);
+                m_fAlpha = Mathf.Clamp01((fValue - 0.1f) / 0.90f);
                 GameUtils.BatchHandler.UpdateBatchAlphaColor(m_hInst.nBatchID, m_hInst.nBatchIndex, m_fAlpha * m_fBaseAlpha);
             }
         }
@@ -224,7 +224,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                 l_hUVOffsetArray[28] = new Vector2(0.59375f, 0.5f);
                 l_hUVOffsetArray[29] = new Vector2(0.59375f, 0.625f);
-                l_hUVOffsetArray[30] = new Vector2(COMPANION_TEXT_BASE_COLORVALUE, 0.5f);
+                l_hUVOffsetArray[30] = new Vector2(0.75f, 0.5f);
 
                 l_hScaleArray[31] = new Vector2(48.0f, 48.0f);
                 l_hScaleArray[32] = new Vector2(48.0f, 32.0f);
@@ -249,11 +249,11 @@ public partial class SGGameLogic : MonoBehaviour
                 l_hUVOffsetArray[31] = new Vector2(0.25f, 0.8125f);
                 l_hUVOffsetArray[32] = new Vector2(0.25f, 0.6875f);
                 l_hUVOffsetArray[33] = new Vector2(0.25f, 0.5f);
-                l_hUVOffsetArray[34] = new Vector2(0.59375f, COMPANION_TEXT_BASE_COLORVALUE);
+                l_hUVOffsetArray[34] = new Vector2(0.59375f, 0.75f);
                 l_hUVOffsetArray[35] = new Vector2(0.65625f, 0.5625f);
                 l_hUVOffsetArray[36] = new Vector2(0.71875f, 0.8125f);
-                l_hUVOffsetArray[37] = new Vector2(COMPANION_TEXT_BASE_COLORVALUE, 0.625f);
-                l_hUVOffsetArray[38] = new Vector2(0.84375f, COMPANION_TEXT_BASE_COLORVALUE);
+                l_hUVOffsetArray[37] = new Vector2(0.75f, 0.625f);
+                l_hUVOffsetArray[38] = new Vector2(0.84375f, 0.75f);
                 l_hUVOffsetArray[39] = new Vector2(0.84375f, 0.5625f);
                 
             }
@@ -370,7 +370,7 @@ public partial class SGGameLogic : MonoBehaviour
         {
             m_nUVIndex = UnityEngine.Random.Range(m_nFirstUVSetup, m_nFirstUVSetup + TYPE_UV_SETUP_COUNT[m_nType]);
             m_fSpawnDelay = 0.0f;
-            m_fBaseAlpha = UnityEngine.Random.Range(COMPANION_HIGHLIGHT_ALPHA, 1.0f);
+            m_fBaseAlpha = UnityEngine.Random.Range(0.4f, 1.0f);
 
             m_fPingPongScaler = UnityEngine.Random.Range(0.5f, 1.5f);
             m_fPendulumTimer = UnityEngine.Random.Range(0.0f, Mathf.PI);
@@ -385,7 +385,7 @@ public partial class SGGameLogic : MonoBehaviour
                     m_fTypeScaleFactor = 0.5f;
                     break;
                 case 1:
-                    m_fTypeScaleFactor = UnityEngine.Random.Range(COMPANION_TEXT_BASE_COLORVALUE, 1.0f);
+                    m_fTypeScaleFactor = UnityEngine.Random.Range(0.75f, 1.0f);
                     break;
             }
 
@@ -416,7 +416,7 @@ public partial class SGGameLogic : MonoBehaviour
 
         public void ApplyFade(float fValue)
         {
-            if(fValue < COMPANION_HIGHLIGHT_SCALEFACTOR)
+            if(fValue < 0.1f)
             {
                 m_fAlpha = 0.0f;
                 m_bHidden = true;
@@ -425,7 +425,7 @@ public partial class SGGameLogic : MonoBehaviour
             else
             {
                 m_bHidden = false;
-                m_fAlpha = Mathf.Clamp01((fValue - COMPANION_HIGHLIGHT_SCALEFACTOR) / 0.9f);
+                m_fAlpha = Mathf.Clamp01((fValue - 0.1f) / 0.9f);
                 GameUtils.BatchHandler.UpdateBatchAlphaColor(m_hInst.nBatchID, m_hInst.nBatchIndex, m_fAlpha * m_fBaseAlpha);
             }
         }

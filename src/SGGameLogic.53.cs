@@ -38,7 +38,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 1.0f;
 					m_fFadeInTime		= 0.0f;
-					m_fFadeOutTime		= COMPANION_MENU_BASE_ALPHA;
+					m_fFadeOutTime		= 0.2f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 0.3f;
 
@@ -46,7 +46,7 @@ public partial class SGGameLogic : MonoBehaviour
 					// picks one of nine 16 px cells, each 0.03125 wide in UV, from U 0.71875 to
 					// 0.96875.
 					int		nType	= UnityEngine.Random.Range(0, 9);
-					SetupBatchData(fX, fY, true, 16.0f, 16.0f, 0.015625f, 0.015625f, 0.71875f + nType * 0.03125f, COMPANION_TEXT_BASE_COLORVALUE, 1.0f, 1.0f);
+					SetupBatchData(fX, fY, true, 16.0f, 16.0f, 0.015625f, 0.015625f, 0.71875f + nType * 0.03125f, 0.75f, 1.0f, 1.0f);
 				}
 				break;
 
@@ -54,7 +54,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.5f;
-					m_fFadeInTime		= COMPANION_HIGHLIGHT_SCALEFACTOR;
+					m_fFadeInTime		= 0.1f;
 					m_fFadeOutTime		= 0.9f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 1.0f;
@@ -67,13 +67,13 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 1.0f;
-					m_fFadeInTime		= COMPANION_MENU_BASE_ALPHA;
-					m_fFadeOutTime		= COMPANION_MENU_BASE_ALPHA;
+					m_fFadeInTime		= 0.2f;
+					m_fFadeOutTime		= 0.2f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 0.6f;
 
 					int		nType	= UnityEngine.Random.Range(0, 9);
-					SetupBatchData(fX, fY, true, 16.0f, 16.0f, 0.015625f, 0.015625f, 0.71875f + nType * 0.03125f, COMPANION_TEXT_BASE_COLORVALUE, 0.0f, 1.0f);
+					SetupBatchData(fX, fY, true, 16.0f, 16.0f, 0.015625f, 0.015625f, 0.71875f + nType * 0.03125f, 0.75f, 0.0f, 1.0f);
 				}
 				break;
 
@@ -110,7 +110,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.3f;
-					m_fFadeInTime		= COMPANION_MENU_BASE_ALPHA;
+					m_fFadeInTime		= 0.2f;
 					m_fFadeOutTime		= 0.5f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= WALKINGSPEED_SLOW;
@@ -128,8 +128,8 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 1.0f;
-					m_fFadeInTime		= COMPANION_MENU_BASE_ALPHA;
-					m_fFadeOutTime		= COMPANION_HIGHLIGHT_ALPHA;
+					m_fFadeInTime		= 0.2f;
+					m_fFadeOutTime		= 0.4f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 0.6f;
 
@@ -156,8 +156,8 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 1.0f;
-					m_fFadeInTime		= COMPANION_HIGHLIGHT_SCALEFACTOR;
-					m_fFadeOutTime		= COMPANION_HIGHLIGHT_ALPHA;
+					m_fFadeInTime		= 0.1f;
+					m_fFadeOutTime		= 0.4f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 0.5f;
 
@@ -169,8 +169,8 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.5f;
-					m_fFadeInTime		= COMPANION_HIGHLIGHT_SCALEFACTOR;
-					m_fFadeOutTime		= COMPANION_HIGHLIGHT_ALPHA;
+					m_fFadeInTime		= 0.1f;
+					m_fFadeOutTime		= 0.4f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 0.5f;
 
@@ -182,7 +182,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.3f;
-					m_fFadeInTime		= COMPANION_MENU_BASE_ALPHA;
+					m_fFadeInTime		= 0.2f;
 					m_fFadeOutTime		= 1.3f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 1.5f;
@@ -226,7 +226,7 @@ public partial class SGGameLogic : MonoBehaviour
 					float	fExtraLength	= UnityEngine.Random.Range(0.0f, BASE_TIME_BETWEEN_STEPSOUNDS);
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.5f;
-					m_fFadeInTime		= COMPANION_HIGHLIGHT_ALPHA;
+					m_fFadeInTime		= 0.4f;
 					m_fFadeOutTime		= 0.6f + fExtraLength;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 1.0f + fExtraLength;
@@ -262,7 +262,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fTotalLifeTime	= 1.0f + fExtraLength;
 
 					int		nType	= UnityEngine.Random.Range(0, 9);
-					SetupBatchData(fX, fY, true, 16.0f, 16.0f, 0.015625f, 0.015625f, 0.71875f + nType * 0.03125f, COMPANION_TEXT_BASE_COLORVALUE, 1.0f, 1.0f);
+					SetupBatchData(fX, fY, true, 16.0f, 16.0f, 0.015625f, 0.015625f, 0.71875f + nType * 0.03125f, 0.75f, 1.0f, 1.0f);
 				}
 				break;
 
@@ -294,7 +294,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.3f;
-					m_fFadeInTime		= COMPANION_MENU_BASE_ALPHA;
+					m_fFadeInTime		= 0.2f;
 					m_fFadeOutTime		= 0.5f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= WALKINGSPEED_SLOW;
@@ -316,7 +316,7 @@ public partial class SGGameLogic : MonoBehaviour
 					float	fExtraLength	= UnityEngine.Random.Range(0.0f, 0.6f);
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.5f;
-					m_fFadeInTime		= COMPANION_MENU_BASE_ALPHA;
+					m_fFadeInTime		= 0.2f;
 					m_fFadeOutTime		= 0.5f + fExtraLength;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= WALKINGSPEED_SLOW + fExtraLength;
@@ -358,7 +358,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 1.0f;
-					m_fFadeInTime		= COMPANION_HIGHLIGHT_SCALEFACTOR;
+					m_fFadeInTime		= 0.1f;
 					m_fFadeOutTime		= 1.9f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 2.0f;
@@ -379,7 +379,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 1.0f;
-					m_fFadeInTime		= COMPANION_HIGHLIGHT_SCALEFACTOR;
+					m_fFadeInTime		= 0.1f;
 					m_fFadeOutTime		= 1.9f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 2.0f;
@@ -395,7 +395,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 1.0f;
-					m_fFadeInTime		= COMPANION_MENU_BASE_ALPHA;
+					m_fFadeInTime		= 0.2f;
 					m_fFadeOutTime		= BASE_TIME_BETWEEN_STEPSOUNDS;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 1.0f;
@@ -410,12 +410,12 @@ public partial class SGGameLogic : MonoBehaviour
 					float	fExtraLength	= UnityEngine.Random.Range(0.0f, BASE_TIME_BETWEEN_STEPSOUNDS);
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.5f;
-					m_fFadeInTime		= COMPANION_HIGHLIGHT_ALPHA;
+					m_fFadeInTime		= 0.4f;
 					m_fFadeOutTime		= 0.6f + fExtraLength;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 1.0f + fExtraLength;
 
-					SetupBatchData(fX, fY, true, 96.0f, 80.0f, 0.09375f, 0.078125f, 0.515625f, 0.59375f, 0.0f, COMPANION_MENU_BASE_ALPHA);
+					SetupBatchData(fX, fY, true, 96.0f, 80.0f, 0.09375f, 0.078125f, 0.515625f, 0.59375f, 0.0f, 0.2f);
 				}
 				break;
 
@@ -425,7 +425,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.6f;
 					m_fFadeInTime		= WALKINGSPEED_SLOW;
-					m_fFadeOutTime		= COMPANION_HIGHLIGHT_ALPHA;
+					m_fFadeOutTime		= 0.4f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 2.0f + fExtraLength;
 
@@ -564,7 +564,7 @@ public partial class SGGameLogic : MonoBehaviour
 			case 5:	// Blank Shield Spawn
 				{
 					// Starts slightly shrunk at 0.9x and grows with progress.
-					float	fScaleDelta		= (0.9f + fProgress * COMPANION_MENU_BASE_ALPHA) * m_fCurrentScaleFactor;
+					float	fScaleDelta		= (0.9f + fProgress * 0.2f) * m_fCurrentScaleFactor;
 					m_hInst.hTransitionData.vScale.x	= m_hInst.vTransitionInitialScale.x * fScaleDelta;
 					m_hInst.hTransitionData.vScale.y	= m_hInst.vTransitionInitialScale.y * fScaleDelta;
 				}
@@ -594,7 +594,7 @@ public partial class SGGameLogic : MonoBehaviour
 			case 14:	// Smoke start
 			case 15:	// Smoke End
 				{
-					float	fScaleDelta		= (1.0f + fProgress * COMPANION_MENU_BASE_ALPHA) * m_fCurrentScaleFactor;
+					float	fScaleDelta		= (1.0f + fProgress * 0.2f) * m_fCurrentScaleFactor;
 					m_hInst.hTransitionData.vScale.x	= m_hInst.vTransitionInitialScale.x * fScaleDelta;
 					m_hInst.hTransitionData.vScale.y	= m_hInst.vTransitionInitialScale.y * fScaleDelta;
 				}
@@ -672,7 +672,7 @@ public partial class SGGameLogic : MonoBehaviour
 					// When no room transition is running, this cancels the scroll offset added
 					// above, so this effect does not follow the scroll.
 					m_hInst.hTransitionData.vPosition.x	-=	fDeltaScrollOffset;
-					float	fScaleDelta		= (1.0f + fProgress * COMPANION_HIGHLIGHT_ALPHA) * m_fCurrentScaleFactor;
+					float	fScaleDelta		= (1.0f + fProgress * 0.4f) * m_fCurrentScaleFactor;
 					m_hInst.hTransitionData.vScale.x	= m_hInst.vTransitionInitialScale.x * fScaleDelta;
 					m_hInst.hTransitionData.vScale.y	= m_hInst.vTransitionInitialScale.y * fScaleDelta;
 					m_hInst.hTransitionData.vPosition.y	+=	fDeltaTime * 8.0f * m_fCurrentScaleFactor;
@@ -689,7 +689,7 @@ public partial class SGGameLogic : MonoBehaviour
 			case 36:
 			case 37:	// Boss death bursts // Star
 				{
-					float	fScaleDelta		= (1.0f + fProgress * COMPANION_HIGHLIGHT_ALPHA) * m_fCurrentScaleFactor;
+					float	fScaleDelta		= (1.0f + fProgress * 0.4f) * m_fCurrentScaleFactor;
 					m_hInst.hTransitionData.vScale.x	= m_hInst.vTransitionInitialScale.x * fScaleDelta;
 					m_hInst.hTransitionData.vScale.y	= m_hInst.vTransitionInitialScale.y * fScaleDelta;
 				}

@@ -94,12 +94,12 @@ public partial class SGGameLogic : MonoBehaviour
                 }
 
                 // The flicker only picks a new target when the timer runs out, so its rate is set
-                // by COMPANION_HIGHLIGHT_SCALEFACTOR rather than by frame rate.
+                // by the 0.1 second timer rather than by frame rate.
                 m_fCompanionFlickerTimer -= fDeltaTime;
 
                 if(m_fCompanionFlickerTimer < 0.0f)
                 {
-                    m_fCompanionFlickerTimer = COMPANION_HIGHLIGHT_SCALEFACTOR;
+                    m_fCompanionFlickerTimer = 0.1f;
 
                     float fFlickerTarget = 1.0f;
 
@@ -108,11 +108,11 @@ public partial class SGGameLogic : MonoBehaviour
                     // 0.6.
                     if(Random.value > 0.25f || m_nActiveRoomIndex == 26)
                     {
-                        fFlickerTarget = BASE_TIME_BETWEEN_STEPSOUNDS + Random.value * COMPANION_MENU_BASE_ALPHA;
+                        fFlickerTarget = BASE_TIME_BETWEEN_STEPSOUNDS + Random.value * 0.2f;
                     }
                     else
                     {
-                        fFlickerTarget = 0.6f + Random.value * COMPANION_MENU_BASE_ALPHA;
+                        fFlickerTarget = 0.6f + Random.value * 0.2f;
                     }
 
                     // This lerp only runs on update ticks, not every frame, so the factor 16 ×
@@ -722,7 +722,7 @@ public partial class SGGameLogic : MonoBehaviour
                                 {
                                     bWalking = true;
 
-                                    m_fHorizontalKeyInputDuration = COMPANION_MENU_BASE_ALPHA;
+                                    m_fHorizontalKeyInputDuration = 0.2f;
                                     m_fCurrentWalkingSpeed = GRAVEYARD_CHURCH_WRAP_OFFSET;
 
 
@@ -741,9 +741,9 @@ public partial class SGGameLogic : MonoBehaviour
 
                                 // Speed rises with how long the key has been held, reaching
                                 // MAX_WALKINGSPEED once the duration hits
-                                // COMPANION_MENU_BASE_ALPHA. The lerp at 16 × dt smooths the
+                                // 0.2. The lerp at 16 × dt smooths the
                                 // change.
-                                m_fCurrentWalkingSpeed = Mathf.Lerp(m_fCurrentWalkingSpeed, Mathf.Clamp01(m_fHorizontalKeyInputDuration / COMPANION_MENU_BASE_ALPHA) * (MAX_WALKINGSPEED), Mathf.Clamp01(s * 16.0f));
+                                m_fCurrentWalkingSpeed = Mathf.Lerp(m_fCurrentWalkingSpeed, Mathf.Clamp01(m_fHorizontalKeyInputDuration / 0.2f) * (MAX_WALKINGSPEED), Mathf.Clamp01(s * 16.0f));
                             }
 
                             if((m_nCurrentKeyInput & K_RIGHT) != 0)
@@ -759,7 +759,7 @@ public partial class SGGameLogic : MonoBehaviour
                                 {
                                     bWalking = true;
 
-                                    m_fHorizontalKeyInputDuration = COMPANION_MENU_BASE_ALPHA;
+                                    m_fHorizontalKeyInputDuration = 0.2f;
                                     m_fCurrentWalkingSpeed = -2048.0f;
 
 
@@ -776,7 +776,7 @@ public partial class SGGameLogic : MonoBehaviour
                                     m_fWalkingRotationValue = Mathf.Lerp(m_fWalkingRotationValue, 1.0f, Mathf.Clamp01(s * 4.0f));
                                 }
 
-                                m_fCurrentWalkingSpeed = Mathf.Lerp(m_fCurrentWalkingSpeed, Mathf.Clamp01(m_fHorizontalKeyInputDuration / COMPANION_MENU_BASE_ALPHA) * (-8192.0f), Mathf.Clamp01(s * 16.0f));
+                                m_fCurrentWalkingSpeed = Mathf.Lerp(m_fCurrentWalkingSpeed, Mathf.Clamp01(m_fHorizontalKeyInputDuration / 0.2f) * (-8192.0f), Mathf.Clamp01(s * 16.0f));
                             }
 
                             fDeltaVelocity = m_fCurrentWalkingSpeed*s;
@@ -935,14 +935,14 @@ public partial class SGGameLogic : MonoBehaviour
                         float fVignetteLerp = 0.0f;
 
                         // The vignette rises over the first half of the transition, then falls
-                        // back over the next COMPANION_HIGHLIGHT_ALPHA of progress.
+                        // back over the next 0.4 of progress.
                         if(fTransitionInterpolatorFast < 0.5f)
                         {
                             fVignetteLerp = fTransitionInterpolatorFast/0.5f;
                         }
                         else
                         {
-                            fVignetteLerp = 1.0f - Mathf.Clamp01((fTransitionInterpolatorFast - 0.5f)/COMPANION_HIGHLIGHT_ALPHA);
+                            fVignetteLerp = 1.0f - Mathf.Clamp01((fTransitionInterpolatorFast - 0.5f)/0.4f);
                         }
 
                         SetVignetteScriptParams(fVignetteLerp  * 2.0f, fVignetteLerp  * 0.5f, fVignetteLerp * 1.2f);
@@ -1129,7 +1129,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                         if(m_nActiveRoomIndex == 24)
                         {
-                            m_fCurrentWalkingHeight *= COMPANION_HIGHLIGHT_ALPHA;
+                            m_fCurrentWalkingHeight *= 0.4f;
                         }
                     }
 
@@ -1206,7 +1206,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                     // The look-around influence builds up from 0 after a reset, so the view does
                     // not snap on resume.
-                    m_fGameViewLookAroundScaler += s*COMPANION_MENU_BASE_ALPHA;
+                    m_fGameViewLookAroundScaler += s*0.2f;
                     m_fGameViewLookAroundScaler = Mathf.Clamp01(m_fGameViewLookAroundScaler);
 
 
@@ -1225,7 +1225,7 @@ public partial class SGGameLogic : MonoBehaviour
                         m_vGameViewTargetPos.y = 0.0f;
                     }
 
-                    m_fGameViewRotation = Mathf.Lerp(m_fGameViewRotation, nViewOffsetX * COMPANION_HIGHLIGHT_ALPHA, Mathf.Clamp01(s * 2.0f));
+                    m_fGameViewRotation = Mathf.Lerp(m_fGameViewRotation, nViewOffsetX * 0.4f, Mathf.Clamp01(s * 2.0f));
                     m_hGameViewInst.hTransitionData.vPosition.x = Mathf.Lerp(m_hGameViewInst.hTransitionData.vPosition.x, m_vGameViewTargetPos.x, Mathf.Clamp01(s * 8.0f) * m_fGameViewLookAroundScaler);
                     m_hGameViewInst.hTransitionData.vPosition.y = Mathf.Lerp(m_hGameViewInst.hTransitionData.vPosition.y, m_vGameViewTargetPos.y, Mathf.Clamp01(s * 8.0f) * m_fGameViewLookAroundScaler);
 
@@ -1345,7 +1345,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                     // The shake ramps over 0.6 units of transition progress and swings through 6
                     // full sine periods (12π), at 0.3 amplitude.
-                    float fShakeValue = Mathf.Clamp01((m_fCurrentTransitionValue-COMPANION_MENU_BASE_ALPHA)/0.6f);
+                    float fShakeValue = Mathf.Clamp01((m_fCurrentTransitionValue-0.2f)/0.6f);
                     float fShakeMultiplier = Mathf.Sin(fShakeValue * Mathf.PI * 12) * 0.3f;
                     ProcessGameWorldDisturbance(s, true, true, true, fShakeMultiplier);
 
@@ -1382,22 +1382,22 @@ public partial class SGGameLogic : MonoBehaviour
                         {
                             if (m_hPathArray[m_nPathInTransition].GetPathType() == PATHTYPE_FRONT)
                             {
-                                m_fCellarClimbVelocity -= COMPANION_TEXT_BASE_COLORVALUE*s;
+                                m_fCellarClimbVelocity -= 0.75f*s;
                             }
                             else
                             {
-                                m_fCellarClimbVelocity += COMPANION_TEXT_BASE_COLORVALUE*s;
+                                m_fCellarClimbVelocity += 0.75f*s;
                             }
                         } 
                         else if((m_nCurrentKeyInput & K_FORWARD) != 0) 
                         {
                             if(m_hPathArray[m_nPathInTransition].GetPathType() == PATHTYPE_FRONT)
                             {
-                                m_fCellarClimbVelocity += COMPANION_TEXT_BASE_COLORVALUE*s;
+                                m_fCellarClimbVelocity += 0.75f*s;
                             }
                             else
                             {
-                                m_fCellarClimbVelocity -= COMPANION_TEXT_BASE_COLORVALUE*s;
+                                m_fCellarClimbVelocity -= 0.75f*s;
                             }
                         }
 
@@ -1411,7 +1411,7 @@ public partial class SGGameLogic : MonoBehaviour
                             // the destination heads for 1, or for 0.25 with the scroll realigned
                             // if the climb is still under 0.25. With no key toward it, progress
                             // above 0.125 snaps to the nearer end.
-                            if(m_fCurrentTransitionValue < 0.25f || m_fCurrentTransitionValue > COMPANION_TEXT_BASE_COLORVALUE)
+                            if(m_fCurrentTransitionValue < 0.25f || m_fCurrentTransitionValue > 0.75f)
                             {
                                 if(m_hPathArray[m_nPathInTransition].GetPathType() == PATHTYPE_BACK)
                                 {
@@ -1435,7 +1435,7 @@ public partial class SGGameLogic : MonoBehaviour
                                     {
                                         m_bAutoAdjustInProgress = true;
 
-                                        m_fCellarClimbAutoAdjustTargetValue = (m_fCurrentTransitionValue > 0.875f)?COMPANION_TEXT_BASE_COLORVALUE:0;
+                                        m_fCellarClimbAutoAdjustTargetValue = (m_fCurrentTransitionValue > 0.875f)?0.75f:0;
                                     }
                                 }
                                 else
@@ -1460,7 +1460,7 @@ public partial class SGGameLogic : MonoBehaviour
                                     {
                                         m_bAutoAdjustInProgress = true;
 
-                                        m_fCellarClimbAutoAdjustTargetValue = (m_fCurrentTransitionValue > 0.875f)?COMPANION_TEXT_BASE_COLORVALUE:0;
+                                        m_fCellarClimbAutoAdjustTargetValue = (m_fCurrentTransitionValue > 0.875f)?0.75f:0;
                                     }
                                 }
 
@@ -1490,7 +1490,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                         // For targets near the ends, the second half of the smooth curve is used,
                         // so the motion starts fast and eases into the end.
-                        if(m_fCellarClimbAutoAdjustTargetValue < COMPANION_HIGHLIGHT_SCALEFACTOR || m_fCellarClimbAutoAdjustTargetValue > 0.9f)
+                        if(m_fCellarClimbAutoAdjustTargetValue < 0.1f || m_fCellarClimbAutoAdjustTargetValue > 0.9f)
                         {
                             fAutoAdjustTimer = Mathf.Clamp01((GameUtils.GetSmoothInterpolator(0.5f + Mathf.Clamp01(m_fCellarClimbAutoAdjustTimer)*0.5f) - 0.5f) * 2.0f);
                         }
@@ -1509,7 +1509,7 @@ public partial class SGGameLogic : MonoBehaviour
                             m_bAutoAdjustInProgress = false;
                             m_bCellarClimbAdjustScroll = false;
 
-                            if(m_fCurrentTransitionValue < COMPANION_HIGHLIGHT_SCALEFACTOR || m_fCurrentTransitionValue > 0.9f)
+                            if(m_fCurrentTransitionValue < 0.1f || m_fCurrentTransitionValue > 0.9f)
                             {
                                 m_bTransitionComplete = true;
 
@@ -1573,7 +1573,7 @@ public partial class SGGameLogic : MonoBehaviour
                             {
                                 m_hRoomArray[24].SetRoomOffsetY(-1450.0f);
 
-                                float fColorValue = Mathf.Clamp01((m_fCurrentTransitionValue - BASE_TIME_BETWEEN_STEPSOUNDS)/COMPANION_MENU_BASE_ALPHA);
+                                float fColorValue = Mathf.Clamp01((m_fCurrentTransitionValue - BASE_TIME_BETWEEN_STEPSOUNDS)/0.2f);
                                 SetSceneMaterialColorScaler(0, fColorValue);
                                 SetSceneMaterialColorScaler(1, fColorValue);
                                 SetSceneMaterialColorScaler(20, fColorValue);
@@ -1584,13 +1584,13 @@ public partial class SGGameLogic : MonoBehaviour
                         {
                             if(!m_bAutoAdjustInProgress && !m_bTransitionComplete) m_fCurrentTransitionValue += fTransitionValueDelta;
 
-                            if(m_fCurrentTransitionValue > COMPANION_MENU_BASE_ALPHA)
+                            if(m_fCurrentTransitionValue > 0.2f)
                             {
                                 EnviroHandler.ApplySnowFade(0);
 
                                 // The forward climb runs the cellar slide in reverse, starting
-                                // once progress is past COMPANION_MENU_BASE_ALPHA.
-                                m_hRoomArray[24].SetRoomOffsetY(-1450.0f + Mathf.Clamp01((m_fCurrentTransitionValue - COMPANION_MENU_BASE_ALPHA)/BASE_TIME_BETWEEN_STEPSOUNDS) * 1450.0f);
+                                // once progress is past 0.2.
+                                m_hRoomArray[24].SetRoomOffsetY(-1450.0f + Mathf.Clamp01((m_fCurrentTransitionValue - 0.2f)/BASE_TIME_BETWEEN_STEPSOUNDS) * 1450.0f);
 
                                 //transition where we come back down the cellar entrance
                                 if(m_hRoomArray[24].GetRoomOffsetY() > -208.0f)
@@ -1621,7 +1621,7 @@ public partial class SGGameLogic : MonoBehaviour
                             {
                                 m_hRoomArray[24].SetRoomOffsetY(-1450.0f);
 
-                                float fColorValue = 1.0f - Mathf.Clamp01(m_fCurrentTransitionValue/COMPANION_MENU_BASE_ALPHA);
+                                float fColorValue = 1.0f - Mathf.Clamp01(m_fCurrentTransitionValue/0.2f);
                                 SetSceneMaterialColorScaler(0, fColorValue);
                                 SetSceneMaterialColorScaler(1, fColorValue);
                                 SetSceneMaterialColorScaler(20, fColorValue);
@@ -1643,7 +1643,7 @@ public partial class SGGameLogic : MonoBehaviour
                             m_hRoomArray[m_hPathArray[m_nDestPathInTransition].GetRoomIndex()].UpdateDuringBackTransition(1.0f - fTransitionInterpolatorFast, m_hPathArray[m_nDestPathInTransition]);
 
 
-                            float fEnviroLerp = Mathf.Clamp01((m_fCurrentTransitionValue-WALKINGSPEED_SLOW)/COMPANION_MENU_BASE_ALPHA);
+                            float fEnviroLerp = Mathf.Clamp01((m_fCurrentTransitionValue-WALKINGSPEED_SLOW)/0.2f);
                             EnviroHandler.UpdateDuringTransition(fEnviroLerp, m_hRoomArray[m_hPathArray[m_nDestPathInTransition].GetRoomIndex()].GetBgndType(), m_nActiveRoomIndex, m_hPathArray[m_nDestPathInTransition].GetRoomIndex());
 
 
@@ -1670,10 +1670,10 @@ public partial class SGGameLogic : MonoBehaviour
                             m_hRoomArray[m_hPathArray[m_nDestPathInTransition].GetRoomIndex()].UpdateDuringFrontTransition(1.0f - fTransitionInterpolatorFast, m_hPathArray[m_nDestPathInTransition]);
 
 
-                            float fEnviroLerp = Mathf.Clamp01((m_fCurrentTransitionValue-COMPANION_HIGHLIGHT_SCALEFACTOR)/COMPANION_MENU_BASE_ALPHA);
+                            float fEnviroLerp = Mathf.Clamp01((m_fCurrentTransitionValue-0.1f)/0.2f);
                             EnviroHandler.UpdateDuringTransition(fEnviroLerp, m_hRoomArray[m_hPathArray[m_nDestPathInTransition].GetRoomIndex()].GetBgndType(), m_nActiveRoomIndex, m_hPathArray[m_nDestPathInTransition].GetRoomIndex());
 
-                            EnviroHandler.ApplySnowFade(1.0f-Mathf.Clamp01(m_fCurrentTransitionValue/COMPANION_MENU_BASE_ALPHA));
+                            EnviroHandler.ApplySnowFade(1.0f-Mathf.Clamp01(m_fCurrentTransitionValue/0.2f));
                             ApplyVignetteFade(1.0f-fEnviroLerp);
                             ApplyColorCorrectionFade(1.0f-fEnviroLerp);
 

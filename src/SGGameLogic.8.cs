@@ -476,7 +476,7 @@ public partial class SGGameLogic : MonoBehaviour {
 	
 	/// <summary>
 	/// Measures the angle clockwise from the +Y axis in degrees, in the range 0 to 360. For
-	/// example, a delta of (1, 0) gives about 90. COMPANION_HIGHLIGHT_SCALEFACTOR is added to the
+	/// example, a delta of (1, 0) gives about 90. 0.1 is added to the
 	/// divisor to avoid dividing by zero when the X delta is 0.
 	/// </summary>
 	public float GetAngleFromPoints(float fOrigoX, float fOrigoY, float fX, float fY) {
@@ -487,20 +487,20 @@ public partial class SGGameLogic : MonoBehaviour {
 
 		if(fXDelta > 0f) {
 			if(fYDelta > 0f) {
-				fReturnAngle = 90f - Mathf.Atan(fYDelta / (fXDelta + COMPANION_HIGHLIGHT_SCALEFACTOR)) * Mathf.Rad2Deg;
+				fReturnAngle = 90f - Mathf.Atan(fYDelta / (fXDelta + 0.1f)) * Mathf.Rad2Deg;
 			}
 			else {
-				fReturnAngle = Mathf.Atan(-fYDelta / (fXDelta + COMPANION_HIGHLIGHT_SCALEFACTOR)) * Mathf.Rad2Deg;
+				fReturnAngle = Mathf.Atan(-fYDelta / (fXDelta + 0.1f)) * Mathf.Rad2Deg;
 				fReturnAngle += 90f;
 			}
 		}
 		else {
 			if(fYDelta > 0f) {
-				fReturnAngle = Mathf.Atan(fYDelta / (-fXDelta + COMPANION_HIGHLIGHT_SCALEFACTOR)) * Mathf.Rad2Deg;
+				fReturnAngle = Mathf.Atan(fYDelta / (-fXDelta + 0.1f)) * Mathf.Rad2Deg;
 				fReturnAngle += 270f;
 			}
 			else {
-				fReturnAngle = 90f - Mathf.Atan(-fYDelta / (-fXDelta + COMPANION_HIGHLIGHT_SCALEFACTOR)) * Mathf.Rad2Deg;
+				fReturnAngle = 90f - Mathf.Atan(-fYDelta / (-fXDelta + 0.1f)) * Mathf.Rad2Deg;
 				fReturnAngle += 180f;
 			}
 		}
@@ -836,7 +836,7 @@ public partial class SGGameLogic : MonoBehaviour {
 		public void OnResumeFocus() {
 			if(m_bLostFocusHide) {
 				m_bLostFocusHide = false;
-				m_fLostFocusResumeDelay = COMPANION_MENU_BASE_ALPHA;
+				m_fLostFocusResumeDelay = 0.2f;
 			}
 		}
 	}

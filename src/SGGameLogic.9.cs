@@ -91,10 +91,10 @@ public partial class SGGameLogic : MonoBehaviour {
             }
 
             this.m_fTrailAlpha = Mathf.Clamp01(this.m_fTrailAlpha);
-            // The lower bound is COMPANION_MENU_BASE_ALPHA rather than zero. So outside a fade the
+            // The lower bound is 0.2 rather than zero. So outside a fade the
             // dot never drops below that base, and only the fade-in multiply below can take it
             // fully to zero.
-            this.m_fCurrentAlpha = Mathf.Clamp(this.m_fCurrentAlpha, COMPANION_MENU_BASE_ALPHA, 1.0f);
+            this.m_fCurrentAlpha = Mathf.Clamp(this.m_fCurrentAlpha, 0.2f, 1.0f);
 
             if(this.m_bCursorFadeInProgress) {
                 this.m_fCursorFadeInTimer += fDeltaTime;
@@ -137,8 +137,8 @@ public partial class SGGameLogic : MonoBehaviour {
             GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hCircle, Mathf.Clamp01(this.m_fCurrentAlpha - this.m_fInteractAlpha) * this.m_fHighlightAlpha);
 
             // The trail fades out as the camera zooms in. At a uniform scale of 1 it is
-            // unaffected, and at 1 + COMPANION_HIGHLIGHT_SCALEFACTOR it is fully hidden.
-            float fTrailAlpha = this.m_fTrailAlpha * this.m_fCurrentAlpha * fTrailScaler * (1.0f - Mathf.Clamp01((GameLogic.GetGameCameraCustomTransformUniformScale() - 1.0f) / COMPANION_HIGHLIGHT_SCALEFACTOR));
+            // unaffected, and at 1 + 0.1 it is fully hidden.
+            float fTrailAlpha = this.m_fTrailAlpha * this.m_fCurrentAlpha * fTrailScaler * (1.0f - Mathf.Clamp01((GameLogic.GetGameCameraCustomTransformUniformScale() - 1.0f) / 0.1f));
             // The two trail materials cross-fade with the dark mode value. Trail 0 is the light
             // look and trail 1 is the dark look, and their weights always sum to fTrailAlpha.
             this.m_hTrail[0].hRenderer.sharedMaterial.SetFloat("_AlphaScaler", fTrailAlpha * (1.0f - Mathf.Clamp01(this.m_fDarkModeTransitionValue)));

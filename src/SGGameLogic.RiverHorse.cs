@@ -754,27 +754,27 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_fTimeSinceWindmillGhostVisible += fDeltaTime;
 					
-					if( ( m_fTimeSinceWindmillGhostVisible > COMPANION_HIGHLIGHT_SCALEFACTOR ) && ( m_fTimeSinceWindmillGhostVisible < 1.6f ) )
+					if( ( m_fTimeSinceWindmillGhostVisible > 0.1f ) && ( m_fTimeSinceWindmillGhostVisible < 1.6f ) )
 					{
 						m_hWindmillGhost.hTransitionData.vPosition.x = 0f;
 						m_hWindmillGhost.hTransitionData.vPosition.y = 0f;
 						
 						// After the delay, the ghost shrinks and fades. It is hidden at 1.6
 						// seconds, when play resumes and colour scaler 9 is restored to 1.
-						fTempX2 = 1f - ( ( ( m_fTimeSinceWindmillGhostVisible - COMPANION_HIGHLIGHT_SCALEFACTOR ) / 2f ) * COMPANION_HIGHLIGHT_SCALEFACTOR);
+						fTempX2 = 1f - ( ( ( m_fTimeSinceWindmillGhostVisible - 0.1f ) / 2f ) * 0.1f);
 						
 						m_hWindmillGhost.hTransitionData.vScale.x = m_hWindmillGhost.vTransitionInitialScale.x * fTempX2;
 						m_hWindmillGhost.hTransitionData.vScale.y = m_hWindmillGhost.vTransitionInitialScale.y * fTempX2;
 						
-						if( m_fTimeSinceWindmillGhostVisible < COMPANION_MENU_BASE_ALPHA )
+						if( m_fTimeSinceWindmillGhostVisible < 0.2f )
 						{
-							fTempY2 = 1f - ( ( ( m_fTimeSinceWindmillGhostVisible - COMPANION_HIGHLIGHT_SCALEFACTOR ) / COMPANION_HIGHLIGHT_SCALEFACTOR ) * 0.5f);
+							fTempY2 = 1f - ( ( ( m_fTimeSinceWindmillGhostVisible - 0.1f ) / 0.1f ) * 0.5f);
 							
 							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor( m_hWindmillGhost, fTempY2 );
 						}
 						else
 						{
-							fTempX2 = 1f - Mathf.Clamp01( m_fTimeSinceWindmillGhostVisible - COMPANION_MENU_BASE_ALPHA );
+							fTempX2 = 1f - Mathf.Clamp01( m_fTimeSinceWindmillGhostVisible - 0.2f );
 
 							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor( m_hWindmillGhost, fTempX2 * 0.5f );
 						}
@@ -782,7 +782,7 @@ public partial class SGGameLogic : MonoBehaviour
 					
 					if( m_fTimeSinceWindmillGhostVisible < 1.6f )
 					{
-						fTempX2 = COMPANION_HIGHLIGHT_SCALEFACTOR + ( Mathf.Clamp01( ( m_fTimeSinceWindmillGhostVisible - COMPANION_MENU_BASE_ALPHA ) / WALKINGSPEED_FAST ) * 0.9f );
+						fTempX2 = 0.1f + ( Mathf.Clamp01( ( m_fTimeSinceWindmillGhostVisible - 0.2f ) / WALKINGSPEED_FAST ) * 0.9f );
 						GameLogic.SetSceneMaterialColorScaler( 9, fTempX2 );
 					}
 					else

@@ -130,7 +130,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 
 					// Show of color management
-					SGGameLogic.SGRoom.GameLogic.SetSceneMaterialColorScaler(11, COMPANION_MENU_BASE_ALPHA);
+					SGGameLogic.SGRoom.GameLogic.SetSceneMaterialColorScaler(11, 0.2f);
 				}
 				else
 				{
@@ -148,7 +148,7 @@ public partial class SGGameLogic : MonoBehaviour
 				case 18: if(bHide) Hide(); break;
 				case 19:
 				{
-					SGGameLogic.SGRoom.GameLogic.SetSceneMaterialColorScaler(11, COMPANION_MENU_BASE_ALPHA);
+					SGGameLogic.SGRoom.GameLogic.SetSceneMaterialColorScaler(11, 0.2f);
 					break;
 				}
 				case 20:
@@ -195,7 +195,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Brightens material 11 from the companion menu alpha back up as the player
 				// returns.
-				float fColorScaler = COMPANION_MENU_BASE_ALPHA + Mathf.Clamp01(fTransitionValue) * BASE_TIME_BETWEEN_STEPSOUNDS;
+				float fColorScaler = 0.2f + Mathf.Clamp01(fTransitionValue) * BASE_TIME_BETWEEN_STEPSOUNDS;
 				SGGameLogic.SGRoom.GameLogic.SetSceneMaterialColorScaler(11, fColorScaler);
 			}
 		}

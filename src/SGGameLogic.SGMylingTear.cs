@@ -134,8 +134,8 @@ public partial class SGGameLogic : MonoBehaviour {
 				break;
 
 			case MTS_GroundCollide :
-				// COMPANION_HIGHLIGHT_ALPHA serves here as the length of the splash in seconds.
-				if( m_fStateTime < COMPANION_HIGHLIGHT_ALPHA )
+				// The splash lasts 0.4 seconds.
+				if( m_fStateTime < 0.4f )
 				{
 					m_fTargetPositionX += fDeltaScrollOffset;
 					m_hTearSplash.hTransitionData.vPosition.x = Mathf.Lerp( m_hTearSplash.hTransitionData.vPosition.x, m_fTargetPositionX,

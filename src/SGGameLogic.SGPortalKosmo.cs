@@ -214,7 +214,7 @@ public partial class SGGameLogic
 				}
 				else if (this.m_hBGMorphData[i].fMorphTimer > 0f)
 				{
-					float num = 0.95f + SGGameLogic.SGPortalPuzzle.GameUtils.GetSmoothInterpolator(this.m_hBGMorphData[i].fMorphTimer + 0.5f) * COMPANION_HIGHLIGHT_SCALEFACTOR;
+					float num = 0.95f + SGGameLogic.SGPortalPuzzle.GameUtils.GetSmoothInterpolator(this.m_hBGMorphData[i].fMorphTimer + 0.5f) * 0.1f;
 					ref Vector3 ptr3 = ref this.m_hBGMorphVertexData[i];
 					ptr3 = this.m_hBGMorphData[i].vInitialPos * num;
 				}

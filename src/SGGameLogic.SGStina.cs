@@ -457,10 +457,10 @@ public partial class SGGameLogic : MonoBehaviour
 				// Update body transition
 				float fTransitionValue = m_hWindmillInsideInstance.GetWindmillInsideTransitionValue();
 				// At transition value 0 she sits 4 units lower at scale 0.9; at 1 she is at her
-				// base height with 0.9 + COMPANION_HIGHLIGHT_SCALEFACTOR scale.
+				// base height with 0.9 + 0.1 scale.
 				m_hParent.hTransitionData.vPosition.y = m_hParent.vTransitionInitialPos.y - ((1.0f - fTransitionValue) * 4.0f);
 				m_hParent.hTransform.localPosition = m_hParent.hTransitionData.vPosition;
-				m_hParent.hTransitionData.vScale.x = m_hParent.hTransitionData.vScale.y = 0.9f + (fTransitionValue * COMPANION_HIGHLIGHT_SCALEFACTOR);
+				m_hParent.hTransitionData.vScale.x = m_hParent.hTransitionData.vScale.y = 0.9f + (fTransitionValue * 0.1f);
 				m_hParent.hTransform.localScale = m_hParent.hTransitionData.vScale;
 			}
 			else if(m_bTransitionDirtyFlag)
@@ -475,7 +475,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// Update body transition
 				m_hParent.hTransitionData.vPosition.y = m_hParent.vTransitionInitialPos.y - ((1.0f - fMaskValue) * 4.0f);
 				m_hParent.hTransform.localPosition = m_hParent.hTransitionData.vPosition;
-				m_hParent.hTransitionData.vScale.x = m_hParent.hTransitionData.vScale.y = 0.9f + (fMaskValue * COMPANION_HIGHLIGHT_SCALEFACTOR);
+				m_hParent.hTransitionData.vScale.x = m_hParent.hTransitionData.vScale.y = 0.9f + (fMaskValue * 0.1f);
 				m_hParent.hTransform.localScale = m_hParent.hTransitionData.vScale;
 			}
 

@@ -511,8 +511,8 @@ public partial class SGGameLogic : MonoBehaviour
                         // The article slides down from an offset of 112 (32 + 80) to 32 as the
                         // zoom completes.
                         m_fCurrentScrollOffsetY = ARTICLE_RUBBERBAND_TOP_BEGIN + (1.0f - fZoomin) * 80.0f;
-                        m_hPartArray[PART_ARTICLE].hTransitionData.vScale.x = m_hPartArray[PART_ARTICLE].vTransitionInitialScale.x * (BASE_TIME_BETWEEN_STEPSOUNDS + (fZoomin) * COMPANION_MENU_BASE_ALPHA);
-                        m_hPartArray[PART_ARTICLE].hTransitionData.vScale.y = m_hPartArray[PART_ARTICLE].vTransitionInitialScale.y * (BASE_TIME_BETWEEN_STEPSOUNDS + (fZoomin) * COMPANION_MENU_BASE_ALPHA);
+                        m_hPartArray[PART_ARTICLE].hTransitionData.vScale.x = m_hPartArray[PART_ARTICLE].vTransitionInitialScale.x * (BASE_TIME_BETWEEN_STEPSOUNDS + (fZoomin) * 0.2f);
+                        m_hPartArray[PART_ARTICLE].hTransitionData.vScale.y = m_hPartArray[PART_ARTICLE].vTransitionInitialScale.y * (BASE_TIME_BETWEEN_STEPSOUNDS + (fZoomin) * 0.2f);
                         m_hPartArray[PART_ARTICLE].hTransform.localScale = m_hPartArray[PART_ARTICLE].hTransitionData.vScale;
                         m_hPartArray[PART_ARTICLE].hTransform.localPosition = m_hPartArray[PART_ARTICLE].hTransitionData.vPosition;
                     }
@@ -612,12 +612,12 @@ public partial class SGGameLogic : MonoBehaviour
                     {
                         // Note brightness rises by 0.9 between offsets 780 and 980 on top of its
                         // base factor.
-                        float lightColor = COMPANION_HIGHLIGHT_SCALEFACTOR + Mathf.Clamp01(Mathf.Max(m_fCurrentScrollOffsetY - 780.0f, 0.0f) / 200.0f) * 0.90f;
+                        float lightColor = 0.1f + Mathf.Clamp01(Mathf.Max(m_fCurrentScrollOffsetY - 780.0f, 0.0f) / 200.0f) * 0.90f;
                         GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_NOTE, lightColor * fCurFlickerValue);
                     }
                     if (m_hPartArray[PART_KNIFE].hRenderer.enabled)
                     {
-                        GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_KNIFE, COMPANION_MENU_BASE_ALPHA * fCurFlickerValue);
+                        GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_KNIFE, 0.2f * fCurFlickerValue);
                     }
 
                     // trigger outro
@@ -663,7 +663,7 @@ public partial class SGGameLogic : MonoBehaviour
                         GameLogic.SetGameAudioVolume(MUSIC_AMBIENCE_INSIDEBOX, 1.0f - GameUtils.GetSmoothInterpolator(fTime / 6.0f));
                             
                         float transitionFactor = GameUtils.GetSmoothInterpolator(fTime / 6.0f);
-                        GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_KNIFE, (COMPANION_MENU_BASE_ALPHA + transitionFactor * BASE_TIME_BETWEEN_STEPSOUNDS) * fCurFlickerValue);
+                        GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_KNIFE, (0.2f + transitionFactor * BASE_TIME_BETWEEN_STEPSOUNDS) * fCurFlickerValue);
                     }
                     
                     if (m_fStateTime > KNIFE_OUTRO_TOTALTIME) GotoState(STATE_Credits);

@@ -479,8 +479,8 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// The delay until the next offset gets shorter as the multiplier rises, so
 				// stronger shaking also jitters faster.
-				m_fGameWorldShakeTimer = 0.2f - (SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR * fMultiplier);
-				float fShake = fMultiplier * SGGameLogic.COMPANION_HIGHLIGHT_ALPHA;
+				m_fGameWorldShakeTimer = 0.2f - (0.1f * fMultiplier);
+				float fShake = fMultiplier * 0.4f;
 				// Each axis independently takes the full amplitude with a random sign, so the
 				// camera jumps between corners rather than moving smoothly.
 				m_fGameWorldShakeX = Random.value > 0.5f ? (-fShake) : (fShake);
@@ -617,15 +617,15 @@ public partial class SGGameLogic : MonoBehaviour
 					switch ((SGGameLogic.SGRaaRoomPresets)m_hRaa.GetCurrentRoomIndex())
 					{
 						case SGGameLogic.SGRaaRoomPresets.RaaExitDoorCloseLookInside: { SetRaaMusicTargetVolume(0.2f, 1.0f); break; }
-						case SGGameLogic.SGRaaRoomPresets.RaaOwlPuzzleExit: { SetRaaMusicTargetVolume(SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR, 1.0f); break; }
-						case SGGameLogic.SGRaaRoomPresets.RaaExitDoorOpenPanLookInside: { SetRaaMusicTargetVolume(SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR, 1.0f); break; }
+						case SGGameLogic.SGRaaRoomPresets.RaaOwlPuzzleExit: { SetRaaMusicTargetVolume(0.1f, 1.0f); break; }
+						case SGGameLogic.SGRaaRoomPresets.RaaExitDoorOpenPanLookInside: { SetRaaMusicTargetVolume(0.1f, 1.0f); break; }
 					}
 					break;
 				}
 
 				case SGGameLogic.SGGameScenes.Storage:
 				{
-					SetRaaMusicTargetVolume(SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR, 1.0f);
+					SetRaaMusicTargetVolume(0.1f, 1.0f);
 					break;
 				}
 
@@ -676,7 +676,7 @@ public partial class SGGameLogic : MonoBehaviour
 					{
 						case SGGameLogic.SGRaaRoomPresets.RaaExitDoorCloseLookInside: { SetRaaMusicTargetVolume(0.5f, 1.0f); break; }
 						case SGGameLogic.SGRaaRoomPresets.RaaOwlPuzzleExit: { SetRaaMusicTargetVolume(0.3f, 1.0f); break; }
-						case SGGameLogic.SGRaaRoomPresets.RaaExitDoorOpenPanLookInside: { SetRaaMusicTargetVolume(SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR, 1.0f); break; }
+						case SGGameLogic.SGRaaRoomPresets.RaaExitDoorOpenPanLookInside: { SetRaaMusicTargetVolume(0.1f, 1.0f); break; }
 					}
 					break;
 				}
@@ -685,7 +685,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					switch ((SGGameLogic.SGRaaRoomPresets)m_hRaa.GetCurrentRoomIndex())
 					{
-						case SGGameLogic.SGRaaRoomPresets.RaaExitDoorCloseLookInside: { SetRaaMusicTargetVolume(SGGameLogic.COMPANION_HIGHLIGHT_SCALEFACTOR, 1.0f); break; }
+						case SGGameLogic.SGRaaRoomPresets.RaaExitDoorCloseLookInside: { SetRaaMusicTargetVolume(0.1f, 1.0f); break; }
 						case SGGameLogic.SGRaaRoomPresets.RaaOwlPuzzleExit: { SetRaaMusicTargetVolume(0.2f, 1.0f); break; }
 						case SGGameLogic.SGRaaRoomPresets.RaaExitDoorOpenPanLookInside: { SetRaaMusicTargetVolume(0.3f, 1.0f); break; }
 					}

@@ -308,7 +308,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_hTimeSinceMylingReturnArray[nIndex] = 0.0f;
             m_hPartArray[7 + nIndex].hTransitionData.vScale = m_hPartArray[7 + nIndex].vTransitionInitialScale;
             m_hPartArray[7 + nIndex].hTransform.localScale = m_hPartArray[7 + nIndex].hTransitionData.vScale;
-            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7 + nIndex], m_hMylingCurrentAlphaArray[nIndex] * COMPANION_TEXT_BASE_COLORVALUE);
+            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7 + nIndex], m_hMylingCurrentAlphaArray[nIndex] * 0.75f);
         }
 
         public bool IsMylingDescending(int nIndex)
@@ -404,7 +404,7 @@ public partial class SGGameLogic : MonoBehaviour
                         for (int i = 0; i < 4; i++)
                         {
                             m_hMylingCurrentAlphaArray[i] = 1.0f;
-                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7 + i], m_hMylingCurrentAlphaArray[i] * COMPANION_TEXT_BASE_COLORVALUE);
+                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7 + i], m_hMylingCurrentAlphaArray[i] * 0.75f);
                         }
                         GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hHorseSurfaceBlobInst, 0.0f);
                         m_hHorseSurfaceBlobInst.hTransitionData.vPosition.y = m_hHorseSurfaceBlobInst.vTransitionInitialPos.y;

@@ -593,8 +593,8 @@ public partial class SGGameLogic : MonoBehaviour
 												{
 													m_fEpisodeSFXVolume -= fDeltaTime;
 													// SFX fall by 1 per second but never below
-													// COMPANION_MENU_BASE_ALPHA.
-													m_fEpisodeSFXVolume = Mathf.Max(m_fEpisodeSFXVolume, COMPANION_MENU_BASE_ALPHA);
+													// 0.2.
+													m_fEpisodeSFXVolume = Mathf.Max(m_fEpisodeSFXVolume, 0.2f);
 													GameUtils.AudioHandler.SetAudioCategoryVolume(104, m_fEpisodeSFXVolume);
 												}
 											}
@@ -606,14 +606,14 @@ public partial class SGGameLogic : MonoBehaviour
 				case STATE_Emotion		:	if(m_nConversationSectionIndex < 8)
 											{
 												m_fEpisodeSFXVolume -= fDeltaTime;
-												m_fEpisodeSFXVolume = Mathf.Max(m_fEpisodeSFXVolume, COMPANION_MENU_BASE_ALPHA);
+												m_fEpisodeSFXVolume = Mathf.Max(m_fEpisodeSFXVolume, 0.2f);
 												GameUtils.AudioHandler.SetAudioCategoryVolume(104, m_fEpisodeSFXVolume);
 											}
 											break;
 				
 				case STATE_Cabin		:	if(GameLogic.IsGameAudioPlaying(102))
 											{
-												m_fEpisodeMusicVolume -= fDeltaTime * COMPANION_HIGHLIGHT_SCALEFACTOR;
+												m_fEpisodeMusicVolume -= fDeltaTime * 0.1f;
 												GameLogic.SetGameAudioVolume(102, Mathf.Clamp01(m_fEpisodeMusicVolume));
 												
 												// In the cabin, music fades out while SFX return to
@@ -656,7 +656,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				if(m_nRequestedTutorialIndex != -1)
 				{
-					m_fTutorialTransitionValue += fDeltaTime * COMPANION_TEXT_BASE_COLORVALUE;
+					m_fTutorialTransitionValue += fDeltaTime * 0.75f;
 					
 					if(m_fTutorialTransitionValue < 0.5f)
 					{
@@ -866,9 +866,9 @@ public partial class SGGameLogic : MonoBehaviour
 										
 										if(m_fStateTime < TEXT_FADEIN_TIME)
 										{
-											// The fade reaches full over COMPANION_MENU_BASE_ALPHA
+											// The fade reaches full over 0.2
 											// seconds but is only applied during TEXT_FADEIN_TIME.
-											float fValue = Mathf.Clamp01(m_fStateTime / COMPANION_MENU_BASE_ALPHA);
+											float fValue = Mathf.Clamp01(m_fStateTime / 0.2f);
 											GameLogic.ApplyColorCorrectionFade(fValue);
 											
 											GameLogic.SetSceneMaterialColorScaler(9, fValue);
@@ -901,7 +901,7 @@ public partial class SGGameLogic : MonoBehaviour
 										
 											if(m_fStateTime < TEXT_FADEIN_TIME)
 											{
-												float fValue = Mathf.Clamp01(m_fStateTime / COMPANION_MENU_BASE_ALPHA);
+												float fValue = Mathf.Clamp01(m_fStateTime / 0.2f);
 												GameLogic.ApplyColorCorrectionFade(fValue);
 												
 												GameLogic.SetSceneMaterialColorScaler(9, fValue);

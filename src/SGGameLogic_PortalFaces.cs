@@ -416,11 +416,11 @@ public partial class SGGameLogic: MonoBehaviour
 					m_hPartArray[(int)PART_PARTICLE01+i].hTransform.localPosition = m_hPartArray[(int)PART_PARTICLE01+i].hTransitionData.vPosition;
 									
 					// Adjust particle alpha - OPTIMIZATION: Should probably use a batch using multiple UV sets
-					if(m_hParticleDataArray[i].fTimeUntilRespawn < COMPANION_HIGHLIGHT_SCALEFACTOR)
+					if(m_hParticleDataArray[i].fTimeUntilRespawn < 0.1f)
 					{
 						// Alpha falls linearly to zero over the last
-						// COMPANION_HIGHLIGHT_SCALEFACTOR seconds of a particle's life.
-						float fAlpha = (m_hParticleDataArray[i].fTimeUntilRespawn/COMPANION_HIGHLIGHT_SCALEFACTOR);
+						// 0.1 seconds of a particle's life.
+						float fAlpha = (m_hParticleDataArray[i].fTimeUntilRespawn/0.1f);
 						SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)PART_PARTICLE01+i], fAlpha);
 					}
 				}

@@ -474,7 +474,7 @@ public partial class SGGameLogic : MonoBehaviour
 				num = 0.5f;
 				break;
 			case 2:
-				num = COMPANION_TEXT_BASE_COLORVALUE;
+				num = 0.75f;
 				break;
 			case 3:
 				num = 0.875f;
@@ -822,7 +822,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Higher multipliers shorten the time between shake offsets, so a stronger shake
 				// is also faster.
-				m_fGameWorldShakeTimer = COMPANION_MENU_BASE_ALPHA - COMPANION_HIGHLIGHT_SCALEFACTOR * fMultiplier;
+				m_fGameWorldShakeTimer = 0.2f - 0.1f * fMultiplier;
 				float num = fMultiplier * BASE_TIME_BETWEEN_STEPSOUNDS;
 				// Each axis jumps to plus or minus the full amplitude, never an amount in between.
 				float nOffsetX = (UnityEngine.Random.value > 0.5f) ? (-num) : num;
@@ -871,7 +871,7 @@ public partial class SGGameLogic : MonoBehaviour
 				}
 				else
 				{
-					m_fGrimMusicVolume += fDeltaTime * COMPANION_MENU_BASE_ALPHA;
+					m_fGrimMusicVolume += fDeltaTime * 0.2f;
 					m_hSeamlessGrimMusic.SetVolume(Mathf.Clamp01(m_fGrimMusicVolume));
 					if (m_fGrimMusicVolume > 1f)
 					{
@@ -884,7 +884,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Music is dipped by up to 90% of the heartbeat volume but never below the
 				// highlight scale factor.
-				float nVolume = Mathf.Clamp(m_fGrimMusicVolume - m_hGrim.GetHeartBeatVolume() * 0.9f, COMPANION_HIGHLIGHT_SCALEFACTOR, 1f);
+				float nVolume = Mathf.Clamp(m_fGrimMusicVolume - m_hGrim.GetHeartBeatVolume() * 0.9f, 0.1f, 1f);
 				m_hSeamlessGrimMusic.SetVolume(nVolume);
 			}
 			m_hSeamlessGrimMusic.Update(fDeltaTime);

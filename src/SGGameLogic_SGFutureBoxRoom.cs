@@ -73,10 +73,10 @@ public partial class SGGameLogic : MonoBehaviour {
 
             // Setup our snow effects
             m_hFutureBoxSnowLayerArray = new SGSnowLayer[FUTUREBOX_SNOW_LAYERCOUNT];
-            // Two snow layers with different settings; both use COMPANION_BUTTON_THRESHOLD_Y for
-            // their shared parameter.
-            m_hFutureBoxSnowLayerArray[0] = new SGSnowLayer(8, -32.0f, COMPANION_BUTTON_THRESHOLD_Y, 0.0f, 0, 32, 32, 0);
-            m_hFutureBoxSnowLayerArray[1] = new SGSnowLayer(7, -220.0f, COMPANION_BUTTON_THRESHOLD_Y, 0.0f, 0, 0, 0, 8);
+            // Two snow layers with different settings; both use 220 as their
+            // maximum Y.
+            m_hFutureBoxSnowLayerArray[0] = new SGSnowLayer(8, -32.0f, 220.0f, 0.0f, 0, 32, 32, 0);
+            m_hFutureBoxSnowLayerArray[1] = new SGSnowLayer(7, -220.0f, 220.0f, 0.0f, 0, 0, 0, 8);
             for(int i = 0; i < FUTUREBOX_SNOW_LAYERCOUNT; ++i) {
                 // The snow starts fully faded to match the hidden state set by Hide below.
                 m_hFutureBoxSnowLayerArray[i].ApplyFade(0.0f);
@@ -162,11 +162,11 @@ public partial class SGGameLogic : MonoBehaviour {
             m_fFutureBoxRoomTransitionValue = Mathf.Clamp01(0.5f-fTransitionValue)*2.0f;
 
             // While the room is hidden, ambient and snow stay at 0. Otherwise they scale with the
-            // distance from 0.5 divided by COMPANION_MENU_BASE_ALPHA, clamped to 0..1.
+            // distance from 0.5 divided by 0.2, clamped to 0..1.
             if(m_bFutureBoxRoomHidden)
                 m_fFutureBoxRoomTransitionAmbientColor = 0.0f;
             else
-                m_fFutureBoxRoomTransitionAmbientColor = Mathf.Clamp01((0.5f-fTransitionValue)/COMPANION_MENU_BASE_ALPHA);
+                m_fFutureBoxRoomTransitionAmbientColor = Mathf.Clamp01((0.5f-fTransitionValue)/0.2f);
 
             GameLogic.SetSceneMaterialColorScaler(4, m_fFutureBoxRoomTransitionAmbientColor);
 

@@ -114,7 +114,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 				// Bounds keep the vertex bend, squash and tilt within limits.
 				m_vFireTargetDisplacement.x = Mathf.Clamp(m_vFireTargetDisplacement.x, -0.7f, WALKINGSPEED_SLOW);
-				m_vFireTargetDisplacement.y = Mathf.Clamp(m_vFireTargetDisplacement.y, -0.4f, COMPANION_HIGHLIGHT_ALPHA);
+				m_vFireTargetDisplacement.y = Mathf.Clamp(m_vFireTargetDisplacement.y, -0.4f, 0.4f);
 
 				m_vFireCurrentDisplacement.x = Mathf.Lerp(m_vFireCurrentDisplacement.x, m_vFireTargetDisplacement.x, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
 				// The target decays to zero after it feeds the current value, so a bend springs
@@ -149,7 +149,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					// A new flicker value comes only when the timer runs out, which limits how
 					// often vertex alpha is rewritten.
-					m_fFlickerTimer = COMPANION_HIGHLIGHT_SCALEFACTOR;
+					m_fFlickerTimer = 0.1f;
 					m_fFlickerValue = WALKINGSPEED_SLOW + (UnityEngine.Random.value * 0.3f);
 
 					GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hInst, (m_fCurrentAlpha * m_fFlickerValue));

@@ -329,7 +329,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 					if (GameLogic.IsCutsceneScrollComplete())
 					{
-						m_fCurrentAlpha -= fDeltaTime * COMPANION_HIGHLIGHT_ALPHA;
+						m_fCurrentAlpha -= fDeltaTime * 0.4f;
 						
 						if (m_fCurrentAlpha < 0f)
 						{
@@ -550,7 +550,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// The blob pulses around 0.3 with a period of about 1.05 s, scaled by the key's
 				// current alpha.
-				float fAlpha = 0.3f + UnityEngine.Mathf.Sin(GameLogic.GetTotalGameTime() * 6f) * COMPANION_MENU_BASE_ALPHA;
+				float fAlpha = 0.3f + UnityEngine.Mathf.Sin(GameLogic.GetTotalGameTime() * 6f) * 0.2f;
 				GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hBlobInst, fAlpha * m_fCurrentAlpha);
 			}
 		}

@@ -163,7 +163,7 @@ public partial class SGGameLogic : MonoBehaviour
 							this.m_hTimeSinceHintReveal[i] = 0f;
 							// An unrevealed hint whose previous one is also unrevealed is drawn
 							// dimmed; the next one to reveal gets 0.5.
-							this.m_hButtonAlpha[i] = ((i != 0 && !this.m_hHintRevealed[i - 1]) ? COMPANION_HIGHLIGHT_SCALEFACTOR : 0.5f);
+							this.m_hButtonAlpha[i] = ((i != 0 && !this.m_hHintRevealed[i - 1]) ? 0.1f : 0.5f);
 							this.m_hButtonArray[i].hRenderer.enabled = true;
 							this.m_hButtonTextArray[i].SetPositionY(num - 26f);
 							SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[i], 0f);
@@ -193,7 +193,7 @@ public partial class SGGameLogic : MonoBehaviour
 					this.m_hHintScenarioTitle.SetText(global::SGLocalization.TEXT[global::SGLocalization.GetUID(global::SGLocalization.SGT_HINTSCENARIO_01) + this.m_nCurrentScenarioIndex]);
 					for (int l = 0; l < this.m_nCurrentHintCount; l++)
 					{
-						this.m_hButtonAlpha[l] = ((l != 0) ? COMPANION_HIGHLIGHT_SCALEFACTOR : 0.5f);
+						this.m_hButtonAlpha[l] = ((l != 0) ? 0.1f : 0.5f);
 						this.m_hButtonArray[l].hRenderer.enabled = true;
 						this.m_hSeparatorArray[l].hRenderer.enabled = (l < this.m_nCurrentHintCount - 1);
 						SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[l], 0f);

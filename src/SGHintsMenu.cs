@@ -37,9 +37,9 @@ public partial class SGGameLogic : UnityEngine.MonoBehaviour
 		{
 			base.OnMenuTransitionUpdate(bShow, fInterpolator);
 			// When hiding, the page fades over a 0.25-wide stretch of the interpolator starting at
-			// COMPANION_TEXT_BASE_COLORVALUE, clamped to 0..1; when showing, it follows the
+			// 0.75, clamped to 0..1; when showing, it follows the
 			// interpolator directly.
-			float num = bShow ? fInterpolator : UnityEngine.Mathf.Clamp01((fInterpolator - COMPANION_TEXT_BASE_COLORVALUE) / 0.25f);
+			float num = bShow ? fInterpolator : UnityEngine.Mathf.Clamp01((fInterpolator - 0.75f) / 0.25f);
 			this.m_hHintPage.OnPageTransitionUpdate(num);
 		}
 

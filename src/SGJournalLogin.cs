@@ -50,7 +50,7 @@ public partial class SGGameLogic : MonoBehaviour
                 {
                     // After 0.2 s the status text and icon fade in, with the 0.2 s subtracted so
                     // the fade starts from zero.
-                    if (m_fTimeSinceLoggedIn < COMPANION_HIGHLIGHT_ALPHA)
+                    if (m_fTimeSinceLoggedIn < 0.4f)
                     {
                         float fAlpha = Mathf.Clamp01((m_fTimeSinceLoggedIn - 0.2f) / LOGINFIELD_HIGHLIGHT_ALPHA);
                         m_hLoginStatusText.SetTextAlphaColor(fAlpha);

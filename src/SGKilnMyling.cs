@@ -147,7 +147,7 @@ public partial class SGGameLogic : MonoBehaviour
 						
 						m_hInst.hTransitionData.vScale.x	= m_hInst.vTransitionInitialScale.x*fScale;
 						m_hInst.hTransitionData.vScale.y	= m_hInst.vTransitionInitialScale.y*fScale;
-						fColorScaler 						*= ( COMPANION_HIGHLIGHT_ALPHA + GameLogic.GetRoomTransitionEarlyFadeValue()*0.6f );
+						fColorScaler 						*= ( 0.4f + GameLogic.GetRoomTransitionEarlyFadeValue()*0.6f );
 						m_hInst.hTransform.localScale		= m_hInst.hTransitionData.vScale;
 						
 						Color clrColor 	= Color.Lerp( m_clrShadowColor, Color.white, fColorScaler );

@@ -501,7 +501,7 @@ public partial class SGGameLogic : MonoBehaviour
                   if (IsAnimationTriggerActive(1))
                   {
                      float fFadeToBlackAlpha = GetAnimationTriggerInterpolator(1);
-                     m_hRavnKey.ApplyFade(1.0f - (fFadeToBlackAlpha - BASE_TIME_BETWEEN_STEPSOUNDS) / COMPANION_MENU_BASE_ALPHA);
+                     m_hRavnKey.ApplyFade(1.0f - (fFadeToBlackAlpha - BASE_TIME_BETWEEN_STEPSOUNDS) / 0.2f);
                      m_hRavnKey.ApplyScaleFactor(1.0f - GameUtils.GetSmoothInterpolator(fFadeToBlackAlpha) * WALKINGSPEED_SLOW);
                   }
                   else if (IsAnimationTriggerFinished(1))

@@ -70,7 +70,7 @@ public partial class SGGameLogic : MonoBehaviour
                 case 5:
                     m_hRavnKey.RequestDeselect();
                     // Fades the episode music to silent before the cutscene.
-                    SetEpisodeMusicTargetVolume(0.0f, COMPANION_MENU_BASE_ALPHA);
+                    SetEpisodeMusicTargetVolume(0.0f, 0.2f);
 
                     GameLogic.RequestCutscene(0.0f, 0.5f);
                     break;
@@ -188,10 +188,10 @@ public partial class SGGameLogic : MonoBehaviour
         private void ProcessGateDoorMorphing()
         {
             // The vertical squash follows the door's X scale, weighted by
-            // COMPANION_HIGHLIGHT_ALPHA. For example, a scale of 0.5 with a weight of 0.4 gives 1
+            // 0.4. For example, a scale of 0.5 with a weight of 0.4 gives 1
             // - 0.5 * 0.4 = 0.8 of the initial height. Vertices flagged bIgnore keep their current
             // Y.
-            float fMinFactor = 1.0f - (1.0f - m_hGateDoorLeft.hTransitionData.vScale.x) * COMPANION_HIGHLIGHT_ALPHA;
+            float fMinFactor = 1.0f - (1.0f - m_hGateDoorLeft.hTransitionData.vScale.x) * 0.4f;
             int nIndex;
             for (nIndex = 0; nIndex < m_nGateDoorLeftVertexCount; nIndex++)
             {
@@ -204,7 +204,7 @@ public partial class SGGameLogic : MonoBehaviour
             // array alone does not update what is drawn.
             m_hGateDoorLeft.hMesh.vertices = m_hGateDoorLeftVertexArray;
 
-            fMinFactor = 1.0f - (1.0f - m_hGateDoorRight.hTransitionData.vScale.x) * COMPANION_HIGHLIGHT_ALPHA;
+            fMinFactor = 1.0f - (1.0f - m_hGateDoorRight.hTransitionData.vScale.x) * 0.4f;
             for (nIndex = 0; nIndex < m_nGateDoorRightVertexCount; nIndex++)
             {
                 if (m_hGateDoorRightMorphData[nIndex].bIgnore)
@@ -221,10 +221,10 @@ public partial class SGGameLogic : MonoBehaviour
             // directions count the same because only the absolute value is used below, so at Y =
             // 80 the interpolator is 0.5.
             float fFireTransitionInterpolator = Mathf.Clamp(m_hCellarFire.GetCurrentPosY() / 160.0f, -1.0f, 1.0f);
-            // The light grows wider by up to COMPANION_HIGHLIGHT_SCALEFACTOR and flatter by up to
+            // The light grows wider by up to 0.1 and flatter by up to
             // 30% as the flame moves away from Y = 0. The result is always scaled from the initial
             // size, so it never builds up across frames.
-            m_hCellarLightPartArray[1].hTransitionData.vScale.x = m_hCellarLightPartArray[1].vTransitionInitialScale.x * (1.0f + Mathf.Abs(fFireTransitionInterpolator) * COMPANION_HIGHLIGHT_SCALEFACTOR);
+            m_hCellarLightPartArray[1].hTransitionData.vScale.x = m_hCellarLightPartArray[1].vTransitionInitialScale.x * (1.0f + Mathf.Abs(fFireTransitionInterpolator) * 0.1f);
             m_hCellarLightPartArray[1].hTransitionData.vScale.y = m_hCellarLightPartArray[1].vTransitionInitialScale.y * (1.0f - Mathf.Abs(fFireTransitionInterpolator) * 0.3f);
             // Adds a 2% flicker at 16 rad/s on top of the shaped size. It must come after the
             // assignments above, because those reset the scale every frame.

@@ -156,7 +156,7 @@ public partial class SGGameLogic : MonoBehaviour
 						}
 					}
 					
-					m_fBlurFactor -= fDeltaTime * COMPANION_TEXT_BASE_COLORVALUE;
+					m_fBlurFactor -= fDeltaTime * 0.75f;
 					// The blur is clamped so the decay never drives it negative.
 					m_fBlurFactor = Mathf.Max(m_fBlurFactor, 0);
 					GameLogic.ApplyGameViewBlur(m_fBlurFactor);
@@ -190,7 +190,7 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 					else
 					{
-						m_fBlurFactor -= fDeltaTime * COMPANION_TEXT_BASE_COLORVALUE;
+						m_fBlurFactor -= fDeltaTime * 0.75f;
 						m_fBlurFactor = Mathf.Max(m_fBlurFactor, 0);
 					}
 					GameLogic.ApplyGameViewBlur(m_fBlurFactor);
@@ -628,17 +628,17 @@ public partial class SGGameLogic : MonoBehaviour
 			
 			m_hRaaTreeFogArray = new SGCustomFogLayer[RAATREE_FOG_TOTALCOUNT];
 			
-			m_hRaaTreeFogArray[0] = new SGCustomFogLayer(hGameWorldInst, "raatreefog", 0.5f, COMPANION_TEXT_BASE_COLORVALUE, -20, 45, 1.0f, 0.3f, new Color(0.85490197f, 0.9254902f, 0.75686276f), false);
+			m_hRaaTreeFogArray[0] = new SGCustomFogLayer(hGameWorldInst, "raatreefog", 0.5f, 0.75f, -20, 45, 1.0f, 0.3f, new Color(0.85490197f, 0.9254902f, 0.75686276f), false);
 			m_hRaaTreeFogArray[1] = new SGCustomFogLayer(hGameWorldInst, "raatreefog", -0.5f, -0.75f, -20, 45, 1.0f, 0.3f, new Color(0.85490197f, 0.9254902f, 0.75686276f), false);
 			m_hRaaTreeFogArray[2] = new SGCustomFogLayer(hGameWorldInst, "raatreefog", 0.0f, 0.9f, -70, -105, 1.0f, 1.0f, new Color(0.85490197f, 0.9254902f, 0.75686276f), false);
 			
 			m_hParticleLayerArray = new SGRaaParticleLayer[PARTICLE_LAYER_COUNT];
 			
-			m_hParticleLayerArray[0] = new SGRaaParticleLayer(9, -128, COMPANION_BUTTON_THRESHOLD_Y, COMPANION_TEXT_BASE_COLORVALUE, 16, 0);
-			m_hParticleLayerArray[1] = new SGRaaParticleLayer(10, -128, COMPANION_BUTTON_THRESHOLD_Y, 0.95f, 16, 0);
+			m_hParticleLayerArray[0] = new SGRaaParticleLayer(9, -128, 220.0f, 0.75f, 16, 0);
+			m_hParticleLayerArray[1] = new SGRaaParticleLayer(10, -128, 220.0f, 0.95f, 16, 0);
 			// The last layer's final argument equals the firefly count, so the firefly count must
 			// not change without this layer.
-			m_hParticleLayerArray[2] = new SGRaaParticleLayer(11, -220, COMPANION_BUTTON_THRESHOLD_Y, 1.1f, 0, NUMBER_OF_FIREFLIES);
+			m_hParticleLayerArray[2] = new SGRaaParticleLayer(11, -220, 220.0f, 1.1f, 0, NUMBER_OF_FIREFLIES);
 		}
 	}
 }

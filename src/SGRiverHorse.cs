@@ -178,9 +178,9 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					m_hMylingShakeTargetPosArray[i].x = m_hPartArray[7+i].vTransitionInitialPos.x + UnityEngine.Random.Range(-4.0f, 4.0f);
 					m_hMylingShakeTargetPosArray[i].y = m_hPartArray[7+i].vTransitionInitialPos.y + UnityEngine.Random.Range(-4.0f, 4.0f);
-					m_hMylingCurrentAlphaArray[i] = UnityEngine.Random.Range(COMPANION_TEXT_BASE_COLORVALUE, 1.0f);
+					m_hMylingCurrentAlphaArray[i] = UnityEngine.Random.Range(0.75f, 1.0f);
 
-					GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7+i], m_hMylingCurrentAlphaArray[i] * COMPANION_TEXT_BASE_COLORVALUE);
+					GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7+i], m_hMylingCurrentAlphaArray[i] * 0.75f);
 				}
 			}
 			
@@ -333,8 +333,8 @@ public partial class SGGameLogic : MonoBehaviour
 				if(m_fTimeSinceEarWaveRequest < 0.5f)
 				{
 					// The ear wave steps through sprites 1, 2, 3 and 0 across its 0.5 seconds,
-					// with COMPANION_HIGHLIGHT_SCALEFACTOR used as the length of each frame.
-					int nSpriteID = Mathf.Clamp((int)(m_fTimeSinceEarWaveRequest/COMPANION_HIGHLIGHT_SCALEFACTOR), 0, 3);
+					// with each frame lasting 0.1 seconds.
+					int nSpriteID = Mathf.Clamp((int)(m_fTimeSinceEarWaveRequest/0.1f), 0, 3);
 					SetPartSprite(1, (nSpriteID+1)%4);
 				}
 			}
@@ -358,11 +358,11 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 
 					// This ratio is the normalised drag depth, rebased by
-					// COMPANION_MENU_BASE_ALPHA and scaled by BASE_TIME_BETWEEN_STEPSOUNDS, then
+					// 0.2 and scaled by BASE_TIME_BETWEEN_STEPSOUNDS, then
 					// cut into 10 steps so the head tilt moves in visible increments.
 					float fPromptRatio = Mathf.Abs((m_hParent.hTransitionData.vPosition.y - m_hParent.vTransitionInitialPos.y) / RIVERHORSE_MAX_OFFSET_Y);
-					fPromptRatio = Mathf.Clamp01((fPromptRatio - COMPANION_MENU_BASE_ALPHA) / BASE_TIME_BETWEEN_STEPSOUNDS);
-					fPromptRatio = (int)(fPromptRatio * 10.0f) * COMPANION_HIGHLIGHT_SCALEFACTOR;
+					fPromptRatio = Mathf.Clamp01((fPromptRatio - 0.2f) / BASE_TIME_BETWEEN_STEPSOUNDS);
+					fPromptRatio = (int)(fPromptRatio * 10.0f) * 0.1f;
 
 					// eulerAngles.z comes back in the range 0 to 360, so it is wrapped to plus or
 					// minus 180 before scaling; otherwise a small left tilt such as 350 would
@@ -473,14 +473,14 @@ public partial class SGGameLogic : MonoBehaviour
 							m_hPartArray[7+i].hRenderer.enabled = true;
 
 							m_hMylingCurrentAlphaArray[i] = GetAnimationTriggerInterpolator(7+i);
-							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7+i], m_hMylingCurrentAlphaArray[i] * COMPANION_TEXT_BASE_COLORVALUE);
+							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7+i], m_hMylingCurrentAlphaArray[i] * 0.75f);
 						}
 						else if(IsAnimationTriggerFinished(7+i))
 						{
 							m_hPartArray[7+i].hRenderer.enabled = true;
 
 							m_hMylingCurrentAlphaArray[i] = 1.0f;
-							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7+i], m_hMylingCurrentAlphaArray[i] * COMPANION_TEXT_BASE_COLORVALUE);
+							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7+i], m_hMylingCurrentAlphaArray[i] * 0.75f);
 						}
 					}
 				} break;
@@ -500,7 +500,7 @@ public partial class SGGameLogic : MonoBehaviour
 					{
 						// During a room transition only the first companion is faded, using the
 						// current room transition fade value.
-						GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7], GameLogic.GetRoomTransitionEarlyFadeValue() * m_hMylingCurrentAlphaArray[0] * COMPANION_TEXT_BASE_COLORVALUE);
+						GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7], GameLogic.GetRoomTransitionEarlyFadeValue() * m_hMylingCurrentAlphaArray[0] * 0.75f);
 					}
 
 					for(int i=0; i<4; i++)
@@ -544,7 +544,7 @@ public partial class SGGameLogic : MonoBehaviour
 							GameLogic.PlayGameAudio(SFX_RIVERHORSE_OUTRO_PURPLEMYLING_01 + i, false);
 
 							m_hMylingCurrentAlphaArray[i] = 1.0f;
-							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7+i], m_hMylingCurrentAlphaArray[i] * COMPANION_TEXT_BASE_COLORVALUE);
+							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[7+i], m_hMylingCurrentAlphaArray[i] * 0.75f);
 							SetPartSprite(7+i, 6);
 
 							GameLogic.EffectHandler.SpawnEffect(10 + i, m_hPartArray[7+i].hTransform.position.x, m_hPartArray[7+i].hTransform.position.y);
@@ -554,8 +554,8 @@ public partial class SGGameLogic : MonoBehaviour
 							m_hTimeSinceMylingReturnArray[i] += fDeltaTime;
 							// The four companions speed up one after another, each starting 0.5
 							// seconds after the previous one, and the speed-up is capped at 2
-							// seconds times COMPANION_HIGHLIGHT_ALPHA.
-							float fMultiplier = 1.0f - Mathf.Clamp(m_fStateTime-i*0.5f, 0.0f, 2.0f) * COMPANION_HIGHLIGHT_ALPHA;
+							// seconds times 0.4.
+							float fMultiplier = 1.0f - Mathf.Clamp(m_fStateTime-i*0.5f, 0.0f, 2.0f) * 0.4f;
 							int nIndex = (int)(m_hTimeSinceMylingReturnArray[i]/(RIVERHORSE_MYLINGSHAKE_TIME*fMultiplier))%6;
 							SetPartSprite(7+i, nIndex);
 						}
@@ -682,7 +682,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 			if(m_hHorseSurfaceBlobInst.hRenderer.enabled)
 			{
-				float fScaleMultiplier = 1.0f + Mathf.Sin(GameLogic.GetTotalGameTime()*2.0f) * COMPANION_HIGHLIGHT_SCALEFACTOR;			
+				float fScaleMultiplier = 1.0f + Mathf.Sin(GameLogic.GetTotalGameTime()*2.0f) * 0.1f;			
 				m_hHorseSurfaceBlobInst.hTransitionData.vScale.x = m_hHorseSurfaceBlobInst.vTransitionInitialScale.x * fScaleMultiplier;
 				m_hHorseSurfaceBlobInst.hTransform.localScale = m_hHorseSurfaceBlobInst.hTransitionData.vScale;
 			}
@@ -691,7 +691,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// The key blob pulses around 0.3 and is scaled by the key's current alpha, so it
 				// fades together with the key.
-				float fBlobAlpha = (0.3f) + Mathf.Sin(GameLogic.GetTotalGameTime()*6.0f) * COMPANION_MENU_BASE_ALPHA;
+				float fBlobAlpha = (0.3f) + Mathf.Sin(GameLogic.GetTotalGameTime()*6.0f) * 0.2f;
 				GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hHorseKeyBlobInst, fBlobAlpha * m_fHorseKeyCurrentAlpha);
 			}
 			if(m_hPartArray[6].hRenderer.enabled && m_fHorseKeyCurrentAlpha > RIVERHORSE_BLINK_TIME)
