@@ -51,7 +51,7 @@ public partial class SGEncyclopediaFactPage : SGCompanionContentPage
 		m_hFactTextArray[0].Init(fTextWorldPosX, fTextWorldPosY, -1, 0, 16, TextAnchor.UpperCenter, TextAlignment.Center, Color.white);
 		m_hFactTextArray[0].SetText(SGLocalization.TEXT[SGLocalization.GetUID(SGLocalization.SGT_ENCYCLOPEDIA_FACTNAME_01) + stableIDOffset]);
 
-		fTextWorldPosY -= SCROLL_EDGE_PADDING;
+		fTextWorldPosY -= 24f;
 		m_hFactTextArray[1] = new SGGameUI.SGTextRect();
 		m_hFactTextArray[1].Init(fTextWorldPosX, fTextWorldPosY, -1, 0, 12, TextAnchor.UpperCenter, TextAlignment.Center, Color.white);
 		m_hFactTextArray[1].SetText(SGLocalization.TEXT[SGLocalization.GetUID(SGLocalization.SGT_ENCYCLOPEDIA_FACTDESC_01) + stableIDOffset]);

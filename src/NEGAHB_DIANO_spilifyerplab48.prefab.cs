@@ -567,7 +567,7 @@ public class SGRaaTreeLayer : SGLayer
 				m_hLayerParent.hTransitionData.vPosition.y = (fTransitionValue * -56.0f);
 				m_hLayerParent.hTransform.localPosition = m_hLayerParent.hTransitionData.vPosition;
 				
-				m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = BASE_TIME_BETWEEN_STEPSOUNDS + ((1.0f-fTransitionValue) * 0.2f);
+				m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = 0.8f + ((1.0f-fTransitionValue) * 0.2f);
 				m_hLayerParent.hTransform.localScale = m_hLayerParent.hTransitionData.vScale;
 			}
 			break;
@@ -595,7 +595,7 @@ public class SGRaaTreeLayer : SGLayer
 			case 5:
 			{
 				// calculate distances...
-				float fHorzOffset = SGLayer.GameUtils.GetSmoothInterpolator(fTransitionValue) * MAX_SCROLL_VELOCITY;
+				float fHorzOffset = SGLayer.GameUtils.GetSmoothInterpolator(fTransitionValue) * 512.0f;
 				// The vertical drop starts only in the second half. An input of 0.75 eases from
 				// 0.5.
 				float fVertOffset = SGLayer.GameUtils.GetSmoothInterpolator(Mathf.Clamp01((fTransitionValue - 0.5f) * 2.0f)) * -256.0f;
@@ -748,7 +748,7 @@ public class SGRaaTreeLayer : SGLayer
 			case 5:
 			{
 				// calculate distances...
-				float fHorzOffset = SGLayer.GameUtils.GetSmoothInterpolator(fTransitionValue) * MAX_SCROLL_VELOCITY;
+				float fHorzOffset = SGLayer.GameUtils.GetSmoothInterpolator(fTransitionValue) * 512.0f;
 				float fVertOffset = SGLayer.GameUtils.GetSmoothInterpolator(fTransitionValue) * -256.0f;
 				
 				for (int nLayerItemIndex = 0; nLayerItemIndex < m_nLayerItemCount; nLayerItemIndex++)

@@ -157,8 +157,8 @@ public partial class SGGameLogic : MonoBehaviour {
             m_hBgndLayerArray[6] = new SGBgndLayer(0, 12, 0, m_hBgndParentArray[3]);
             m_hBgndLayerArray[7] = new SGBgndLayer(0, 12, 1, m_hBgndParentArray[3]);
             
-            m_hBgndLayerArray[8] = new SGBgndLayer(6, 21, 0, m_hBgndParentArray[4],    0.0f, WALKINGSPEED_SLOW);
-            m_hBgndLayerArray[9] = new SGBgndLayer(6, 21, 1, m_hBgndParentArray[4],    0.0f, BASE_TIME_BETWEEN_STEPSOUNDS);
+            m_hBgndLayerArray[8] = new SGBgndLayer(6, 21, 0, m_hBgndParentArray[4],    0.0f, 0.7f);
+            m_hBgndLayerArray[9] = new SGBgndLayer(6, 21, 1, m_hBgndParentArray[4],    0.0f, 0.8f);
             
             m_hBgndLayerArray[10] = new SGBgndLayer(9, 26, 0, m_hBgndParentArray[5]);
             m_hBgndLayerArray[11] = new SGBgndLayer(9, 26, 1, m_hBgndParentArray[5]);

@@ -313,10 +313,10 @@ public partial class SGGameLogic : MonoBehaviour {
                         localPosY = -331.5f;
                         localScaleX = 96.0f;
                         localScaleY = 48.0f;
-                        // This texture x is taken from CUTSCENE_SCROLL_VELOCITY, and case 11 uses
-                        // the same constant for its texture y. Changing that constant moves which
+                        // This texture x is 256; case 11 uses the
+                        // same value for its texture y. The texture origin picks the
                         // atlas region these highlights show.
-                        textureTopLeftX = CUTSCENE_SCROLL_VELOCITY;
+                        textureTopLeftX = 256.0f;
                         textureTopLeftY = 352.0f;
                         break;
 
@@ -341,10 +341,10 @@ public partial class SGGameLogic : MonoBehaviour {
                     case 3:
                         localPosX = -111.0f;
                         localPosY = -305.0f;
-                        // This width comes from BASE_SCROLL_BETWEEN_STEPSOUNDS, as in case 9, so
-                        // that constant also sets both the quad width and the UV width of these
+                        // This width is 128, as in case 9, and the
+                        // same value sets both the quad width and the UV width of these
                         // two highlights.
-                        localScaleX = BASE_SCROLL_BETWEEN_STEPSOUNDS;
+                        localScaleX = 128.0f;
                         localScaleY = 48.0f;
                         textureTopLeftX = 480.0f;
                         textureTopLeftY = 80.0f;
@@ -398,7 +398,7 @@ public partial class SGGameLogic : MonoBehaviour {
                     case 9:
                         localPosX = 65.0f;
                         localPosY = -397.0f;
-                        localScaleX = BASE_SCROLL_BETWEEN_STEPSOUNDS;
+                        localScaleX = 128.0f;
                         localScaleY = 48.0f;
                         textureTopLeftX = 112.0f;
                         textureTopLeftY = 352.0f;
@@ -419,7 +419,7 @@ public partial class SGGameLogic : MonoBehaviour {
                         localScaleX = 176.0f;
                         localScaleY = 64.0f;
                         textureTopLeftX = 544.0f;
-                        textureTopLeftY = CUTSCENE_SCROLL_VELOCITY;
+                        textureTopLeftY = 256.0f;
                         break;
                     
                     case 12:

@@ -443,7 +443,7 @@ public partial class SGGameLogic : MonoBehaviour {
 					if (m_fTimeSinceSecretFlicker > 0.04f)
 					{
 						m_fTimeSinceSecretFlicker = 0;
-						m_fSecretFlickerValue = UnityEngine.Random.Range(WALKINGSPEED_SLOW,1.0f); 
+						m_fSecretFlickerValue = UnityEngine.Random.Range(0.7f,1.0f); 
 					}
 					float fLoudestColorInterpolator=0;
 					m_hSecretLoginTempDist[0].x = fInputWorldPosX;
@@ -455,10 +455,10 @@ public partial class SGGameLogic : MonoBehaviour {
 						m_hSecretLoginTempDist[1].x = m_hSecretLoginArray[i].hTransitionData.vPosition.x+ m_hParent.hTransitionData.vPosition.x;
 						m_hSecretLoginTempDist[1].y = m_hSecretLoginArray[i].hTransitionData.vPosition.y+ m_hParent.hTransitionData.vPosition.y;
 						// Each code glyph's target brightness falls with squared distance from the
-						// pointer: full BASE_TIME_BETWEEN_STEPSOUNDS at the glyph and zero at 40
+						// pointer: full 0.8 at the glyph and zero at 40
 						// units or more; e.g. 20 units away gives 400/1600 = 0.25, so the target
 						// is 0.75 of the maximum.
-						float fSecretColorTargetInterpolator = BASE_TIME_BETWEEN_STEPSOUNDS - Mathf.Clamp01((m_hSecretLoginTempDist[0] - m_hSecretLoginTempDist[1]).sqrMagnitude / (40*40)) * BASE_TIME_BETWEEN_STEPSOUNDS;
+						float fSecretColorTargetInterpolator = 0.8f - Mathf.Clamp01((m_hSecretLoginTempDist[0] - m_hSecretLoginTempDist[1]).sqrMagnitude / (40*40)) * 0.8f;
 						m_hSecretLoginAlpha[i] = Mathf.Lerp(m_hSecretLoginAlpha[i],fSecretColorTargetInterpolator,Mathf.Clamp01(fDeltaTime*8.0f));
 						fLoudestColorInterpolator = Mathf.Max(fLoudestColorInterpolator,m_hSecretLoginAlpha[i]);
 					    SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hSecretLoginArray[i], m_hSecretLoginAlpha[i] * m_fSecretFlickerValue);

@@ -108,7 +108,7 @@ public partial class SGGameLogic : MonoBehaviour
 			m_hFactTextArray[0] = new SGGameUI.SGTextRect();
 			m_hFactTextArray[0].Init(fOrigTextRectOffsetX, fOrigTextRectOffsetY, -1, 0, 16, TextAnchor.UpperCenter, TextAlignment.Center, Color.white);
 			m_hFactTextArray[0].SetText(SGLocalization.TEXT[SGLocalization.GetUID(SGLocalization.SGT_ENCYCLOPEDIA_FACTNAME_01)+nNameIndex]);
-			fOrigTextRectOffsetY -= SCROLL_EDGE_PADDING;
+			fOrigTextRectOffsetY -= 24.0f;
 			// factdescription
 			m_hFactTextArray[1] = new SGGameUI.SGTextRect();
 			m_hFactTextArray[1].Init(fOrigTextRectOffsetX, fOrigTextRectOffsetY, -1, 0, 12, TextAnchor.UpperCenter, TextAlignment.Center, Color.white);
@@ -172,7 +172,7 @@ public partial class SGGameLogic : MonoBehaviour
 			m_hMyling.hTransform.localScale 
 				= m_hMyling.hTransitionData.vScale
 				= m_hMyling.vTransitionInitialScale
-				= new Vector3(96.0f, BASE_SCROLL_BETWEEN_STEPSOUNDS, 1.0f);
+				= new Vector3(96.0f, 128.0f, 1.0f);
 			m_hMyling.hRenderer.enabled = false;
 			// Starts on the first idle frame; OnPageUpdate moves the U offset across the strip.
 			GameUtils.GameObjectHandler.SetPolygonUV(m_hMyling.hMesh, 0.09375f, 0.125f, 0.0f, 9*0.03125f);
@@ -255,7 +255,7 @@ public partial class SGGameLogic : MonoBehaviour
 			// factname
 			m_hFactTextArray[0].SetPositionY(fOrigTextRectOffsetY);
 			// factdescription
-			m_hFactTextArray[1].SetPosition(0.0f, fOrigTextRectOffsetY-=SCROLL_EDGE_PADDING);
+			m_hFactTextArray[1].SetPosition(0.0f, fOrigTextRectOffsetY-=24.0f);
 			// factdetail
 			m_hFactTextArray[2].SetPositionY(fOrigTextRectOffsetY-=40.0f);
 
@@ -452,7 +452,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// of the view, e.g. 48 units below the edge gives 0.5, so the creature lightens as
 				// it scrolls into sight.
 				fColorRoundDelta = Mathf.Clamp01((vMyWorldPosition.y+DeviceSpecific.GAMEVIEW_HEIGHT*0.5f+96.0f)/96.0f);
-				GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hMyling, 0.2f+fColorRoundDelta*BASE_TIME_BETWEEN_STEPSOUNDS);
+				GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hMyling, 0.2f+fColorRoundDelta*0.8f);
 
 				// The touch zone follows the animated world position every frame; the radius is
 				// scaled per device so the tap target stays the same physical size.

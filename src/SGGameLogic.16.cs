@@ -243,14 +243,14 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				float num = 0f;
 				// Rows sit 80 units apart going down from -80; the sign-in button is moved by
-				// SCROLL_EDGE_PADDING and its label moved back, so the text stays on the unpadded
+				// 24 and its label moved back, so the text stays on the unpadded
 				// row.
 				float num2 = -80f - (float)i * 80f;
 				// Fields are 280 wide and the button is 32 wide; all are 32 high.
 				float num3 = (float)((i >= 2) ? 32 : 280);
 				if (i == 2)
 				{
-					num2 += SCROLL_EDGE_PADDING;
+					num2 += 24f;
 				}
 				this.m_hButtonArray[i] = SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
 				this.m_hButtonArray[i].hGameObject.name = "btn" + i;
@@ -279,7 +279,7 @@ public partial class SGGameLogic : MonoBehaviour
 				}
 				else
 				{
-					this.m_hButtonTextArray[i].Init(num4, num5 - SCROLL_EDGE_PADDING, -1, 0, 12, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+					this.m_hButtonTextArray[i].Init(num4, num5 - 24f, -1, 0, 12, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
 					this.m_hButtonTextArray[i].SetText(SGLocalization.TEXT[SGLocalization.SGT_JOURNAL_LOGIN_SIGNIN]);
 					this.m_hButtonTextArray[i].SetCustomDepth(COMPANION_TEXT_DEFAULT_Z);
 				}

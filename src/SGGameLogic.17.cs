@@ -125,7 +125,7 @@ public partial class SGGameLogic : MonoBehaviour {
 							if (nIndex < m_nCurrentHintCount - 1) {
 								float fFadeOutDelayNormalized = (
 									Mathf.Clamp01(
-										(fTime - WALKINGSPEED_SLOW) /
+										(fTime - 0.7f) /
 										0.75f
 									)
 								);
@@ -243,7 +243,7 @@ public partial class SGGameLogic : MonoBehaviour {
 				float fScale = 32f;
 				if (nIndex < BTN_APPLY_CHANGES) {
 					fIndexX = (nIndex % 2 == 0 ? -96f : 96f);
-					fScale = SCROLL_EDGE_PADDING;
+					fScale = 24f;
 				} else {
 					fIndexY += 12f;
 				}

@@ -667,10 +667,10 @@ public partial class SGGameLogic : MonoBehaviour
                             if (GameUtils.InputHandler.IsTouchInProgress())
                             {
                                 Rect rect = default(Rect);
-                                rect.x = m_hWaterKeyParent.hTransitionData.vPosition.x - SCROLL_EDGE_PADDING;
+                                rect.x = m_hWaterKeyParent.hTransitionData.vPosition.x - 24f;
                                 rect.y = m_hWaterKeyParent.hTransitionData.vPosition.y - 64f;
                                 rect.width = 48f;
-                                rect.height = BASE_SCROLL_BETWEEN_STEPSOUNDS;
+                                rect.height = 128f;
                                 if (!m_bTouchReleaseRequired && rect.Contains(GameLogic.GetInputWorldPos()))
                                 {
                                     GotoState(16);

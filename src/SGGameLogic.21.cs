@@ -242,7 +242,7 @@ public partial class SGGameLogic : MonoBehaviour
 				int nPart = CELLARLIGHTPART_BLIND_01 + i;
 				m_hCellarLightPartArray[nPart] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(
 					MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC,
-					new Vector3(0.0f, 0.0f, -20.0f), new Vector3(CUTSCENE_SCROLL_VELOCITY, 416.0f, 1.0f), Vector3.zero);
+					new Vector3(0.0f, 0.0f, -20.0f), new Vector3(256.0f, 416.0f, 1.0f), Vector3.zero);
 				m_hCellarLightPartArray[nPart].hTransform.parent = oParentObj.transform;
 				m_hCellarLightPartArray[nPart].hGameObject.name = "cellarblind" + i;
 				// Switch to opaque material for this special case

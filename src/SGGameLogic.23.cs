@@ -198,7 +198,7 @@ public partial class SGGameLogic : MonoBehaviour
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_04:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_04;
-						fY = SCROLL_EDGE_PADDING;
+						fY = 24.0f;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_04;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_04;
 						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_1_2";

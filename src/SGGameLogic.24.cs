@@ -146,7 +146,7 @@ public partial class SGGameLogic {
     				} else if( fSymbolTimer > 0.55f ) {
     					
     					// Cycle in alpha
-    					float fCycleInAlpha = 1.0f - Mathf.Clamp01((fSymbolTimer-WALKINGSPEED_SLOW)/0.25f);
+    					float fCycleInAlpha = 1.0f - Mathf.Clamp01((fSymbolTimer-0.7f)/0.25f);
     					
     					// Cycle out alpha
     					float fCycleOutAlpha = 1.0f - Mathf.Clamp01((fSymbolTimer-0.55f)/0.25f);
@@ -154,7 +154,7 @@ public partial class SGGameLogic {
     					// Apply vert alpha
     					GameUtils.GameObjectHandler.SetMeshVertexAlphaColor( m_hRuneStoneCutscenePartArray[1],fCycleOutAlpha );
     					// Part 1 fades out from 0.55 to 0.80 of the window, and part 2 starts
-    					// fading out at WALKINGSPEED_SLOW. Between 0.40 and 0.55 neither branch
+    					// fading out at 0.70. Between 0.40 and 0.55 neither branch
     					// runs, so the alpha values from the last frame stay in place.
     					GameUtils.GameObjectHandler.SetMeshVertexAlphaColor( m_hRuneStoneCutscenePartArray[2],fCycleInAlpha );
     					
@@ -421,7 +421,7 @@ public partial class SGGameLogic {
 	    				} else {
 	    					
 	    					// Set initial puzzle alpha
-	    					fPuzzleAlpha = 1.0f - (fTransitionFadeValue - 0.2f) / BASE_TIME_BETWEEN_STEPSOUNDS;
+	    					fPuzzleAlpha = 1.0f - (fTransitionFadeValue - 0.2f) / 0.8f;
 	    					
 	    					// Apply universal transition fadeout (first)
 							GameLogic.SetSceneMaterialColorScaler( SCENEMATERIAL_WOODS_05,1.0f );
@@ -516,12 +516,12 @@ public partial class SGGameLogic {
 			// Update rune stone puzzle flicker
 			if( GameLogic.GetActiveRoomIndex() == 10 ) {
 				// Flicker updates only in room 10. The flicker value is a random brightness from
-				// BASE_TIME_BETWEEN_STEPSOUNDS up to 1, refreshed every
+				// 0.8 up to 1, refreshed every
 				// 0.1 seconds.
 				m_fRunePuzzleFlickerTimer += fDeltaTime;
 				if( m_fRunePuzzleFlickerTimer > 0.1f ) {
 					m_fRunePuzzleFlickerTimer = 0.0f;
-					m_fRunePuzzleFlickerValue = Random.Range( BASE_TIME_BETWEEN_STEPSOUNDS,1.0f );
+					m_fRunePuzzleFlickerValue = Random.Range( 0.8f,1.0f );
 				}
 				
 				// Update placeholder indicators
@@ -1027,9 +1027,9 @@ public partial class SGGameLogic {
     					
     					// Precalc
     					float fMagnitude = GetAnimationTriggerInterpolator(ANIMTRIGGER_STONEOUTRO_EFFECT);
-    					// The effect scale grows from BASE_TIME_BETWEEN_STEPSOUNDS with the fog
+    					// The effect scale grows from 0.8 with the fog
     					// magnitude.
-    					float fScale = BASE_TIME_BETWEEN_STEPSOUNDS + fMagnitude*WALKINGSPEED_SLOW;
+    					float fScale = 0.8f + fMagnitude*0.7f;
     					// Alpha starts at 1 and is set by the magnitude check below.
     					float fAlpha = 1.0f;
     					
@@ -1039,7 +1039,7 @@ public partial class SGGameLogic {
    							fAlpha = Mathf.Clamp01(fMagnitude/0.2f);
    						} else {
    							// Above the threshold, alpha falls back toward 0.
-   							fAlpha = 1.0f-Mathf.Clamp01((fMagnitude-0.2f)/BASE_TIME_BETWEEN_STEPSOUNDS);
+   							fAlpha = 1.0f-Mathf.Clamp01((fMagnitude-0.2f)/0.8f);
    						}
    						
     					// This assumes the effect array holds at least five entries.

@@ -221,7 +221,7 @@ public partial class SGGameLogic : MonoBehaviour
 						// music out completely and stops it.
 						if (m_nCurrentPuzzleIndex < 4)
 						{
-							m_hSeamlessPortalMusic.SetVolume(1f-GetAnimationTriggerInterpolator(0)*BASE_TIME_BETWEEN_STEPSOUNDS);
+							m_hSeamlessPortalMusic.SetVolume(1f-GetAnimationTriggerInterpolator(0)*0.8f);
 
 							float fTargetPitch = PORTAL_OUTROTEXT_BASEALPHA+(float)m_nCurrentPuzzleIndex * 0.1f;
 							m_hSeamlessPortalMusic.SetPitch(Mathf.Clamp01(fTargetPitch + GetAnimationTriggerInterpolator(0) * 0.05f));
@@ -461,7 +461,7 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 
 					// scale
-					float fScale = 1f+Mathf.Clamp01((m_fStateTime-BASE_TIME_BETWEEN_STEPSOUNDS)/15f);
+					float fScale = 1f+Mathf.Clamp01((m_fStateTime-0.8f)/15f);
 					// The text offset grows with the index of the current caption, so each later
 					// caption drifts further out.
 					float fScaledTextOffset = 0.2f+0.2f*(float)m_nCurrentOutroTextIndex;

@@ -91,7 +91,7 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 
 			m_hParticleLayerArray = new SGSummerParticleLayer[2];
-			m_hParticleLayerArray[0] = new SGSummerParticleLayer(13, -128, 220.0f, BASE_TIME_BETWEEN_STEPSOUNDS, 8, 0);
+			m_hParticleLayerArray[0] = new SGSummerParticleLayer(13, -128, 220.0f, 0.8f, 8, 0);
 			m_hParticleLayerArray[1] = new SGSummerParticleLayer(14, -220, 220.0f, 1.1f, 0, 10);
 
 			// The flies may range 160 units past each edge of the scene, so they can drift in from

@@ -238,7 +238,7 @@ public partial class SGGameLogic : MonoBehaviour
             if(m_fFutureMessageFlickerTimer < 0.0f)
             {
                 m_fFutureMessageFlickerTimer = 0.1f;
-                float fNewValue =   BASE_TIME_BETWEEN_STEPSOUNDS + 
+                float fNewValue =   0.8f + 
                                     UnityEngine.Random.value * 0.2f;
                 // The blend factor is the frame time multiplied by 16, capped at 1. At 60 fps this
                 // is about 0.27, so the flicker eases toward each new random target.
@@ -261,7 +261,7 @@ public partial class SGGameLogic : MonoBehaviour
                 m_fFutureMessageTextTimer = UnityEngine.Random.Range(4.0f, 8.0f);
 
                 // Randomize text line
-                if(UnityEngine.Random.value < BASE_TIME_BETWEEN_STEPSOUNDS)
+                if(UnityEngine.Random.value < 0.8f)
                 {
                     // First write the current log message so we can have some variety
                     int nIndex = SGLocalization.GetUID(SGLocalization.SGT_FUTUREMESSAGE_01);
@@ -286,14 +286,14 @@ public partial class SGGameLogic : MonoBehaviour
                     // Rotate 90, move to left third of screen
                     m_hFutureMessageTextArray[2].SetTextRotation(90.0f);
                     m_hFutureMessageTextArray[2].SetPositionX(-400.0f);
-                    m_hFutureMessageTextArray[2].SetPositionY(UnityEngine.Random.Range(-128.0f, BASE_SCROLL_BETWEEN_STEPSOUNDS));
+                    m_hFutureMessageTextArray[2].SetPositionY(UnityEngine.Random.Range(-128.0f, 128.0f));
                 }
-                else if(fModeRotSwitch > BASE_TIME_BETWEEN_STEPSOUNDS)
+                else if(fModeRotSwitch > 0.8f)
                 {
                     // Rotate -90, move to right third of screen
                     m_hFutureMessageTextArray[2].SetTextRotation(-90.0f);
                     m_hFutureMessageTextArray[2].SetPositionX(400.0f);
-                    m_hFutureMessageTextArray[2].SetPositionY(UnityEngine.Random.Range(-128.0f, BASE_SCROLL_BETWEEN_STEPSOUNDS));
+                    m_hFutureMessageTextArray[2].SetPositionY(UnityEngine.Random.Range(-128.0f, 128.0f));
                 }
                 else
                 {
@@ -871,7 +871,7 @@ public partial class SGGameLogic : MonoBehaviour
                     {
                         m_fFutureMessageFlickerTimer = 0.1f;
                         // Text opacity scaler
-                        float fNewVolume = WALKINGSPEED_SLOW + UnityEngine.Random.value * 0.3f;
+                        float fNewVolume = 0.7f + UnityEngine.Random.value * 0.3f;
 
                         if(m_bRestartRequested == true)
                         {

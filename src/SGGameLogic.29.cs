@@ -71,11 +71,11 @@ public partial class SGGameLogic : MonoBehaviour
                 fSineValue = Mathf.Cos(GameLogic.GetTotalGameTime() * m_fCurrentSpeed * 0.02f);
 			}
 
-			// The orbit radius pulses by up to CUTSCENE_SCROLL_VELOCITY in or out around
+			// The orbit radius pulses by up to 256 in or out around
 			// m_fCurrentRadius, driven by game time rather than the angle, so the wobble runs
 			// independently of the rotation.
-			m_vCurrentPivot.x = Mathf.Cos(fCurrentRadians) * (m_fCurrentRadius + (fSineValue * CUTSCENE_SCROLL_VELOCITY));
-			m_vCurrentPivot.y = Mathf.Sin(fCurrentRadians) * (m_fCurrentRadius + (fSineValue * CUTSCENE_SCROLL_VELOCITY));
+			m_vCurrentPivot.x = Mathf.Cos(fCurrentRadians) * (m_fCurrentRadius + (fSineValue * 256.0f));
+			m_vCurrentPivot.y = Mathf.Sin(fCurrentRadians) * (m_fCurrentRadius + (fSineValue * 256.0f));
 			
 			m_hInst.hTransitionData.vPosition = m_vCurrentPivot;
 			m_hInst.hTransitionData.qRotation = Quaternion.Euler(0.0f, 0.0f, m_fCurrentRotation);

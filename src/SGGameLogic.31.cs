@@ -20,7 +20,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_hParent = SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaMeshHierarchy("portal_goat", SGGameLogic.SGPortalPuzzle.GameLogic.GetSceneMaterial(28), 28, true);
             m_hParent.hTransform.parent = hSGGORef.hTransform;
             m_hParent.hTransform.localRotation = Quaternion.Euler(0f, 180f, 0f);
-            m_hParent.hTransform.localScale = (m_hParent.hTransitionData.vScale = (m_hParent.vTransitionInitialScale = new Vector3(BASE_TIME_BETWEEN_STEPSOUNDS, BASE_TIME_BETWEEN_STEPSOUNDS, BASE_TIME_BETWEEN_STEPSOUNDS)));
+            m_hParent.hTransform.localScale = (m_hParent.hTransitionData.vScale = (m_hParent.vTransitionInitialScale = new Vector3(0.8f, 0.8f, 0.8f)));
             m_hParent.hTransform.localPosition = (m_hParent.hTransitionData.vPosition = (m_hParent.vTransitionInitialPos = new Vector3(-8f, 0f, 0f)));
             
             // Layout of the part array: slots 0–4 hold the wireframe, the three destruct bases and
@@ -308,7 +308,7 @@ public partial class SGGameLogic : MonoBehaviour
                 float fValue = 0.25f + m_fTimeSincePieceChange / 0.5f * 0.75f;
                 SGGameLogic.SGPortalPuzzle.GameLogic.SetSceneMaterialColorScaler(28, fValue * SGGameLogic.SGPortalPuzzle.GameLogic.EpisodeHandler.GetPortalDisturbanceFlickerValue());
                 float fTimeScale = 1f - m_fTimeSincePieceChange / 0.5f;
-                SGGameLogic.SGPortalPuzzle.GameLogic.SetVignetteScriptParams(0f, fTimeScale * BASE_TIME_BETWEEN_STEPSOUNDS, fTimeScale * 2f);
+                SGGameLogic.SGPortalPuzzle.GameLogic.SetVignetteScriptParams(0f, fTimeScale * 0.8f, fTimeScale * 2f);
             }
             
             // The idle sway, ±3 degrees in X and ±6 degrees around the 180 degree Y rest, runs

@@ -90,7 +90,7 @@ public partial class SGGameLogic : MonoBehaviour
 			// root.
 			m_hRaaShineEffectInst.hTransform.parent = m_hPartArray[1].hTransform;
 			m_hRaaShineEffectInst.hGameObject.name = "effect";
-			m_hRaaShineEffectInst.vTransitionInitialScale = m_hRaaShineEffectInst.hTransitionData.vScale = new Vector3(192f, CUTSCENE_SCROLL_VELOCITY, 1f);
+			m_hRaaShineEffectInst.vTransitionInitialScale = m_hRaaShineEffectInst.hTransitionData.vScale = new Vector3(192f, 256f, 1f);
 			m_hRaaShineEffectInst.vTransitionInitialPos = m_hRaaShineEffectInst.hTransitionData.vPosition = new Vector3(0f, -64f, -1f);
 			m_hRaaShineEffectInst.hTransform.localScale = m_hRaaShineEffectInst.hTransitionData.vScale;
 			m_hRaaShineEffectInst.hTransform.localPosition = m_hRaaShineEffectInst.hTransitionData.vPosition;

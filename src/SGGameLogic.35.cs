@@ -483,7 +483,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// scroll velocity, so a touch anywhere across the screen, or one frame's worth of
 				// scroll, still falls inside a strip. The left strip spans from that edge to the
 				// head's left side at x = -72.
-				m_rectLeftOfDollHead.x = -Mathf.Max(DeviceSpecific.GAMESCENE_HALFWIDTH, SGGameLogic.MAX_SCROLL_VELOCITY);
+				m_rectLeftOfDollHead.x = -Mathf.Max(DeviceSpecific.GAMESCENE_HALFWIDTH, 512.0f);
 				m_rectLeftOfDollHead.y = m_rectDollHead.y;
 				m_rectLeftOfDollHead.width = Mathf.Abs(m_rectDollHead.x - m_rectLeftOfDollHead.x);
 				m_rectLeftOfDollHead.height = m_rectDollHead.height;
@@ -492,7 +492,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// the head rect.
 				m_rectRightOfDollHead.x = m_rectDollHead.x + m_rectDollHead.width;
 				m_rectRightOfDollHead.y = m_rectDollHead.y;
-				m_rectRightOfDollHead.width = Mathf.Abs(Mathf.Max(DeviceSpecific.GAMESCENE_HALFWIDTH, SGGameLogic.MAX_SCROLL_VELOCITY) - m_rectRightOfDollHead.x);
+				m_rectRightOfDollHead.width = Mathf.Abs(Mathf.Max(DeviceSpecific.GAMESCENE_HALFWIDTH, 512.0f) - m_rectRightOfDollHead.x);
 				m_rectRightOfDollHead.height = m_rectDollHead.height;
 			}
 			

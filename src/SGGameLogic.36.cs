@@ -448,7 +448,7 @@ public partial class SGGameLogic : MonoBehaviour
 						float fDustPosY = UnityEngine.Random.Range(-128f, 16f);
 						// Higher dust (a larger Y) spreads less sideways; the factor runs from 1.2
 						// down to 0.2 over a 144-unit range.
-						float fSpreadScale = 1.2f - Mathf.Clamp01((fDustPosY + BASE_SCROLL_BETWEEN_STEPSOUNDS) / 144f);
+						float fSpreadScale = 1.2f - Mathf.Clamp01((fDustPosY + 128f) / 144f);
 						GameLogic.EffectHandler.SpawnEffect(3, fScrollOffset - m_fPositionX + UnityEngine.Random.Range(-32f, 32f) * fSpreadScale, fDustPosY);
 					}
 				}

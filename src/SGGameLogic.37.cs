@@ -710,7 +710,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_vEscapedPos.y = 80f;
             m_hInst.hTransform.localPosition = m_hInst.vTransitionInitialPos = m_hInst.hTransitionData.vPosition = m_vInitialPos;
             // The scale factor multiplies the base scale set by the base constructor.
-            m_fCurrentScaleFactor = BASE_TIME_BETWEEN_STEPSOUNDS;
+            m_fCurrentScaleFactor = 0.8f;
             m_hInst.hTransitionData.vScale.x *= m_fCurrentScaleFactor;
             m_hInst.hTransitionData.vScale.y *= m_fCurrentScaleFactor;
             m_hInst.hTransform.localScale = m_hInst.hTransitionData.vScale;
@@ -760,7 +760,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_fTimeSinceRestoreScale = 0f;
             m_fTimeSinceResetRotation = 0f;
             m_hClothLengthDamper.Reset();
-            m_fCurrentScaleFactor = BASE_TIME_BETWEEN_STEPSOUNDS;
+            m_fCurrentScaleFactor = 0.8f;
             m_hInst.hTransitionData.vScale.x *= m_fCurrentScaleFactor;
             m_hInst.hTransitionData.vScale.y *= m_fCurrentScaleFactor;
             m_hInst.hTransform.localScale = m_hInst.hTransitionData.vScale;

@@ -98,7 +98,7 @@ public partial class SGGameLogic : MonoBehaviour
                     m_hInst.hTransitionData.vPosition.x = Mathf.Clamp(m_hInst.hTransitionData.vPosition.x, -(DeviceSpecific.GAMESCENE_HALFWIDTH - 20.0f), DeviceSpecific.GAMESCENE_HALFWIDTH - 20.0f);
                     m_hInst.hTransitionData.vPosition.y = Mathf.Clamp(m_hInst.hTransitionData.vPosition.y, -176.0f, 160.0f);
 
-                    m_vFireTargetDisplacement.x += fDeltaScrollOffset / BASE_SCROLL_BETWEEN_STEPSOUNDS;
+                    m_vFireTargetDisplacement.x += fDeltaScrollOffset / 128.0f;
 
                     m_vFireTargetDisplacement.x += (fPrevX - m_hInst.hTransitionData.vPosition.x) / 96.0f;
                     m_vFireTargetDisplacement.y += (m_hInst.hTransitionData.vPosition.y - fPrevY) / 96.0f;
@@ -107,14 +107,14 @@ public partial class SGGameLogic : MonoBehaviour
                 // do fire displacement
                 if ((m_nEffectIndex == -1) && (m_nState != (int)STATE.IDLE))
                 {
-                    m_vFireTargetDisplacement.x = Mathf.Clamp(m_vFireTargetDisplacement.x, -0.7f, WALKINGSPEED_SLOW);  // controls the maximum deviation from the middle to the side
+                    m_vFireTargetDisplacement.x = Mathf.Clamp(m_vFireTargetDisplacement.x, -0.7f, 0.7f);  // controls the maximum deviation from the middle to the side
                     m_vFireTargetDisplacement.y = Mathf.Clamp(m_vFireTargetDisplacement.y, -0.4f, 0.4f);  // controls the maximum deviation up and down
 
-                    m_vFireCurrentDisplacement.x = Mathf.Lerp(m_vFireCurrentDisplacement.x, m_vFireTargetDisplacement.x, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING)); // make before setting to zero
-                    m_vFireTargetDisplacement.x = Mathf.Lerp(m_vFireTargetDisplacement.x, 0.0f, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+                    m_vFireCurrentDisplacement.x = Mathf.Lerp(m_vFireCurrentDisplacement.x, m_vFireTargetDisplacement.x, Mathf.Clamp01(fDeltaTime * 24.0f)); // make before setting to zero
+                    m_vFireTargetDisplacement.x = Mathf.Lerp(m_vFireTargetDisplacement.x, 0.0f, Mathf.Clamp01(fDeltaTime * 24.0f));
 
-                    m_vFireCurrentDisplacement.y = Mathf.Lerp(m_vFireCurrentDisplacement.y, m_vFireTargetDisplacement.y, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
-                    m_vFireTargetDisplacement.y = Mathf.Lerp(m_vFireTargetDisplacement.y, 0.0f, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+                    m_vFireCurrentDisplacement.y = Mathf.Lerp(m_vFireCurrentDisplacement.y, m_vFireTargetDisplacement.y, Mathf.Clamp01(fDeltaTime * 24.0f));
+                    m_vFireTargetDisplacement.y = Mathf.Lerp(m_vFireTargetDisplacement.y, 0.0f, Mathf.Clamp01(fDeltaTime * 24.0f));
 
                     for (int i = 0; i < m_nFireVertexCount; ++i)
                     {
@@ -208,7 +208,7 @@ public partial class SGGameLogic : MonoBehaviour
                                 GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hInst, fFadeTowardsBlackValue);
                                 GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hInst, Mathf.Clamp01(m_fCurrentAlpha * m_fFlickerValue));
 
-                                m_hInst.hTransitionData.vPosition.y = m_hInst.vTransitionInitialPos.y + (m_fStateTime * BASE_SCROLL_BETWEEN_STEPSOUNDS);
+                                m_hInst.hTransitionData.vPosition.y = m_hInst.vTransitionInitialPos.y + (m_fStateTime * 128.0f);
                             }
                             else
                             {
@@ -277,7 +277,7 @@ public partial class SGGameLogic : MonoBehaviour
                 if (m_fFlickerTimer < 0.0f)
                 {
                     m_fFlickerTimer = 0.1f;
-                    m_fFlickerValue = WALKINGSPEED_SLOW + (UnityEngine.Random.value * 0.3f);
+                    m_fFlickerValue = 0.7f + (UnityEngine.Random.value * 0.3f);
 
                     GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hInst, m_fCurrentAlpha * m_fFlickerValue);
                 }

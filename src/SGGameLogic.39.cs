@@ -454,7 +454,7 @@ public partial class SGGameLogic : MonoBehaviour
                     if(IsAnimationTriggerFinished(23))
                     {
                         GameLogic.PlayGameAudio(SFX_NIGHTRAVN_WINGFLAP_03, false);
-                        GameLogic.SetGameAudioVolume(SFX_NIGHTRAVN_WINGFLAP_03, BASE_TIME_BETWEEN_STEPSOUNDS);
+                        GameLogic.SetGameAudioVolume(SFX_NIGHTRAVN_WINGFLAP_03, 0.8f);
                     }
 
                     //Bird sfx: wingflapping up good times

@@ -467,7 +467,7 @@ public partial class SGGameLogic : MonoBehaviour {
 				if(!IsGameAudioPlaying(MUSIC_AMBIENCE_WOODS)) {
 					PlayGameAudio(MUSIC_AMBIENCE_WOODS, true);
 				}
-				SetGameAudioVolume(MUSIC_AMBIENCE_WOODS, BASE_TIME_BETWEEN_STEPSOUNDS);
+				SetGameAudioVolume(MUSIC_AMBIENCE_WOODS, 0.8f);
 				if(!IsGameAudioPlaying(MUSIC_AMBIENCE_WINDMILL)) {
 					PlayGameAudio(MUSIC_AMBIENCE_WINDMILL, true);
 				}
@@ -518,7 +518,7 @@ public partial class SGGameLogic : MonoBehaviour {
 				if(!IsGameAudioPlaying(MUSIC_AMBIENCE_WOODS)) {
 					PlayGameAudio(MUSIC_AMBIENCE_WOODS, true);
 				}
-				SetGameAudioVolume(MUSIC_AMBIENCE_WOODS, WALKINGSPEED_SLOW);
+				SetGameAudioVolume(MUSIC_AMBIENCE_WOODS, 0.7f);
 			break;
 			case 21:
 			case 22:
@@ -613,10 +613,10 @@ public partial class SGGameLogic : MonoBehaviour {
 				// Before episode 5, and without the myling fire, room 24 is narrowed to a short
 				// band around the centre whatever its real width.
 				if(EpisodeHandler.GetCurrentEpisode() < 5 && !EpisodeHandler.IsMylingFireInPosession()) {
-					m_fCurrentLeftRubberBandBegin = DeviceSpecific.GAMESCENE_HALFWIDTH - BASE_SCROLL_BETWEEN_STEPSOUNDS;
+					m_fCurrentLeftRubberBandBegin = DeviceSpecific.GAMESCENE_HALFWIDTH - 128f;
 					m_fCurrentLeftRubberBandEnd = m_fCurrentLeftRubberBandBegin + SCROLL_RUBBERBAND_LENGTH + SCROLL_EDGE_PADDING;
 					
-					m_fCurrentRightRubberBandBegin = -DeviceSpecific.GAMESCENE_HALFWIDTH + BASE_SCROLL_BETWEEN_STEPSOUNDS;
+					m_fCurrentRightRubberBandBegin = -DeviceSpecific.GAMESCENE_HALFWIDTH + 128f;
 					m_fCurrentRightRubberBandEnd = m_fCurrentRightRubberBandBegin - SCROLL_RUBBERBAND_LENGTH - SCROLL_EDGE_PADDING;
 				}
 			break;

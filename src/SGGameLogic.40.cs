@@ -51,7 +51,7 @@ public partial class SGGameLogic
 			m_hPartArray[5].vTransitionInitialPos.z = m_hPartArray[5].hTransitionData.vPosition.z =	   -(200-153);
 			m_hPartArray[6].vTransitionInitialPos.z = m_hPartArray[6].hTransitionData.vPosition.z =	   -(200-154);
 			m_hPartArray[7].vTransitionInitialPos.z = m_hPartArray[7].hTransitionData.vPosition.z =	   10;
-			m_hPartArray[8].vTransitionInitialScale = m_hPartArray[8].hTransitionData.vScale = new Vector3(112,BASE_SCROLL_BETWEEN_STEPSOUNDS,1);
+			m_hPartArray[8].vTransitionInitialScale = m_hPartArray[8].hTransitionData.vScale = new Vector3(112,128f,1);
 			// The special heart copies the regular heart's position because it is shown in the
 			// heart's place once the heart is first hit.
 			m_hPartArray[8].vTransitionInitialPos = m_hPartArray[8].hTransitionData.vPosition = m_hPartArray[2].hTransitionData.vPosition;
@@ -153,13 +153,13 @@ public partial class SGGameLogic
 #endregion Object Initalization.
 
 #region Blob initalization.
-			m_hGrimBlob = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource("pfGrimFX", new Vector3(0,-40,-100), new Vector3(CUTSCENE_SCROLL_VELOCITY,CUTSCENE_SCROLL_VELOCITY,1), Vector3.zero);
+			m_hGrimBlob = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource("pfGrimFX", new Vector3(0,-40,-100), new Vector3(256f,256f,1), Vector3.zero);
 			m_hGrimBlob.hGameObject.name = "grimblob";
 			m_hGrimBlob.hTransform.parent = hPuzzleObject.transform;
 			GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hGrimBlob, 0);
 			GameUtils.GameObjectHandler.SetPolygonUV(m_hGrimBlob.hMesh, 0.25f, 0.5f, 0, 0.5f);
 
-			m_hGrimGradient = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource("pfGrimFX", new Vector3(0,-60,-100), new Vector3(1024,CUTSCENE_SCROLL_VELOCITY,1), Vector3.zero);
+			m_hGrimGradient = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource("pfGrimFX", new Vector3(0,-60,-100), new Vector3(1024,256f,1), Vector3.zero);
 			m_hGrimGradient.hGameObject.name = "grimgradient";
 			m_hGrimGradient.hTransform.parent = hPuzzleObject.transform;
 			GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hGrimGradient, 0);
@@ -565,7 +565,7 @@ public partial class SGGameLogic
 		{
 			// The volume rises with the sum of both coat interpolators, which ranges 0..2, and is
 			// held between 0.1 and 1.
-			return	Mathf.Clamp( (m_fCurrentLeftCoatMorphInterpolator+m_fCurrentRightCoatMorphInterpolator)	/WALKINGSPEED_FAST,// Should pulse louder based on heart status overall.
+			return	Mathf.Clamp( (m_fCurrentLeftCoatMorphInterpolator+m_fCurrentRightCoatMorphInterpolator)	/1.4f,// Should pulse louder based on heart status overall.
 							0.1f, 1 );//sfx
 		}
 

@@ -426,7 +426,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 
                     // INPUT CONTROL FOR STATE TRANSITION:
-                    if (m_fCurrentLeftCoatMorphInterpolator > WALKINGSPEED_SLOW && m_fCurrentRightCoatMorphInterpolator > WALKINGSPEED_SLOW)
+                    if (m_fCurrentLeftCoatMorphInterpolator > 0.7f && m_fCurrentRightCoatMorphInterpolator > 0.7f)
                     {
                         if (GameUtils.InputHandler.GetTouchCount() == 0)
                         {
@@ -517,7 +517,7 @@ public partial class SGGameLogic : MonoBehaviour
                         // if this is the first touch, we need to hold until next touch:
                         m_bTouchReleaseRequired = true;
 
-                        if (m_fCurrentLeftCoatMorphInterpolator > WALKINGSPEED_SLOW && m_fCurrentRightCoatMorphInterpolator > WALKINGSPEED_SLOW)
+                        if (m_fCurrentLeftCoatMorphInterpolator > 0.7f && m_fCurrentRightCoatMorphInterpolator > 0.7f)
                         {
                             // check touch while output will be updated on fids;
                             if (GameLogic.IsPointsWithinRadius(

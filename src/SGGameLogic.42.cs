@@ -129,7 +129,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				Vector2 vPartPos = new Vector2(m_hPartArray[i].hTransitionData.vPosition.x, m_hPartArray[i].hTransitionData.vPosition.y);
 				Vector2 vImpactPos = new Vector2(vImpactWorldPos.x, vImpactWorldPos.y);
-				m_hClusterAnimTimeArray[i] = Mathf.Clamp01((vPartPos - vImpactPos).magnitude / MAX_SCROLL_VELOCITY) * -0.2f;
+				m_hClusterAnimTimeArray[i] = Mathf.Clamp01((vPartPos - vImpactPos).magnitude / 512f) * -0.2f;
 				m_hPartArray[i].hTransitionData.vPosition.z = -1f;
 				m_hPartArray[i].hTransform.localPosition = m_hPartArray[i].hTransitionData.vPosition;
 			}
@@ -191,7 +191,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// random target and is scaled by the same intensity.
 				if (m_fTimeSinceClusterCrush < 0.8f)
 				{
-					fCrushIntensity = 1f - Mathf.Clamp01(m_fTimeSinceClusterCrush / WALKINGSPEED_SLOW);
+					fCrushIntensity = 1f - Mathf.Clamp01(m_fTimeSinceClusterCrush / 0.7f);
 					GameLogic.ApplyGameViewBlur(fCrushIntensity);
 					m_fTimeSinceShakeUpdate += fDeltaTime;
 					if (m_fTimeSinceShakeUpdate > 0.1f)

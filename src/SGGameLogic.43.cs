@@ -312,7 +312,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_hLayerParent.hTransitionData.vPosition.y = fTransitionValue * -56.0f;
 					m_hLayerParent.hTransform.localPosition = m_hLayerParent.hTransitionData.vPosition;
 
-					m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = BASE_TIME_BETWEEN_STEPSOUNDS + ((1.0f - fTransitionValue) * 0.2f);
+					m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = 0.8f + ((1.0f - fTransitionValue) * 0.2f);
 					m_hLayerParent.hTransform.localScale = m_hLayerParent.hTransitionData.vScale;
 
 					break;
@@ -342,7 +342,7 @@ public partial class SGGameLogic : MonoBehaviour
 				case 5:
 				{
 					// spread out and up & maintain height
-					float fTransitionValuePosX = GameUtils.GetSmoothInterpolator(fTransitionValue) * MAX_SCROLL_VELOCITY;
+					float fTransitionValuePosX = GameUtils.GetSmoothInterpolator(fTransitionValue) * 512.0f;
 					// The vertical part only begins at t = 0.5. Clamp01((t - 0.5) * 2) runs from 0
 					// to 1 over the second half.
 					float fTransitionValuePosY = GameUtils.GetSmoothInterpolator(Mathf.Clamp01((fTransitionValue - 0.5f) * 2.0f)) * -256.0f;
@@ -473,7 +473,7 @@ public partial class SGGameLogic : MonoBehaviour
 				case 5:
 				{
 					// spread out & shift down
-					float fTransitionValuePosX = GameUtils.GetSmoothInterpolator(fTransitionValue) * MAX_SCROLL_VELOCITY;
+					float fTransitionValuePosX = GameUtils.GetSmoothInterpolator(fTransitionValue) * 512.0f;
 					float fTransitionValuePosY = GameUtils.GetSmoothInterpolator(fTransitionValue) * -256.0f;
 
 					for (int i = 0; i < m_nLayerItemCount; i++)

@@ -346,9 +346,9 @@ public partial class SGGameLogic : MonoBehaviour
                 m_hLayerParent.hTransitionData.vPosition.y = fTransitionValue * -320.0f;
                 m_hLayerParent.hTransform.localPosition = m_hLayerParent.hTransitionData.vPosition;
 
-                // Layer scale starts at BASE_TIME_BETWEEN_STEPSOUNDS + 0.2
-                // and shrinks to BASE_TIME_BETWEEN_STEPSOUNDS as the transition completes.
-                m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = BASE_TIME_BETWEEN_STEPSOUNDS + ( ( 1.0f - fTransitionValue ) * 0.2f );
+                // Layer scale starts at 0.8 + 0.2
+                // and shrinks to 0.8 as the transition completes.
+                m_hLayerParent.hTransitionData.vScale.x = m_hLayerParent.hTransitionData.vScale.y = 0.8f + ( ( 1.0f - fTransitionValue ) * 0.2f );
                 m_hLayerParent.hTransform.localScale = m_hLayerParent.hTransitionData.vScale;
 
                 m_hChurchPartArray[0].hTransitionData.vPosition.y = m_hChurchPartArray[0].vTransitionInitialPos.y + ( fTransitionValue * -600.0f );

@@ -510,8 +510,8 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 			
 			// Front-transition culling switches to hiding everything once the value passes
-			// BASE_TIME_BETWEEN_STEPSOUNDS, not 0.5 as in the back transition.
-			if(fTransitionValue <= SGGameLogic.BASE_TIME_BETWEEN_STEPSOUNDS)
+			// 0.8, not 0.5 as in the back transition.
+			if(fTransitionValue <= 0.8f)
 			{
 				this.ApplyCulling();
 			}				

@@ -105,7 +105,7 @@ public partial class SGGameLogic : MonoBehaviour
             // Spin speed decays toward 0 with a time constant of about 1/4 second. The displayed
             // rotation then eases toward the target.
             m_fCurrentRotationSpeed = Mathf.Lerp(m_fCurrentRotationSpeed, 0.0f, Mathf.Clamp01(fDeltaTime * 4f));
-            m_fCurrentRotation = Mathf.Lerp(m_fCurrentRotation, m_fTargetRotation, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+            m_fCurrentRotation = Mathf.Lerp(m_fCurrentRotation, m_fTargetRotation, Mathf.Clamp01(fDeltaTime * 24.0f));
 
             //tick audio
             int nCurrentTickIndex = (int)(Mathf.Abs(m_fCurrentRotation) / 8.0f);
@@ -602,7 +602,7 @@ public partial class SGGameLogic : MonoBehaviour
                     m_fTransitionScaleFactor = 0.3f;
                     break;
                 case 6:
-                    fInitialPositionZ = SCROLL_RUBBERBAND_LENGTH;
+                    fInitialPositionZ = 136.0f;
                     m_fTransitionScaleFactor = 0.35f;
                     break;
                 case 7:

@@ -383,7 +383,7 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_fPendulumTimer = UnityEngine.Random.Range(0f, 3.14159274f);
 			this.m_fBaseAlpha = UnityEngine.Random.Range(0.4f, 1f);
 			this.m_fRotationSpeed = UnityEngine.Random.Range(60f, 100f);
-			this.m_fHorizontalMovement = UnityEngine.Random.Range(-24f, SGGameLogic.SCROLL_EDGE_PADDING);
+			this.m_fHorizontalMovement = UnityEngine.Random.Range(-24f, 24f);
 			if (UnityEngine.Random.value < 0.5f)
 			{
 				this.m_fRotationSpeed *= -1f;
@@ -459,7 +459,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// edge, at least 0.25, times 1024 units per second; it is taken from x before any
 				// path offset is applied to it.
 				this.m_vTransitionDir.x *= Mathf.Max(Mathf.Abs(this.m_vPos.x) / this.m_fMaxX, 0.25f) * 1024f;
-				this.m_vTransitionDir.y *= SGGameLogic.BASE_SCROLL_BETWEEN_STEPSOUNDS;
+				this.m_vTransitionDir.y *= 128f;
 				// The vertical push is capped at zero, so a front transition can only push flakes
 				// down or sideways, never up.
 				this.m_vTransitionDir.y = Mathf.Min(this.m_vTransitionDir.y, 0f);
@@ -469,11 +469,11 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 				case 0:
 					this.m_vTransitionDir *= 0.5f;
-					this.m_fTransitionScaleBoost = SGGameLogic.WALKINGSPEED_SLOW;
+					this.m_fTransitionScaleBoost = 0.7f;
 					break;
 				case 1:
-					this.m_vTransitionDir *= SGGameLogic.BASE_TIME_BETWEEN_STEPSOUNDS;
-					this.m_fTransitionScaleBoost = SGGameLogic.WALKINGSPEED_FAST;
+					this.m_vTransitionDir *= 0.8f;
+					this.m_fTransitionScaleBoost = 1.4f;
 					break;
 				case 2:
 					this.m_vTransitionDir *= 1.1f;

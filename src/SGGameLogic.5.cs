@@ -540,7 +540,7 @@ public partial class SGGameLogic : MonoBehaviour
       // prologue always use it.
       if (Random.value > 0.25f || m_nActiveRoomIndex == ROOM_SUMMER_01 || EpisodeHandler.GetCurrentEpisode() == SGEpisodeHandler.EPISODE_01_INTRO)
       {
-        fTargetFlickerValue = BASE_TIME_BETWEEN_STEPSOUNDS + (Random.value * 0.2f);
+        fTargetFlickerValue = 0.8f + (Random.value * 0.2f);
       }
       else 
       {
@@ -617,7 +617,7 @@ public partial class SGGameLogic : MonoBehaviour
       m_hPathForwardUI.hTransitionData.qRotation   = Quaternion.identity;
       GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPathForwardUI, GameUtils.GetSmoothInterpolator((m_fStateTime-6.0f)/2.0f));
     }
-    else if (!m_bTransitionInProgress || m_fCurrentTransitionValue < WALKINGSPEED_SLOW)
+    else if (!m_bTransitionInProgress || m_fCurrentTransitionValue < 0.7f)
     {
       // Path Forward
       int nPath = GetAccessiblePathIndex(0, m_fCurrentScrollOffsetX);

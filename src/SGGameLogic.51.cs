@@ -13,7 +13,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_fSpawnDelay = 0.0f;
             m_fBaseAlpha = UnityEngine.Random.Range(0.1f, 0.4f);
 
-            m_fPingPongScaler = UnityEngine.Random.Range(0.2f, BASE_TIME_BETWEEN_STEPSOUNDS);
+            m_fPingPongScaler = UnityEngine.Random.Range(0.2f, 0.8f);
             // Random start phase keeps particles spawned in the same frame from swaying in step.
             m_fPendulumTimer = UnityEngine.Random.Range(0.0f, Mathf.PI);
 
@@ -440,7 +440,7 @@ public partial class SGGameLogic : MonoBehaviour
 
             m_fPendulumTimer += fDeltaTime;
             float fPendulumValue = Mathf.Sin(m_fPendulumTimer * m_fPingPongScaler);
-            float fPingPongValue = Mathf.Cos(m_fPendulumTimer * m_fPingPongScaler * BASE_TIME_BETWEEN_STEPSOUNDS);
+            float fPingPongValue = Mathf.Cos(m_fPendulumTimer * m_fPingPongScaler * 0.8f);
 
             // Scroll offset is added before the mote's own drift so it moves with the scenery; the
             // layer has already scaled it by the parallax factor.
@@ -744,7 +744,7 @@ public partial class SGGameLogic : MonoBehaviour
             if(m_fTimeSinceRandom > 2.0f)
             {
                 m_fTimeSinceRandom = UnityEngine.Random.Range(-0.5f, 0.0f);
-                m_fTargetLength = UnityEngine.Random.Range(96.0f, CUTSCENE_SCROLL_VELOCITY);
+                m_fTargetLength = UnityEngine.Random.Range(96.0f, 256.0f);
                 m_fTargetRotationSpeed = UnityEngine.Random.Range(5.0f, 15.0f);
 
                 // Half the time the orbit direction is reversed.

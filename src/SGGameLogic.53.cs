@@ -29,7 +29,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fTotalLifeTime	= 0.6f;
 
 					// This effect is positioned 32 units above the requested point.
-					SetupBatchData(fX, fY + 32.0f, false, BASE_SCROLL_BETWEEN_STEPSOUNDS, BASE_SCROLL_BETWEEN_STEPSOUNDS, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 1.0f);
+					SetupBatchData(fX, fY + 32.0f, false, 128.0f, 128.0f, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 1.0f);
 				}
 				break;
 
@@ -86,7 +86,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 0.6f;
 
-					SetupBatchData(fX, fY, false, BASE_SCROLL_BETWEEN_STEPSOUNDS, BASE_SCROLL_BETWEEN_STEPSOUNDS, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 1.0f);
+					SetupBatchData(fX, fY, false, 128.0f, 128.0f, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 1.0f);
 				}
 				break;
 
@@ -113,11 +113,11 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fFadeInTime		= 0.2f;
 					m_fFadeOutTime		= 0.5f;
 					m_fCurrentTime		= 0.0f;
-					m_fTotalLifeTime	= WALKINGSPEED_SLOW;
+					m_fTotalLifeTime	= 0.7f;
 
 					// IDs 6 to 9 map to texture columns 0 to 3, each 0.0625 wide in UV.
 					int		nType	= nID - 6;
-					SetupBatchData(fX, fY, true, 96.0f, BASE_SCROLL_BETWEEN_STEPSOUNDS, 0.046875f, 0.0625f, nType * 0.0625f, 0.6875f, 0.0f, 1.0f);
+					SetupBatchData(fX, fY, true, 96.0f, 128.0f, 0.046875f, 0.0625f, nType * 0.0625f, 0.6875f, 0.0f, 1.0f);
 				}
 				break;
 
@@ -174,7 +174,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 0.5f;
 
-					SetupBatchData(fX, fY, false, BASE_SCROLL_BETWEEN_STEPSOUNDS, BASE_SCROLL_BETWEEN_STEPSOUNDS, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 1.0f);
+					SetupBatchData(fX, fY, false, 128.0f, 128.0f, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 1.0f);
 				}
 				break;
 
@@ -187,7 +187,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 1.5f;
 
-					SetupBatchData(fX, fY, true, BASE_SCROLL_BETWEEN_STEPSOUNDS, 352.0f, 0.0625f, 0.171875f, 0.34375f, 0.578125f, 0.0f, 1.0f);
+					SetupBatchData(fX, fY, true, 128.0f, 352.0f, 0.0625f, 0.171875f, 0.34375f, 0.578125f, 0.0f, 1.0f);
 				}
 				break;
 
@@ -223,7 +223,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					// The random extra time is added to both the fade-out and the lifetime, so the
 					// effect lives longer but keeps the same fade-in.
-					float	fExtraLength	= UnityEngine.Random.Range(0.0f, BASE_TIME_BETWEEN_STEPSOUNDS);
+					float	fExtraLength	= UnityEngine.Random.Range(0.0f, 0.8f);
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.5f;
 					m_fFadeInTime		= 0.4f;
@@ -297,7 +297,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fFadeInTime		= 0.2f;
 					m_fFadeOutTime		= 0.5f;
 					m_fCurrentTime		= 0.0f;
-					m_fTotalLifeTime	= WALKINGSPEED_SLOW;
+					m_fTotalLifeTime	= 0.7f;
 
 					// Chooses one of two sprite sizes with roughly even odds.
 					if (UnityEngine.Random.value > 0.5f)
@@ -319,7 +319,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fFadeInTime		= 0.2f;
 					m_fFadeOutTime		= 0.5f + fExtraLength;
 					m_fCurrentTime		= 0.0f;
-					m_fTotalLifeTime	= WALKINGSPEED_SLOW + fExtraLength;
+					m_fTotalLifeTime	= 0.7f + fExtraLength;
 
 					// An int range with an exclusive upper bound gives 0, 1 or 2, one for each
 					// sprite case below.
@@ -350,7 +350,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 0.6f;
 
-					SetupBatchData(fX, fY, false, BASE_SCROLL_BETWEEN_STEPSOUNDS, BASE_SCROLL_BETWEEN_STEPSOUNDS, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 0.0f);
+					SetupBatchData(fX, fY, false, 128.0f, 128.0f, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 0.0f);
 				}
 				break;
 
@@ -396,18 +396,18 @@ public partial class SGGameLogic : MonoBehaviour
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 1.0f;
 					m_fFadeInTime		= 0.2f;
-					m_fFadeOutTime		= BASE_TIME_BETWEEN_STEPSOUNDS;
+					m_fFadeOutTime		= 0.8f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 1.0f;
 
-					SetupBatchData(fX, fY, false, BASE_SCROLL_BETWEEN_STEPSOUNDS, BASE_SCROLL_BETWEEN_STEPSOUNDS, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 1.0f);
+					SetupBatchData(fX, fY, false, 128.0f, 128.0f, 0.0625f, 0.0625f, 0.46875f, 0.890625f, 0.0f, 1.0f);
 				}
 				break;
 
 
 			case 39:	// Ammo pickup D
 				{
-					float	fExtraLength	= UnityEngine.Random.Range(0.0f, BASE_TIME_BETWEEN_STEPSOUNDS);
+					float	fExtraLength	= UnityEngine.Random.Range(0.0f, 0.8f);
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.5f;
 					m_fFadeInTime		= 0.4f;
@@ -424,7 +424,7 @@ public partial class SGGameLogic : MonoBehaviour
 					float	fExtraLength	= UnityEngine.Random.Range(0.0f, 1.0f);
 					m_nEffectID			= nID;
 					m_fBaseAlpha		= 0.6f;
-					m_fFadeInTime		= WALKINGSPEED_SLOW;
+					m_fFadeInTime		= 0.7f;
 					m_fFadeOutTime		= 0.4f;
 					m_fCurrentTime		= 0.0f;
 					m_fTotalLifeTime	= 2.0f + fExtraLength;
@@ -715,7 +715,7 @@ public partial class SGGameLogic : MonoBehaviour
 					float	fScaleDelta		= (1.0f + fProgress * 1.5f) * m_fCurrentScaleFactor;
 					m_hInst.hTransitionData.vScale.x	= m_hInst.vTransitionInitialScale.x * fScaleDelta;
 					m_hInst.hTransitionData.vScale.y	= m_hInst.vTransitionInitialScale.y * fScaleDelta;
-					m_hInst.hTransitionData.vPosition.y	+=	fDeltaTime * SCROLL_EDGE_PADDING;
+					m_hInst.hTransitionData.vPosition.y	+=	fDeltaTime * 24.0f;
 				}
 				break;
 			}

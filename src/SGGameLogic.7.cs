@@ -108,7 +108,7 @@ public partial class SGGameLogic : MonoBehaviour
                     // 0.6.
                     if(Random.value > 0.25f || m_nActiveRoomIndex == 26)
                     {
-                        fFlickerTarget = BASE_TIME_BETWEEN_STEPSOUNDS + Random.value * 0.2f;
+                        fFlickerTarget = 0.8f + Random.value * 0.2f;
                     }
                     else
                     {
@@ -182,7 +182,7 @@ public partial class SGGameLogic : MonoBehaviour
             // the states that show it.
             if(m_nCurrentState >= GAMESTATE_Play && m_nCurrentState <= GAMESTATE_CellarClimb)
             {
-                m_fGlobalPathColorScaler = Mathf.Lerp(m_fGlobalPathColorScaler, 0.0f, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+                m_fGlobalPathColorScaler = Mathf.Lerp(m_fGlobalPathColorScaler, 0.0f, Mathf.Clamp01(fDeltaTime * 24.0f));
                 ProcessPathUI(0.0f);
             }
 
@@ -755,7 +755,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                                 // Mirrors the left case for the opposite direction and the left
                                 // rubber band, with fixed speeds of -2048 and -8192.
-                                if(m_fScrollVelocityX > BASE_SCROLL_BETWEEN_STEPSOUNDS || (m_fCurrentScrollOffsetX > m_fCurrentLeftRubberBandBegin && m_fScrollVelocityX > 0.5f))
+                                if(m_fScrollVelocityX > 128.0f || (m_fCurrentScrollOffsetX > m_fCurrentLeftRubberBandBegin && m_fScrollVelocityX > 0.5f))
                                 {
                                     bWalking = true;
 
@@ -911,7 +911,7 @@ public partial class SGGameLogic : MonoBehaviour
                             m_hPathReverseUI.hTransitionData.vPosition.x = 0;
                             m_hPathReverseUI.hTransitionData.qRotation = Quaternion.identity;
 
-                            float fColorInterpolator = Mathf.Clamp01((m_fCurrentTransitionValue - BASE_TIME_BETWEEN_STEPSOUNDS) * 5.0f);
+                            float fColorInterpolator = Mathf.Clamp01((m_fCurrentTransitionValue - 0.8f) * 5.0f);
                             GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPathReverseUI, fColorInterpolator * m_fGlobalPathColorScaler);
                         }
                         else
@@ -924,7 +924,7 @@ public partial class SGGameLogic : MonoBehaviour
                             m_hPathForwardUI.hTransitionData.vPosition.x = 0;
                             m_hPathForwardUI.hTransitionData.qRotation = Quaternion.identity;
 
-                            float fColorInterpolator = Mathf.Clamp01((m_fCurrentTransitionValue - BASE_TIME_BETWEEN_STEPSOUNDS) * 5.0f);
+                            float fColorInterpolator = Mathf.Clamp01((m_fCurrentTransitionValue - 0.8f) * 5.0f);
                             GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPathForwardUI, fColorInterpolator * m_fGlobalPathColorScaler);
                         }
 
@@ -1535,14 +1535,14 @@ public partial class SGGameLogic : MonoBehaviour
                             // transition is not complete.
                             if(!m_bAutoAdjustInProgress && !m_bTransitionComplete) m_fCurrentTransitionValue += fTransitionValueDelta;
 
-                            if(m_fCurrentTransitionValue < BASE_TIME_BETWEEN_STEPSOUNDS)
+                            if(m_fCurrentTransitionValue < 0.8f)
                             {
                                 EnviroHandler.ApplySnowFade(0);
 
                                 // The cellar room slides down 1450 units during the first part of
                                 // the back climb. Material colours fade over the first 208 units,
                                 // come back over the next 208, and fade again over the last 100.
-                                m_hRoomArray[24].SetRoomOffsetY(Mathf.Clamp01(m_fCurrentTransitionValue/BASE_TIME_BETWEEN_STEPSOUNDS) * -1450.0f);
+                                m_hRoomArray[24].SetRoomOffsetY(Mathf.Clamp01(m_fCurrentTransitionValue/0.8f) * -1450.0f);
 
                                 //transition where we come back down the cellar entrance
                                 if(m_hRoomArray[24].GetRoomOffsetY() > -208.0f)
@@ -1573,7 +1573,7 @@ public partial class SGGameLogic : MonoBehaviour
                             {
                                 m_hRoomArray[24].SetRoomOffsetY(-1450.0f);
 
-                                float fColorValue = Mathf.Clamp01((m_fCurrentTransitionValue - BASE_TIME_BETWEEN_STEPSOUNDS)/0.2f);
+                                float fColorValue = Mathf.Clamp01((m_fCurrentTransitionValue - 0.8f)/0.2f);
                                 SetSceneMaterialColorScaler(0, fColorValue);
                                 SetSceneMaterialColorScaler(1, fColorValue);
                                 SetSceneMaterialColorScaler(20, fColorValue);
@@ -1590,7 +1590,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                                 // The forward climb runs the cellar slide in reverse, starting
                                 // once progress is past 0.2.
-                                m_hRoomArray[24].SetRoomOffsetY(-1450.0f + Mathf.Clamp01((m_fCurrentTransitionValue - 0.2f)/BASE_TIME_BETWEEN_STEPSOUNDS) * 1450.0f);
+                                m_hRoomArray[24].SetRoomOffsetY(-1450.0f + Mathf.Clamp01((m_fCurrentTransitionValue - 0.2f)/0.8f) * 1450.0f);
 
                                 //transition where we come back down the cellar entrance
                                 if(m_hRoomArray[24].GetRoomOffsetY() > -208.0f)
@@ -1643,12 +1643,12 @@ public partial class SGGameLogic : MonoBehaviour
                             m_hRoomArray[m_hPathArray[m_nDestPathInTransition].GetRoomIndex()].UpdateDuringBackTransition(1.0f - fTransitionInterpolatorFast, m_hPathArray[m_nDestPathInTransition]);
 
 
-                            float fEnviroLerp = Mathf.Clamp01((m_fCurrentTransitionValue-WALKINGSPEED_SLOW)/0.2f);
+                            float fEnviroLerp = Mathf.Clamp01((m_fCurrentTransitionValue-0.7f)/0.2f);
                             EnviroHandler.UpdateDuringTransition(fEnviroLerp, m_hRoomArray[m_hPathArray[m_nDestPathInTransition].GetRoomIndex()].GetBgndType(), m_nActiveRoomIndex, m_hPathArray[m_nDestPathInTransition].GetRoomIndex());
 
 
 
-                            EnviroHandler.ApplySnowFade(Mathf.Clamp01((m_fCurrentTransitionValue - BASE_TIME_BETWEEN_STEPSOUNDS)*5.0f));
+                            EnviroHandler.ApplySnowFade(Mathf.Clamp01((m_fCurrentTransitionValue - 0.8f)*5.0f));
                             ApplyVignetteFade(fEnviroLerp);
                             ApplyColorCorrectionFade(fEnviroLerp);
 
@@ -1661,7 +1661,7 @@ public partial class SGGameLogic : MonoBehaviour
                             m_hPathReverseUI.hTransitionData.vPosition.x = 0;
                             m_hPathReverseUI.hTransitionData.qRotation = Quaternion.identity;
 
-                            float fPathFadeIn = Mathf.Clamp01((m_fCurrentTransitionValue - BASE_TIME_BETWEEN_STEPSOUNDS) * 5.0f);
+                            float fPathFadeIn = Mathf.Clamp01((m_fCurrentTransitionValue - 0.8f) * 5.0f);
                             GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPathReverseUI, fPathFadeIn *m_fGlobalPathColorScaler);
                         }
                         else
@@ -1685,7 +1685,7 @@ public partial class SGGameLogic : MonoBehaviour
                             m_hPathForwardUI.hTransitionData.vPosition.x = 0;
                             m_hPathForwardUI.hTransitionData.qRotation = Quaternion.identity;
 
-                            float fPathFadeIn = Mathf.Clamp01((m_fCurrentTransitionValue - BASE_TIME_BETWEEN_STEPSOUNDS) * 5.0f);
+                            float fPathFadeIn = Mathf.Clamp01((m_fCurrentTransitionValue - 0.8f) * 5.0f);
                             GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPathForwardUI, fPathFadeIn * m_fGlobalPathColorScaler);
                         }
 

@@ -130,9 +130,9 @@ public partial class SGGameLogic : MonoBehaviour {
             }
             this.m_fHighlightAlpha = Mathf.Clamp(this.m_fHighlightAlpha, 0.25f, 1.0f);
             
-            // The trail shows only once the smoothed velocity exceeds SCROLL_EDGE_PADDING, and it
+            // The trail shows only once the smoothed velocity exceeds 24, and it
             // reaches full strength 48 units above that.
-            float fTrailScaler = Mathf.Clamp01((this.m_fCursorVelocity - SCROLL_EDGE_PADDING) / 48f);
+            float fTrailScaler = Mathf.Clamp01((this.m_fCursorVelocity - 24f) / 48f);
             GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hDot, this.m_fCurrentAlpha);
             GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hCircle, Mathf.Clamp01(this.m_fCurrentAlpha - this.m_fInteractAlpha) * this.m_fHighlightAlpha);
 
@@ -152,9 +152,9 @@ public partial class SGGameLogic : MonoBehaviour {
             GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hInteract[1], (1.0f - this.m_fCursorInteractTimer) * this.m_fInteractAlpha);
             
             if(bCursorPressed) {
-                // A press snaps the circle to the WALKINGSPEED_SLOW scale. After release it grows
+                // A press snaps the circle to the 0.7 scale. After release it grows
                 // back to full size at 2 per second.
-                this.m_fCurrentScaleFactor = WALKINGSPEED_SLOW;
+                this.m_fCurrentScaleFactor = 0.7f;
             }
             else {
                 this.m_fCurrentScaleFactor += fDeltaTime * 2f;
@@ -204,8 +204,8 @@ public partial class SGGameLogic : MonoBehaviour {
             else {
                 bool bDarkModeCursor = false;
                 // While the companion is active, the dark cursor is only considered when the
-                // cursor's X lies beyond CUTSCENE_SCROLL_VELOCITY from centre.
-                if(!bCompanionActive || Mathf.Abs(fPositionX) > CUTSCENE_SCROLL_VELOCITY) {
+                // cursor's X lies beyond 256 from centre.
+                if(!bCompanionActive || Mathf.Abs(fPositionX) > 256f) {
                     switch(GameLogic.EpisodeHandler.GetCurrentEpisode()) {
                         case SGEpisodeHandler.EPISODE_08_PORTAL:
                             bDarkModeCursor = !GameLogic.EpisodeHandler.IsPortalTunnelVisible() &&

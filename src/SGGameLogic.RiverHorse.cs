@@ -271,7 +271,7 @@ public partial class SGGameLogic : MonoBehaviour
 					
 					// The wheel spin is the offset scaled by a constant factor. Parts 1 and 2 turn
 					// opposite to the travel direction and share the same rotation.
-					fTempFloat = m_fChariotOffsetX * WALKINGSPEED_SLOW;
+					fTempFloat = m_fChariotOffsetX * 0.7f;
 					
 					// Update output to assets
 					
@@ -484,7 +484,7 @@ public partial class SGGameLogic : MonoBehaviour
 							}
 
 							// Update temporary/accumulated variables from normalized delta
-							fTempNewPos = Mathf.Lerp( m_hKilnPartArray[3].hTransitionData.vPosition.y, m_fKilnUpperLockTargetPos, Mathf.Clamp01( fDeltaTime * SCROLL_EDGE_PADDING ) );
+							fTempNewPos = Mathf.Lerp( m_hKilnPartArray[3].hTransitionData.vPosition.y, m_fKilnUpperLockTargetPos, Mathf.Clamp01( fDeltaTime * 24f ) );
 							fTempFloat = Mathf.Clamp01( Mathf.Abs( m_hKilnPartArray[3].hTransitionData.vPosition.y - fTempNewPos ) / 4f );
 
 							GameLogic.SetGameAudioVolume( SFX_KILN_MOVE_UPPERLOCK, fTempFloat * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
@@ -591,7 +591,7 @@ public partial class SGGameLogic : MonoBehaviour
 							}
 							
 							// Update temporary/accumulated variables from normalized delta
-							fTempNewPos = Mathf.Lerp( m_hKilnPartArray[4].hTransitionData.vPosition.y, m_fKilnLowerLockTargetPos, Mathf.Clamp01( fDeltaTime * SCROLL_EDGE_PADDING ) );
+							fTempNewPos = Mathf.Lerp( m_hKilnPartArray[4].hTransitionData.vPosition.y, m_fKilnLowerLockTargetPos, Mathf.Clamp01( fDeltaTime * 24f ) );
 							fTempFloat = Mathf.Clamp01( Mathf.Abs( m_hKilnPartArray[4].hTransitionData.vPosition.y - fTempNewPos ) / 4f );
 							
 							GameLogic.SetGameAudioVolume( SFX_KILN_MOVE_LOWERLOCK, fTempFloat * m_hKilnInsideInst.GetKilnInsideTransitionValue() );
@@ -782,7 +782,7 @@ public partial class SGGameLogic : MonoBehaviour
 					
 					if( m_fTimeSinceWindmillGhostVisible < 1.6f )
 					{
-						fTempX2 = 0.1f + ( Mathf.Clamp01( ( m_fTimeSinceWindmillGhostVisible - 0.2f ) / WALKINGSPEED_FAST ) * 0.9f );
+						fTempX2 = 0.1f + ( Mathf.Clamp01( ( m_fTimeSinceWindmillGhostVisible - 0.2f ) / 1.4f ) * 0.9f );
 						GameLogic.SetSceneMaterialColorScaler( 9, fTempX2 );
 					}
 					else
@@ -821,7 +821,7 @@ public partial class SGGameLogic : MonoBehaviour
 								// The first time the chariot comes within the left edge of the
 								// view, with the scroll taken into account, the show-once flag is
 								// set and saved.
-								if( ( m_hChariotPartArray[0].hTransitionData.vPosition.x - BASE_SCROLL_BETWEEN_STEPSOUNDS + fScrollOffset ) > -DeviceSpecific.GAMESCENE_HALFWIDTH )
+								if( ( m_hChariotPartArray[0].hTransitionData.vPosition.x - 128f + fScrollOffset ) > -DeviceSpecific.GAMESCENE_HALFWIDTH )
 								{
 									m_nPuzzleFlags |= FLAG_OLDCHARIOT_SHOW_ONCE;
 									
@@ -987,7 +987,7 @@ public partial class SGGameLogic : MonoBehaviour
 						fTempVolume = Mathf.Clamp01( Mathf.Abs( fOldAngle - m_fChariotOffsetX ) / 8f );
 						GameLogic.SetGameAudioVolume( 256, fTempVolume );
 						
-						fTempFloat = m_fChariotOffsetX * WALKINGSPEED_SLOW;
+						fTempFloat = m_fChariotOffsetX * 0.7f;
 						
 						// Update output to assets
 						

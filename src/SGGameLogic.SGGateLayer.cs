@@ -281,7 +281,7 @@ public partial class SGGameLogic : MonoBehaviour
 
 
 			// Transition off position offsetting
-			float fRealTrans = SGGameLogic.SGLayer.GameUtils.GetSmoothInterpolator(fTransitionValue-WALKINGSPEED_SLOW) * 1280.0f;
+			float fRealTrans = SGGameLogic.SGLayer.GameUtils.GetSmoothInterpolator(fTransitionValue-0.7f) * 1280.0f;
 			for(int i=0; i<m_nLayerItemCount; i++)
 			{
 				m_hLayerItemArray[i].hTransitionData.vPosition.x = m_hLayerItemArray[i].vTransitionInitialPos.x;

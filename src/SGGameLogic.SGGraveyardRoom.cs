@@ -179,7 +179,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Scene material 11 darkens as the transition runs, clamped so values outside 0..1
 				// act like the ends.
-				float fColorScaler = 1.0f - Mathf.Clamp01(fTransitionValue) * BASE_TIME_BETWEEN_STEPSOUNDS;
+				float fColorScaler = 1.0f - Mathf.Clamp01(fTransitionValue) * 0.8f;
 				SGGameLogic.SGRoom.GameLogic.SetSceneMaterialColorScaler(11, fColorScaler);
 			}
 		}
@@ -195,7 +195,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Brightens material 11 from the companion menu alpha back up as the player
 				// returns.
-				float fColorScaler = 0.2f + Mathf.Clamp01(fTransitionValue) * BASE_TIME_BETWEEN_STEPSOUNDS;
+				float fColorScaler = 0.2f + Mathf.Clamp01(fTransitionValue) * 0.8f;
 				SGGameLogic.SGRoom.GameLogic.SetSceneMaterialColorScaler(11, fColorScaler);
 			}
 		}

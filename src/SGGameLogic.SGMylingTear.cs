@@ -65,7 +65,7 @@ public partial class SGGameLogic : MonoBehaviour {
 					m_hTear.hTransform.localPosition = m_hTear.hTransitionData.vPosition;
 					m_fTargetPositionX = m_hTear.hTransitionData.vPosition.x;
 					// Spawn below or above of ground level (ground level is at SCROLLFRAME bottom...)... -->
-					m_fCurrentGroundY = fGroundY + Random.Range( 0.0f, SCROLL_EDGE_PADDING );
+					m_fCurrentGroundY = fGroundY + Random.Range( 0.0f, 24.0f );
 					// The respawn height sets the direction: above the ground the tear falls, at
 					// or below it the tear rises until it passes the ground.
 					if( m_fCurrentGroundY < fRespawnY )

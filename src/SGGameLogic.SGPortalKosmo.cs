@@ -262,7 +262,7 @@ public partial class SGGameLogic
 				// The spin speed decays toward zero at a rate of 4 per second, and this applies
 				// whether or not a touch is active.
 				this.m_fCurrentRotationSpeed = Mathf.Lerp(this.m_fCurrentRotationSpeed, 0f, Mathf.Clamp01(fDeltaTime * 4f));
-				float num3 = Mathf.Lerp(this.m_fCurrentRotation, this.m_fTargetRotation, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+				float num3 = Mathf.Lerp(this.m_fCurrentRotation, this.m_fTargetRotation, Mathf.Clamp01(fDeltaTime * 24f));
 				float num4 = this.m_fCurrentRotation - num3;
 				this.m_fCodeLockTickRotation += num4;
 				// Every 45 degrees of motion plays one tick, cycling through 4 tick sounds.
@@ -328,7 +328,7 @@ public partial class SGGameLogic
 				// fixed parent rotation.
 				for (int k = 7; k >= this.m_nCodeLockCorrectCount; k--)
 				{
-					this.m_hPartArray[10 + k].hTransform.localRotation = Quaternion.Slerp(this.m_hPartArray[10 + k].hTransform.localRotation, quaternion, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+					this.m_hPartArray[10 + k].hTransform.localRotation = Quaternion.Slerp(this.m_hPartArray[10 + k].hTransform.localRotation, quaternion, Mathf.Clamp01(fDeltaTime * 24f));
 				}
 				float num6 = this.m_fCurrentRotation;
 				if (num6 < 0f)

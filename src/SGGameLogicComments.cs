@@ -238,7 +238,7 @@ public partial class SGGameLogic : MonoBehaviour
 
             m_hCreditsTheEnd = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_CREDITS,
                                                                                             new Vector3(0, 8, 0),
-                                                                                            new Vector3(CUTSCENE_SCROLL_VELOCITY, 96, 1)
+                                                                                            new Vector3(256.0f, 96, 1)
                                                                                         );
             m_hCreditsTheEnd.hGameObject.name = "boxcreditstheend";
             m_hCreditsTheEnd.hTransform.parent = puzzleAnchorObj.transform;
@@ -486,9 +486,9 @@ public partial class SGGameLogic : MonoBehaviour
             if (!IsEpisodeActive()) return;
 
             m_fStateTime += fDeltaTime;
-            // The flicker value is floored at WALKINGSPEED_SLOW, so disturbances never black the
+            // The flicker value is floored at 0.7, so disturbances never black the
             // scene out completely during this episode.
-            float fCurFlickerValue = Mathf.Max(GameLogic.GetGameDisturbanceFlickerValue(), WALKINGSPEED_SLOW);
+            float fCurFlickerValue = Mathf.Max(GameLogic.GetGameDisturbanceFlickerValue(), 0.7f);
             
             switch (m_nState)
             {
@@ -511,8 +511,8 @@ public partial class SGGameLogic : MonoBehaviour
                         // The article slides down from an offset of 112 (32 + 80) to 32 as the
                         // zoom completes.
                         m_fCurrentScrollOffsetY = ARTICLE_RUBBERBAND_TOP_BEGIN + (1.0f - fZoomin) * 80.0f;
-                        m_hPartArray[PART_ARTICLE].hTransitionData.vScale.x = m_hPartArray[PART_ARTICLE].vTransitionInitialScale.x * (BASE_TIME_BETWEEN_STEPSOUNDS + (fZoomin) * 0.2f);
-                        m_hPartArray[PART_ARTICLE].hTransitionData.vScale.y = m_hPartArray[PART_ARTICLE].vTransitionInitialScale.y * (BASE_TIME_BETWEEN_STEPSOUNDS + (fZoomin) * 0.2f);
+                        m_hPartArray[PART_ARTICLE].hTransitionData.vScale.x = m_hPartArray[PART_ARTICLE].vTransitionInitialScale.x * (0.8f + (fZoomin) * 0.2f);
+                        m_hPartArray[PART_ARTICLE].hTransitionData.vScale.y = m_hPartArray[PART_ARTICLE].vTransitionInitialScale.y * (0.8f + (fZoomin) * 0.2f);
                         m_hPartArray[PART_ARTICLE].hTransform.localScale = m_hPartArray[PART_ARTICLE].hTransitionData.vScale;
                         m_hPartArray[PART_ARTICLE].hTransform.localPosition = m_hPartArray[PART_ARTICLE].hTransitionData.vPosition;
                     }
@@ -540,11 +540,11 @@ public partial class SGGameLogic : MonoBehaviour
 
                         // Past a rubber-band edge, movement toward the outside is damped. Damping
                         // grows with the overshoot and reaches zero at
-                        // BASE_SCROLL_BETWEEN_STEPSOUNDS past the bottom edge, or at offset 0 at
+                        // 128 past the bottom edge, or at offset 0 at
                         // the top (32 past the top edge).
                         if (m_fCurrentScrollOffsetY > ARTICLE_RUBBERBAND_BOTTOM_BEGIN && deltaScroll > 0.0f)
                         {
-                            float fRubberBand = 1.0f - Mathf.Clamp01(Mathf.Abs(m_fCurrentScrollOffsetY - ARTICLE_RUBBERBAND_BOTTOM_BEGIN) / BASE_SCROLL_BETWEEN_STEPSOUNDS);
+                            float fRubberBand = 1.0f - Mathf.Clamp01(Mathf.Abs(m_fCurrentScrollOffsetY - ARTICLE_RUBBERBAND_BOTTOM_BEGIN) / 128.0f);
                             m_fCurrentScrollOffsetY += deltaScroll * fRubberBand; // rubber-band
                         }
                         else if (m_fCurrentScrollOffsetY < ARTICLE_RUBBERBAND_TOP_BEGIN && deltaScroll < 0.0f)
@@ -663,7 +663,7 @@ public partial class SGGameLogic : MonoBehaviour
                         GameLogic.SetGameAudioVolume(MUSIC_AMBIENCE_INSIDEBOX, 1.0f - GameUtils.GetSmoothInterpolator(fTime / 6.0f));
                             
                         float transitionFactor = GameUtils.GetSmoothInterpolator(fTime / 6.0f);
-                        GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_KNIFE, (0.2f + transitionFactor * BASE_TIME_BETWEEN_STEPSOUNDS) * fCurFlickerValue);
+                        GameLogic.SetSceneMaterialColorScaler(SCENEMATERIAL_KNIFE, (0.2f + transitionFactor * 0.8f) * fCurFlickerValue);
                     }
                     
                     if (m_fStateTime > KNIFE_OUTRO_TOTALTIME) GotoState(STATE_Credits);

@@ -94,7 +94,7 @@ public partial class SGGameLogic : MonoBehaviour
             m_hHorseSurfaceBlobInst = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_MISC);
             m_hHorseSurfaceBlobInst.hTransform.parent = m_hParent.hTransform;
             m_hHorseSurfaceBlobInst.hGameObject.name = "effect";
-            m_hHorseSurfaceBlobInst.vTransitionInitialScale = m_hHorseSurfaceBlobInst.hTransitionData.vScale = new Vector3(CUTSCENE_SCROLL_VELOCITY, BASE_SCROLL_BETWEEN_STEPSOUNDS, 1.0f);
+            m_hHorseSurfaceBlobInst.vTransitionInitialScale = m_hHorseSurfaceBlobInst.hTransitionData.vScale = new Vector3(256.0f, 128.0f, 1.0f);
             m_hHorseSurfaceBlobInst.vTransitionInitialPos = m_hHorseSurfaceBlobInst.hTransitionData.vPosition = new Vector3(0.0f, -35.0f - 29.0f, -5.0f);
             m_hHorseSurfaceBlobInst.hTransform.localScale = m_hHorseSurfaceBlobInst.hTransitionData.vScale;
             m_hHorseSurfaceBlobInst.hTransform.localPosition = m_hHorseSurfaceBlobInst.hTransitionData.vPosition;
@@ -339,7 +339,7 @@ public partial class SGGameLogic : MonoBehaviour
         public void SetPositionOffsetY(float fOffset)
         {
             m_hParent.hTransitionData.vPosition.y = m_hParent.vTransitionInitialPos.y + fOffset;
-            m_hParent.hTransitionData.vPosition.y = Mathf.Clamp(m_hParent.hTransitionData.vPosition.y, (m_hParent.vTransitionInitialPos.y + RIVERHORSE_MAX_OFFSET_Y), (m_hParent.vTransitionInitialPos.y + SCROLL_EDGE_PADDING));
+            m_hParent.hTransitionData.vPosition.y = Mathf.Clamp(m_hParent.hTransitionData.vPosition.y, (m_hParent.vTransitionInitialPos.y + RIVERHORSE_MAX_OFFSET_Y), (m_hParent.vTransitionInitialPos.y + 24.0f));
         }
 
         public float GetMylingReturnedPositionX(int nIndex)

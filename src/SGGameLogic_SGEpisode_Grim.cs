@@ -823,7 +823,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// Higher multipliers shorten the time between shake offsets, so a stronger shake
 				// is also faster.
 				m_fGameWorldShakeTimer = 0.2f - 0.1f * fMultiplier;
-				float num = fMultiplier * BASE_TIME_BETWEEN_STEPSOUNDS;
+				float num = fMultiplier * 0.8f;
 				// Each axis jumps to plus or minus the full amplitude, never an amount in between.
 				float nOffsetX = (UnityEngine.Random.value > 0.5f) ? (-num) : num;
 				float nOffsetY = (UnityEngine.Random.value > 0.5f) ? (-num) : num;

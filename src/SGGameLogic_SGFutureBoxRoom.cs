@@ -415,7 +415,7 @@ public partial class SGGameLogic : MonoBehaviour {
             }
 
             // Update the BG layer item scale
-            float fScaleFactor = Mathf.Max((DeviceSpecific.GAMESCENE_WIDTH+BASE_SCROLL_BETWEEN_STEPSOUNDS)/1024.0f, 1.0f);
+            float fScaleFactor = Mathf.Max((DeviceSpecific.GAMESCENE_WIDTH+128.0f)/1024.0f, 1.0f);
             m_hLayerItemArray[ITEM_BG].hTransitionData.vScale.x *= fScaleFactor;
             m_hLayerItemArray[ITEM_BG].hTransitionData.vScale.y *= fScaleFactor;
             m_hLayerItemArray[ITEM_BG].hTransform.localScale = m_hLayerItemArray[ITEM_BG].vTransitionInitialScale = m_hLayerItemArray[ITEM_BG].hTransitionData.vScale;
@@ -517,7 +517,7 @@ public partial class SGGameLogic : MonoBehaviour {
                     GameLogic.PlayGameAudio(SFX_FUTUREBOX_CODE, false);
                     // The effect index is offset by the code index, so the effects must be laid
                     // out in the same order as m_hWheelCodeAngleArray.
-                    GameLogic.EffectHandler.SpawnEffect(SGEffectHandler.EFFECTID_BOXCODE_01+nCurrentCodeIndex, -40.0f, BASE_SCROLL_BETWEEN_STEPSOUNDS);
+                    GameLogic.EffectHandler.SpawnEffect(SGEffectHandler.EFFECTID_BOXCODE_01+nCurrentCodeIndex, -40.0f, 128.0f);
                 }
                 // Sequence matching with restart: a correct code advances the count, and a wrong
                 // code that equals the first solution code restarts at 1 instead of 0. For

@@ -105,7 +105,7 @@ public partial class SGGameLogic : MonoBehaviour
 					m_hInst.hTransitionData.vPosition.y = Mathf.Clamp(m_hInst.hTransitionData.vPosition.y, -192f, 160f);
 
 					// Fire and head scaling and orientation
-					m_vFireTargetDisplacement.x += fDeltaScrollOffset / BASE_SCROLL_BETWEEN_STEPSOUNDS;
+					m_vFireTargetDisplacement.x += fDeltaScrollOffset / 128f;
 					// A leftward drag gives positive x displacement. 96 units of movement add 1.0
 					// before the clamp.
 					m_vFireTargetDisplacement.x += (fOldX - m_hInst.hTransitionData.vPosition.x) / 96f;
@@ -113,16 +113,16 @@ public partial class SGGameLogic : MonoBehaviour
 				}
 
 				// Bounds keep the vertex bend, squash and tilt within limits.
-				m_vFireTargetDisplacement.x = Mathf.Clamp(m_vFireTargetDisplacement.x, -0.7f, WALKINGSPEED_SLOW);
+				m_vFireTargetDisplacement.x = Mathf.Clamp(m_vFireTargetDisplacement.x, -0.7f, 0.7f);
 				m_vFireTargetDisplacement.y = Mathf.Clamp(m_vFireTargetDisplacement.y, -0.4f, 0.4f);
 
-				m_vFireCurrentDisplacement.x = Mathf.Lerp(m_vFireCurrentDisplacement.x, m_vFireTargetDisplacement.x, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+				m_vFireCurrentDisplacement.x = Mathf.Lerp(m_vFireCurrentDisplacement.x, m_vFireTargetDisplacement.x, Mathf.Clamp01(fDeltaTime * 24f));
 				// The target decays to zero after it feeds the current value, so a bend springs
 				// back once the motion stops.
-				m_vFireTargetDisplacement.x = Mathf.Lerp(m_vFireTargetDisplacement.x, 0f, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+				m_vFireTargetDisplacement.x = Mathf.Lerp(m_vFireTargetDisplacement.x, 0f, Mathf.Clamp01(fDeltaTime * 24f));
 
-				m_vFireCurrentDisplacement.y = Mathf.Lerp(m_vFireCurrentDisplacement.y, m_vFireTargetDisplacement.y, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
-				m_vFireTargetDisplacement.y = Mathf.Lerp(m_vFireTargetDisplacement.y, 0f, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+				m_vFireCurrentDisplacement.y = Mathf.Lerp(m_vFireCurrentDisplacement.y, m_vFireTargetDisplacement.y, Mathf.Clamp01(fDeltaTime * 24f));
+				m_vFireTargetDisplacement.y = Mathf.Lerp(m_vFireTargetDisplacement.y, 0f, Mathf.Clamp01(fDeltaTime * 24f));
 
 				for (int iIdx = 0; iIdx < m_nFireVertexCount; iIdx++)
 				{
@@ -150,7 +150,7 @@ public partial class SGGameLogic : MonoBehaviour
 					// A new flicker value comes only when the timer runs out, which limits how
 					// often vertex alpha is rewritten.
 					m_fFlickerTimer = 0.1f;
-					m_fFlickerValue = WALKINGSPEED_SLOW + (UnityEngine.Random.value * 0.3f);
+					m_fFlickerValue = 0.7f + (UnityEngine.Random.value * 0.3f);
 
 					GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hInst, (m_fCurrentAlpha * m_fFlickerValue));
 				}

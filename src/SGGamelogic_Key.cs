@@ -399,10 +399,10 @@ public partial class SGGameLogic : MonoBehaviour
 						m_fKeyTargetDisplacementX += (fOldX - m_hInst.hTransitionData.vPosition.x) / 96f;
 					}
 
-					m_fKeyTargetDisplacementX = Mathf.Clamp(m_fKeyTargetDisplacementX, -0.7f, WALKINGSPEED_SLOW);
+					m_fKeyTargetDisplacementX = Mathf.Clamp(m_fKeyTargetDisplacementX, -0.7f, 0.7f);
 
-					m_fKeyCurrentDisplacementX = Mathf.Lerp(m_fKeyCurrentDisplacementX, m_fKeyTargetDisplacementX, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
-					m_fKeyTargetDisplacementX = Mathf.Lerp(m_fKeyTargetDisplacementX, 0f, Mathf.Clamp01(fDeltaTime * SCROLL_EDGE_PADDING));
+					m_fKeyCurrentDisplacementX = Mathf.Lerp(m_fKeyCurrentDisplacementX, m_fKeyTargetDisplacementX, Mathf.Clamp01(fDeltaTime * 24f));
+					m_fKeyTargetDisplacementX = Mathf.Lerp(m_fKeyTargetDisplacementX, 0f, Mathf.Clamp01(fDeltaTime * 24f));
 
 					m_hInst.hTransform.localRotation = Quaternion.Euler(0f, 0f, (m_fKeyCurrentDisplacementX * -20f));
 
@@ -476,7 +476,7 @@ public partial class SGGameLogic : MonoBehaviour
 						GameUtils.InputHandler.UpdateSpecialZoneRect(m_nSpecialZoneIndex,
 							GameLogic.ConvertWorldPosXToNormScreenPosX(m_hInst.hTransitionData.vPosition.x),
 							GameLogic.ConvertWorldPosYToNormScreenPosY(m_hInst.hTransitionData.vPosition.y),
-							SCROLL_EDGE_PADDING * DeviceSpecific.INPUTZONE_SCALER,
+							24f * DeviceSpecific.INPUTZONE_SCALER,
 							RAVNKEY_SCALE_X * DeviceSpecific.INPUTZONE_SCALER);
 					}
 

@@ -284,7 +284,7 @@ public partial class SGGameLogic : MonoBehaviour
                      // the fire must be within 200 units of the block on x and above y -160.
                      if (m_bHatchBlockSelected || Mathf.Abs(m_hCellarFire.GetCurrentPosX() - m_hCellarPuzzlePartArray[1].hTransform.position.x) < 200.0f && m_hCellarFire.GetCurrentPosY() > -160.0f)
                      {
-                        GameUtils.InputHandler.UpdateSpecialZoneRect(m_nCellarHatchBlockSpecialZoneIndex, GameLogic.ConvertWorldPosXToNormScreenPosX(m_hCellarPuzzlePartArray[1].hTransform.position.x), GameLogic.ConvertWorldPosYToNormScreenPosY(m_hCellarPuzzlePartArray[1].hTransform.position.y - 8.0f), 112.0f * DeviceSpecific.INPUTZONE_SCALER, SCROLL_EDGE_PADDING * DeviceSpecific.INPUTZONE_SCALER);
+                        GameUtils.InputHandler.UpdateSpecialZoneRect(m_nCellarHatchBlockSpecialZoneIndex, GameLogic.ConvertWorldPosXToNormScreenPosX(m_hCellarPuzzlePartArray[1].hTransform.position.x), GameLogic.ConvertWorldPosYToNormScreenPosY(m_hCellarPuzzlePartArray[1].hTransform.position.y - 8.0f), 112.0f * DeviceSpecific.INPUTZONE_SCALER, 24.0f * DeviceSpecific.INPUTZONE_SCALER);
                         // Selection is re-read from touch 0x10 every frame, so lifting the finger
                         // drops the block.
                         m_bHatchBlockSelected = GameUtils.InputHandler.IsSpecialTouchWithinSpecialZone(0x10, m_nCellarHatchBlockSpecialZoneIndex);
@@ -294,7 +294,7 @@ public partial class SGGameLogic : MonoBehaviour
                         m_bHatchBlockSelected = false;
                      }
 
-                     m_fCellarHatchShakeRotation = Mathf.Lerp(m_fCellarHatchShakeRotation, UnityEngine.Random.Range(-0.8f, BASE_TIME_BETWEEN_STEPSOUNDS), Mathf.Clamp01(fDeltaTime * 8.0f));
+                     m_fCellarHatchShakeRotation = Mathf.Lerp(m_fCellarHatchShakeRotation, UnityEngine.Random.Range(-0.8f, 0.8f), Mathf.Clamp01(fDeltaTime * 8.0f));
                      m_hCellarPuzzlePartArray[0].hTransform.localRotation = Quaternion.Euler(0.0f, 0.0f, m_fCellarHatchShakeRotation);
                   }
 
@@ -501,8 +501,8 @@ public partial class SGGameLogic : MonoBehaviour
                   if (IsAnimationTriggerActive(1))
                   {
                      float fFadeToBlackAlpha = GetAnimationTriggerInterpolator(1);
-                     m_hRavnKey.ApplyFade(1.0f - (fFadeToBlackAlpha - BASE_TIME_BETWEEN_STEPSOUNDS) / 0.2f);
-                     m_hRavnKey.ApplyScaleFactor(1.0f - GameUtils.GetSmoothInterpolator(fFadeToBlackAlpha) * WALKINGSPEED_SLOW);
+                     m_hRavnKey.ApplyFade(1.0f - (fFadeToBlackAlpha - 0.8f) / 0.2f);
+                     m_hRavnKey.ApplyScaleFactor(1.0f - GameUtils.GetSmoothInterpolator(fFadeToBlackAlpha) * 0.7f);
                   }
                   else if (IsAnimationTriggerFinished(1))
                   {

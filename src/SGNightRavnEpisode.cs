@@ -236,10 +236,10 @@ public partial class SGGameLogic : MonoBehaviour
             float fLightHeight = m_hCellarLightPartArray[1].hTransitionData.vScale.y;
 
             float fLightPosX = m_hCellarLightPartArray[1].hTransitionData.vPosition.x = m_hCellarFire.GetCurrentPosX();
-            // The light sits SCROLL_EDGE_PADDING above the flame and is pulled back by up to 40
+            // The light sits 24 above the flame and is pulled back by up to 40
             // units as the flame nears either vertical limit, so a flame at +160 moves it down by
             // 40.
-            float fLightPosY = m_hCellarLightPartArray[1].hTransitionData.vPosition.y = m_hCellarFire.GetCurrentPosY() + SCROLL_EDGE_PADDING - fFireTransitionInterpolator * 40.0f;
+            float fLightPosY = m_hCellarLightPartArray[1].hTransitionData.vPosition.y = m_hCellarFire.GetCurrentPosY() + 24.0f - fFireTransitionInterpolator * 40.0f;
 
             // The dark frame reaches 32 units past the scene on each side and spans 416 units
             // vertically (from -208 to 208), so the light can move partly off screen without

@@ -615,10 +615,10 @@ public partial class SGGameLogic : MonoBehaviour
 					if ( m_nState == 15 )
 					{
 						Rect r = new Rect();
-						r.x = m_hWaterKeyParent.hTransitionData.vPosition.x - SCROLL_EDGE_PADDING;
+						r.x = m_hWaterKeyParent.hTransitionData.vPosition.x - 24f;
 						r.y = m_hWaterKeyParent.hTransitionData.vPosition.y - 64f;
 						r.width = 48;
-						r.height = BASE_SCROLL_BETWEEN_STEPSOUNDS;
+						r.height = 128f;
 						bInteractable = r.Contains( vWorldPos );
 					}
 				}

@@ -523,7 +523,7 @@ public partial class SGGameLogic : MonoBehaviour
 			// The blinds cover at least the larger of the half screen width and the scroll
 			// velocity, minus 18. For example, if that larger value is 512, the expand is 494 and
 			// each blind is centred at ±269.
-			float fScreenExpand = Mathf.Max(DeviceSpecific.GAMESCENE_HALFWIDTH, MAX_SCROLL_VELOCITY) - 18;
+			float fScreenExpand = Mathf.Max(DeviceSpecific.GAMESCENE_HALFWIDTH, 512.0f) - 18;
 			// Each blind has width fScreenExpand and is centred at ±(fScreenExpand/2 + 22), so its
 			// inner edge always sits 22 units from the centre, whatever the screen size.
 			float fExpandBlindSize = (fScreenExpand * 0.5f) + 22;

@@ -358,10 +358,10 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 
 					// This ratio is the normalised drag depth, rebased by
-					// 0.2 and scaled by BASE_TIME_BETWEEN_STEPSOUNDS, then
+					// 0.2 and scaled by 0.8, then
 					// cut into 10 steps so the head tilt moves in visible increments.
 					float fPromptRatio = Mathf.Abs((m_hParent.hTransitionData.vPosition.y - m_hParent.vTransitionInitialPos.y) / RIVERHORSE_MAX_OFFSET_Y);
-					fPromptRatio = Mathf.Clamp01((fPromptRatio - 0.2f) / BASE_TIME_BETWEEN_STEPSOUNDS);
+					fPromptRatio = Mathf.Clamp01((fPromptRatio - 0.2f) / 0.8f);
 					fPromptRatio = (int)(fPromptRatio * 10.0f) * 0.1f;
 
 					// eulerAngles.z comes back in the range 0 to 360, so it is wrapped to plus or
@@ -657,7 +657,7 @@ public partial class SGGameLogic : MonoBehaviour
 							rRect.x = -16.0f - GameLogic.GetActiveRoomScrollOffsetX();
 							rRect.y = -48.0f - 28.0f;
 							rRect.width = 48.0f;
-							rRect.height = BASE_SCROLL_BETWEEN_STEPSOUNDS;
+							rRect.height = 128.0f;
 							
 							if(rRect.Contains(GameLogic.GetInputWorldPos()))
 							{

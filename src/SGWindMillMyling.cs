@@ -97,9 +97,9 @@ public partial class SGGameLogic : MonoBehaviour
 						// padding constant; the branch picks compress or stretch by which side of
 						// 96 the length is on.
 						if( m_fCurrentClothLength > 96.0f )
-							m_hClothLengthDamper.Compress( Mathf.Abs(( m_fCurrentClothLength - 96.0f ) / SCROLL_EDGE_PADDING ));
+							m_hClothLengthDamper.Compress( Mathf.Abs(( m_fCurrentClothLength - 96.0f ) / 24.0f ));
 						else
-							m_hClothLengthDamper.Stretch( Mathf.Abs(( m_fCurrentClothLength - 96.0f ) / SCROLL_EDGE_PADDING ));
+							m_hClothLengthDamper.Stretch( Mathf.Abs(( m_fCurrentClothLength - 96.0f ) / 24.0f ));
 
 						m_vClothAttachPoint = m_vClothPivotPoint + vVector.normalized*m_fCurrentClothLength;
 						m_fCurrentClothRotation	= GameLogic.GetAngleFromPoints( m_vClothPivotPoint.x, m_vClothPivotPoint.y, m_vClothAttachPoint.x, m_vClothAttachPoint.y ) - CATCHABLE_THRESHOLD_POS_Y;
