@@ -457,7 +457,7 @@ public class SGCoreLogic : MonoBehaviour
 		{
 			// Go through all achievements and post the completed ones to steam
 			
-			for(int i=0; i<SGGameProfile.PARAM_EPISODEFLAGS_07; i++)
+			for(int i=0; i<SGSteamHelper.ACHIEVEMENT_COUNT; i++)
 			{	
 				if(CoreLogic.GameProfile.IsAchievementCompleted(i))
 				{
@@ -645,7 +645,7 @@ public class SGCoreLogic : MonoBehaviour
 		public void SetAchievementCompleted(int nAchievement)
 		{
 			// Not valid?
-			if(nAchievement < 0 || nAchievement >= PARAM_EPISODEFLAGS_07)
+			if(nAchievement < 0 || nAchievement >= SGSteamHelper.ACHIEVEMENT_COUNT)
 			{
 				return;
 			}
@@ -664,7 +664,7 @@ public class SGCoreLogic : MonoBehaviour
 		public bool IsAchievementCompleted(int nAchievement)
 		{
 			// Not valid?
-			if(nAchievement < 0 || nAchievement >= PARAM_EPISODEFLAGS_07)
+			if(nAchievement < 0 || nAchievement >= SGSteamHelper.ACHIEVEMENT_COUNT)
 			{
 				return false;
 			}		

@@ -285,7 +285,7 @@ public partial class SGGameLogic : MonoBehaviour{
 		CreatePath(3, 140, -32, 23, 0);	
 		CreatePath(2, -2240, 0, 24, 0);	
 		
-		CreatePath(24, GRAVEYARD_CHURCH_WRAP_OFFSET, 0, 25, 260);		
+		CreatePath(24, 2048.0f, 0, 25, 260);		
 		CreatePath(9, -4210, 0, 27, 0);
 
 		// Seven forward entry points, spaced 1020 units apart apart from the gap around 0, that

@@ -186,10 +186,9 @@ public partial class SGGameLogic : MonoBehaviour
 			for (int i = 0; i < m_nGateDoorLeftVertexCount; ++i)
 			{
 				m_hGateDoorLeftVertexArray[i] = m_hGateDoorLeftMorphData[i].vInitialPos = m_hGateDoorLeft.hMesh.vertices[i];
-				// Vertices left of x = 32 (the negated hatch-block minimum, so -(-32)) are flagged
-				// to be ignored by the gate morph; e.g. a vertex at x = 20 is ignored, one at x =
-				// 40 is not.
-				m_hGateDoorLeftMorphData[i].bIgnore = (m_hGateDoorLeftVertexArray[i].x < -CELLARHATCH_BLOCK_MIN_OFFSET_X);
+				// Vertices left of x = 32 are flagged to be ignored by the gate morph; e.g. a
+				// vertex at x = 20 is ignored, one at x = 40 is not.
+				m_hGateDoorLeftMorphData[i].bIgnore = (m_hGateDoorLeftVertexArray[i].x < 32.0f);
 			}
 			m_nGateDoorRightVertexCount = m_hGateDoorRight.hMesh.vertexCount;
 			m_hGateDoorRightVertexArray = new Vector3[m_nGateDoorRightVertexCount];
@@ -197,9 +196,9 @@ public partial class SGGameLogic : MonoBehaviour
 			for (int i = 0; i < m_nGateDoorRightVertexCount; ++i)
 			{
 				m_hGateDoorRightVertexArray[i] = m_hGateDoorRightMorphData[i].vInitialPos = m_hGateDoorRight.hMesh.vertices[i];
-				// The right door uses the opposite test against -32 itself, so any vertex with x
+				// The right door uses the opposite test against -32, so any vertex with x
 				// above -32 is ignored; the two door halves therefore use mirrored cut lines.
-				m_hGateDoorRightMorphData[i].bIgnore = (m_hGateDoorRightVertexArray[i].x > CELLARHATCH_BLOCK_MIN_OFFSET_X);
+				m_hGateDoorRightMorphData[i].bIgnore = (m_hGateDoorRightVertexArray[i].x > -32.0f);
 			}
 
 

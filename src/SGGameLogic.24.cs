@@ -69,9 +69,9 @@ public partial class SGGameLogic {
     				m_fTimeSinceRuneStoneDust += fDeltaTime;
     				if( m_fTimeSinceRuneStoneDust >  0.4f ) {
     					m_fTimeSinceRuneStoneDust = 0.0f;
-    					// The dust spawn window is from -160 up to GRAVESTONE_FIRST_CODE_HEIGHT on
+    					// The dust spawn window is from -160 up to 160 on
     					// the first axis and from -112 to 64 on the second.
-    					GameLogic.EffectHandler.SpawnEffect( 24,Random.Range(-160.0f,GRAVESTONE_FIRST_CODE_HEIGHT),Random.Range(-112.0f,64.0f) );
+    					GameLogic.EffectHandler.SpawnEffect( 24,Random.Range(-160.0f,160.0f),Random.Range(-112.0f,64.0f) );
     				}
     			}
     			
@@ -256,7 +256,7 @@ public partial class SGGameLogic {
     						for( int i = 0; i <= 5; i++) {
     							
     							// Check for valid hit
-    							if( GameLogic.IsPointsWithinRadius(m_hRunePuzzlePartArray[i].hTransform.position.x,m_hRunePuzzlePartArray[i].hTransform.position.y,GameLogic.GetInputWorldPosX()+GameLogic.GetActiveRoomScrollOffsetX(),GameLogic.GetInputWorldPosY(),GRAVESTONE_SNAP_SPEED) ) {
+    							if( GameLogic.IsPointsWithinRadius(m_hRunePuzzlePartArray[i].hTransform.position.x,m_hRunePuzzlePartArray[i].hTransform.position.y,GameLogic.GetInputWorldPosX()+GameLogic.GetActiveRoomScrollOffsetX(),GameLogic.GetInputWorldPosY(),20.0f) ) {
     								
     								// Select this rune
     								OnRunePuzzleSelect(i);
@@ -380,7 +380,7 @@ public partial class SGGameLogic {
 						// time. For example, at a delta of 0.016 the remaining gap shrinks by 1.6
 						// percent each frame.
 						float fTransitionFadeValue = 1.0f - Mathf.Clamp01(m_fRuneStoneTransitionValue);
-						float fBlobScale = 96.0f + Mathf.Sin( GameLogic.GetTotalGameTime()*4.0f ) * GRAVESTONE_OUTRO_TOTALTIME;
+						float fBlobScale = 96.0f + Mathf.Sin( GameLogic.GetTotalGameTime()*4.0f ) * 16.0f;
 						
 						// Check for type of fade out
 						if( fTransitionFadeValue < 0.2f ) {
@@ -413,7 +413,7 @@ public partial class SGGameLogic {
 	    						// Modify blob scale
 								m_hRunePuzzleBlobArray[i].hTransitionData.vScale.x = m_hRunePuzzleBlobArray[i].hTransitionData.vScale.y = fBlobScale;
 								// The blob pulses in scale around 96 with an amplitude of
-								// GRAVESTONE_OUTRO_TOTALTIME.
+								// 16.
 								m_hRunePuzzleBlobArray[i].hTransform.localScale = m_hRunePuzzleBlobArray[i].hTransitionData.vScale;
 								
 							}
@@ -528,7 +528,7 @@ public partial class SGGameLogic {
 				if( !m_bRuneStoneTransitionInProgress ) {
 					// This is the same pulse formula as the transition fade, so the blob scale
 					// stays continuous when the transition starts.
-					float fBlobScale = 96.0f + Mathf.Sin( GameLogic.GetTotalGameTime()*4.0f ) * GRAVESTONE_OUTRO_TOTALTIME;
+					float fBlobScale = 96.0f + Mathf.Sin( GameLogic.GetTotalGameTime()*4.0f ) * 16.0f;
 					for( int i = 0; i < 3; i++ ) {
 						// Only slots whose renderers were enabled by the dirty-flag pass are
 						// animated.
@@ -562,7 +562,7 @@ public partial class SGGameLogic {
 						// The hover check uses the same parts 0 to 5 and the same radius as the
 						// selection.
 						for( int i = 0; i <= 5; i++) {
-							if( GameLogic.IsPointsWithinRadius(m_hRunePuzzlePartArray[i].hTransform.position.x,m_hRunePuzzlePartArray[i].hTransform.position.y,fInputWorldPosX,fInputWorldPosY,GRAVESTONE_SNAP_SPEED) ) {
+							if( GameLogic.IsPointsWithinRadius(m_hRunePuzzlePartArray[i].hTransform.position.x,m_hRunePuzzlePartArray[i].hTransform.position.y,fInputWorldPosX,fInputWorldPosY,20.0f) ) {
 								// One hit is enough; the loop stops after the cursor request.
 								GameLogic.RequestInteractiveCursor();
 								break;
@@ -745,10 +745,10 @@ public partial class SGGameLogic {
 						if( Mathf.Abs(fDisplacement) >= 1.0f ) {
 							// The drag sound fades toward full only while the stone moves at least
 							// one world unit per frame.
-							m_fMoveStoneCurrentVolume = Mathf.Lerp( m_fMoveStoneCurrentVolume,1.0f,Mathf.Clamp01(fDeltaTime*GRAVESTONE_OUTRO_TOTALTIME) );
+							m_fMoveStoneCurrentVolume = Mathf.Lerp( m_fMoveStoneCurrentVolume,1.0f,Mathf.Clamp01(fDeltaTime*16.0f) );
 						} else {
 							// Otherwise the drag sound fades toward silence.
-							m_fMoveStoneCurrentVolume = Mathf.Lerp( m_fMoveStoneCurrentVolume,0.0f,Mathf.Clamp01(fDeltaTime*GRAVESTONE_OUTRO_TOTALTIME) );
+							m_fMoveStoneCurrentVolume = Mathf.Lerp( m_fMoveStoneCurrentVolume,0.0f,Mathf.Clamp01(fDeltaTime*16.0f) );
 						}
 	    				// The computed volume is applied every frame while dragging.
 	    				GameLogic.SetGameAudioVolume( SFX_GRAVEYARD_STONE_MOVE ,m_fMoveStoneCurrentVolume );

@@ -162,7 +162,7 @@ public partial class SGGameLogic : MonoBehaviour
 					if ((m_fStateTime < 3f) && (m_nCurrentPuzzleIndex > 0))
 					{
 						SetPortalMaterialColorScaler(Mathf.Clamp01(m_fStateTime/2.9f));
-						m_hSeamlessPortalMusic.SetVolume(0.4f+Mathf.Clamp01(m_fStateTime/2.9f)*PORTAL_OUTROTEXT_BASEALPHA);
+						m_hSeamlessPortalMusic.SetVolume(0.4f+Mathf.Clamp01(m_fStateTime/2.9f)*0.6f);
 
 						// The world scale shrinks from 1.04 to 1.00 over 2.9 s along a smooth
 						// curve.
@@ -223,7 +223,7 @@ public partial class SGGameLogic : MonoBehaviour
 						{
 							m_hSeamlessPortalMusic.SetVolume(1f-GetAnimationTriggerInterpolator(0)*0.8f);
 
-							float fTargetPitch = PORTAL_OUTROTEXT_BASEALPHA+(float)m_nCurrentPuzzleIndex * 0.1f;
+							float fTargetPitch = 0.6f+(float)m_nCurrentPuzzleIndex * 0.1f;
 							m_hSeamlessPortalMusic.SetPitch(Mathf.Clamp01(fTargetPitch + GetAnimationTriggerInterpolator(0) * 0.05f));
 						}
 						else

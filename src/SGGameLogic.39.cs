@@ -390,7 +390,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                     //Update effect for vignette (storm effect)
                     float stormOpacity = Mathf.Clamp01(m_fPukeAnimTime / NIGHTRAVN_PUKE_TOTALTIME);
-                    GameLogic.SetVignetteScriptParams(stormOpacity * 1f * NIGHTRAVN_PUKE_TOTALTIME, 
+                    GameLogic.SetVignetteScriptParams(stormOpacity * 1f * 3.5f, 
                         stormOpacity * 1.5f, stormOpacity * 2f);
                     break;
                 }
@@ -398,7 +398,7 @@ public partial class SGGameLogic : MonoBehaviour
                 {
                     //Handle vignette for ravn
                     float stormOpacity = 1f - Mathf.Clamp01(m_fStateTime / 0.75f);
-                    GameLogic.SetVignetteScriptParams(stormOpacity * 1f * NIGHTRAVN_PUKE_TOTALTIME, 
+                    GameLogic.SetVignetteScriptParams(stormOpacity * 1f * 3.5f, 
                         stormOpacity * 1.5f, stormOpacity * 2f);
 
                     // The loops fade to silence over the first second of the outro.

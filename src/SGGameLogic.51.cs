@@ -181,7 +181,7 @@ public partial class SGGameLogic : MonoBehaviour
                 // first setup 0.
                 for(int i = 0; i < 12; i++)
                 {
-                    l_hScaleArray[i] = new Vector2(GRIMPARTICLE_HORIZONTAL_MOVEMENT, GRIMPARTICLE_HORIZONTAL_MOVEMENT);
+                    l_hScaleArray[i] = new Vector2(16.0f, 16.0f);
                 }
 
                 for (int i = 0; i < 12; i++)

@@ -147,7 +147,7 @@ public partial class SGGameLogic:MonoBehaviour {
 			m_fCurrentRotation += m_fCurrentRotationSpeed*fDeltaTime;
 			// Position eases toward the orbit point at a rate scaled by the fly size, which
 			// softens the path; the factor is clamped to 1 for long frames.
-			m_vPos = Vector3.Lerp(m_vPos, m_vTargetPos + (Quaternion.Euler(0.0f, 0.0f, m_fCurrentRotation))*m_vDir*m_fCurrentLength, Mathf.Clamp01(fDeltaTime*SUMMERFLY_VISUAL_SIZE));
+			m_vPos = Vector3.Lerp(m_vPos, m_vTargetPos + (Quaternion.Euler(0.0f, 0.0f, m_fCurrentRotation))*m_vDir*m_fCurrentLength, Mathf.Clamp01(fDeltaTime*16.0f));
 
 			m_hInst.hTransitionData.vPosition.x = m_vPos.x;
 			m_hInst.hTransitionData.vPosition.y = m_vPos.y;

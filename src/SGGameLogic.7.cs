@@ -723,7 +723,7 @@ public partial class SGGameLogic : MonoBehaviour
                                     bWalking = true;
 
                                     m_fHorizontalKeyInputDuration = 0.2f;
-                                    m_fCurrentWalkingSpeed = GRAVEYARD_CHURCH_WRAP_OFFSET;
+                                    m_fCurrentWalkingSpeed = 2048.0f;
 
 
                                     if(m_fCurrentScrollOffsetX < m_fCurrentRightRubberBandBegin && m_fScrollVelocityX < -0.5f)

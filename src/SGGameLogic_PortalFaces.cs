@@ -375,9 +375,9 @@ public partial class SGGameLogic: MonoBehaviour
 			}
 			
 			// Update companion highlight factor
-			float fCompanionHighlightScaleFactor = 0.5f + Mathf.Clamp01(m_fVisibleFaceInterpolator/2.0f)*0.2f + Mathf.Clamp01((m_fVisibleFaceInterpolator-2.0f)/14.0f)*PARTICLE_LIFETIME;
+			float fCompanionHighlightScaleFactor = 0.5f + Mathf.Clamp01(m_fVisibleFaceInterpolator/2.0f)*0.2f + Mathf.Clamp01((m_fVisibleFaceInterpolator-2.0f)/14.0f)*0.3f;
 			// Highlight scale starts at 0.5, gains up to 0.2 from the first two faces and up to
-			// PARTICLE_LIFETIME more over the next 14 points of the interpolator.
+			// 0.3 more over the next 14 points of the interpolator.
 			for(int i=(int)PART_HIGHLIGHT01; i<=(int)PART_HIGHLIGHT03; i++)
 			{
 				m_hPartArray[i].hTransitionData.vScale.x = 

@@ -498,34 +498,34 @@ public partial class SGGameLogic : MonoBehaviour
 			switch (num)
 			{
 			case 0:
-				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x - GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x + GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
+				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x - 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x + 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
 				break;
 			case 1:
-				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x + GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x - GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
+				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x + 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x - 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
 				break;
 			case 2:
-				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x + GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x - GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
+				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x + 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x - 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
 				break;
 			case 3:
-				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x - GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x + GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
+				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x - 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x + 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
 				break;
 			case 4:
-				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x - GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x + GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
+				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x - 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x + 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
 				break;
 			case 5:
-				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x + GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x - GRAVESTONE_SNAP_DELTA_THRESHOLD, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
-				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, GRAVESTONE_OUTRO_TOTALTIME));
+				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x + 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(21, vPosition.x - 28f, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
+				GameLogic.EffectHandler.SpawnEffect(22, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
 				break;
 			}
 		}

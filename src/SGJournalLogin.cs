@@ -23,7 +23,7 @@ public partial class SGGameLogic : MonoBehaviour
                 // fade out together.
                 if (m_fTimeSinceLoggedIn < 0.2f)
                 {
-                    float fAlpha = 1.0f - Mathf.Clamp01(m_fTimeSinceLoggedIn / LOGINFIELD_HIGHLIGHT_ALPHA);
+                    float fAlpha = 1.0f - Mathf.Clamp01(m_fTimeSinceLoggedIn / 0.15f);
                     for (int i = 0; i < 3; i++)
                     {
                         // Field and button meshes scale the fade by their current highlight alpha.
@@ -52,7 +52,7 @@ public partial class SGGameLogic : MonoBehaviour
                     // the fade starts from zero.
                     if (m_fTimeSinceLoggedIn < 0.4f)
                     {
-                        float fAlpha = Mathf.Clamp01((m_fTimeSinceLoggedIn - 0.2f) / LOGINFIELD_HIGHLIGHT_ALPHA);
+                        float fAlpha = Mathf.Clamp01((m_fTimeSinceLoggedIn - 0.2f) / 0.15f);
                         m_hLoginStatusText.SetTextAlphaColor(fAlpha);
                         GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hLoginStatus, fAlpha);
                     }
@@ -67,7 +67,7 @@ public partial class SGGameLogic : MonoBehaviour
 
                     // This check comes first so it wins over the text stages below. Setting
                     // nUserData to 0 asks the owner to transition back.
-                    if (m_fTimeSinceLoggedIn > VIGNETTE_DEFAULT_INTENSITY)
+                    if (m_fTimeSinceLoggedIn > 4.5f)
                     {
                         nUserData = 0;//TRANSITION BACK
                     }

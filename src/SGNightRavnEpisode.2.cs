@@ -41,7 +41,7 @@ public partial class SGGameLogic : MonoBehaviour
                }
                else if (IsAnimationTriggerFinished(7))
                {
-                  m_hCellarFire.SetCurrentPos(GameLogic.GetActiveRoomScrollOffsetX() + GRAVEYARD_CHURCH_WRAP_OFFSET, m_hCellarFire.GetCurrentPosY());
+                  m_hCellarFire.SetCurrentPos(GameLogic.GetActiveRoomScrollOffsetX() + 2048.0f, m_hCellarFire.GetCurrentPosY());
                   m_hCellarCutscenePartArray[2].hTransitionData.vPosition.x = m_hCellarFire.GetCurrentPosX() - 161.0f;
                   m_hCellarCutscenePartArray[3].hTransitionData.vPosition.x = m_hCellarFire.GetCurrentPosX() + 161.0f;
 

@@ -694,7 +694,7 @@ public partial class SGGameLogic : MonoBehaviour
 				float fBlobAlpha = (0.3f) + Mathf.Sin(GameLogic.GetTotalGameTime()*6.0f) * 0.2f;
 				GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hHorseKeyBlobInst, fBlobAlpha * m_fHorseKeyCurrentAlpha);
 			}
-			if(m_hPartArray[6].hRenderer.enabled && m_fHorseKeyCurrentAlpha > RIVERHORSE_BLINK_TIME)
+			if(m_hPartArray[6].hRenderer.enabled && m_fHorseKeyCurrentAlpha > 0.25f)
 			{
 				m_hHorseKeyEffects.Update(fDeltaTime, m_hPartArray[6]);
 			}

@@ -102,7 +102,7 @@ public partial class SGGameLogic : MonoBehaviour
 							m_hClothLengthDamper.Stretch( Mathf.Abs(( m_fCurrentClothLength - 96.0f ) / 24.0f ));
 
 						m_vClothAttachPoint = m_vClothPivotPoint + vVector.normalized*m_fCurrentClothLength;
-						m_fCurrentClothRotation	= GameLogic.GetAngleFromPoints( m_vClothPivotPoint.x, m_vClothPivotPoint.y, m_vClothAttachPoint.x, m_vClothAttachPoint.y ) - CATCHABLE_THRESHOLD_POS_Y;
+						m_fCurrentClothRotation	= GameLogic.GetAngleFromPoints( m_vClothPivotPoint.x, m_vClothPivotPoint.y, m_vClothAttachPoint.x, m_vClothAttachPoint.y ) - 180.0f;
 
 						m_fTimeSinceResetRotation	= 0.0f;
 						// The drag angle becomes the starting amplitude of the swing that begins
