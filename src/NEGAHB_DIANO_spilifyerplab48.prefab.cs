@@ -1,8 +1,4 @@
 using UnityEngine;
-using System;
-using System.Net.Sockets;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
 
 
 public partial class SGGameLogic : MonoBehaviour

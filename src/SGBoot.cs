@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 /// <summary>
 /// Runs the one-off boot sequence, one step per state and at most one step per frame, starting only

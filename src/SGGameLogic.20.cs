@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Timers;
 
 
 public partial class SGGameLogic : MonoBehaviour

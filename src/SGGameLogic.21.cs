@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using SGGameObject = SGGameUtils.SGGameObject;
 using SGTransitionData = SGGameUtils.SGTransitionData;

@@ -4,7 +4,6 @@
  *  
 */
 using UnityEngine;
-using System;
 
 /** Stargazers game point of entry */
 public partial class SGGameLogic : MonoBehaviour

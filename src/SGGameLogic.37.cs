@@ -1,6 +1,4 @@
 using UnityEngine;
-using System.Linq;
-using System.Security.Cryptography;
 
 public partial class SGGameLogic : MonoBehaviour
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using System;
-
 // <summary>
 // The main logic class.
 // </summary>

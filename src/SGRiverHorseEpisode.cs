@@ -1,7 +1,5 @@
-using System;
 using UnityEngine;
 using SGGameObject = SGGameUtils.SGGameObject;
-using SGTransitionAnimation2D = SGGameUtils.SGTransitionAnimation2D;
 
 public partial class SGGameLogic : MonoBehaviour
 {
