@@ -16,11 +16,11 @@ public partial class SGGameLogic
 			if (this.m_bTouchActive && !SGGameLogic.SGPortalPuzzle.GameUtils.InputHandler.IsTouchInProgress())
 			{
 				this.m_bTouchActive = false;
-				float num = Vector2.Distance(this.m_vInitialTouchWorldPos, this.m_vCurrentTouchWorldPos);
-				if (this.m_fTimeSinceTouchActivate < 0.25f && num > 100f)
+				float fDragDistance = Vector2.Distance(this.m_vInitialTouchWorldPos, this.m_vCurrentTouchWorldPos);
+				if (this.m_fTimeSinceTouchActivate < 0.25f && fDragDistance > 100f)
 				{
-					float num2 = Mathf.Min(num, 360f);
-					this.m_fCurrentRotationSpeed += num2 * this.m_fLastRotationDirection;
+					float fFlingSpeed = Mathf.Min(fDragDistance, 360f);
+					this.m_fCurrentRotationSpeed += fFlingSpeed * this.m_fLastRotationDirection;
 					this.m_fCurrentRotationSpeed = Mathf.Clamp(this.m_fCurrentRotationSpeed, -360f, 360f);
 				}
 			}
@@ -43,34 +43,34 @@ public partial class SGGameLogic
 				this.m_fTimeSinceTouchActivate += fDeltaTime;
 				this.m_vCurrentTouchWorldPos.x = SGGameLogic.SGPortalPuzzle.GameLogic.GetInputWorldPosX();
 				this.m_vCurrentTouchWorldPos.y = SGGameLogic.SGPortalPuzzle.GameLogic.GetInputWorldPosY();
-				float angleFromPoints = SGGameLogic.SGPortalPuzzle.GameLogic.GetAngleFromPoints(0f, 0f, this.m_vCurrentTouchWorldPos.x, this.m_vCurrentTouchWorldPos.y);
+				float fTouchAngle = SGGameLogic.SGPortalPuzzle.GameLogic.GetAngleFromPoints(0f, 0f, this.m_vCurrentTouchWorldPos.x, this.m_vCurrentTouchWorldPos.y);
 				// The delta is wrapped into -180..180 so crossing the 0/360 seam keeps its sign,
 				// e.g. 350 to 10 gives +20 rather than -340.
-				float num3 = angleFromPoints - this.m_fRotateStartOffset;
-				if (num3 > 180f)
+				float fDeltaAngle = fTouchAngle - this.m_fRotateStartOffset;
+				if (fDeltaAngle > 180f)
 				{
-					num3 -= 360f;
+					fDeltaAngle -= 360f;
 				}
-				if (num3 < -180f)
+				if (fDeltaAngle < -180f)
 				{
-					num3 += 360f;
+					fDeltaAngle += 360f;
 				}
-				this.m_fLastRotationDirection = Mathf.Sign(num3);
+				this.m_fLastRotationDirection = Mathf.Sign(fDeltaAngle);
 				// Touches within 60 of the centre are ignored, because the angle there changes
 				// sharply for tiny moves.
 				if (!SGGameLogic.SGPortalPuzzle.GameLogic.IsPointsWithinRadius(0f, 0f, this.m_vCurrentTouchWorldPos.x, this.m_vCurrentTouchWorldPos.y, 60f))
 				{
-					float num4 = Vector2.Distance(this.m_vCurrentTouchWorldPos, this.m_vLastFrameTouchWorldPos);
+					float fRotationStep = Vector2.Distance(this.m_vCurrentTouchWorldPos, this.m_vLastFrameTouchWorldPos);
 					// The step is scaled from distance moved, e.g. 50 units gives 12, and capped
 					// at 32 so one frame cannot jump far.
-					num4 = Mathf.Clamp(num4 * 0.24f * this.m_fLastRotationDirection, -32f, 32f);
-					this.m_fTargetRotation -= num4;
-					this.m_fCurrentRotationSpeed += num4 * 4f;
+					fRotationStep = Mathf.Clamp(fRotationStep * 0.24f * this.m_fLastRotationDirection, -32f, 32f);
+					this.m_fTargetRotation -= fRotationStep;
+					this.m_fCurrentRotationSpeed += fRotationStep * 4f;
 					this.m_fCurrentRotationSpeed = Mathf.Clamp(this.m_fCurrentRotationSpeed, -360f, 360f);
 				}
 				// The reference angle and position advance every frame, even inside the dead
 				// radius, so the next delta stays per-frame.
-				this.m_fRotateStartOffset = angleFromPoints;
+				this.m_fRotateStartOffset = fTouchAngle;
 				this.m_vLastFrameTouchWorldPos = this.m_vCurrentTouchWorldPos;
 			}
 		}
@@ -85,42 +85,42 @@ public partial class SGGameLogic
 		{
 			// Symbol parts start at index 2, and the parent of each symbol part sits at 10 plus
 			// the same slot.
-			int num = 2 + this.m_nCodeLockCorrectCount;
-			int num2 = this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount];
-			// With clockwise turning the dial approaches from below, so the approach cell is num2
-			// - 1; with counter-clockwise turning it is num2 itself.
-			bool flag = (!bClockwise) ? (nCodeLockIndex > num2) : (nCodeLockIndex < num2 - 1);
-			bool flag2 = (!bClockwise) ? (nCodeLockIndex < num2) : (nCodeLockIndex >= num2);
-			bool flag3 = (!bClockwise) ? (nCodeLockIndex == num2) : (nCodeLockIndex == num2 - 1);
-			if (flag3)
+			int nSymbolPartIndex = 2 + this.m_nCodeLockCorrectCount;
+			int nTargetCodeLockIndex = this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount];
+			// With clockwise turning the dial approaches from below, so the approach cell is the target
+			// index - 1; with counter-clockwise turning it is the target index itself.
+			bool bMovedBack = (!bClockwise) ? (nCodeLockIndex > nTargetCodeLockIndex) : (nCodeLockIndex < nTargetCodeLockIndex - 1);
+			bool bTargetCrossed = (!bClockwise) ? (nCodeLockIndex < nTargetCodeLockIndex) : (nCodeLockIndex >= nTargetCodeLockIndex);
+			bool bApproachingTarget = (!bClockwise) ? (nCodeLockIndex == nTargetCodeLockIndex) : (nCodeLockIndex == nTargetCodeLockIndex - 1);
+			if (bApproachingTarget)
 			{
 				if ((bClockwise && fCodeLockTickInterpolator > 0.5f) || (!bClockwise && fCodeLockTickInterpolator < -0.5f))
 				{
 					float t = Mathf.Clamp01((Mathf.Abs(fCodeLockTickInterpolator) - 0.5f) / 0.5f);
-					this.m_hPartArray[num].hTransitionData.vPosition = Vector3.Lerp(this.m_hPartArray[num].vTransitionInitialPos, this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount], t);
-					this.m_hPartArray[num].hTransform.localPosition = this.m_hPartArray[num].hTransitionData.vPosition;
+					this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition = Vector3.Lerp(this.m_hPartArray[nSymbolPartIndex].vTransitionInitialPos, this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount], t);
+					this.m_hPartArray[nSymbolPartIndex].hTransform.localPosition = this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition;
 					this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount] = true;
 				}
 				else if (this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount])
 				{
-					this.m_hPartArray[num].hTransitionData.vPosition = this.m_hPartArray[num].vTransitionInitialPos;
-					this.m_hPartArray[num].hTransform.localPosition = this.m_hPartArray[num].hTransitionData.vPosition;
+					this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition = this.m_hPartArray[nSymbolPartIndex].vTransitionInitialPos;
+					this.m_hPartArray[nSymbolPartIndex].hTransform.localPosition = this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition;
 					this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount] = false;
 				}
 			}
-			else if (this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount] && flag != false)
+			else if (this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount] && bMovedBack != false)
 			{
-				this.m_hPartArray[num].hTransitionData.vPosition = this.m_hPartArray[num].vTransitionInitialPos;
-				this.m_hPartArray[num].hTransform.localPosition = this.m_hPartArray[num].hTransitionData.vPosition;
+				this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition = this.m_hPartArray[nSymbolPartIndex].vTransitionInitialPos;
+				this.m_hPartArray[nSymbolPartIndex].hTransform.localPosition = this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition;
 				this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount] = false;
 			}
 			else if (this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount])
 			{
-				if (flag2)
+				if (bTargetCrossed)
 				{
-					this.SetPartSprite(num, this.m_nCodeLockCorrectCount);
-					this.m_hPartArray[num].hTransitionData.vPosition = this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount];
-					this.m_hPartArray[num].hTransform.localPosition = this.m_hPartArray[num].hTransitionData.vPosition;
+					this.SetPartSprite(nSymbolPartIndex, this.m_nCodeLockCorrectCount);
+					this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition = this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount];
+					this.m_hPartArray[nSymbolPartIndex].hTransform.localPosition = this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition;
 					this.m_hPartArray[10 + this.m_nCodeLockCorrectCount].hTransform.localRotation = Quaternion.Euler(0f, 0f, this.m_hSymbolParentLockedRotation[this.m_nCodeLockCorrectCount]);
 					this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount] = false;
 					// The lock happens only once per index, because the dirty flag is cleared
@@ -145,39 +145,39 @@ public partial class SGGameLogic
 		/// </summary>
 		private void ProcessSymbolRepel(float fDeltaTime, int nCodeLockIndex, float fCodeLockTickInterpolator, bool bClockwise)
 		{
-			int num = 2 + this.m_nCodeLockCorrectCount - 1;
-			int num2 = (!bClockwise) ? (this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1] - 8) : (this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1] + 8);
-			bool flag = (!bClockwise) ? (nCodeLockIndex > num2) : (nCodeLockIndex < num2 - 1);
-			bool flag2 = (!bClockwise) ? (nCodeLockIndex < num2) : (nCodeLockIndex >= num2);
-			bool flag3 = (!bClockwise) ? (nCodeLockIndex == num2) : (nCodeLockIndex == num2 - 1);
-			if (flag3)
+			int nSymbolPartIndex = 2 + this.m_nCodeLockCorrectCount - 1;
+			int nTargetCodeLockIndex = (!bClockwise) ? (this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1] - 8) : (this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1] + 8);
+			bool bMovedBack = (!bClockwise) ? (nCodeLockIndex > nTargetCodeLockIndex) : (nCodeLockIndex < nTargetCodeLockIndex - 1);
+			bool bTargetCrossed = (!bClockwise) ? (nCodeLockIndex < nTargetCodeLockIndex) : (nCodeLockIndex >= nTargetCodeLockIndex);
+			bool bApproachingTarget = (!bClockwise) ? (nCodeLockIndex == nTargetCodeLockIndex) : (nCodeLockIndex == nTargetCodeLockIndex - 1);
+			if (bApproachingTarget)
 			{
 				if ((bClockwise && fCodeLockTickInterpolator > 0.5f) || (!bClockwise && fCodeLockTickInterpolator < -0.5f))
 				{
 					float t = Mathf.Clamp01((Mathf.Abs(fCodeLockTickInterpolator) - 0.5f) / 0.5f);
-					this.m_hPartArray[num].hTransitionData.vPosition = Vector3.Lerp(this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount - 1], this.m_hPartArray[num].vTransitionInitialPos, t);
-					this.m_hPartArray[num].hTransform.localPosition = this.m_hPartArray[num].hTransitionData.vPosition;
+					this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition = Vector3.Lerp(this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount - 1], this.m_hPartArray[nSymbolPartIndex].vTransitionInitialPos, t);
+					this.m_hPartArray[nSymbolPartIndex].hTransform.localPosition = this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition;
 					this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount - 1] = true;
 				}
 				else if (this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount - 1])
 				{
-					this.m_hPartArray[num].hTransitionData.vPosition = this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount - 1];
-					this.m_hPartArray[num].hTransform.localPosition = this.m_hPartArray[num].hTransitionData.vPosition;
+					this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition = this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount - 1];
+					this.m_hPartArray[nSymbolPartIndex].hTransform.localPosition = this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition;
 					this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount - 1] = false;
 				}
 			}
-			else if (this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount - 1] && flag != false)
+			else if (this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount - 1] && bMovedBack != false)
 			{
-				this.m_hPartArray[num].hTransitionData.vPosition = this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount - 1];
-				this.m_hPartArray[num].hTransform.localPosition = this.m_hPartArray[num].hTransitionData.vPosition;
+				this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition = this.m_hSymbolTargetPositionArray[this.m_nCodeLockCorrectCount - 1];
+				this.m_hPartArray[nSymbolPartIndex].hTransform.localPosition = this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition;
 				this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount - 1] = false;
 			}
 			else if (this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount - 1])
 			{
-				if (flag2)
+				if (bTargetCrossed)
 				{
-					this.m_hPartArray[num].hTransitionData.vPosition = this.m_hPartArray[num].vTransitionInitialPos;
-					this.m_hPartArray[num].hTransform.localPosition = this.m_hPartArray[num].hTransitionData.vPosition;
+					this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition = this.m_hPartArray[nSymbolPartIndex].vTransitionInitialPos;
+					this.m_hPartArray[nSymbolPartIndex].hTransform.localPosition = this.m_hPartArray[nSymbolPartIndex].hTransitionData.vPosition;
 					this.m_hSymbolCodeLockDirtyFlag[this.m_nCodeLockCorrectCount - 1] = false;
 					this.m_nCodeLockCorrectCount--;
 					SGGameLogic.SGPortalPuzzle.GameLogic.PlayGameAudio(SFX_PORTALKOSMO_REPEL, false);
@@ -214,9 +214,9 @@ public partial class SGGameLogic
 				}
 				else if (this.m_hBGMorphData[i].fMorphTimer > 0f)
 				{
-					float num = 0.95f + SGGameLogic.SGPortalPuzzle.GameUtils.GetSmoothInterpolator(this.m_hBGMorphData[i].fMorphTimer + 0.5f) * 0.1f;
+					float fPulseScale = 0.95f + SGGameLogic.SGPortalPuzzle.GameUtils.GetSmoothInterpolator(this.m_hBGMorphData[i].fMorphTimer + 0.5f) * 0.1f;
 					ref Vector3 ptr3 = ref this.m_hBGMorphVertexData[i];
-					ptr3 = this.m_hBGMorphData[i].vInitialPos * num;
+					ptr3 = this.m_hBGMorphData[i].vInitialPos * fPulseScale;
 				}
 			}
 			// The vertex array is assigned back to the mesh every frame; editing the array alone
@@ -229,16 +229,16 @@ public partial class SGGameLogic
 				{
 					// Animations are stored interleaved with two states per part, so the index is
 					// the state plus twice the part.
-					int num2 = this.m_nCurrentTransitionAnimState + j * 2;
-					if (this.m_hTransitionAnimation2DArray[num2] != null)
+					int nTransAnimIndex = this.m_nCurrentTransitionAnimState + j * 2;
+					if (this.m_hTransitionAnimation2DArray[nTransAnimIndex] != null)
 					{
 						if (this.m_nCurrentTransitionAnimState != 0)
 						{
-							this.m_hTransitionAnimation2DArray[num2].ApplyValues(this.m_fCurrentTransitionAnimTime, this.m_hCurrentTransitionData);
+							this.m_hTransitionAnimation2DArray[nTransAnimIndex].ApplyValues(this.m_fCurrentTransitionAnimTime, this.m_hCurrentTransitionData);
 						}
 						else
 						{
-							this.m_hTransitionAnimation2DArray[num2].ApplyValues(this.m_fCurrentTransitionAnimTime, this.m_hCurrentTransitionData, true);
+							this.m_hTransitionAnimation2DArray[nTransAnimIndex].ApplyValues(this.m_fCurrentTransitionAnimTime, this.m_hCurrentTransitionData, true);
 						}
 						// The part's own depth is kept so the animation cannot change its draw
 						// order.
@@ -262,9 +262,9 @@ public partial class SGGameLogic
 				// The spin speed decays toward zero at a rate of 4 per second, and this applies
 				// whether or not a touch is active.
 				this.m_fCurrentRotationSpeed = Mathf.Lerp(this.m_fCurrentRotationSpeed, 0f, Mathf.Clamp01(fDeltaTime * 4f));
-				float num3 = Mathf.Lerp(this.m_fCurrentRotation, this.m_fTargetRotation, Mathf.Clamp01(fDeltaTime * 24f));
-				float num4 = this.m_fCurrentRotation - num3;
-				this.m_fCodeLockTickRotation += num4;
+				float fNewRotation = Mathf.Lerp(this.m_fCurrentRotation, this.m_fTargetRotation, Mathf.Clamp01(fDeltaTime * 24f));
+				float fRotationDelta = this.m_fCurrentRotation - fNewRotation;
+				this.m_fCodeLockTickRotation += fRotationDelta;
 				// Every 45 degrees of motion plays one tick, cycling through 4 tick sounds.
 				if (this.m_fCodeLockTickRotation < -45f)
 				{
@@ -278,7 +278,7 @@ public partial class SGGameLogic
 					SGGameLogic.SGPortalPuzzle.GameLogic.PlayGameAudio(SFX_PORTALKOSMO_TICK_01 + this.m_nCurrentTickSoundIndex, false);
 					this.m_nCurrentTickSoundIndex = (this.m_nCurrentTickSoundIndex = this.m_nCurrentTickSoundIndex + 1) % 4;
 				}
-				this.m_fCodeLockRelativeRotation += num4;
+				this.m_fCodeLockRelativeRotation += fRotationDelta;
 				// Relative rotation is wrapped within ±720, giving 32 cells of 45 degrees, which
 				// leaves room for the ±8 cell offset used when repelling.
 				if (this.m_fCodeLockRelativeRotation < -720f)
@@ -290,63 +290,63 @@ public partial class SGGameLogic
 					this.m_fCodeLockRelativeRotation -= 720f;
 				}
 				// The cell index is floored, so -10 degrees gives -1, not 0.
-				int num5 = (int)(this.m_fCodeLockRelativeRotation / 45f);
+				int nCodeLockIndex = (int)(this.m_fCodeLockRelativeRotation / 45f);
 				if (this.m_fCodeLockRelativeRotation < 0f)
 				{
-					num5--;
+					nCodeLockIndex--;
 				}
 				float fCodeLockTickInterpolator = this.m_fCodeLockTickRotation / 45f;
 				if (this.m_nCodeLockCorrectCount == 0)
 				{
-					this.ProcessSymbolAttract(fDeltaTime, num5, fCodeLockTickInterpolator, true);
+					this.ProcessSymbolAttract(fDeltaTime, nCodeLockIndex, fCodeLockTickInterpolator, true);
 				}
 				else if (this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount] > this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
 				{
-					if (num5 > this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
+					if (nCodeLockIndex > this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
 					{
-						this.ProcessSymbolAttract(fDeltaTime, num5, fCodeLockTickInterpolator, true);
+						this.ProcessSymbolAttract(fDeltaTime, nCodeLockIndex, fCodeLockTickInterpolator, true);
 					}
-					else if (num5 < this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
+					else if (nCodeLockIndex < this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
 					{
-						this.ProcessSymbolRepel(fDeltaTime, num5, fCodeLockTickInterpolator, false);
+						this.ProcessSymbolRepel(fDeltaTime, nCodeLockIndex, fCodeLockTickInterpolator, false);
 					}
 				}
 				else if (this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount] < this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
 				{
-					if (num5 < this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
+					if (nCodeLockIndex < this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
 					{
-						this.ProcessSymbolAttract(fDeltaTime, num5, fCodeLockTickInterpolator, false);
+						this.ProcessSymbolAttract(fDeltaTime, nCodeLockIndex, fCodeLockTickInterpolator, false);
 					}
-					else if (num5 > this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
+					else if (nCodeLockIndex > this.m_hSymbolAttractCodeLockIndex[this.m_nCodeLockCorrectCount - 1])
 					{
-						this.ProcessSymbolRepel(fDeltaTime, num5, fCodeLockTickInterpolator, true);
+						this.ProcessSymbolRepel(fDeltaTime, nCodeLockIndex, fCodeLockTickInterpolator, true);
 					}
 				}
-				this.m_fCurrentRotation = num3;
-				Quaternion quaternion = Quaternion.Euler(0f, 0f, this.m_fCurrentRotation);
+				this.m_fCurrentRotation = fNewRotation;
+				Quaternion qDialRotation = Quaternion.Euler(0f, 0f, this.m_fCurrentRotation);
 				// Only symbols that are not locked follow the dial; locked symbols keep their
 				// fixed parent rotation.
 				for (int k = 7; k >= this.m_nCodeLockCorrectCount; k--)
 				{
-					this.m_hPartArray[10 + k].hTransform.localRotation = Quaternion.Slerp(this.m_hPartArray[10 + k].hTransform.localRotation, quaternion, Mathf.Clamp01(fDeltaTime * 24f));
+					this.m_hPartArray[10 + k].hTransform.localRotation = Quaternion.Slerp(this.m_hPartArray[10 + k].hTransform.localRotation, qDialRotation, Mathf.Clamp01(fDeltaTime * 24f));
 				}
-				float num6 = this.m_fCurrentRotation;
-				if (num6 < 0f)
+				float fWrappedRotation = this.m_fCurrentRotation;
+				if (fWrappedRotation < 0f)
 				{
 					// The rotation is moved into the non-negative range before the frame index is
 					// computed.
-					num6 += 360f + (float)((int)(num6 / -360f)) * 360f;
+					fWrappedRotation += 360f + (float)((int)(fWrappedRotation / -360f)) * 360f;
 				}
 				// There are 64 steps per turn (5.625 degrees each), and symbol sprites cycle
 				// through 8 frames with a per-symbol offset.
-				int num7 = (int)(num6 / 5.625f);
-				if (this.m_nCurrentSymbolAnimFrameOffset != num7)
+				int nSymbolAnimFrameOffset = (int)(fWrappedRotation / 5.625f);
+				if (this.m_nCurrentSymbolAnimFrameOffset != nSymbolAnimFrameOffset)
 				{
 					for (int l = 7; l >= this.m_nCodeLockCorrectCount; l--)
 					{
-						this.SetPartSprite(2 + l, (l + num7) % 8);
+						this.SetPartSprite(2 + l, (l + nSymbolAnimFrameOffset) % 8);
 					}
-					this.m_nCurrentSymbolAnimFrameOffset = num7;
+					this.m_nCurrentSymbolAnimFrameOffset = nSymbolAnimFrameOffset;
 					SGGameLogic.SGPortalPuzzle.GameLogic.PlayGameAudio(SFX_PORTALKOSMO_SYMBOL, false);
 				}
 				break;
@@ -385,9 +385,9 @@ public partial class SGGameLogic
 				if (this.IsAnimationTriggerFinished(3))
 				{
 					this.m_hPartArray[1].hRenderer.enabled = false;
-					for (int num8 = 28; num8 < 44; num8++)
+					for (int nPartIndex = 28; nPartIndex < 44; nPartIndex++)
 					{
-						this.m_hPartArray[num8].hRenderer.enabled = true;
+						this.m_hPartArray[nPartIndex].hRenderer.enabled = true;
 					}
 				}
 				if (this.m_fStateTime > 2.8f)
