@@ -12,13 +12,14 @@ public partial class SGGameLogic : MonoBehaviour
 				if (this.m_bSwitchPageInProgress)
 				{
 					this.m_fSwitchPageTimer += fDeltaTime;
-					// Transition runs 0.4 s; num goes 0 to 1. The outgoing page fades over the
-					// first half (1 - 2*num) and the incoming page over the second half ((num -
-					// 0.5) * 2), so the two are never both fully visible; at num 0.25 the old page
-					// is at 0.5 and the new one at 0.
-					float num = Mathf.Clamp01(this.m_fSwitchPageTimer / 0.4f);
-					this.m_hPageArray[this.m_nActivePageID].OnPageTransitionUpdate(Mathf.Clamp01(1f - num * 2f));
-					this.m_hPageArray[this.m_nRequestedPageID].OnPageTransitionUpdate(Mathf.Clamp01((num - 0.5f) * 2f));
+					// Transition runs 0.4 s; fSwitchInterpolator goes 0 to 1. The outgoing page
+					// fades over the first half (1 - 2*fSwitchInterpolator) and the incoming page
+					// over the second half ((fSwitchInterpolator - 0.5) * 2), so the two are never
+					// both fully visible; at fSwitchInterpolator 0.25 the old page is at 0.5 and
+					// the new one at 0.
+					float fSwitchInterpolator = Mathf.Clamp01(this.m_fSwitchPageTimer / 0.4f);
+					this.m_hPageArray[this.m_nActivePageID].OnPageTransitionUpdate(Mathf.Clamp01(1f - fSwitchInterpolator * 2f));
+					this.m_hPageArray[this.m_nRequestedPageID].OnPageTransitionUpdate(Mathf.Clamp01((fSwitchInterpolator - 0.5f) * 2f));
 					// Page 0 has no nav buttons, so button alpha is left alone when leaving it.
 					if (this.m_nActivePageID != 0)
 					{
@@ -28,7 +29,7 @@ public partial class SGGameLogic : MonoBehaviour
 						{
 							for (int i = 0; i < 3; i++)
 							{
-								SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[i], num * COMPANION_MENU_BASE_ALPHA * ((!this.IsButtonEnabled(i)) ? 0.5f : 1f));
+								SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[i], fSwitchInterpolator * COMPANION_MENU_BASE_ALPHA * ((!this.IsButtonEnabled(i)) ? 0.5f : 1f));
 							}
 						}
 						else if (this.m_nActivePageID >= 2 && this.m_nRequestedPageID == 1)
@@ -37,7 +38,7 @@ public partial class SGGameLogic : MonoBehaviour
 							// had when the switch began.
 							for (int j = 0; j < 3; j++)
 							{
-								SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[j], (1f - num) * this.m_hButtonAlpha[j]);
+								SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[j], (1f - fSwitchInterpolator) * this.m_hButtonAlpha[j]);
 							}
 						}
 						else
@@ -46,14 +47,14 @@ public partial class SGGameLogic : MonoBehaviour
 							// alpha for their enabled state.
 							for (int k = 0; k < 3; k++)
 							{
-								float newAlphaValue = Mathf.Lerp(this.m_hButtonAlpha[k], COMPANION_MENU_BASE_ALPHA * ((!this.IsButtonEnabled(k)) ? 0.5f : 1f), num);
+								float newAlphaValue = Mathf.Lerp(this.m_hButtonAlpha[k], COMPANION_MENU_BASE_ALPHA * ((!this.IsButtonEnabled(k)) ? 0.5f : 1f), fSwitchInterpolator);
 								SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[k], newAlphaValue);
 							}
 						}
 					}
-					// Finish only after the timer passes 0.4 so the last frame has drawn num at 1.
-					// The old page is reset before the ids swap, because after the swap
-					// m_nActivePageID points at the new page.
+					// Finish only after the timer passes 0.4 so the last frame has drawn
+					// fSwitchInterpolator at 1. The old page is reset before the ids swap, because
+					// after the swap m_nActivePageID points at the new page.
 					if (this.m_fSwitchPageTimer > 0.4f)
 					{
 						this.m_hPageArray[this.m_nActivePageID].Reset();
@@ -73,43 +74,43 @@ public partial class SGGameLogic : MonoBehaviour
 				}
 				else
 				{
-					int num2 = -1;
+					int nHoverIndex = -1;
 					// Key codes are cast from int constants; A or the first alt key means back
 					// (button 0), the other pair means forward (button 2). The index button 1 has
 					// no key.
-					bool flag = Input.GetKeyDown(KeyCode.A) || Input.GetKeyDown(KeyCode.LeftArrow);
-					bool flag2 = Input.GetKeyDown(KeyCode.D) || Input.GetKeyDown(KeyCode.RightArrow);
+					bool bBackKeyPressed = Input.GetKeyDown(KeyCode.A) || Input.GetKeyDown((KeyCode)SFX_NIGHTRAVN_RISE);
+					bool bForwardKeyPressed = Input.GetKeyDown((KeyCode)GAMEMUSIC) || Input.GetKeyDown((KeyCode)SFX_NIGHTRAVN_AWAKEN);
 					// Nav buttons only react on note pages (ids 2 and above).
 					if (this.m_nActivePageID >= 2)
 					{
 						for (int m = 0; m < 3; m++)
 						{
-							float num3 = this.m_hParent.hTransitionData.vPosition.x + this.m_hButtonArray[m].vTransitionInitialPos.x;
-							float num4 = this.m_hParent.hTransitionData.vPosition.y + this.m_hButtonArray[m].vTransitionInitialPos.y;
-							bool flag3 = this.IsButtonEnabled(m);
-							bool flag4 = (m == 0 && flag) || (m == 2 && flag2);
+							float fButtonX = this.m_hParent.hTransitionData.vPosition.x + this.m_hButtonArray[m].vTransitionInitialPos.x;
+							float fButtonY = this.m_hParent.hTransitionData.vPosition.y + this.m_hButtonArray[m].vTransitionInitialPos.y;
+							bool bButtonEnabled = this.IsButtonEnabled(m);
+							bool bKeyPressed = (m == 0 && bBackKeyPressed) || (m == 2 && bForwardKeyPressed);
 							// Hit test uses the button's start position plus the parent's position
 							// with a 16 unit radius, so it ignores any scaling or animation of the
 							// button.
-							if (flag3 && (flag4 || SGCompanionMenu.GameLogic.IsPointsWithinRadius(num3, num4, fInputWorldPosX, fInputWorldPosY, 16f)))
+							if (bButtonEnabled && (bKeyPressed || SGCompanionMenu.GameLogic.IsPointsWithinRadius(fButtonX, fButtonY, fInputWorldPosX, fInputWorldPosY, 16f)))
 							{
-								num2 = m;
+								nHoverIndex = m;
 								// Hover raises alpha by fDeltaTime per second, capped at 0.6.
 								this.m_hButtonAlpha[m] += fDeltaTime;
 								this.m_hButtonAlpha[m] = Mathf.Min(this.m_hButtonAlpha[m], 0.6f);
 								SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[m], this.m_hButtonAlpha[m]);
 								// A key press acts at once; hover alone only highlights, a touch
 								// is needed to act.
-								if (flag4 || bTouchInProgress)
+								if (bKeyPressed || bTouchInProgress)
 								{
-									int num5 = this.m_nActivePageID;
+									int nTargetPageID = this.m_nActivePageID;
 									switch (m)
 									{
 									case 0:
 										// Back stops at entry 0 and forward at 94, so the index
 										// stays within the note array when that holds at least 95
-										// entries. At a limit num5 stays the active page and no
-										// switch starts.
+										// entries. At a limit nTargetPageID stays the active page
+										// and no switch starts.
 										if (this.m_nCurrentNoteEntryIndex > 0)
 										{
 											this.m_nCurrentNoteEntryIndex--;
@@ -117,12 +118,12 @@ public partial class SGGameLogic : MonoBehaviour
 											// can be filled while the outgoing one is still shown;
 											// the target is always the note page that is not
 											// active.
-											num5 = ((this.m_nActivePageID != 2) ? 2 : 3);
-											((SGJournalNotePage)this.m_hPageArray[num5]).SetNoteEntryData(this.m_hNoteEntryDataArray[this.m_nCurrentNoteEntryIndex]);
+											nTargetPageID = ((this.m_nActivePageID != 2) ? 2 : 3);
+											((SGJournalNotePage)this.m_hPageArray[nTargetPageID]).SetNoteEntryData(this.m_hNoteEntryDataArray[this.m_nCurrentNoteEntryIndex]);
 										}
 										break;
 									case 1:
-										num5 = 1;
+										nTargetPageID = 1;
 										// -1 marks that no note is open.
 										this.m_nCurrentNoteEntryIndex = -1;
 										break;
@@ -130,16 +131,16 @@ public partial class SGGameLogic : MonoBehaviour
 										if (this.m_nCurrentNoteEntryIndex < 94)
 										{
 											this.m_nCurrentNoteEntryIndex++;
-											num5 = ((this.m_nActivePageID != 2) ? 2 : 3);
-											((SGJournalNotePage)this.m_hPageArray[num5]).SetNoteEntryData(this.m_hNoteEntryDataArray[this.m_nCurrentNoteEntryIndex]);
+											nTargetPageID = ((this.m_nActivePageID != 2) ? 2 : 3);
+											((SGJournalNotePage)this.m_hPageArray[nTargetPageID]).SetNoteEntryData(this.m_hNoteEntryDataArray[this.m_nCurrentNoteEntryIndex]);
 										}
 										break;
 									}
 									// Only start a switch when the target differs, so a press at
 									// either end plays no sound.
-									if (this.m_nActivePageID != num5)
+									if (this.m_nActivePageID != nTargetPageID)
 									{
-										this.m_nRequestedPageID = num5;
+										this.m_nRequestedPageID = nTargetPageID;
 										this.m_fSwitchPageTimer = 0f;
 										this.m_bSwitchPageInProgress = true;
 										SGCompanionMenu.GameLogic.PlayGameAudio(SFX_COMPANION_SWITCHPAGE, false);
@@ -161,7 +162,7 @@ public partial class SGGameLogic : MonoBehaviour
 								// base alpha, or at the highlight scale factor for disabled
 								// buttons.
 								this.m_hButtonAlpha[m] -= fDeltaTime * 2f;
-								this.m_hButtonAlpha[m] = Mathf.Max(this.m_hButtonAlpha[m], (!flag3) ? 0.1f : COMPANION_MENU_BASE_ALPHA);
+								this.m_hButtonAlpha[m] = Mathf.Max(this.m_hButtonAlpha[m], (!bButtonEnabled) ? 0.1f : COMPANION_MENU_BASE_ALPHA);
 								SGCompanionMenu.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[m], this.m_hButtonAlpha[m]);
 							}
 							// Once a switch starts, later buttons are skipped this frame so their
@@ -173,11 +174,11 @@ public partial class SGGameLogic : MonoBehaviour
 							// Scale grows with alpha above base: the ratio saturates at 1 once
 							// alpha is 0.4/6 (about 0.067) over base, so the pop is almost
 							// immediate.
-							float num6 = Mathf.Clamp01((this.m_hButtonAlpha[m] - COMPANION_MENU_BASE_ALPHA) / 0.4f * 6f);
-							this.m_hButtonArray[m].hTransitionData.vScale.x = this.m_hButtonArray[m].vTransitionInitialScale.x + num6 * this.m_hButtonArray[m].vTransitionInitialScale.x * COMPANION_HIGHLIGHT_SCALEFACTOR;
+							float fScaleRatio = Mathf.Clamp01((this.m_hButtonAlpha[m] - COMPANION_MENU_BASE_ALPHA) / 0.4f * 6f);
+							this.m_hButtonArray[m].hTransitionData.vScale.x = this.m_hButtonArray[m].vTransitionInitialScale.x + fScaleRatio * this.m_hButtonArray[m].vTransitionInitialScale.x * COMPANION_HIGHLIGHT_SCALEFACTOR;
 							// The y scale also uses the initial x scale, so growth is equal in
 							// both axes rather than proportional.
-							this.m_hButtonArray[m].hTransitionData.vScale.y = this.m_hButtonArray[m].vTransitionInitialScale.y + num6 * this.m_hButtonArray[m].vTransitionInitialScale.x * COMPANION_HIGHLIGHT_SCALEFACTOR;
+							this.m_hButtonArray[m].hTransitionData.vScale.y = this.m_hButtonArray[m].vTransitionInitialScale.y + fScaleRatio * this.m_hButtonArray[m].vTransitionInitialScale.x * COMPANION_HIGHLIGHT_SCALEFACTOR;
 							this.m_hButtonArray[m].hTransform.localScale = this.m_hButtonArray[m].hTransitionData.vScale;
 						}
 					}
@@ -185,22 +186,22 @@ public partial class SGGameLogic : MonoBehaviour
 					// Changing hover plays a sound only when landing on a button and at least 0.08
 					// s after the last one, which stops flicker between buttons from spamming
 					// audio.
-					if (this.m_nHighlightIndex != num2)
+					if (this.m_nHighlightIndex != nHoverIndex)
 					{
-						if (num2 != -1 && this.m_fTimeSinceHighlightChange > 0.08f)
+						if (nHoverIndex != -1 && this.m_fTimeSinceHighlightChange > 0.08f)
 						{
 							this.m_fTimeSinceHighlightChange = 0f;
 							SGCompanionMenu.GameLogic.PlayGameAudio(SFX_COMPANION_MOUSEOVER_DEFAULT, false);
 						}
-						this.m_nHighlightIndex = num2;
+						this.m_nHighlightIndex = nHoverIndex;
 					}
 					if (!this.m_bSwitchPageInProgress)
 					{
-						int num3;
-						// The active page gets input only when no switch is running; num3 is -1
-						// when the page chose nothing.
-						this.m_hPageArray[this.m_nActivePageID].OnPageUpdate(fDeltaTime, bTouchInProgress, fInputWorldPosX, fInputWorldPosY, out num3);
-						if (num3 != -1)
+						int nSelectedEntry;
+						// The active page gets input only when no switch is running;
+						// nSelectedEntry is -1 when the page chose nothing.
+						this.m_hPageArray[this.m_nActivePageID].OnPageUpdate(fDeltaTime, bTouchInProgress, fInputWorldPosX, fInputWorldPosY, out nSelectedEntry);
+						if (nSelectedEntry != -1)
 						{
 							switch (this.m_nActivePageID)
 							{
@@ -209,10 +210,10 @@ public partial class SGGameLogic : MonoBehaviour
 								this.m_nRequestedPageID = 1;
 								break;
 							case 1:
-								this.m_nCurrentNoteEntryIndex = num3;
+								this.m_nCurrentNoteEntryIndex = nSelectedEntry;
 								// Even entries open on page 2 and odd entries on page 3, so
 								// neighbouring notes go to different pages.
-								this.m_nRequestedPageID = 2 + num3 % 2;
+								this.m_nRequestedPageID = 2 + nSelectedEntry % 2;
 								((SGJournalNotePage)this.m_hPageArray[this.m_nRequestedPageID]).SetNoteEntryData(this.m_hNoteEntryDataArray[this.m_nCurrentNoteEntryIndex]);
 								SGCompanionMenu.GameLogic.PlayGameAudio(SFX_COMPANION_SWITCHPAGE, false);
 								break;
@@ -241,16 +242,16 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_hButtonArray = new SGGameUtils.SGGameObject[3];
 			for (int i = 0; i < 3; i++)
 			{
-				float num = 0f;
+				float fButtonX = 0f;
 				// Rows sit 80 units apart going down from -80; the sign-in button is moved by
 				// 24 and its label moved back, so the text stays on the unpadded
 				// row.
-				float num2 = -80f - (float)i * 80f;
+				float fButtonY = -80f - (float)i * 80f;
 				// Fields are 280 wide and the button is 32 wide; all are 32 high.
-				float num3 = (float)((i >= 2) ? 32 : 280);
+				float fButtonWidth = (float)((i >= 2) ? 32 : 280);
 				if (i == 2)
 				{
-					num2 += 24f;
+					fButtonY += 24f;
 				}
 				this.m_hButtonArray[i] = SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
 				this.m_hButtonArray[i].hGameObject.name = "btn" + i;
@@ -258,8 +259,8 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hButtonArray[i].hGameObject.layer = 8;
 				// Chained assignment keeps the transform, the transition data and the initial
 				// position the same, which the menu's hit tests and reset code depend on.
-				this.m_hButtonArray[i].hTransform.localPosition = (this.m_hButtonArray[i].hTransitionData.vPosition = (this.m_hButtonArray[i].vTransitionInitialPos = new Vector3(num, num2, 0f)));
-				this.m_hButtonArray[i].hTransform.localScale = (this.m_hButtonArray[i].hTransitionData.vScale = (this.m_hButtonArray[i].vTransitionInitialScale = new Vector3(num3, 32f, 1f)));
+				this.m_hButtonArray[i].hTransform.localPosition = (this.m_hButtonArray[i].hTransitionData.vPosition = (this.m_hButtonArray[i].vTransitionInitialPos = new Vector3(fButtonX, fButtonY, 0f)));
+				this.m_hButtonArray[i].hTransform.localScale = (this.m_hButtonArray[i].hTransitionData.vScale = (this.m_hButtonArray[i].vTransitionInitialScale = new Vector3(fButtonWidth, 32f, 1f)));
 				this.m_hButtonArray[i].hRenderer.enabled = false;
 				if (i < 2)
 				{
@@ -269,17 +270,17 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hButtonArray[i].hMesh, 0.03125f, 0.03125f, 0.09375f, 0.9375f);
 				}
-				float num4 = this.m_hParent.hTransitionData.vPosition.x + num;
-				float num5 = this.m_hParent.hTransitionData.vPosition.y + num2;
+				float fTextX = this.m_hParent.hTransitionData.vPosition.x + fButtonX;
+				float fTextY = this.m_hParent.hTransitionData.vPosition.y + fButtonY;
 				this.m_hButtonTextArray[i] = new SGGameUI.SGTextRect();
 				if (i < 2)
 				{
-					this.m_hButtonTextArray[i].Init(num4, num5 + 5f, -1, 0, 16, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+					this.m_hButtonTextArray[i].Init(fTextX, fTextY + 5f, -1, 0, 16, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
 					this.m_hButtonTextArray[i].SetCustomDepth(COMPANION_TEXT_DEFAULT_Z);
 				}
 				else
 				{
-					this.m_hButtonTextArray[i].Init(num4, num5 - 24f, -1, 0, 12, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+					this.m_hButtonTextArray[i].Init(fTextX, fTextY - 24f, -1, 0, 12, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
 					this.m_hButtonTextArray[i].SetText(SGLocalization.TEXT[SGLocalization.SGT_JOURNAL_LOGIN_SIGNIN]);
 					this.m_hButtonTextArray[i].SetCustomDepth(COMPANION_TEXT_DEFAULT_Z);
 				}
@@ -298,10 +299,10 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_hLoginTextArray = new SGGameUI.SGTextRect[2];
 			for (int j = 0; j < 2; j++)
 			{
-				float x = this.m_hParent.hTransitionData.vPosition.x;
-				float num2 = this.m_hParent.hTransitionData.vPosition.y - 50f - (float)j * 80f;
+				float fCaptionX = this.m_hParent.hTransitionData.vPosition.x;
+				float fCaptionY = this.m_hParent.hTransitionData.vPosition.y - 50f - (float)j * 80f;
 				this.m_hLoginTextArray[j] = new SGGameUI.SGTextRect();
-				this.m_hLoginTextArray[j].Init(x, num2, -1, 0, 16, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+				this.m_hLoginTextArray[j].Init(fCaptionX, fCaptionY, -1, 0, 16, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
 				// Captions come from consecutive localisation ids: user, then the next id for
 				// password.
 				this.m_hLoginTextArray[j].SetText(SGLocalization.TEXT[SGLocalization.GetUID(SGLocalization.SGT_JOURNAL_LOGIN_USER) + j]);
@@ -414,11 +415,11 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				for (int i = 0; i < 3; i++)
 				{
-					float num = fInterpolator * this.m_hButtonAlpha[i];
+					float fButtonAlpha = fInterpolator * this.m_hButtonAlpha[i];
 					// Field text fades with the full interpolator, while the button label follows
 					// the button's scaled alpha.
-					this.m_hButtonTextArray[i].SetTextAlphaColor((i < 2) ? fInterpolator : num);
-					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[i], num);
+					this.m_hButtonTextArray[i].SetTextAlphaColor((i < 2) ? fInterpolator : fButtonAlpha);
+					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[i], fButtonAlpha);
 				}
 				for (int j = 0; j < 2; j++)
 				{
