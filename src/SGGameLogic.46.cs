@@ -14,7 +14,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				SGGameLogic.SGRoom.GameUtils = (SGGameUtils)GameObject.Find("core").GetComponent("SGGameUtils");
 			}
-			GameObject obj = GameObject.Find("gameworld");
+			GameObject hGameWorld = GameObject.Find("gameworld");
 			this.m_nEnvType = nEnvType;
 			this.m_nBgndType = nBgndType;
 			this.m_nRoomIndex = nRoomIndex;
@@ -22,9 +22,9 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_nBoundaryLayerIndex = 0;
 			// Converts the global room index into a 1-based number within this environment, so
 			// room offset+0 loads prefix plus "01".
-			int num = nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[nEnvType];
-			this.m_hRoomParent = SGGameLogic.SGRoom.GameUtils.GameObjectHandler.CreateSGGameObject(SGGameLogic.ENV_PREFIX_TABLE[this.m_nEnvType] + (num + 1).ToString("d2"));
-			this.m_hRoomParent.hTransform.parent = obj.transform;
+			int nRoomPrefixMapIndex = nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[nEnvType];
+			this.m_hRoomParent = SGGameLogic.SGRoom.GameUtils.GameObjectHandler.CreateSGGameObject(SGGameLogic.ENV_PREFIX_TABLE[this.m_nEnvType] + (nRoomPrefixMapIndex + 1).ToString("d2"));
+			this.m_hRoomParent.hTransform.parent = hGameWorld.transform;
 			this.m_hLayerArray = new SGGameLogic.SGLayer[this.m_nLayerCount];
 			for (int i = 0; i < this.m_nLayerCount; i++)
 			{
@@ -157,36 +157,36 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_hLayerParent.hTransform.parent = hParent.hTransform;
 			this.m_hLayerHolder = SGGameLogic.SGLayer.GameUtils.GameObjectHandler.CreateSGGameObject("holder");
 			this.m_hLayerHolder.hTransform.parent = this.m_hLayerParent.hTransform;
-			float num = 0f;
+			float fLayerDepth = 0f;
 			// Each layer index sets its own depth offset and shrink factor; any other index keeps
 			// depth 0 and a shrink factor of 0.
 			switch (nLayerIndex)
 			{
 			case 0:
-				num = 50f;
+				fLayerDepth = 50f;
 				this.m_fTransitionScaleFactor = 0.3f;
 				break;
 			case 1:
-				num = -10f;
+				fLayerDepth = -10f;
 				this.m_fTransitionScaleFactor = 0.4f;
 				break;
 			case 2:
-				num = -20f;
+				fLayerDepth = -20f;
 				this.m_fTransitionScaleFactor = 0.5f;
 				break;
 			case 3:
-				num = -40f;
+				fLayerDepth = -40f;
 				this.m_fTransitionScaleFactor = 0.6f;
 				break;
 			case 4:
-				num = -50f;
+				fLayerDepth = -50f;
 				this.m_fTransitionScaleFactor = 0.46f;
 				break;
 			}
-			this.m_hLayerParent.vTransitionInitialPos.z = (this.m_hLayerParent.hTransitionData.vPosition.z = num);
+			this.m_hLayerParent.vTransitionInitialPos.z = (this.m_hLayerParent.hTransitionData.vPosition.z = fLayerDepth);
 			this.m_hLayerParent.hTransform.localPosition = this.m_hLayerParent.hTransitionData.vPosition;
-			int num2 = nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[nEnvType];
-			this.m_hLayerItemArray = SGGameLogic.SGLayer.GameUtils.GameObjectHandler.CreateSGGameObjectsViaMeshCollection("room_" + SGGameLogic.ENV_PREFIX_TABLE[nEnvType] + (num2 + 1).ToString("d2"), this.m_hLayerParent.hGameObject.name, ref SGGameLogic.MATERIAL_INDEX_TABLE, SGGameLogic.MATERIAL_RESOURCE_PREFIX);
+			int nRoomPrefixMapIndex = nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[nEnvType];
+			this.m_hLayerItemArray = SGGameLogic.SGLayer.GameUtils.GameObjectHandler.CreateSGGameObjectsViaMeshCollection("room_" + SGGameLogic.ENV_PREFIX_TABLE[nEnvType] + (nRoomPrefixMapIndex + 1).ToString("d2"), this.m_hLayerParent.hGameObject.name, ref SGGameLogic.MATERIAL_INDEX_TABLE, SGGameLogic.MATERIAL_RESOURCE_PREFIX);
 			if (this.m_hLayerItemArray == null)
 			{
 				this.m_nLayerItemCount = 0;
@@ -203,7 +203,7 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hLayerItemFlags = new int[this.m_nLayerItemCount];
 				for (int i = 0; i < this.m_nLayerItemCount; i++)
 				{
-					float num3 = 0f;
+					float fItemDepth = 0f;
 					this.m_hLayerItemFlags[i] = 0;
 					// Any item whose name contains "gear" gets flag 16 and makes the layer rotate
 					// its items continuously.
@@ -213,7 +213,7 @@ public partial class SGGameLogic : MonoBehaviour
 						this.m_bItemContinuousRotation = true;
 					}
 					this.m_hLayerItemArray[i].hTransform.parent = this.m_hLayerHolder.hTransform;
-					this.m_hLayerItemArray[i].vTransitionInitialPos.z = (this.m_hLayerItemArray[i].hTransitionData.vPosition.z = num3);
+					this.m_hLayerItemArray[i].vTransitionInitialPos.z = (this.m_hLayerItemArray[i].hTransitionData.vPosition.z = fItemDepth);
 					this.m_hLayerItemArray[i].hTransform.localPosition = this.m_hLayerItemArray[i].hTransitionData.vPosition;
 				}
 			}
@@ -240,14 +240,14 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hLayerParent.hTransform.localScale = this.m_hLayerParent.hTransitionData.vScale;
 				// Culling is applied after the new scale so that visibility uses the scaled layer.
 				this.ApplyTransitionCulling(hPath);
-				float num = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
+				float fItemFade = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
 				for (int i = 0; i < this.m_nLayerItemCount; i++)
 				{
 					// Flag 8 marks items already tinted, so items culled later in the transition
 					// still get their fade value updated.
 					if (this.m_hLayerItemArray[i].hRenderer.enabled || (this.m_hLayerItemFlags[i] & 8) != 0)
 					{
-						SGGameLogic.SGLayer.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hLayerItemArray[i], num);
+						SGGameLogic.SGLayer.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hLayerItemArray[i], fItemFade);
 						this.m_hLayerItemFlags[i] |= 8;
 					}
 				}
@@ -286,7 +286,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				SGGameLogic.SGRoom.GameUtils = (SGGameUtils)GameObject.Find("core").GetComponent("SGGameUtils");
 			}
-			GameObject obj = GameObject.Find("gameworld");
+			GameObject hGameWorld = GameObject.Find("gameworld");
 			this.m_nEnvType = nEnvType;
 			this.m_nBgndType = nBgndType;
 			this.m_nRoomIndex = nRoomIndex;
@@ -295,9 +295,9 @@ public partial class SGGameLogic : MonoBehaviour
 			// that holds the shed decal.
 			this.m_nBoundaryLayerIndex = 1;
 			this.m_nForegroundLayerIndex = 3;
-			int num = this.m_nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[this.m_nEnvType];
-			this.m_hRoomParent = SGGameLogic.SGRoom.GameUtils.GameObjectHandler.CreateSGGameObject(SGGameLogic.ENV_PREFIX_TABLE[this.m_nEnvType] + (num + 1).ToString("d2"));
-			this.m_hRoomParent.hTransform.parent = obj.transform;
+			int nRoomPrefixMapIndex = this.m_nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[this.m_nEnvType];
+			this.m_hRoomParent = SGGameLogic.SGRoom.GameUtils.GameObjectHandler.CreateSGGameObject(SGGameLogic.ENV_PREFIX_TABLE[this.m_nEnvType] + (nRoomPrefixMapIndex + 1).ToString("d2"));
+			this.m_hRoomParent.hTransform.parent = hGameWorld.transform;
 			this.m_hLayerArray = new SGGameLogic.SGLayer[this.m_nLayerCount];
 			// Array slots 0 to 3 use mesh layer indices 2 to 5, so array position and layer name
 			// differ by 2.
@@ -335,10 +335,10 @@ public partial class SGGameLogic : MonoBehaviour
 		public override void UpdateDuringFrontTransition(float fTransitionValue, SGGameLogic.SGPath hPath)
 		{
 			base.UpdateDuringFrontTransition(fTransitionValue, hPath);
-			bool flag = hPath.GetDestPath().GetRoomIndex() == 23 || SGGameLogic.SGRoom.GameLogic.GetTransitionDestRoomIndex() == 23;
+			bool bToRoom23 = hPath.GetDestPath().GetRoomIndex() == 23 || SGGameLogic.SGRoom.GameLogic.GetTransitionDestRoomIndex() == 23;
 			// Only while heading into room 23 and during the first half: at 0.25 the fade is 0.5,
 			// the offset is -72 and the scale is 1.325.
-			if (flag && fTransitionValue < 0.5f)
+			if (bToRoom23 && fTransitionValue < 0.5f)
 			{
 				SGGameLogic.SGRoom.GameLogic.ApplyColorCorrectionFade(1f - fTransitionValue * 2f);
 				SGGameLogic.SGRoom.GameLogic.EnviroHandler.ApplyBgndOffsetY(0, -40f + fTransitionValue * -128f);
@@ -372,8 +372,8 @@ public partial class SGGameLogic : MonoBehaviour
 		public override void UpdateDuringFrontTransition(float fTransitionValue, SGGameLogic.SGPath hPath)
 		{
 			// Transitions to any room other than 23 use the standard layer behaviour.
-			bool flag = hPath.GetDestPath().GetRoomIndex() == 23 || SGGameLogic.SGLayer.GameLogic.GetTransitionDestRoomIndex() == 23;
-			if (!flag)
+			bool bToRoom23 = hPath.GetDestPath().GetRoomIndex() == 23 || SGGameLogic.SGLayer.GameLogic.GetTransitionDestRoomIndex() == 23;
+			if (!bToRoom23)
 			{
 				base.UpdateDuringFrontTransition(fTransitionValue, hPath);
 				return;
@@ -392,12 +392,12 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hLayerParent.hTransform.localScale = this.m_hLayerParent.hTransitionData.vScale;
 				this.ApplyTransitionCulling(hPath);
 				// The items fade out by 0.3, well before the midpoint: at 0.15 the tint is 0.5.
-				float num = 1f - Mathf.Clamp01(fTransitionValue / 0.3f);
+				float fItemFade = 1f - Mathf.Clamp01(fTransitionValue / 0.3f);
 				for (int i = 0; i < this.m_nLayerItemCount; i++)
 				{
 					if (this.m_hLayerItemArray[i].hRenderer.enabled || (this.m_hLayerItemFlags[i] & 8) != 0)
 					{
-						SGGameLogic.SGLayer.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hLayerItemArray[i], num);
+						SGGameLogic.SGLayer.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hLayerItemArray[i], fItemFade);
 						this.m_hLayerItemFlags[i] |= 8;
 					}
 				}
@@ -405,8 +405,8 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					// The shed decal only starts to move after 0.25, measured from its initial
 					// position so it does not drift over repeated frames.
-					float num2 = Mathf.Max(fTransitionValue - 0.25f, 0f) * 220f;
-					this.m_hShedInst.hTransitionData.vPosition.y = this.m_hShedInst.vTransitionInitialPos.y + num2;
+					float fShedOffsetY = Mathf.Max(fTransitionValue - 0.25f, 0f) * 220f;
+					this.m_hShedInst.hTransitionData.vPosition.y = this.m_hShedInst.vTransitionInitialPos.y + fShedOffsetY;
 					this.m_hShedInst.hTransform.localPosition = this.m_hShedInst.hTransitionData.vPosition;
 				}
 			}
@@ -450,15 +450,15 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				SGGameLogic.SGRoom.GameUtils = (SGGameUtils)GameObject.Find("core").GetComponent("SGGameUtils");
 			}
-			GameObject obj = GameObject.Find("gameworld");
+			GameObject hGameWorld = GameObject.Find("gameworld");
 			this.m_nEnvType = nEnvType;
 			this.m_nBgndType = nBgndType;
 			this.m_nRoomIndex = nRoomIndex;
 			this.m_nLayerCount = 2;
 			this.m_nBoundaryLayerIndex = 0;
-			int num = nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[nEnvType];
-			this.m_hRoomParent = SGGameLogic.SGRoom.GameUtils.GameObjectHandler.CreateSGGameObject(SGGameLogic.ENV_PREFIX_TABLE[this.m_nEnvType] + (num + 1).ToString("d2"));
-			this.m_hRoomParent.hTransform.parent = obj.transform;
+			int nRoomPrefixMapIndex = nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[nEnvType];
+			this.m_hRoomParent = SGGameLogic.SGRoom.GameUtils.GameObjectHandler.CreateSGGameObject(SGGameLogic.ENV_PREFIX_TABLE[this.m_nEnvType] + (nRoomPrefixMapIndex + 1).ToString("d2"));
+			this.m_hRoomParent.hTransform.parent = hGameWorld.transform;
 			this.m_hLayerArray = new SGGameLogic.SGLayer[this.m_nLayerCount];
 			for (int i = 0; i < this.m_nLayerCount; i++)
 			{
@@ -575,22 +575,22 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_hLayerParent.hTransform.parent = hParent.hTransform;
 			this.m_hLayerHolder = SGGameLogic.SGLayer.GameUtils.GameObjectHandler.CreateSGGameObject("holder");
 			this.m_hLayerHolder.hTransform.parent = this.m_hLayerParent.hTransform;
-			float num = 0f;
+			float fLayerDepth = 0f;
 			switch (nLayerIndex)
 			{
 			case 0:
-				num = 100f;
+				fLayerDepth = 100f;
 				this.m_fTransitionScaleFactor = 0.2f;
 				break;
 			case 1:
-				num = 60f;
+				fLayerDepth = 60f;
 				this.m_fTransitionScaleFactor = 0.1f;
 				break;
 			}
-			this.m_hLayerParent.vTransitionInitialPos.z = (this.m_hLayerParent.hTransitionData.vPosition.z = num);
+			this.m_hLayerParent.vTransitionInitialPos.z = (this.m_hLayerParent.hTransitionData.vPosition.z = fLayerDepth);
 			this.m_hLayerParent.hTransform.localPosition = this.m_hLayerParent.hTransitionData.vPosition;
-			int num2 = nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[nEnvType];
-			this.m_hLayerItemArray = SGGameLogic.SGLayer.GameUtils.GameObjectHandler.CreateSGGameObjectsViaMeshCollection("room_" + SGGameLogic.ENV_PREFIX_TABLE[nEnvType] + (num2 + 1).ToString("d2"), this.m_hLayerParent.hGameObject.name, ref SGGameLogic.MATERIAL_INDEX_TABLE, SGGameLogic.MATERIAL_RESOURCE_PREFIX);
+			int nRoomPrefixMapIndex = nRoomIndex - SGGameLogic.ENV_ROOMINDEX_OFFSET_TABLE[nEnvType];
+			this.m_hLayerItemArray = SGGameLogic.SGLayer.GameUtils.GameObjectHandler.CreateSGGameObjectsViaMeshCollection("room_" + SGGameLogic.ENV_PREFIX_TABLE[nEnvType] + (nRoomPrefixMapIndex + 1).ToString("d2"), this.m_hLayerParent.hGameObject.name, ref SGGameLogic.MATERIAL_INDEX_TABLE, SGGameLogic.MATERIAL_RESOURCE_PREFIX);
 			if (this.m_hLayerItemArray == null)
 			{
 				this.m_nLayerItemCount = 0;
@@ -605,10 +605,10 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hLayerItemFlags = new int[this.m_nLayerItemCount];
 				for (int i = 0; i < this.m_nLayerItemCount; i++)
 				{
-					float num3 = 0f;
+					float fItemDepth = 0f;
 					this.m_hLayerItemFlags[i] = 0;
 					this.m_hLayerItemArray[i].hTransform.parent = this.m_hLayerHolder.hTransform;
-					this.m_hLayerItemArray[i].vTransitionInitialPos.z = (this.m_hLayerItemArray[i].hTransitionData.vPosition.z = num3);
+					this.m_hLayerItemArray[i].vTransitionInitialPos.z = (this.m_hLayerItemArray[i].hTransitionData.vPosition.z = fItemDepth);
 					this.m_hLayerItemArray[i].hTransform.localPosition = this.m_hLayerItemArray[i].hTransitionData.vPosition;
 				}
 			}
@@ -630,10 +630,10 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hLayerParent.hTransitionData.vScale.x = (this.m_hLayerParent.hTransitionData.vScale.y = 1f - fTransitionValue * this.m_fTransitionScaleFactor);
 				this.m_hLayerParent.hTransform.localScale = this.m_hLayerParent.hTransitionData.vScale;
 				this.ApplyTransitionCulling(hPath);
-				float num = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
+				float fItemFade = Mathf.Clamp01((0.5f - fTransitionValue) / 0.2f);
 				// Layer 1 items slide outward from the centre by their own side: 40 units at the
 				// start, shrinking to 0 at the midpoint.
-				float num2 = (0.5f - fTransitionValue) * 80f;
+				float fSlideOffsetX = (0.5f - fTransitionValue) * 80f;
 				for (int i = 0; i < this.m_nLayerItemCount; i++)
 				{
 					if (this.m_nLayerIndex == 1)
@@ -641,12 +641,12 @@ public partial class SGGameLogic : MonoBehaviour
 						// The position is reset from the initial value each frame, so the offset
 						// does not accumulate.
 						this.m_hLayerItemArray[i].hTransitionData.vPosition.x = this.m_hLayerItemArray[i].vTransitionInitialPos.x;
-						this.m_hLayerItemArray[i].hTransitionData.vPosition.x += Mathf.Sign(this.m_hLayerItemArray[i].vTransitionInitialPos.x) * num2;
+						this.m_hLayerItemArray[i].hTransitionData.vPosition.x += Mathf.Sign(this.m_hLayerItemArray[i].vTransitionInitialPos.x) * fSlideOffsetX;
 						this.m_hLayerItemArray[i].hTransform.localPosition = this.m_hLayerItemArray[i].hTransitionData.vPosition;
 					}
 					if (this.m_hLayerItemArray[i].hRenderer.enabled || (this.m_hLayerItemFlags[i] & 8) != 0)
 					{
-						SGGameLogic.SGLayer.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hLayerItemArray[i], num);
+						SGGameLogic.SGLayer.GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(this.m_hLayerItemArray[i], fItemFade);
 						this.m_hLayerItemFlags[i] |= 8;
 					}
 				}
