@@ -346,10 +346,10 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Adding half of the per-code scale step (0.072916664 is half of 0.14583333) makes
 				// the cast below round to the nearest code instead of truncating.
-				float num = m_hGraveStoneArray[m_nSelectedStone].hTransitionData.vScale.y + 0.072916664f;
+				float fRoundedScaleY = m_hGraveStoneArray[m_nSelectedStone].hTransitionData.vScale.y + 0.072916664f;
 				// Scale step 0.14583333 maps one code index per step above GRAVESTONE_MIN_SCALE; a
 				// stone released at exactly half a step past index 2 rounds up to index 3.
-				m_hGraveStoneCodeIndex[m_nSelectedStone] = (int)((num - GRAVESTONE_MIN_SCALE) / 0.14583333f);
+				m_hGraveStoneCodeIndex[m_nSelectedStone] = (int)((fRoundedScaleY - GRAVESTONE_MIN_SCALE) / 0.14583333f);
 				m_fSnapInitialScaleY = m_hGraveStoneArray[m_nSelectedStone].hTransitionData.vScale.y;
 				m_fSnapTargetScaleY = GetTargetScaleBasedOnCodeIndex(m_hGraveStoneCodeIndex[m_nSelectedStone]);
 				// Snap duration grows with the scale distance still to cover, so a stone released
@@ -460,26 +460,26 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				return;
 			}
-			float num = 0.5f;
+			float fUVOffsetX = 0.5f;
 			// The UV window shrinks with the stone's height so the texture is cropped instead of
 			// stretched; at scale 1 the offset is 0.625 and the height 0.375.
-			float nYOffset = 0.625f + (1f - m_hGraveStoneArray[nIndex].hTransitionData.vScale.y) * 0.375f;
+			float fUVOffsetY = 0.625f + (1f - m_hGraveStoneArray[nIndex].hTransitionData.vScale.y) * 0.375f;
 			switch (nIndex)
 			{
 			case 0:
-				num = 0.625f;
+				fUVOffsetX = 0.625f;
 				break;
 			case 1:
-				num = 0.5f;
+				fUVOffsetX = 0.5f;
 				break;
 			case 2:
-				num = 0.75f;
+				fUVOffsetX = 0.75f;
 				break;
 			case 3:
-				num = 0.875f;
+				fUVOffsetX = 0.875f;
 				break;
 			}
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hGraveStoneArray[nIndex].hMesh, 0.125f, m_hGraveStoneArray[nIndex].hTransitionData.vScale.y * 0.375f, num, nYOffset);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hGraveStoneArray[nIndex].hMesh, 0.125f, m_hGraveStoneArray[nIndex].hTransitionData.vScale.y * 0.375f, fUVOffsetX, fUVOffsetY);
 		}
 
 		private void SpawnGraveStoneDust(SGGameUtils.SGGameObject hInst)
@@ -490,11 +490,11 @@ public partial class SGGameLogic : MonoBehaviour
 		private void SpawnGraveStoneDust(SGGameUtils.SGGameObject hInst, float fOffsetX)
 		{
 			// One of six layouts picks which of the three dust effects sits left, centre or right.
-			int num = UnityEngine.Random.Range(0, 6);
+			int nLayout = UnityEngine.Random.Range(0, 6);
 			Vector3 vPosition;
 			vPosition.x = hInst.hTransform.position.x + fOffsetX;
 			vPosition.y = hInst.hTransform.position.y;
-			switch (num)
+			switch (nLayout)
 			{
 			case 0:
 				GameLogic.EffectHandler.SpawnEffect(20, vPosition.x, vPosition.y + UnityEngine.Random.Range(-16f, 16f));
@@ -553,36 +553,36 @@ public partial class SGGameLogic : MonoBehaviour
 				// Each pair of runes maps to a link part numbered 6 to 18. The link is refused
 				// when that part is already shown, and some pairs light two parts because their
 				// line passes another rune.
-				bool flag = true;
+				bool bLinkAllowed = true;
 				switch (m_nRunePuzzleSelectedIndex)
 				{
 				case 0:
 					switch (nIndex)
 					{
 					case 1:
-						flag = !m_hRunePuzzlePartArray[6].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[6].hRenderer.enabled;
 						m_hRunePuzzlePartArray[6].hRenderer.enabled = true;
 						break;
 					case 2:
-						flag = !m_hRunePuzzlePartArray[7].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[7].hRenderer.enabled;
 						m_hRunePuzzlePartArray[7].hRenderer.enabled = true;
 						break;
 					case 3:
-						flag = !m_hRunePuzzlePartArray[8].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[8].hRenderer.enabled;
 						m_hRunePuzzlePartArray[8].hRenderer.enabled = true;
 						break;
 					case 4:
 						// Both parts must be free, otherwise neither is lit and the link is
 						// refused.
-						flag = (!m_hRunePuzzlePartArray[7].hRenderer.enabled && !m_hRunePuzzlePartArray[14].hRenderer.enabled);
-						if (flag)
+						bLinkAllowed = (!m_hRunePuzzlePartArray[7].hRenderer.enabled && !m_hRunePuzzlePartArray[14].hRenderer.enabled);
+						if (bLinkAllowed)
 						{
 							m_hRunePuzzlePartArray[7].hRenderer.enabled = true;
 							m_hRunePuzzlePartArray[14].hRenderer.enabled = true;
 						}
 						break;
 					case 5:
-						flag = !m_hRunePuzzlePartArray[9].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[9].hRenderer.enabled;
 						m_hRunePuzzlePartArray[9].hRenderer.enabled = true;
 						break;
 					}
@@ -591,24 +591,24 @@ public partial class SGGameLogic : MonoBehaviour
 					switch (nIndex)
 					{
 					case 0:
-						flag = !m_hRunePuzzlePartArray[6].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[6].hRenderer.enabled;
 						m_hRunePuzzlePartArray[6].hRenderer.enabled = true;
 						break;
 					case 2:
-						flag = !m_hRunePuzzlePartArray[10].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[10].hRenderer.enabled;
 						m_hRunePuzzlePartArray[10].hRenderer.enabled = true;
 						break;
 					case 3:
-						flag = !m_hRunePuzzlePartArray[11].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[11].hRenderer.enabled;
 						m_hRunePuzzlePartArray[11].hRenderer.enabled = true;
 						break;
 					case 4:
-						flag = !m_hRunePuzzlePartArray[12].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[12].hRenderer.enabled;
 						m_hRunePuzzlePartArray[12].hRenderer.enabled = true;
 						break;
 					case 5:
-						flag = (!m_hRunePuzzlePartArray[11].hRenderer.enabled && !m_hRunePuzzlePartArray[17].hRenderer.enabled);
-						if (flag)
+						bLinkAllowed = (!m_hRunePuzzlePartArray[11].hRenderer.enabled && !m_hRunePuzzlePartArray[17].hRenderer.enabled);
+						if (bLinkAllowed)
 						{
 							m_hRunePuzzlePartArray[11].hRenderer.enabled = true;
 							m_hRunePuzzlePartArray[17].hRenderer.enabled = true;
@@ -620,23 +620,23 @@ public partial class SGGameLogic : MonoBehaviour
 					switch (nIndex)
 					{
 					case 0:
-						flag = !m_hRunePuzzlePartArray[7].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[7].hRenderer.enabled;
 						m_hRunePuzzlePartArray[7].hRenderer.enabled = true;
 						break;
 					case 1:
-						flag = !m_hRunePuzzlePartArray[10].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[10].hRenderer.enabled;
 						m_hRunePuzzlePartArray[10].hRenderer.enabled = true;
 						break;
 					case 3:
-						flag = !m_hRunePuzzlePartArray[13].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[13].hRenderer.enabled;
 						m_hRunePuzzlePartArray[13].hRenderer.enabled = true;
 						break;
 					case 4:
-						flag = !m_hRunePuzzlePartArray[14].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[14].hRenderer.enabled;
 						m_hRunePuzzlePartArray[14].hRenderer.enabled = true;
 						break;
 					case 5:
-						flag = !m_hRunePuzzlePartArray[15].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[15].hRenderer.enabled;
 						m_hRunePuzzlePartArray[15].hRenderer.enabled = true;
 						break;
 					}
@@ -645,23 +645,23 @@ public partial class SGGameLogic : MonoBehaviour
 					switch (nIndex)
 					{
 					case 0:
-						flag = !m_hRunePuzzlePartArray[8].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[8].hRenderer.enabled;
 						m_hRunePuzzlePartArray[8].hRenderer.enabled = true;
 						break;
 					case 1:
-						flag = !m_hRunePuzzlePartArray[11].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[11].hRenderer.enabled;
 						m_hRunePuzzlePartArray[11].hRenderer.enabled = true;
 						break;
 					case 2:
-						flag = !m_hRunePuzzlePartArray[13].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[13].hRenderer.enabled;
 						m_hRunePuzzlePartArray[13].hRenderer.enabled = true;
 						break;
 					case 4:
-						flag = !m_hRunePuzzlePartArray[16].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[16].hRenderer.enabled;
 						m_hRunePuzzlePartArray[16].hRenderer.enabled = true;
 						break;
 					case 5:
-						flag = !m_hRunePuzzlePartArray[17].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[17].hRenderer.enabled;
 						m_hRunePuzzlePartArray[17].hRenderer.enabled = true;
 						break;
 					}
@@ -670,27 +670,27 @@ public partial class SGGameLogic : MonoBehaviour
 					switch (nIndex)
 					{
 					case 0:
-						flag = (!m_hRunePuzzlePartArray[7].hRenderer.enabled && !m_hRunePuzzlePartArray[14].hRenderer.enabled);
-						if (flag)
+						bLinkAllowed = (!m_hRunePuzzlePartArray[7].hRenderer.enabled && !m_hRunePuzzlePartArray[14].hRenderer.enabled);
+						if (bLinkAllowed)
 						{
 							m_hRunePuzzlePartArray[7].hRenderer.enabled = true;
 							m_hRunePuzzlePartArray[14].hRenderer.enabled = true;
 						}
 						break;
 					case 1:
-						flag = !m_hRunePuzzlePartArray[12].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[12].hRenderer.enabled;
 						m_hRunePuzzlePartArray[12].hRenderer.enabled = true;
 						break;
 					case 2:
-						flag = !m_hRunePuzzlePartArray[14].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[14].hRenderer.enabled;
 						m_hRunePuzzlePartArray[14].hRenderer.enabled = true;
 						break;
 					case 3:
-						flag = !m_hRunePuzzlePartArray[16].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[16].hRenderer.enabled;
 						m_hRunePuzzlePartArray[16].hRenderer.enabled = true;
 						break;
 					case 5:
-						flag = !m_hRunePuzzlePartArray[18].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[18].hRenderer.enabled;
 						m_hRunePuzzlePartArray[18].hRenderer.enabled = true;
 						break;
 					}
@@ -699,75 +699,75 @@ public partial class SGGameLogic : MonoBehaviour
 					switch (nIndex)
 					{
 					case 0:
-						flag = !m_hRunePuzzlePartArray[9].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[9].hRenderer.enabled;
 						m_hRunePuzzlePartArray[9].hRenderer.enabled = true;
 						break;
 					case 1:
-						flag = (!m_hRunePuzzlePartArray[11].hRenderer.enabled && !m_hRunePuzzlePartArray[17].hRenderer.enabled);
-						if (flag)
+						bLinkAllowed = (!m_hRunePuzzlePartArray[11].hRenderer.enabled && !m_hRunePuzzlePartArray[17].hRenderer.enabled);
+						if (bLinkAllowed)
 						{
 							m_hRunePuzzlePartArray[11].hRenderer.enabled = true;
 							m_hRunePuzzlePartArray[17].hRenderer.enabled = true;
 						}
 						break;
 					case 2:
-						flag = !m_hRunePuzzlePartArray[15].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[15].hRenderer.enabled;
 						m_hRunePuzzlePartArray[15].hRenderer.enabled = true;
 						break;
 					case 3:
-						flag = !m_hRunePuzzlePartArray[17].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[17].hRenderer.enabled;
 						m_hRunePuzzlePartArray[17].hRenderer.enabled = true;
 						break;
 					case 4:
-						flag = !m_hRunePuzzlePartArray[18].hRenderer.enabled;
+						bLinkAllowed = !m_hRunePuzzlePartArray[18].hRenderer.enabled;
 						m_hRunePuzzlePartArray[18].hRenderer.enabled = true;
 						break;
 					}
 					break;
 				}
-				if (flag)
+				if (bLinkAllowed)
 				{
 					m_nRunePuzzleSelectedIndex = nIndex;
 					m_hRunePuzzlePartArray[m_nRunePuzzleSelectedIndex].hRenderer.enabled = true;
 					GameLogic.PlayGameAudio(SFX_RUNEPUZZLE_SELECT, false);
-					int num = 0;
+					int nLitLinkCount = 0;
 					// Counts the lit links, parts 6 to 18, so the shape checks below need an exact
 					// count and not just a superset.
 					for (int i = 0; i < 13; i++)
 					{
 						if (m_hRunePuzzlePartArray[6 + i].hRenderer.enabled)
 						{
-							num++;
+							nLitLinkCount++;
 						}
 					}
-					int num2 = -1;
+					int nUnlockedSlot = -1;
 					for (int j = 0; j < 3; j++)
 					{
 						switch (j)
 						{
 						case 0:
-							if (num == 4 && m_hRunePuzzlePartArray[8].hRenderer.enabled && m_hRunePuzzlePartArray[10].hRenderer.enabled && m_hRunePuzzlePartArray[14].hRenderer.enabled && m_hRunePuzzlePartArray[16].hRenderer.enabled)
+							if (nLitLinkCount == 4 && m_hRunePuzzlePartArray[8].hRenderer.enabled && m_hRunePuzzlePartArray[10].hRenderer.enabled && m_hRunePuzzlePartArray[14].hRenderer.enabled && m_hRunePuzzlePartArray[16].hRenderer.enabled)
 							{
-								num2 = 0;
+								nUnlockedSlot = 0;
 								m_bRunePuzzleResetRequested = true;
 							}
 							break;
 						case 1:
-							if (num == 4 && m_hRunePuzzlePartArray[8].hRenderer.enabled && m_hRunePuzzlePartArray[15].hRenderer.enabled && m_hRunePuzzlePartArray[14].hRenderer.enabled && m_hRunePuzzlePartArray[16].hRenderer.enabled)
+							if (nLitLinkCount == 4 && m_hRunePuzzlePartArray[8].hRenderer.enabled && m_hRunePuzzlePartArray[15].hRenderer.enabled && m_hRunePuzzlePartArray[14].hRenderer.enabled && m_hRunePuzzlePartArray[16].hRenderer.enabled)
 							{
-								num2 = 1;
+								nUnlockedSlot = 1;
 								m_bRunePuzzleResetRequested = true;
 							}
 							break;
 						case 2:
-							if (num == 5 && m_hRunePuzzlePartArray[6].hRenderer.enabled && m_hRunePuzzlePartArray[8].hRenderer.enabled && m_hRunePuzzlePartArray[10].hRenderer.enabled && m_hRunePuzzlePartArray[14].hRenderer.enabled && m_hRunePuzzlePartArray[17].hRenderer.enabled)
+							if (nLitLinkCount == 5 && m_hRunePuzzlePartArray[6].hRenderer.enabled && m_hRunePuzzlePartArray[8].hRenderer.enabled && m_hRunePuzzlePartArray[10].hRenderer.enabled && m_hRunePuzzlePartArray[14].hRenderer.enabled && m_hRunePuzzlePartArray[17].hRenderer.enabled)
 							{
-								num2 = 2;
+								nUnlockedSlot = 2;
 								m_bRunePuzzleResetRequested = true;
 							}
 							break;
 						}
-						if (num2 != -1)
+						if (nUnlockedSlot != -1)
 						{
 							break;
 						}
@@ -775,15 +775,15 @@ public partial class SGGameLogic : MonoBehaviour
 					if (m_bRunePuzzleResetRequested)
 					{
 						// A shape already solved is recognised again but not counted twice.
-						if (!m_hRunePuzzleSlotArray[num2].hRenderer.enabled)
+						if (!m_hRunePuzzleSlotArray[nUnlockedSlot].hRenderer.enabled)
 						{
 							m_nRunePuzzleCorrectCount++;
-							m_hRunePuzzleSlotAlpha[num2] = 0f;
-							m_hRunePuzzleSlotUnlocked[num2] = true;
-							m_hRunePuzzleSlotArray[num2].hRenderer.enabled = true;
-							m_hRunePuzzleBlobArray[num2].hRenderer.enabled = true;
-							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hRunePuzzleSlotArray[num2], m_hRunePuzzleSlotAlpha[num2]);
-							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hRunePuzzleBlobArray[num2], m_hRunePuzzleSlotAlpha[num2]);
+							m_hRunePuzzleSlotAlpha[nUnlockedSlot] = 0f;
+							m_hRunePuzzleSlotUnlocked[nUnlockedSlot] = true;
+							m_hRunePuzzleSlotArray[nUnlockedSlot].hRenderer.enabled = true;
+							m_hRunePuzzleBlobArray[nUnlockedSlot].hRenderer.enabled = true;
+							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hRunePuzzleSlotArray[nUnlockedSlot], m_hRunePuzzleSlotAlpha[nUnlockedSlot]);
+							GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hRunePuzzleBlobArray[nUnlockedSlot], m_hRunePuzzleSlotAlpha[nUnlockedSlot]);
 						}
 						if (m_nRunePuzzleCorrectCount < 3)
 						{
@@ -804,7 +804,7 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 					else if (!CoreLogic.GameProfile.IsAchievementCompleted(8))
 					{
-						if (num == 7 && m_hRunePuzzlePartArray[6].hRenderer.enabled && m_hRunePuzzlePartArray[13].hRenderer.enabled && m_hRunePuzzlePartArray[18].hRenderer.enabled && m_hRunePuzzlePartArray[7].hRenderer.enabled && m_hRunePuzzlePartArray[14].hRenderer.enabled && m_hRunePuzzlePartArray[11].hRenderer.enabled && m_hRunePuzzlePartArray[17].hRenderer.enabled)
+						if (nLitLinkCount == 7 && m_hRunePuzzlePartArray[6].hRenderer.enabled && m_hRunePuzzlePartArray[13].hRenderer.enabled && m_hRunePuzzlePartArray[18].hRenderer.enabled && m_hRunePuzzlePartArray[7].hRenderer.enabled && m_hRunePuzzlePartArray[14].hRenderer.enabled && m_hRunePuzzlePartArray[11].hRenderer.enabled && m_hRunePuzzlePartArray[17].hRenderer.enabled)
 						{
 							GameLogic.PlayGameAudio(SFX_RUNEPUZZLE_CORRECT, false);
 							GameLogic.SaveAndPostAchievement(8);
@@ -822,11 +822,11 @@ public partial class SGGameLogic : MonoBehaviour
 				// Higher multipliers shorten the time between shake offsets, so a stronger shake
 				// is also faster.
 				m_fGameWorldShakeTimer = 0.2f - 0.1f * fMultiplier;
-				float num = fMultiplier * 0.8f;
+				float fShakeAmplitude = fMultiplier * 0.8f;
 				// Each axis jumps to plus or minus the full amplitude, never an amount in between.
-				float nOffsetX = (UnityEngine.Random.value > 0.5f) ? (-num) : num;
-				float nOffsetY = (UnityEngine.Random.value > 0.5f) ? (-num) : num;
-				GameLogic.SetGameCameraCustomTransform(nOffsetX, nOffsetY, 0.0f);
+				float fOffsetX = (UnityEngine.Random.value > 0.5f) ? (-fShakeAmplitude) : fShakeAmplitude;
+				float fOffsetY = (UnityEngine.Random.value > 0.5f) ? (-fShakeAmplitude) : fShakeAmplitude;
+				GameLogic.SetGameCameraCustomTransform(fOffsetX, fOffsetY, 0.0f);
 			}
 		}
 
