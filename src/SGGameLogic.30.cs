@@ -222,10 +222,10 @@ public partial class SGGameLogic : MonoBehaviour
 				// null and are skipped, so parts without an animation for this state are ignored.
 				for (int i = 0; i < 40; i++)
 				{
-					int num = i * 2;
-					if (m_hTransitionAnimation2DArray[nTransAnim + num] != null)
+					int nTransAnimOffset = i * 2;
+					if (m_hTransitionAnimation2DArray[nTransAnim + nTransAnimOffset] != null)
 					{
-						m_hTransitionAnimation2DArray[nTransAnim + num].ClearAnimationTriggerFlags();
+						m_hTransitionAnimation2DArray[nTransAnim + nTransAnimOffset].ClearAnimationTriggerFlags();
 					}
 				}
 			}

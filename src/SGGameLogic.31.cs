@@ -254,11 +254,11 @@ public partial class SGGameLogic : MonoBehaviour
                 SGGameLogic.SGPortalPuzzle.GameLogic.PlayGameAudio(SFX_PORTALGOAT_OUTRO, false);
                 break;
             case 4:
-                for (int i2 = 0; i2 < 78; i2++)
+                for (int nPartIndex = 0; nPartIndex < 78; nPartIndex++)
                 {
-                    if (m_hPartArray[i2].hRenderer != null)
+                    if (m_hPartArray[nPartIndex].hRenderer != null)
                     {
-                        m_hPartArray[i2].hRenderer.enabled = false;
+                        m_hPartArray[nPartIndex].hRenderer.enabled = false;
                     }
                 }
                 break;
@@ -320,7 +320,7 @@ public partial class SGGameLogic : MonoBehaviour
                 m_hParent.hTransform.localRotation = Quaternion.Euler(fRotationX, fRotationY, 0f);
             }
 
-            int i2;
+            int nGoatPieceIndex;
             float fOutroInterpolator;
             
             switch (m_nState)
@@ -420,14 +420,14 @@ public partial class SGGameLogic : MonoBehaviour
                     // seconds the index is 24. From 1 to 1.5 seconds it holds piece 0 while the
                     // parent settles back to its 180 degree rest pose.
                     fOutroInterpolator = Mathf.Clamp01(1f - m_fStateTime);
-                    i2 = (int)(fOutroInterpolator * 48f);
+                    nGoatPieceIndex = (int)(fOutroInterpolator * 48f);
                     // Same show-then-hide order as in the drag state, which keeps exactly one goat
                     // piece visible.
-                    if (i2 != m_nCurrentGoatPieceIndex)
+                    if (nGoatPieceIndex != m_nCurrentGoatPieceIndex)
                     {
-                        m_hPartArray[5 + i2].hRenderer.enabled = true;
+                        m_hPartArray[5 + nGoatPieceIndex].hRenderer.enabled = true;
                         m_hPartArray[5 + m_nCurrentGoatPieceIndex].hRenderer.enabled = false;
-                        m_nCurrentGoatPieceIndex = i2;
+                        m_nCurrentGoatPieceIndex = nGoatPieceIndex;
                     }
                     m_fCurrentLoopVolume = Mathf.Lerp(m_fCurrentLoopVolume, 0f, Mathf.Clamp01(fDeltaTime * 16f));
                     m_hParent.hTransform.localRotation = Quaternion.Lerp(m_hParent.hTransform.localRotation, Quaternion.Euler(0f, 180f, 0f), Mathf.Clamp01(fDeltaTime * 4f));

@@ -66,7 +66,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				return;
 			}
-			float num = fDeltaScrollOffset * this.m_fLayerParallaxScaler;
+			float fDeltaOffsetX = fDeltaScrollOffset * this.m_fLayerParallaxScaler;
 			// Only layer 1 follows the current walking height vertically.
 			if (this.m_nLayerIndex == 1)
 			{
@@ -75,7 +75,7 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 			for (int i = 0; i < this.m_nLayerItemCount; i++)
 			{
-				this.m_hLayerItemArray[i].hTransitionData.vPosition.x += num;
+				this.m_hLayerItemArray[i].hTransitionData.vPosition.x += fDeltaOffsetX;
 				// Items wrap by the full boundary width once they come within 64 units of an edge,
 				// so they reappear on the far side before a gap shows.
 				if (this.m_hLayerItemArray[i].hTransitionData.vPosition.x + this.m_hLayerItemArray[i].vMinBounds.x > this.m_fLayerRightBoundaryX - 64f)
@@ -109,10 +109,10 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 			for (int i = 0; i < this.m_nLayerItemCount; i++)
 			{
-				float num = this.m_hLayerHolder.hTransitionData.vPosition.x + this.m_hLayerItemArray[i].hTransitionData.vPosition.x;
+				float fItemScreenX = this.m_hLayerHolder.hTransitionData.vPosition.x + this.m_hLayerItemArray[i].hTransitionData.vPosition.x;
 				// An item is visible if any part overlaps the scene width plus 8 units on each
 				// side, measured with the holder's x offset added.
-				if (num + this.m_hLayerItemArray[i].vMinBounds.x > 8f + SGGameLogic.SGLayer.DeviceSpecific.GAMESCENE_HALFWIDTH || num + this.m_hLayerItemArray[i].vMaxBounds.x < -8f - SGGameLogic.SGLayer.DeviceSpecific.GAMESCENE_HALFWIDTH)
+				if (fItemScreenX + this.m_hLayerItemArray[i].vMinBounds.x > 8f + SGGameLogic.SGLayer.DeviceSpecific.GAMESCENE_HALFWIDTH || fItemScreenX + this.m_hLayerItemArray[i].vMaxBounds.x < -8f - SGGameLogic.SGLayer.DeviceSpecific.GAMESCENE_HALFWIDTH)
 				{
 					this.m_hLayerItemArray[i].hRenderer.enabled = false;
 				}
@@ -172,20 +172,20 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				this.m_hFlakeArray[i] = new SGGameLogic.SGSnowFlake(nBatchID, 0, fMinX, fMaxX, fMinY, fMaxY, 64f);
 			}
-			int num = nSmallCount;
+			int nFirstFlakeIndex = nSmallCount;
 			for (int j = 0; j < nMediumCount; j++)
 			{
-				this.m_hFlakeArray[num + j] = new SGGameLogic.SGSnowFlake(nBatchID, 1, fMinX, fMaxX, fMinY, fMaxY, 64f);
+				this.m_hFlakeArray[nFirstFlakeIndex + j] = new SGGameLogic.SGSnowFlake(nBatchID, 1, fMinX, fMaxX, fMinY, fMaxY, 64f);
 			}
-			num = nSmallCount + nMediumCount;
+			nFirstFlakeIndex = nSmallCount + nMediumCount;
 			for (int k = 0; k < nLargeCount; k++)
 			{
-				this.m_hFlakeArray[num + k] = new SGGameLogic.SGSnowFlake(nBatchID, 2, fMinX, fMaxX, fMinY, fMaxY, 64f);
+				this.m_hFlakeArray[nFirstFlakeIndex + k] = new SGGameLogic.SGSnowFlake(nBatchID, 2, fMinX, fMaxX, fMinY, fMaxY, 64f);
 			}
-			num = nSmallCount + nMediumCount + nLargeCount;
+			nFirstFlakeIndex = nSmallCount + nMediumCount + nLargeCount;
 			for (int l = 0; l < nMegaCount; l++)
 			{
-				this.m_hFlakeArray[num + l] = new SGGameLogic.SGSnowFlake(nBatchID, 3, fMinX, fMaxX, fMinY, fMaxY, 64f);
+				this.m_hFlakeArray[nFirstFlakeIndex + l] = new SGGameLogic.SGSnowFlake(nBatchID, 3, fMinX, fMaxX, fMinY, fMaxY, 64f);
 			}
 			// Initial positions are random across the whole band so snow is already spread out on
 			// the first frame instead of falling in from the top.
@@ -511,8 +511,8 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 			this.m_vPos.x += this.m_vTransitionDir.x * fDeltaTime;
 			this.m_vPos.y += this.m_vTransitionDir.y * fDeltaTime;
-			float num = this.m_fTransitionScaleBoost * fDeltaTime;
-			this.m_hInst.hTransitionData.vScale.x = this.m_hInst.hTransitionData.vScale.x * (1f + num);
+			float fScaleGrowth = this.m_fTransitionScaleBoost * fDeltaTime;
+			this.m_hInst.hTransitionData.vScale.x = this.m_hInst.hTransitionData.vScale.x * (1f + fScaleGrowth);
 			// The scale is clamped between the spawn size and 1.5 times it, and y is forced equal
 			// to x, so growth or shrink from the transition boost can never distort the flake or
 			// leave that range.
@@ -566,8 +566,8 @@ public partial class SGGameLogic : MonoBehaviour
 			else
 			{
 				this.m_fPendulumTimer += fDeltaTime;
-				float num2 = Mathf.Sin(this.m_fPendulumTimer * this.m_fPingPongScaler);
-				this.m_hInst.hTransitionData.vPosition.x = this.m_vPos.x + num2 * 10f * Mathf.Clamp01(this.m_fTypeScaleFactor);
+				float fPendulumSwing = Mathf.Sin(this.m_fPendulumTimer * this.m_fPingPongScaler);
+				this.m_hInst.hTransitionData.vPosition.x = this.m_vPos.x + fPendulumSwing * 10f * Mathf.Clamp01(this.m_fTypeScaleFactor);
 				this.m_hInst.hTransitionData.vPosition.y = this.m_vPos.y;
 				this.m_fCurrentRotation += this.m_fRotationSpeed * fDeltaTime;
 				this.m_hInst.hTransitionData.qRotation = Quaternion.Euler(0f, 0f, this.m_fCurrentRotation);
@@ -579,8 +579,8 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Distance above the bottom edge as a 0..1 fraction, e.g. 32 units above gives
 				// 0.5.
-				float num3 = Mathf.Abs(this.m_fMinY - this.m_vPos.y) / 64f;
-				SGGameLogic.SGSnowFlake.GameUtils.BatchHandler.UpdateBatchAlphaColor(this.m_hInst.nBatchID, this.m_hInst.nBatchIndex, this.m_fBaseAlpha * this.m_fAlpha * Mathf.Clamp01((num3 - 0.1f) / 0.9f));
+				float fEdgeFraction = Mathf.Abs(this.m_fMinY - this.m_vPos.y) / 64f;
+				SGGameLogic.SGSnowFlake.GameUtils.BatchHandler.UpdateBatchAlphaColor(this.m_hInst.nBatchID, this.m_hInst.nBatchIndex, this.m_fBaseAlpha * this.m_fAlpha * Mathf.Clamp01((fEdgeFraction - 0.1f) / 0.9f));
 			}
 		}
 	}

@@ -75,38 +75,38 @@ public partial class SGGameLogic : MonoBehaviour
 		case 8:
 		{
 			// Scroll offset −900 gives 0 and +550 gives full scale, so the two loops shift from
-			// 0.5/0.5 to 0.0/1.0; at offset −175, b is 0.25.
-			float b = Mathf.Clamp(this.m_fCurrentScrollOffsetX + 900f, 0f, 1450f) / 1450f * 0.5f;
-			this.SetGameAudioVolume(116, 0.5f - b);
-			this.SetGameAudioVolume(118, 0.5f + b);
+			// 0.5/0.5 to 0.0/1.0; at offset −175, fCrossfade is 0.25.
+			float fCrossfade = Mathf.Clamp(this.m_fCurrentScrollOffsetX + 900f, 0f, 1450f) / 1450f * 0.5f;
+			this.SetGameAudioVolume(116, 0.5f - fCrossfade);
+			this.SetGameAudioVolume(118, 0.5f + fCrossfade);
 			break;
 		}
 		case 9:
 		{
-			float num = 0f;
+			float fVolume = 0f;
 			float pan = 0f;
 			if (this.m_fCurrentScrollOffsetX < 0f)
 			{
 				// Volume falls from 0.5 at offset 0 to 0 at −2110 while pan moves toward −0.8, so
 				// the sound drifts to one side as the view scrolls away.
-				num = 0.5f - Mathf.Clamp01(this.m_fCurrentScrollOffsetX / -2110f) * 0.5f;
+				fVolume = 0.5f - Mathf.Clamp01(this.m_fCurrentScrollOffsetX / -2110f) * 0.5f;
 				pan = Mathf.Clamp01(this.m_fCurrentScrollOffsetX / -2110f) * -0.8f;
 			}
 			else
 			{
 				// The positive side uses a longer range of 3316, so at offset 1658 volume is 0.25
 				// and pan is 0.4.
-				num = 0.5f - Mathf.Clamp01(this.m_fCurrentScrollOffsetX / 3316f) * 0.5f;
+				fVolume = 0.5f - Mathf.Clamp01(this.m_fCurrentScrollOffsetX / 3316f) * 0.5f;
 				pan = Mathf.Clamp01(this.m_fCurrentScrollOffsetX / 3316f) * 0.8f;
 			}
 			if (this.m_bTransitionInProgress && this.m_nDestPathInTransition != -1 && this.m_hPathArray[this.m_nDestPathInTransition].GetRoomIndex() == 14)
 			{
 				// Moving toward room 14 adds up to 0.5 on top of the scroll-based level, which
 				// brings it to 1.0 at offset 0 and matches the value room 14 starts fading from.
-				num += Mathf.Clamp01(this.m_fCurrentTransitionValue) * 0.5f;
+				fVolume += Mathf.Clamp01(this.m_fCurrentTransitionValue) * 0.5f;
 				this.SetGameAudioVolume(116, 1f - Mathf.Clamp01(this.m_fCurrentTransitionValue) * 0.3f);
 			}
-			this.SetGameAudioVolume(117, num);
+			this.SetGameAudioVolume(117, fVolume);
 			this.SetGameAudioPanning(117, pan);
 			break;
 		}
@@ -142,17 +142,17 @@ public partial class SGGameLogic : MonoBehaviour
 			else
 			{
 				this.StopGameAudio(116, true);
-				// num2 is 0 at vertical offset 0 and 1 at −1450 or below; it fades sound 120 out
-				// and carries sound 118 up to 0.6 as the room scrolls vertically.
-				float num2 = Mathf.Clamp01(this.m_hRoomArray[24].GetRoomOffsetY() / -1450f);
+				// fVerticalFade is 0 at vertical offset 0 and 1 at −1450 or below; it fades sound
+				// 120 out and carries sound 118 up to 0.6 as the room scrolls vertically.
+				float fVerticalFade = Mathf.Clamp01(this.m_hRoomArray[24].GetRoomOffsetY() / -1450f);
 				// Horizontal scroll in either direction raises sound 120 from 0.5 to 1.0 over 1024
 				// units, before the vertical fade scales it.
-				float num3 = 0.5f + Mathf.Clamp01(Mathf.Abs(this.m_fCurrentScrollOffsetX / 1024f)) * 0.5f;
-				num3 *= 1f - num2;
-				this.SetGameAudioVolume(120, num3);
-				float num4 = Mathf.Clamp01(this.m_fCurrentScrollOffsetX / -2048f) * 0.4f;
-				num4 += num2 * 0.6f;
-				this.SetGameAudioVolume(118, num4);
+				float fCellarVolume = 0.5f + Mathf.Clamp01(Mathf.Abs(this.m_fCurrentScrollOffsetX / 1024f)) * 0.5f;
+				fCellarVolume *= 1f - fVerticalFade;
+				this.SetGameAudioVolume(120, fCellarVolume);
+				float fWindmillVolume = Mathf.Clamp01(this.m_fCurrentScrollOffsetX / -2048f) * 0.4f;
+				fWindmillVolume += fVerticalFade * 0.6f;
+				this.SetGameAudioVolume(118, fWindmillVolume);
 			}
 			break;
 		case 25:
@@ -162,9 +162,9 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					this.PlayGameAudio(120, true);
 				}
-				float num5 = Mathf.Clamp01(this.m_hRoomArray[24].GetRoomOffsetY() / -1450f);
-				this.SetGameAudioVolume(120, 1f - num5);
-				this.SetGameAudioVolume(118, 0.4f + num5 * 0.6f);
+				float fVerticalFade = Mathf.Clamp01(this.m_hRoomArray[24].GetRoomOffsetY() / -1450f);
+				this.SetGameAudioVolume(120, 1f - fVerticalFade);
+				this.SetGameAudioVolume(118, 0.4f + fVerticalFade * 0.6f);
 			}
 			else
 			{
@@ -178,16 +178,16 @@ public partial class SGGameLogic : MonoBehaviour
 	{
 		this.m_hMainMenu.OnResolutionChange();
 		SGGameLogic.SGCustomFogLayer.OnResolutionChange();
-		// num is 0 at width 1024 and 1 at 2048, so at 2048 bloom blur is 5.5 and vignette blur is
-		// 0.75.
-		float num = (this.DeviceSpecific.SCREENWIDTH - 1024f) / 1024f;
-		this.BloomScriptInst.blurSize = 3f + num * 2.5f;
+		// fWidthScale is 0 at width 1024 and 1 at 2048, so at 2048 bloom blur is 5.5 and vignette
+		// blur is 0.75.
+		float fWidthScale = (this.DeviceSpecific.SCREENWIDTH - 1024f) / 1024f;
+		this.BloomScriptInst.blurSize = 3f + fWidthScale * 2.5f;
 		((Behaviour)this.BloomScriptInst).enabled = (this.DeviceSpecific.QUALITYSETTINGS.USE_POSTFX_BLOOM() && this.m_nActiveRoomIndex != 26 && this.EpisodeHandler.GetCurrentEpisode() != 1);
 		// The initial blur values are stored so later changes can be measured against this
 		// resolution's baseline.
-		this.m_fVignetteInitialBlur = (this.VignettingScriptInst.blur = 0.5f + num * 0.25f);
-		this.m_fVignetteInitialBlurSpread = (this.VignettingScriptInst.blurSpread = 0.8f + num * 0.6f);
-		this.VignettingScriptInst.chromaticAberration = 1.2f + num * 0.7f;
+		this.m_fVignetteInitialBlur = (this.VignettingScriptInst.blur = 0.5f + fWidthScale * 0.25f);
+		this.m_fVignetteInitialBlurSpread = (this.VignettingScriptInst.blurSpread = 0.8f + fWidthScale * 0.6f);
+		this.VignettingScriptInst.chromaticAberration = 1.2f + fWidthScale * 0.7f;
 		((Behaviour)this.VignettingScriptInst).enabled = this.DeviceSpecific.QUALITYSETTINGS.USE_POSTFX_VIGNETTE();
 		if (this.EpisodeHandler.GetCurrentEpisode() == 7)
 		{
