@@ -786,14 +786,14 @@ public partial class SGGameLogic : MonoBehaviour
 				if (m_nActiveMenuID != SGCompanion.MENUID_MAP)
 				{
 					//#critical # if episode #7 or episode #8
-					bool b0404 = ((GameLogic.EpisodeHandler.GetCurrentEpisode() == 7) || (GameLogic.EpisodeHandler.GetCurrentEpisode() == 8));
+					bool bPortalOrFutureEpisode = ((GameLogic.EpisodeHandler.GetCurrentEpisode() == 7) || (GameLogic.EpisodeHandler.GetCurrentEpisode() == 8));
 
 					//#critical # apply flag to avoid incomplete rendering of fading-in ui elements
 					for (int i = 0; i < PART_COUNT; i++)
 					{
 						// In episodes 7 and 8 the two game-view strips stay hidden. Alpha starts
 						// at 0 so the parts can fade in without flashing.
-						m_hPartArray[i].hRenderer.enabled = (b0404 == false) || (i < PART_BG_GAMEVIEW_TOP);
+						m_hPartArray[i].hRenderer.enabled = (bPortalOrFutureEpisode == false) || (i < PART_BG_GAMEVIEW_TOP);
 						GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[i], PART_BASEALPHA[i] * 0.0f);
 					}
 				}

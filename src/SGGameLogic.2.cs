@@ -297,16 +297,16 @@ public partial class SGGameLogic : MonoBehaviour{
 			// CreatePath put the "to" end in the slot after the returned index. That end becomes
 			// the shared destination for every forward path created below.
 			SGPath hTempPathGet4 = m_hPathArray[nTempIndex4+1];
-			for(int tc0 = 0; tc0 < fTreeForwardPathPosX.Length; tc0++){
-				CreateForwardPath(21, fTreeForwardPathPosX[tc0], -260, hTempPathGet4);
+			for(int nPosIndex = 0; nPosIndex < fTreeForwardPathPosX.Length; nPosIndex++){
+				CreateForwardPath(21, fTreeForwardPathPosX[nPosIndex], -260, hTempPathGet4);
 			}
 		}
 
 		nTempIndex4 = CreatePath(22, -4079, -260, 21, 0);
 		if(nTempIndex4 != -1){
 			SGPath hTempPathGet4 = m_hPathArray[nTempIndex4+1];
-			for(int tc0 = 0; tc0 < fTreeForwardPathPosX.Length; tc0++){
-				CreateForwardPath(22, fTreeForwardPathPosX[tc0], -260, hTempPathGet4);
+			for(int nPosIndex = 0; nPosIndex < fTreeForwardPathPosX.Length; nPosIndex++){
+				CreateForwardPath(22, fTreeForwardPathPosX[nPosIndex], -260, hTempPathGet4);
 			}
 		}
 		

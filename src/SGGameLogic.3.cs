@@ -201,13 +201,13 @@ GameUtils.AudioHandler.AddAudio(SGGameLogic.SFX_CHANGE_CONVERSATION_TEXT, -1, "t
 // Registers 25 logo-letter sounds in a loop instead of one line each. The ids are
 // SFX_LOGOLETTER_PART_01 + 0 through + 24, so the 24 integer values after PART_01 must belong to
 // no other sound constant.
-int num = 0;
-while (num < 25) {
-// The clip number is num + 1 formatted with "d2", which pads it to two digits. For example, num =
-// 0 gives "logo01", num = 8 gives "logo09" and num = 24 gives "logo25". The id offset and the clip
-// number always differ by exactly one.
-GameUtils.AudioHandler.AddAudio(SGGameLogic.SFX_LOGOLETTER_PART_01 + num, 104, "logo" + (num + 1).ToString("d2"), true);
-num++;
+int nPartIndex = 0;
+while (nPartIndex < 25) {
+// The clip number is nPartIndex + 1 formatted with "d2", which pads it to two digits. For example,
+// nPartIndex = 0 gives "logo01", nPartIndex = 8 gives "logo09" and nPartIndex = 24 gives "logo25".
+// The id offset and the clip number always differ by exactly one.
+GameUtils.AudioHandler.AddAudio(SGGameLogic.SFX_LOGOLETTER_PART_01 + nPartIndex, 104, "logo" + (nPartIndex + 1).ToString("d2"), true);
+nPartIndex++;
 }
 // The loop id is registered separately. SFX_LOGOLETTER_LOOP must lie outside PART_01 .. PART_01 +
 // 24, or it would share an id with one of the letters.

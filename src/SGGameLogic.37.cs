@@ -110,10 +110,10 @@ public partial class SGGameLogic : MonoBehaviour
 
             // Create instance
             m_nIndex = nIndex;
-            GameObject goTeam = GameObject.Find( "gameworld/puzzle" );
+            GameObject hPuzzleRoot = GameObject.Find( "gameworld/puzzle" );
             // The prefab name carries the index, so each index needs its own prefab resource.
             m_hInst = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource( "pfMyling" + nIndex.ToString() );
-            m_hInst.hTransform.parent = goTeam.transform;
+            m_hInst.hTransform.parent = hPuzzleRoot.transform;
             m_hInst.hGameObject.name = "myling" + nIndex;
             m_hInst.vTransitionInitialScale = m_hInst.hTransitionData.vScale = new Vector3( MYLING_SCALE_X, MYLING_SCALE_Y, 1.0f );
             m_hInst.hTransform.localScale = m_hInst.hTransitionData.vScale;

@@ -65,10 +65,10 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_hParent = hParent;
 			this.m_hHintRevealed = new bool[10];
 			this.m_hTimeSinceHintReveal = new float[10];
-			float x = this.m_hParent.hTransitionData.vPosition.x;
-			float num = this.m_hParent.hTransitionData.vPosition.y - 60f;
+			float fTitleX = this.m_hParent.hTransitionData.vPosition.x;
+			float fTitleY = this.m_hParent.hTransitionData.vPosition.y - 60f;
 			this.m_hHintScenarioTitle = new global::SGGameUI.SGTextRect();
-			this.m_hHintScenarioTitle.Init(x, num, -1, 0, 16, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+			this.m_hHintScenarioTitle.Init(fTitleX, fTitleY, -1, 0, 16, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
 			this.m_hHintScenarioTitle.SetCustomRenderLayer(8);
 			this.m_hHintScenarioTitle.SetCustomDepth(COMPANION_TEXT_DEFAULT_Z);
 			this.m_hHintScenarioTitle.SetTextColorSingleValue(COMPANION_TEXT_BASE_COLORVALUE);
@@ -78,22 +78,22 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_hSeparatorArray = new global::SGGameUtils.SGGameObject[10];
 			for (int i = 0; i < 10; i++)
 			{
-				float num2 = 0f;
+				float fRowX = 0f;
 				// Rows are 100 units apart, starting 140 below the parent; the separator sits 54
 				// below each row.
-				float num3 = -140f - (float)i * 100f;
+				float fRowY = -140f - (float)i * 100f;
 				this.m_hButtonArray[i] = SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
 				this.m_hButtonArray[i].hGameObject.name = "btn" + i;
 				this.m_hButtonArray[i].hTransform.parent = this.m_hParent.hTransform;
 				this.m_hButtonArray[i].hGameObject.layer = 8;
-				this.m_hButtonArray[i].hTransform.localPosition = (this.m_hButtonArray[i].hTransitionData.vPosition = (this.m_hButtonArray[i].vTransitionInitialPos = new Vector3(num2, num3, 0f)));
+				this.m_hButtonArray[i].hTransform.localPosition = (this.m_hButtonArray[i].hTransitionData.vPosition = (this.m_hButtonArray[i].vTransitionInitialPos = new Vector3(fRowX, fRowY, 0f)));
 				this.m_hButtonArray[i].hTransform.localScale = (this.m_hButtonArray[i].hTransitionData.vScale = (this.m_hButtonArray[i].vTransitionInitialScale = new Vector3(32f, 32f, 1f)));
 				this.m_hButtonArray[i].hRenderer.enabled = false;
 				SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hButtonArray[i].hMesh, 0.03125f, 0.03125f, 0.09375f, 0.9375f);
-				float x2 = this.m_hParent.hTransitionData.vPosition.x + num2;
-				float num4 = this.m_hParent.hTransitionData.vPosition.y + num3;
+				float fTextX = this.m_hParent.hTransitionData.vPosition.x + fRowX;
+				float fTextY = this.m_hParent.hTransitionData.vPosition.y + fRowY;
 				this.m_hButtonTextArray[i] = new global::SGGameUI.SGTextRect();
-				this.m_hButtonTextArray[i].Init(x2, num4 - 26f, 400, 0, 12, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
+				this.m_hButtonTextArray[i].Init(fTextX, fTextY - 26f, 400, 0, 12, TextAnchor.MiddleCenter, TextAlignment.Center, Color.white);
 				this.m_hButtonTextArray[i].SetCustomRenderLayer(8);
 				this.m_hButtonTextArray[i].SetCustomDepth(COMPANION_TEXT_DEFAULT_Z);
 				this.m_hButtonTextArray[i].SetTextColorSingleValue(COMPANION_TEXT_BASE_COLORVALUE);
@@ -101,7 +101,7 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hSeparatorArray[i].hGameObject.name = "sep" + i;
 				this.m_hSeparatorArray[i].hTransform.parent = this.m_hParent.hTransform;
 				this.m_hSeparatorArray[i].hGameObject.layer = 8;
-				this.m_hSeparatorArray[i].hTransform.localPosition = (this.m_hSeparatorArray[i].hTransitionData.vPosition = (this.m_hSeparatorArray[i].vTransitionInitialPos = new Vector3(num2, -54f + num3, 0f)));
+				this.m_hSeparatorArray[i].hTransform.localPosition = (this.m_hSeparatorArray[i].hTransitionData.vPosition = (this.m_hSeparatorArray[i].vTransitionInitialPos = new Vector3(fRowX, -54f + fRowY, 0f)));
 				this.m_hSeparatorArray[i].hTransform.localScale = (this.m_hSeparatorArray[i].hTransitionData.vScale = (this.m_hSeparatorArray[i].vTransitionInitialScale = new Vector3(32f, 16f, 1f)));
 				this.m_hSeparatorArray[i].hRenderer.enabled = false;
 				SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hSeparatorArray[i], 0.5f);
@@ -125,8 +125,8 @@ public partial class SGGameLogic : MonoBehaviour
 		{
 			this.m_nHighlightIndex = -1;
 			this.m_fTimeSinceHighlightChange = 0f;
-			int currentHintScenarioIndex = SGGameLogic.SGCompanionContentPage.GameLogic.EpisodeHandler.GetCurrentHintScenarioIndex();
-			bool flag = currentHintScenarioIndex == -1;
+			int nHintScenarioIndex = SGGameLogic.SGCompanionContentPage.GameLogic.EpisodeHandler.GetCurrentHintScenarioIndex();
+			bool flag = nHintScenarioIndex == -1;
 			if (flag)
 			{
 				this.m_nCurrentHintCount = 0;
@@ -138,14 +138,14 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Reopening the same scenario keeps the revealed state, so revealed hints come
 				// back as full text.
-				bool flag2 = this.m_nCurrentScenarioIndex == currentHintScenarioIndex;
+				bool flag2 = this.m_nCurrentScenarioIndex == nHintScenarioIndex;
 				if (flag2)
 				{
 					this.m_hHintScenarioTitle.Show();
 					this.m_hHintScenarioTitle.SetTextAlphaColor(0f);
 					for (int i = 0; i < this.m_nCurrentHintCount; i++)
 					{
-						float num = this.m_hParent.hTransitionData.vPosition.y - 140f - (float)i * 100f;
+						float fRowY = this.m_hParent.hTransitionData.vPosition.y - 140f - (float)i * 100f;
 						this.m_hButtonTextArray[i].Show();
 						this.m_hButtonTextArray[i].SetTextAlphaColor(0f);
 						bool flag3 = this.m_hHintRevealed[i];
@@ -155,7 +155,7 @@ public partial class SGGameLogic : MonoBehaviour
 							// without replaying it.
 							this.m_hTimeSinceHintReveal[i] = 1.5f;
 							this.m_hButtonAlpha[i] = 0.9f;
-							this.m_hButtonTextArray[i].SetPositionY(num - 6f);
+							this.m_hButtonTextArray[i].SetPositionY(fRowY - 6f);
 							this.m_hButtonTextArray[i].SetText(global::SGLocalization.TEXT[this.m_nFirstHintTextID + i]);
 						}
 						else
@@ -165,7 +165,7 @@ public partial class SGGameLogic : MonoBehaviour
 							// dimmed; the next one to reveal gets 0.5.
 							this.m_hButtonAlpha[i] = ((i != 0 && !this.m_hHintRevealed[i - 1]) ? 0.1f : 0.5f);
 							this.m_hButtonArray[i].hRenderer.enabled = true;
-							this.m_hButtonTextArray[i].SetPositionY(num - 26f);
+							this.m_hButtonTextArray[i].SetPositionY(fRowY - 26f);
 							SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[i], 0f);
 						}
 						this.m_hSeparatorArray[i].hRenderer.enabled = (i < this.m_nCurrentHintCount - 1);
@@ -175,7 +175,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					// A new scenario clears every revealed flag and reveal timer and rebuilds the
 					// rows.
-					this.m_nCurrentScenarioIndex = currentHintScenarioIndex;
+					this.m_nCurrentScenarioIndex = nHintScenarioIndex;
 					for (int j = 0; j < 10; j++)
 					{
 						this.m_hHintRevealed[j] = false;
@@ -199,8 +199,8 @@ public partial class SGGameLogic : MonoBehaviour
 						SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[l], 0f);
 						this.m_hButtonTextArray[l].Show();
 						this.m_hButtonTextArray[l].SetTextAlphaColor(0f);
-						float num2 = this.m_hParent.hTransitionData.vPosition.y - 140f - (float)l * 100f;
-						this.m_hButtonTextArray[l].SetPositionY(num2 - 26f);
+						float fRowY = this.m_hParent.hTransitionData.vPosition.y - 140f - (float)l * 100f;
+						this.m_hButtonTextArray[l].SetPositionY(fRowY - 26f);
 						this.m_hButtonTextArray[l].SetText(global::SGLocalization.TEXT[global::SGLocalization.GetUID(global::SGLocalization.SGT_HINT_REVEAL_01) + l]);
 					}
 					// Fewer than 3 rows fit on the page without scrolling. Otherwise the extent is
@@ -225,17 +225,17 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_hHintScenarioTitle.SetTextAlphaColor(fInterpolator);
 			for (int i = 0; i < this.m_nCurrentHintCount; i++)
 			{
-				float num = fInterpolator * this.m_hButtonAlpha[i];
-				this.m_hButtonTextArray[i].SetTextAlphaColor(num);
+				float fButtonAlpha = fInterpolator * this.m_hButtonAlpha[i];
+				this.m_hButtonTextArray[i].SetTextAlphaColor(fButtonAlpha);
 				bool enabled = this.m_hButtonArray[i].hRenderer.enabled;
 				if (enabled)
 				{
-					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[i], num);
+					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[i], fButtonAlpha);
 				}
 				bool enabled2 = this.m_hSeparatorArray[i].hRenderer.enabled;
 				if (enabled2)
 				{
-					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hSeparatorArray[i], num);
+					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hSeparatorArray[i], fButtonAlpha);
 				}
 			}
 		}

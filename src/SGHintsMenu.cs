@@ -39,8 +39,8 @@ public partial class SGGameLogic : UnityEngine.MonoBehaviour
 			// When hiding, the page fades over a 0.25-wide stretch of the interpolator starting at
 			// 0.75, clamped to 0..1; when showing, it follows the
 			// interpolator directly.
-			float num = bShow ? fInterpolator : UnityEngine.Mathf.Clamp01((fInterpolator - 0.75f) / 0.25f);
-			this.m_hHintPage.OnPageTransitionUpdate(num);
+			float fPageInterpolator = bShow ? fInterpolator : UnityEngine.Mathf.Clamp01((fInterpolator - 0.75f) / 0.25f);
+			this.m_hHintPage.OnPageTransitionUpdate(fPageInterpolator);
 		}
 
 		public override void OnMenuUpdate(float fDeltaTime, bool bTouchInProgress, float fInputWorldPosX, float fInputWorldPosY)
@@ -51,8 +51,8 @@ public partial class SGGameLogic : UnityEngine.MonoBehaviour
 			bool flag = base.IsMenuCloseRequested();
 			if (!flag)
 			{
-				int num = -1;
-				this.m_hHintPage.OnPageUpdate(fDeltaTime, bTouchInProgress, fInputWorldPosX, fInputWorldPosY, out num);
+				int nUserData = -1;
+				this.m_hHintPage.OnPageUpdate(fDeltaTime, bTouchInProgress, fInputWorldPosX, fInputWorldPosY, out nUserData);
 			}
 		}
 	}

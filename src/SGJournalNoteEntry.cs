@@ -37,37 +37,37 @@ public partial class SGGameLogic : UnityEngine.MonoBehaviour
 			// Format is "header | block | block | ". Only blocks followed by a separator are read,
 			// so the last block needs a trailing " | ". With no separator at all the tables stay
 			// null and the entry has a header of empty text and zero blocks.
-			string text = SGLocalization.TEXT[SGLocalization.GetUID(nTextTagID)];
-			int num = 0;
-			int num2 = text.IndexOf(" | ", num);
-			bool flag = num2 != -1;
+			string sEntryText = SGLocalization.TEXT[SGLocalization.GetUID(nTextTagID)];
+			int nReadPos = 0;
+			int nSeparatorPos = sEntryText.IndexOf(" | ", nReadPos);
+			bool flag = nSeparatorPos != -1;
 			if (flag)
 			{
-				this.m_sEntryHeader = text.Substring(num, num2);
-				num = num2 + " | ".Length;
-				string text2 = string.Empty;
+				this.m_sEntryHeader = sEntryText.Substring(nReadPos, nSeparatorPos);
+				nReadPos = nSeparatorPos + " | ".Length;
+				string sBlock = string.Empty;
 				this.m_hEntryLookupTable = new int[12];
 				this.m_hEntryTextArray = new string[8];
-				int num3 = 0;
-				while ((num2 = text.IndexOf(" | ", num)) != -1)
+				int nTextBlockIndex = 0;
+				while ((nSeparatorPos = sEntryText.IndexOf(" | ", nReadPos)) != -1)
 				{
-					text2 = text.Substring(num, num2 - num);
-					num = num2 + " | ".Length;
+					sBlock = sEntryText.Substring(nReadPos, nSeparatorPos - nReadPos);
+					nReadPos = nSeparatorPos + " | ".Length;
 					// A block such as "IMG_5" is stored as 100 + 5 = 105; any other block is
 					// stored as its index in the text array, always below 100.
-					bool flag2 = text2.Length > 4 && text2.Substring(0, 4) == "IMG_";
+					bool flag2 = sBlock.Length > 4 && sBlock.Substring(0, 4) == "IMG_";
 					if (flag2)
 					{
-						string value = text2.Substring(4, text2.Length - 4);
+						string sImageIndex = sBlock.Substring(4, sBlock.Length - 4);
 						// More than 12 blocks or more than 8 text blocks overrun the fixed arrays
 						// and throw; a non-numeric suffix after "IMG_" throws from
 						// Convert.ToInt32.
-						this.m_hEntryLookupTable[this.m_nBlockCount++] = 100 + Convert.ToInt32(value);
+						this.m_hEntryLookupTable[this.m_nBlockCount++] = 100 + Convert.ToInt32(sImageIndex);
 					}
 					else
 					{
-						this.m_hEntryTextArray[num3] = text2;
-						this.m_hEntryLookupTable[this.m_nBlockCount++] = num3++;
+						this.m_hEntryTextArray[nTextBlockIndex] = sBlock;
+						this.m_hEntryLookupTable[this.m_nBlockCount++] = nTextBlockIndex++;
 					}
 				}
 			}

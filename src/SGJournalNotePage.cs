@@ -38,10 +38,10 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hNoteEntryTextDataArray[i] = string.Empty;
 			}
 			// Text is left-anchored 200 units left of the parent's centre.
-			float num = this.m_hParent.hTransitionData.vPosition.x - 200f;
-			float num2 = this.m_hParent.hTransitionData.vPosition.y;
+			float fTextX = this.m_hParent.hTransitionData.vPosition.x - 200f;
+			float fHeaderY = this.m_hParent.hTransitionData.vPosition.y;
 			this.m_hHeaderText = new global::SGGameUI.SGTextRect();
-			this.m_hHeaderText.Init(num, num2, -1, 0, 16, TextAnchor.MiddleLeft, TextAlignment.Left, Color.white);
+			this.m_hHeaderText.Init(fTextX, fHeaderY, -1, 0, 16, TextAnchor.MiddleLeft, TextAlignment.Left, Color.white);
 			this.m_hHeaderText.SetCustomRenderLayer(8);
 			this.m_hHeaderText.SetTextColorSingleValue(COMPANION_TEXT_BASE_COLORVALUE);
 			this.m_hHeaderText.SetCustomDepth(COMPANION_TEXT_DEFAULT_Z);
@@ -49,7 +49,7 @@ public partial class SGGameLogic : MonoBehaviour
 			for (int i = 0; i < 8; i++)
 			{
 				this.m_hNoteTextArray[i] = new global::SGGameUI.SGTextRect();
-				this.m_hNoteTextArray[i].Init(num, 0f, 400, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
+				this.m_hNoteTextArray[i].Init(fTextX, 0f, 400, 0, 12, TextAnchor.UpperLeft, TextAlignment.Left, Color.white);
 				this.m_hNoteTextArray[i].SetCustomRenderLayer(8);
 				this.m_hNoteTextArray[i].SetTextColorSingleValue(COMPANION_TEXT_BASE_COLORVALUE);
 				this.m_hNoteTextArray[i].SetCustomDepth(COMPANION_TEXT_DEFAULT_Z);
@@ -106,11 +106,11 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_hHeaderText.SetText(hNoteEntry.GetHeaderText());
 			this.m_nTextBlockCount = 0;
 			this.m_nImageBlockCount = 0;
-			int num = hNoteEntry.FillData(ref this.m_hNoteEntryLookupTable, ref this.m_hNoteEntryTextDataArray);
+			int nBlockCount = hNoteEntry.FillData(ref this.m_hNoteEntryLookupTable, ref this.m_hNoteEntryTextDataArray);
 			// Running y offset from the parent, starting 30 units below it; it only ever
 			// decreases.
-			float num2 = -30f;
-			for (int i = 0; i < num; i++)
+			float fCursorY = -30f;
+			for (int i = 0; i < nBlockCount; i++)
 			{
 				// Picture blocks are told apart from text blocks by comparing against 100, the
 				// image id base the entries use; text indices are always below 100.
@@ -118,26 +118,26 @@ public partial class SGGameLogic : MonoBehaviour
 				if (flag)
 				{
 					int nImageBlockCount = this.m_nImageBlockCount;
-					num2 -= 12f;
+					fCursorY -= 12f;
 					// The picture is centred half its height (160) below the cursor; the
 					// background sits 3 units lower so its border looks even.
-					this.m_hNoteImageArray[nImageBlockCount].hTransitionData.vPosition.y = (this.m_hNoteImageArray[nImageBlockCount].vTransitionInitialPos.y = -160f + num2);
+					this.m_hNoteImageArray[nImageBlockCount].hTransitionData.vPosition.y = (this.m_hNoteImageArray[nImageBlockCount].vTransitionInitialPos.y = -160f + fCursorY);
 					this.m_hNoteImageArray[nImageBlockCount].hTransform.localPosition = this.m_hNoteImageArray[nImageBlockCount].hTransitionData.vPosition;
-					this.m_hNoteImageBGArray[nImageBlockCount].hTransitionData.vPosition.y = (this.m_hNoteImageBGArray[nImageBlockCount].vTransitionInitialPos.y = -163f + num2);
+					this.m_hNoteImageBGArray[nImageBlockCount].hTransitionData.vPosition.y = (this.m_hNoteImageBGArray[nImageBlockCount].vTransitionInitialPos.y = -163f + fCursorY);
 					this.m_hNoteImageBGArray[nImageBlockCount].hTransform.localPosition = this.m_hNoteImageBGArray[nImageBlockCount].hTransitionData.vPosition;
-					int num4 = this.m_hNoteEntryLookupTable[i] - 100;
+					int nImageIndex = this.m_hNoteEntryLookupTable[i] - 100;
 					// Each material sheet holds 9 pictures in a 3x3 grid of 0.328125-wide cells,
 					// filled row by row from the top. Picture 13, for example, uses sheet +1, cell
 					// 4, which is the middle of the middle row: x = 0.015625 + 0.328125, y =
 					// 0.671875 - 0.328125.
-					this.m_hNoteImageArray[nImageBlockCount].hRenderer.sharedMaterial = SGGameLogic.SGCompanionContentPage.GameLogic.GetSceneMaterial(SCENEMATERIAL_JOURNAL_01 + num4 / 9);
-					float nSrcX = 0.015625f + (float)(num4 % 9 % 3) * 0.328125f;
-					float nSrcY = 0.671875f - (float)(num4 % 9 / 3) * 0.328125f;
-					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hNoteImageArray[nImageBlockCount].hMesh, 0.3125f, 0.3125f, nSrcX, nSrcY);
+					this.m_hNoteImageArray[nImageBlockCount].hRenderer.sharedMaterial = SGGameLogic.SGCompanionContentPage.GameLogic.GetSceneMaterial(SCENEMATERIAL_JOURNAL_01 + nImageIndex / 9);
+					float fSrcX = 0.015625f + (float)(nImageIndex % 9 % 3) * 0.328125f;
+					float fSrcY = 0.671875f - (float)(nImageIndex % 9 / 3) * 0.328125f;
+					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetPolygonUV(this.m_hNoteImageArray[nImageBlockCount].hMesh, 0.3125f, 0.3125f, fSrcX, fSrcY);
 					// Moves past the picture's 320-unit height, then adds a 40-unit gap; 12 more
 					// were added before it.
-					num2 -= 320f;
-					num2 -= 40f;
+					fCursorY -= 320f;
+					fCursorY -= 40f;
 					this.m_nImageBlockCount++;
 				}
 				else
@@ -145,15 +145,15 @@ public partial class SGGameLogic : MonoBehaviour
 					int nTextBlockCount = this.m_nTextBlockCount;
 					// Text blocks use world y (parent y plus offset), while pictures use local
 					// positions under the parent.
-					this.m_hNoteTextArray[nTextBlockCount].SetPositionY(this.m_hParent.hTransitionData.vPosition.y + num2);
+					this.m_hNoteTextArray[nTextBlockCount].SetPositionY(this.m_hParent.hTransitionData.vPosition.y + fCursorY);
 					this.m_hNoteTextArray[nTextBlockCount].SetText(this.m_hNoteEntryTextDataArray[this.m_hNoteEntryLookupTable[i]]);
-					num2 -= this.m_hNoteTextArray[nTextBlockCount].GetTextWorldHeight();
-					num2 -= 20f;
+					fCursorY -= this.m_hNoteTextArray[nTextBlockCount].GetTextWorldHeight();
+					fCursorY -= 20f;
 					this.m_nTextBlockCount++;
 				}
 			}
 			// Scroll extent is the whole laid-out height plus a 50-unit bottom margin.
-			base.SetupPageScroll(Mathf.Abs(num2) + 50f);
+			base.SetupPageScroll(Mathf.Abs(fCursorY) + 50f);
 		}
 
 		/// <summary>

@@ -19,7 +19,7 @@ public partial class SGGameLogic : MonoBehaviour
 			// Overwrites the passed touch flag with the live touch count, so release detection
 			// depends on the input handler and not the caller.
 			bTouchInProgress = (SGGameLogic.SGCompanionContentPage.GameUtils.InputHandler.GetTouchCount() > 0);
-			int num = -1;
+			int nHoverIndex = -1;
 			for (int i = 0; i < 95; i++)
 			{
 				Rect rect = default(Rect);
@@ -32,7 +32,7 @@ public partial class SGGameLogic : MonoBehaviour
 				bool flag = !this.m_bIgnoreNextTouchRelease && rect.Contains(new Vector2(fInputWorldPosX, fInputWorldPosY));
 				if (flag)
 				{
-					num = i;
+					nHoverIndex = i;
 					this.m_hHighlightAlpha[i] += fDeltaTime * 2f;
 					// A pick fires on release: touch was down last frame and is up now, with the
 					// pointer still inside the button.
@@ -55,8 +55,8 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					// Alpha is capped at 0.4, so dividing by 0.4 maps it to 0..1; at full
 					// highlight the text slides 10 units right.
-					float smoothInterpolator = SGGameLogic.SGCompanionContentPage.GameUtils.GetSmoothInterpolator(this.m_hHighlightAlpha[i] / 0.4f);
-					this.m_hButtonTextArray[i].SetSwipeOffsetX(smoothInterpolator * 10f);
+					float fSmoothInterpolator = SGGameLogic.SGCompanionContentPage.GameUtils.GetSmoothInterpolator(this.m_hHighlightAlpha[i] / 0.4f);
+					this.m_hButtonTextArray[i].SetSwipeOffsetX(fSmoothInterpolator * 10f);
 					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hHighlightArray[i], this.m_hHighlightAlpha[i]);
 				}
 				bool flag2 = nUserData != -1;
@@ -67,19 +67,19 @@ public partial class SGGameLogic : MonoBehaviour
 				}
 			}
 			this.m_fTimeSinceHighlightChange += fDeltaTime;
-			bool flag3 = this.m_nHighlightIndex != num;
+			bool flag3 = this.m_nHighlightIndex != nHoverIndex;
 			if (flag3)
 			{
 				// The hover sound needs at least 0.08 s since the last one, so sweeping across
 				// rows does not fire it every frame; moving off all entries changes the index
 				// silently.
-				bool flag4 = num != -1 && this.m_fTimeSinceHighlightChange > 0.08f;
+				bool flag4 = nHoverIndex != -1 && this.m_fTimeSinceHighlightChange > 0.08f;
 				if (flag4)
 				{
 					this.m_fTimeSinceHighlightChange = 0f;
 					SGGameLogic.SGCompanionContentPage.GameLogic.PlayGameAudio(SFX_COMPANION_MOUSEOVER_JOURNALENTRY, false);
 				}
-				this.m_nHighlightIndex = num;
+				this.m_nHighlightIndex = nHoverIndex;
 			}
 			this.m_bLastFrameTouchInProgress = bTouchInProgress;
 			bool flag5 = !bTouchInProgress;

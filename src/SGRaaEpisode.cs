@@ -138,11 +138,11 @@ public partial class SGGameLogic : MonoBehaviour
 									   m_hLogoLetterArray[3].IsAllPartsVisible())
 									{
 										bool zero_visible = true;
-										for(int k2 = 0; k2 < 8; k2++)
+										for(int nLetterIndex = 0; nLetterIndex < 8; nLetterIndex++)
 										{
-											if(k2 == 0 || k2 > 3)
+											if(nLetterIndex == 0 || nLetterIndex > 3)
 											{
-												if(!m_hLogoLetterArray[k2].IsNoPartsVisible()) zero_visible = false;
+												if(!m_hLogoLetterArray[nLetterIndex].IsNoPartsVisible()) zero_visible = false;
 											}
 										}
 										
