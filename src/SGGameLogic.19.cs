@@ -446,9 +446,9 @@ public partial class SGGameLogic : MonoBehaviour
                                 // During a room transition the background zooms one step deeper.
                                 // Each correct path adds -8 to the offset and 0.04 to the scale.
                                 // For example, with count 2, the offset goes from -16 to -24.
-                                float roomTransitionEarlyFadeValue = 1f - GameLogic.GetRoomTransitionEarlyFadeValue();
-                                float fOffsetY = Mathf.Lerp((float)m_nTreePuzzleCorrectCount * -8f, (m_nTreePuzzleCorrectCount + 1) * -8f, roomTransitionEarlyFadeValue);
-                                float fScale = 1f + Mathf.Lerp((float)m_nTreePuzzleCorrectCount * 0.04f, (m_nTreePuzzleCorrectCount + 1) * 0.04f, roomTransitionEarlyFadeValue);
+                                float fZoomProgress = 1f - GameLogic.GetRoomTransitionEarlyFadeValue();
+                                float fOffsetY = Mathf.Lerp((float)m_nTreePuzzleCorrectCount * -8f, (m_nTreePuzzleCorrectCount + 1) * -8f, fZoomProgress);
+                                float fScale = 1f + Mathf.Lerp((float)m_nTreePuzzleCorrectCount * 0.04f, (m_nTreePuzzleCorrectCount + 1) * 0.04f, fZoomProgress);
                                 GameLogic.EnviroHandler.ApplyBgndOffsetY(4, fOffsetY);
                                 GameLogic.EnviroHandler.ApplyBgndScaleFactor(4, fScale);
                                 GameLogic.SetGameAudioVolume(SFX_RAATREE_PUZZLE_LOOP_01 + m_nTreePuzzleCorrectCount, m_fTreePuzzleCurrentLoopVolume * GameLogic.GetRoomTransitionLateFadeValue());
@@ -456,9 +456,9 @@ public partial class SGGameLogic : MonoBehaviour
                             else if (m_fTimeSinceWrongPath < 1f)
                             {
                                 m_fTimeSinceWrongPath += fDeltaTime;
-                                float smoothInterpolator = GameUtils.GetSmoothInterpolator(m_fTimeSinceWrongPath / 1f);
-                                float fOffsetY = Mathf.Lerp((m_nTreePuzzleOldCorrectCount + 1) * -8f, 0f, smoothInterpolator);
-                                float fScale = 1f + Mathf.Lerp((m_nTreePuzzleOldCorrectCount + 1) * 0.04f, 0f, smoothInterpolator);
+                                float fSmoothInterpolator = GameUtils.GetSmoothInterpolator(m_fTimeSinceWrongPath / 1f);
+                                float fOffsetY = Mathf.Lerp((m_nTreePuzzleOldCorrectCount + 1) * -8f, 0f, fSmoothInterpolator);
+                                float fScale = 1f + Mathf.Lerp((m_nTreePuzzleOldCorrectCount + 1) * 0.04f, 0f, fSmoothInterpolator);
                                 GameLogic.EnviroHandler.ApplyBgndOffsetY(4, fOffsetY);
                                 GameLogic.EnviroHandler.ApplyBgndScaleFactor(4, fScale);
                                 float fBlur = Mathf.Clamp01(m_fTimeSinceWrongPath / 1f);

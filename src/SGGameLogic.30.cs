@@ -78,9 +78,9 @@ public partial class SGGameLogic : MonoBehaviour
 				m_bContentInitiated = true;
 				m_hCurrentFaceAlphaArray = new float[20];
 				m_hFaceAlphaDirtyFlagArray = new bool[20];
-				SGGameUtils.SGGameObject portalWorldInstance = SGPortalPuzzle.GameLogic.GetPortalWorldInstance();
+				SGGameUtils.SGGameObject hPortalWorld = SGPortalPuzzle.GameLogic.GetPortalWorldInstance();
 				m_hParent = SGPortalPuzzle.GameUtils.GameObjectHandler.CreateSGGameObjectViaMeshHierarchy("portal_faces", SGPortalPuzzle.GameLogic.GetSceneMaterial(24), 24, true);
-				m_hParent.hTransform.parent = portalWorldInstance.hTransform;
+				m_hParent.hTransform.parent = hPortalWorld.hTransform;
 				m_hParent.hTransform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 				// Layout of the 40 parts: 0 to 8 are the named cube, inverted space, wireframe and
 				// dark-shape objects; 9 to 28 are the twenty cube faces; 29 to 39 are the eleven

@@ -50,11 +50,11 @@ public partial class SGGameLogic : MonoBehaviour
 				}
 				if (m_hShedInsideRoomInst.IsShedInsideTransitionInProgress())
 				{
-					float shedInsideTransitionAmbientColor = m_hShedInsideRoomInst.GetShedInsideTransitionAmbientColor();
-					GameLogic.SetSceneMaterialColorScaler(17, shedInsideTransitionAmbientColor);
-					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[0], shedInsideTransitionAmbientColor);
-					float shedInsideTransitionValue = m_hShedInsideRoomInst.GetShedInsideTransitionValue();
-					m_hParent.hTransitionData.vScale.x = (m_hParent.hTransitionData.vScale.y = 0.9f + shedInsideTransitionValue * 0.1f);
+					float fAmbientColor = m_hShedInsideRoomInst.GetShedInsideTransitionAmbientColor();
+					GameLogic.SetSceneMaterialColorScaler(17, fAmbientColor);
+					GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hPartArray[0], fAmbientColor);
+					float fTransitionValue = m_hShedInsideRoomInst.GetShedInsideTransitionValue();
+					m_hParent.hTransitionData.vScale.x = (m_hParent.hTransitionData.vScale.y = 0.9f + fTransitionValue * 0.1f);
 					m_hParent.hTransform.localScale = m_hParent.hTransitionData.vScale;
 				}
 			}

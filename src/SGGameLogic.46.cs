@@ -32,8 +32,8 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 			// The back layer is named "layer0_bg" by the mesh collection; if the name changes, the
 			// lookup no longer finds it.
-			SGGameUtils.SGGameObject layerItem = this.m_hLayerArray[0].GetLayerItem("layer0_bg");
-			SGGameLogic.SGRoom.GameLogic.SwitchToOpaqueMaterial(layerItem);
+			SGGameUtils.SGGameObject hBackLayerItem = this.m_hLayerArray[0].GetLayerItem("layer0_bg");
+			SGGameLogic.SGRoom.GameLogic.SwitchToOpaqueMaterial(hBackLayerItem);
 			this.m_hWindmillInsideFogArray = new SGGameLogic.SGCustomFogLayer[2];
 			// The two fog layers use mirrored offsets (0.5 and -0.5) with the same depth range, so
 			// they cover both sides of the room.
@@ -465,8 +465,8 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_hLayerArray[i] = new SGGameLogic.SGShedInsideLayer(nEnvType, nRoomIndex, i, this.m_hRoomParent);
 			}
 			// The back shed mesh is switched to an opaque material once, at construction.
-			SGGameUtils.SGGameObject layerItem = this.m_hLayerArray[0].GetLayerItem("layer0_shed");
-			SGGameLogic.SGRoom.GameLogic.SwitchToOpaqueMaterial(layerItem);
+			SGGameUtils.SGGameObject hShedLayerItem = this.m_hLayerArray[0].GetLayerItem("layer0_shed");
+			SGGameLogic.SGRoom.GameLogic.SwitchToOpaqueMaterial(hShedLayerItem);
 			this.m_hShedInsideFogArray = new SGGameLogic.SGCustomFogLayer[2];
 			// The fog pair is mirrored horizontally but uses different depth values, -170 and 80,
 			// and a lower second factor of 0.3.
