@@ -2252,8 +2252,8 @@ public class SGGameUtils : MonoBehaviour
                     hObjarray				= new SGGameObject[nArrayLength];
                     for (int i = 0; i < nArrayLength; i++)
                     {
-                        int nPrefixLength	= hReader.ReadInt32();
-                        hObjarray[i]		= CreateSGGameObjectViaResource(sResourcePrefix + nPrefixLength.ToString());
+                        int nMaterialIndex	= hReader.ReadInt32();
+                        hObjarray[i]		= CreateSGGameObjectViaResource(sResourcePrefix + nMaterialIndex.ToString());
 
                         hObjarray[i].hTransitionData.vPosition.x		= hReader.ReadSingle();
                         hObjarray[i].hTransitionData.vPosition.y		= hReader.ReadSingle();
@@ -2314,8 +2314,8 @@ public class SGGameUtils : MonoBehaviour
                         hObjarray[i].vMinBounds							= hObjarray[i].hMesh.bounds.min;
                         hObjarray[i].vMaxBounds							= hObjarray[i].hMesh.bounds.max;
 
-                        int nObjameLength								= hReader.ReadInt32();
-                        hObjarray[i].hGameObject.name					= new string(hReader.ReadChars(nObjameLength));
+                        int nNameLength								= hReader.ReadInt32();
+                        hObjarray[i].hGameObject.name					= new string(hReader.ReadChars(nNameLength));
                     }
                     hReader.Close();
                 }
