@@ -473,14 +473,14 @@ public partial class SGGameLogic : MonoBehaviour
 								// The dark-mode value runs toward 0 when leaving dark mode and
 								// toward 1 when entering it. The vertex colour is 1 minus that
 								// value, so the result is white at 0 and black at 1.
-								m_nDarkModeTransitionValue -= fDeltaTime * 4.0f;
+								m_fDarkModeTransitionValue -= fDeltaTime * 4.0f;
 							}
 							else
 							{
-								m_nDarkModeTransitionValue += fDeltaTime * 4.0f;
+								m_fDarkModeTransitionValue += fDeltaTime * 4.0f;
 							}
 
-							float nNormColorValue = 1.0f - Mathf.Clamp01(m_nDarkModeTransitionValue);
+							float nNormColorValue = 1.0f - Mathf.Clamp01(m_fDarkModeTransitionValue);
 
 							//#critical # update mainmenu
 							for (int i = 0; i < 7; i++)
@@ -490,12 +490,12 @@ public partial class SGGameLogic : MonoBehaviour
 							}
 
 							//#critical # check for exit
-							if ((m_nDarkModeTransitionValue < 0.0f) || (m_nDarkModeTransitionValue > 1.0f))
+							if ((m_fDarkModeTransitionValue < 0.0f) || (m_fDarkModeTransitionValue > 1.0f))
 							{
 								m_bDarkMode = !m_bDarkMode;
 
 								m_bDarkModeTransitionInProgress = false;
-								m_nDarkModeTransitionValue = Mathf.Clamp01(m_nDarkModeTransitionValue);
+								m_fDarkModeTransitionValue = Mathf.Clamp01(m_fDarkModeTransitionValue);
 							}
 						}
 

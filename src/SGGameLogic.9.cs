@@ -295,7 +295,7 @@ public partial class SGGameLogic : MonoBehaviour {
         /// </summary>
         private readonly int[] MENU_BUTTON_ORDER = new int[] { BTN_QUIT, BTN_SETTINGS, BTN_HINTS, BTN_JOURNAL, BTN_ENCYCLOPEDIA, BTN_MAP, BTN_SHOWHIDE };
         private bool m_bDarkMode = false;
-        private float m_nDarkModeTransitionValue = 0f;
+        private float m_fDarkModeTransitionValue = 0f;
         private bool m_bDarkModeTransitionInProgress = false;
         private float m_fButtonTooltipAlpha = 0f;
         private float m_fMylingBloodAlpha = 0.0f;
