@@ -374,7 +374,7 @@ public class SGRaaTreeLayer : SGLayer
 					{
 						// Items whose name contains "light" get the light flag. The transitions
 						// then move and fade them apart from the other items.
-						m_hLayerItemFlags[nLayerItemIndex] |= (int)ITEMFLAG_RAATREE_LIGHT;
+						m_hLayerItemFlags[nLayerItemIndex] |= ITEMFLAG_RAATREE_LIGHT;
 					}
 				}
 			break;
@@ -422,7 +422,7 @@ public class SGRaaTreeLayer : SGLayer
 		{
 			// Lights are reset to full alpha on hide, so a room shown again does not keep a faded
 			// light.
-			if ((m_hLayerItemFlags[nLayerItemIndex] & ((int)ITEMFLAG_RAATREE_LIGHT)) != 0)
+			if ((m_hLayerItemFlags[nLayerItemIndex] & ITEMFLAG_RAATREE_LIGHT) != 0)
 			{
 				// modify item mesh colors...
 				SGLayer.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hLayerItemArray[nLayerItemIndex], 1.0f);
@@ -537,7 +537,7 @@ public class SGRaaTreeLayer : SGLayer
 				for (int nLayerItemIndex = 0; nLayerItemIndex < m_nLayerItemCount; nLayerItemIndex++)
 				{
 					// accommodate companion highlight flags...
-					if ((m_hLayerItemFlags[nLayerItemIndex] & (int)ITEMFLAG_RAATREE_LIGHT) == 0)
+					if ((m_hLayerItemFlags[nLayerItemIndex] & ITEMFLAG_RAATREE_LIGHT) == 0)
 					{
 						m_hLayerItemArray[nLayerItemIndex].hTransitionData.vScale.x = m_hLayerItemArray[nLayerItemIndex].hTransitionData.vScale.y = fScaleValue;
 						// Flag 0x40 is set on items whose scale this transition has changed.
@@ -629,7 +629,7 @@ public class SGRaaTreeLayer : SGLayer
 				{
 					if (m_hLayerItemArray[nLayerItemIndex].hRenderer.enabled)
 					{
-						if ((m_hLayerItemFlags[nLayerItemIndex] & (int)ITEMFLAG_RAATREE_LIGHT) == 0)
+						if ((m_hLayerItemFlags[nLayerItemIndex] & ITEMFLAG_RAATREE_LIGHT) == 0)
 						{
 							m_hLayerItemArray[nLayerItemIndex].hTransform.localScale = m_hLayerItemArray[nLayerItemIndex].hTransitionData.vScale;
 						}
@@ -688,7 +688,7 @@ public class SGRaaTreeLayer : SGLayer
 				for (int nLayerItemIndex = 0; nLayerItemIndex < m_nLayerItemCount; nLayerItemIndex++)
 				{
 					// accommodate companion highlight flags...
-					if ((m_hLayerItemFlags[nLayerItemIndex] & (int)ITEMFLAG_RAATREE_LIGHT) == 0)
+					if ((m_hLayerItemFlags[nLayerItemIndex] & ITEMFLAG_RAATREE_LIGHT) == 0)
 					{
 						// update position...
 						m_hLayerItemArray[nLayerItemIndex].hTransitionData.vPosition.x = m_hItemTransitionBeginPos[nLayerItemIndex].x + (Mathf.Sign(m_hItemTransitionBeginPos[nLayerItemIndex].x) * fHorzOffset);
@@ -807,7 +807,7 @@ public class SGRaaTreeLayer : SGLayer
 					{
 						m_hLayerItemArray[nLayerItemIndex].hTransform.localPosition = m_hLayerItemArray[nLayerItemIndex].hTransitionData.vPosition;
 						
-						if ((m_hLayerItemFlags[nLayerItemIndex] & (int)ITEMFLAG_RAATREE_LIGHT) != 0)
+						if ((m_hLayerItemFlags[nLayerItemIndex] & ITEMFLAG_RAATREE_LIGHT) != 0)
 						{
 							// modify item mesh colors...
 							SGLayer.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hLayerItemArray[nLayerItemIndex], fColorValue);

@@ -135,8 +135,8 @@ public partial class SGGameLogic : MonoBehaviour {
             // background initialization
             GameObject hGameWorldObject = GameObject.Find("gameworld");
 
-            m_hBgndVisibilityArray = new bool[(int) SGEnvironmentTypes.ENVTYPE_LENGTH];
-            m_hBgndParentArray = new SGGameUtils.SGGameObject[(int) SGEnvironmentTypes.ENVTYPE_LENGTH];
+            m_hBgndVisibilityArray = new bool[SGEnvironmentTypes.ENVTYPE_LENGTH];
+            m_hBgndParentArray = new SGGameUtils.SGGameObject[SGEnvironmentTypes.ENVTYPE_LENGTH];
             for(int i = 0; i < m_hBgndParentArray.Length; ++i) {
                 m_hBgndParentArray[i] = GameUtils.GameObjectHandler.CreateSGGameObject("bg" + i);
                 m_hBgndParentArray[i].hTransform.parent = hGameWorldObject.transform;
@@ -144,7 +144,7 @@ public partial class SGGameLogic : MonoBehaviour {
 
             // Two slots per type. Only types 0..5 are filled below; any later slots stay null,
             // which is why the second slot is null-checked wherever it is used.
-            m_hBgndLayerArray = new SGBgndLayer[(int) SGEnvironmentTypes.ENVTYPE_LENGTH * BG_LAYER_COUNT];            
+            m_hBgndLayerArray = new SGBgndLayer[SGEnvironmentTypes.ENVTYPE_LENGTH * BG_LAYER_COUNT];            
             m_hBgndLayerArray[0] = new SGBgndLayer(0,  0, 0, m_hBgndParentArray[0]);
             m_hBgndLayerArray[1] = new SGBgndLayer(0,  0, 1, m_hBgndParentArray[0]);
             
@@ -180,7 +180,7 @@ public partial class SGGameLogic : MonoBehaviour {
 
             
             // snow layer initialization
-            m_hSnowLayerArray = new SGSnowLayer[(int) SGEnvironmentTypes.ENVTYPE_LENGTH];
+            m_hSnowLayerArray = new SGSnowLayer[SGEnvironmentTypes.ENVTYPE_LENGTH];
             m_hSnowLayerArray[0] = new SGSnowLayer(2,   32.0f, 220.0f, SGGameLogic.LAYER_PARALLAX_SCALER[0], 128, 0, 0, 0);
             m_hSnowLayerArray[1] = new SGSnowLayer(3,   32.0f, 220.0f, SGGameLogic.LAYER_PARALLAX_SCALER[0] + 0.1f, 96, 0, 0, 0);           
             m_hSnowLayerArray[2] = new SGSnowLayer(4, -128.0f, 220.0f, SGGameLogic.LAYER_PARALLAX_SCALER[1] + 0.1f, 32, 32, 0, 0);
@@ -228,7 +228,7 @@ public partial class SGGameLogic : MonoBehaviour {
         /// Negative or out-of-range types are ignored, so a call with no valid type does nothing.
         /// </summary>
         private void ShowBgnd(int nType) {
-            if(nType < 0 || nType >= (int) SGEnvironmentTypes.ENVTYPE_LENGTH) {
+            if(nType < 0 || nType >= SGEnvironmentTypes.ENVTYPE_LENGTH) {
                 return;
             }
             
@@ -254,7 +254,7 @@ public partial class SGGameLogic : MonoBehaviour {
         }
 
         private void HideBgnd(int nType) {
-            if(nType < 0 || nType >= (int) SGEnvironmentTypes.ENVTYPE_LENGTH) {
+            if(nType < 0 || nType >= SGEnvironmentTypes.ENVTYPE_LENGTH) {
                 return;
             }
             
@@ -270,15 +270,15 @@ public partial class SGGameLogic : MonoBehaviour {
         /// nActiveRoomIndex indexes the 28-entry setup table and must be in range.
         /// </summary>
         public void SetActiveBgnd(int nType, int nActiveRoomIndex) {
-            if(nType != (int) SGEnvironmentTypes.ENVTYPE_NONE) {
-                if(nType < 0 || nType >= (int) SGEnvironmentTypes.ENVTYPE_LENGTH) {
+            if(nType != SGEnvironmentTypes.ENVTYPE_NONE) {
+                if(nType < 0 || nType >= SGEnvironmentTypes.ENVTYPE_LENGTH) {
                     return;
                 }
             }
 
             // apply new background
             m_nActiveBgndType = nType;                        
-            if(m_nActiveBgndType != (int) SGEnvironmentTypes.ENVTYPE_NONE) {
+            if(m_nActiveBgndType != SGEnvironmentTypes.ENVTYPE_NONE) {
                 // Only a background that is not yet at z 0 is moved and shown, so calling this
                 // again for the current type does not re-show its layers.
                 if(!m_hBgndVisibilityArray[m_nActiveBgndType]) {
@@ -291,7 +291,7 @@ public partial class SGGameLogic : MonoBehaviour {
                 // The lumberyard and castle each switch on their own scenery batches and turn off
                 // all snow. Other types restore snow according to the quality settings.
                 switch(m_nActiveBgndType) {
-                    case (int) SGEnvironmentTypes.ENVTYPE_LUMBERYARD:
+                    case SGEnvironmentTypes.ENVTYPE_LUMBERYARD:
                         GameUtils.BatchHandler.SetVisible(9, true);     // hill04
                         GameUtils.BatchHandler.SetVisible(10, true);    // hill03
                         GameUtils.BatchHandler.SetVisible(11, true);    // shacks
@@ -301,7 +301,7 @@ public partial class SGGameLogic : MonoBehaviour {
                             m_hSnowLayerArray[i].Hide();
                         }
                         break;
-                    case (int) SGEnvironmentTypes.ENVTYPE_CASTLE:
+                    case SGEnvironmentTypes.ENVTYPE_CASTLE:
                         GameUtils.BatchHandler.SetVisible(9, false);    // hill04
                         GameUtils.BatchHandler.SetVisible(10, false);   // hill03
                         GameUtils.BatchHandler.SetVisible(11, false);   // shacks
@@ -387,7 +387,7 @@ public partial class SGGameLogic : MonoBehaviour {
         /// </summary>
         public void ResetActiveBngd() {
             HideBgnd(m_nActiveBgndType);
-            if(m_nActiveBgndType != (int) SGEnvironmentTypes.ENVTYPE_NONE) {
+            if(m_nActiveBgndType != SGEnvironmentTypes.ENVTYPE_NONE) {
                 m_hBgndVisibilityArray[m_nActiveBgndType] = false;
                 m_hBgndParentArray[m_nActiveBgndType].hTransitionData.vPosition.z = HIDDEN_OFFSET_Z;
                 m_hBgndParentArray[m_nActiveBgndType].hTransform.localPosition = m_hBgndParentArray[m_nActiveBgndType].hTransitionData.vPosition;
@@ -399,15 +399,15 @@ public partial class SGGameLogic : MonoBehaviour {
         /// other valid type shows all six.
         /// </summary>
         private bool IsSnowLayerVisible(int nType, int nLayerIndex) {
-            if(nType < 0 || nType >= (int) SGEnvironmentTypes.ENVTYPE_LENGTH || nLayerIndex < 0 || nLayerIndex >= SNOW_LAYER_COUNT) {
+            if(nType < 0 || nType >= SGEnvironmentTypes.ENVTYPE_LENGTH || nLayerIndex < 0 || nLayerIndex >= SNOW_LAYER_COUNT) {
                 return false;
             }
 
             bool bVisibility = true;
             switch(nType) {
-                case (int) SGEnvironmentTypes.ENVTYPE_STUMP:        bVisibility = nLayerIndex > 3; break;                
-                case (int) SGEnvironmentTypes.ENVTYPE_LUMBERYARD:   bVisibility = false;            break;
-                case (int) SGEnvironmentTypes.ENVTYPE_CASTLE:       bVisibility = false;            break;
+                case SGEnvironmentTypes.ENVTYPE_STUMP:        bVisibility = nLayerIndex > 3; break;                
+                case SGEnvironmentTypes.ENVTYPE_LUMBERYARD:   bVisibility = false;            break;
+                case SGEnvironmentTypes.ENVTYPE_CASTLE:       bVisibility = false;            break;
             }
             
             return bVisibility;
@@ -418,13 +418,13 @@ public partial class SGGameLogic : MonoBehaviour {
         /// active or destination room, and otherwise only layer 2.
         /// </summary>
         private bool IsFogLayerVisible(int nType, int nLayerIndex) {
-            if(nType < 0 || nType >= (int) SGEnvironmentTypes.ENVTYPE_LENGTH || nLayerIndex < 0 || nLayerIndex >= FOG_LAYER_COUNT) {
+            if(nType < 0 || nType >= SGEnvironmentTypes.ENVTYPE_LENGTH || nLayerIndex < 0 || nLayerIndex >= FOG_LAYER_COUNT) {
                 return false;
             }
 
             bool bVisibility = true;
             switch(nType) {
-                case (int) SGEnvironmentTypes.ENVTYPE_LAIR:
+                case SGEnvironmentTypes.ENVTYPE_LAIR:
                     if(GameLogic.GetActiveRoomIndex() == 25 || GameLogic.GetTransitionDestRoomIndex() == 25) {
                         bVisibility = true;
                     } else {
@@ -432,10 +432,10 @@ public partial class SGGameLogic : MonoBehaviour {
                     }
                     break;
                 
-                case (int) SGEnvironmentTypes.ENVTYPE_HUT:
-                case (int) SGEnvironmentTypes.ENVTYPE_STUMP:         bVisibility = nLayerIndex > 1;  break;               
-                case (int) SGEnvironmentTypes.ENVTYPE_LUMBERYARD:   bVisibility = false;            break;
-                case (int) SGEnvironmentTypes.ENVTYPE_CASTLE:       bVisibility = false;            break;
+                case SGEnvironmentTypes.ENVTYPE_HUT:
+                case SGEnvironmentTypes.ENVTYPE_STUMP:         bVisibility = nLayerIndex > 1;  break;               
+                case SGEnvironmentTypes.ENVTYPE_LUMBERYARD:   bVisibility = false;            break;
+                case SGEnvironmentTypes.ENVTYPE_CASTLE:       bVisibility = false;            break;
             }
             
             return bVisibility;
@@ -477,7 +477,7 @@ public partial class SGGameLogic : MonoBehaviour {
         }
 
         public void ApplyBgndColor(float fValue, bool bForced) {
-            if(m_nActiveBgndType != (int) SGEnvironmentTypes.ENVTYPE_NONE) {
+            if(m_nActiveBgndType != SGEnvironmentTypes.ENVTYPE_NONE) {
                 int nArrayIndex = m_nActiveBgndType * BG_LAYER_COUNT;
                 m_hBgndLayerArray[nArrayIndex    ].ApplyTransitionColor(fValue, bForced);                
                 if(m_hBgndLayerArray[nArrayIndex + 1] != null) {
@@ -490,7 +490,7 @@ public partial class SGGameLogic : MonoBehaviour {
         /// This only works for a type already flagged visible, so the flag has to be set first.
         /// </summary>
         public void ApplyBgndOffsetY(int nType, float fOffset) {
-            if(nType < 0 || nType >= (int) SGEnvironmentTypes.ENVTYPE_LENGTH || !m_hBgndVisibilityArray[nType]) {
+            if(nType < 0 || nType >= SGEnvironmentTypes.ENVTYPE_LENGTH || !m_hBgndVisibilityArray[nType]) {
                 return;
             }
             
@@ -499,7 +499,7 @@ public partial class SGGameLogic : MonoBehaviour {
         }
         
         public void ApplyBgndScaleFactor(int nType, float fScaleFactor) {
-            if(nType < 0 || nType >= (int) SGEnvironmentTypes.ENVTYPE_LENGTH || !m_hBgndVisibilityArray[nType]) {
+            if(nType < 0 || nType >= SGEnvironmentTypes.ENVTYPE_LENGTH || !m_hBgndVisibilityArray[nType]) {
                 return;
             }
             
@@ -552,7 +552,7 @@ public partial class SGGameLogic : MonoBehaviour {
 
         public void Update(float fDeltaTime, float fScrollOffset, float fDeltaScrollOffset) {
             // update background layers
-            if(m_nActiveBgndType != (int) SGEnvironmentTypes.ENVTYPE_NONE) {
+            if(m_nActiveBgndType != SGEnvironmentTypes.ENVTYPE_NONE) {
                 int nArrayIndex = m_nActiveBgndType * BG_LAYER_COUNT;
                 m_hBgndLayerArray[nArrayIndex    ].Update(fDeltaTime, fScrollOffset, fDeltaScrollOffset);                
                 if(m_hBgndLayerArray[nArrayIndex + 1] != null) {
@@ -565,7 +565,7 @@ public partial class SGGameLogic : MonoBehaviour {
                 // In the hut, fog layer 2 and snow layers 4 and 5 scroll against the camera
                 // movement. All other layers follow it.
                 if(i > 1) {
-                    m_hFogLayerArray[i].Update(fDeltaTime, m_nActiveBgndType == (int) SGEnvironmentTypes.ENVTYPE_HUT ? -fDeltaScrollOffset : fDeltaScrollOffset);
+                    m_hFogLayerArray[i].Update(fDeltaTime, m_nActiveBgndType == SGEnvironmentTypes.ENVTYPE_HUT ? -fDeltaScrollOffset : fDeltaScrollOffset);
                 } else {
                     m_hFogLayerArray[i].Update(fDeltaTime, fDeltaScrollOffset);
                 }
@@ -573,7 +573,7 @@ public partial class SGGameLogic : MonoBehaviour {
 
             for(int i = 0; i < SNOW_LAYER_COUNT; ++i) {
                 if(i > 3) {
-                    m_hSnowLayerArray[i].Update(fDeltaTime, m_nActiveBgndType == (int) SGEnvironmentTypes.ENVTYPE_HUT ? -fDeltaScrollOffset : fDeltaScrollOffset);
+                    m_hSnowLayerArray[i].Update(fDeltaTime, m_nActiveBgndType == SGEnvironmentTypes.ENVTYPE_HUT ? -fDeltaScrollOffset : fDeltaScrollOffset);
                 } else {
                     m_hSnowLayerArray[i].Update(fDeltaTime, fDeltaScrollOffset);
                 }
@@ -647,7 +647,7 @@ public partial class SGGameLogic : MonoBehaviour {
 
             if(m_nActiveBgndType != nDestBgndType) {
                 // make sure destination background is visible and has correct x and y offset positions
-                if(nDestBgndType != (int) SGEnvironmentTypes.ENVTYPE_NONE && !m_hBgndVisibilityArray[nDestBgndType]) {
+                if(nDestBgndType != SGEnvironmentTypes.ENVTYPE_NONE && !m_hBgndVisibilityArray[nDestBgndType]) {
                     m_hBgndVisibilityArray[nDestBgndType] = true;
                     m_hBgndParentArray[nDestBgndType].hTransitionData.vPosition.z = 0.0f;
                     m_hBgndParentArray[nDestBgndType].hTransform.localPosition = m_hBgndParentArray[nDestBgndType].hTransitionData.vPosition;
@@ -667,13 +667,13 @@ public partial class SGGameLogic : MonoBehaviour {
                     ShowBgnd(m_nActiveBgndType);
 
                     // active background transition
-                    if(m_nActiveBgndType != (int) SGEnvironmentTypes.ENVTYPE_NONE) {
+                    if(m_nActiveBgndType != SGEnvironmentTypes.ENVTYPE_NONE) {
                         float fTransitionColorValue = 1.0f - Mathf.Clamp01(fTransitionValue / 0.5f);        // 1 -> 0
                         ApplyBgndColor(fTransitionColorValue, false);
                         m_bActiveBgndDirtyFlag = true;
                     }
 
-                    if(nDestBgndType == (int) SGEnvironmentTypes.ENVTYPE_NONE) {
+                    if(nDestBgndType == SGEnvironmentTypes.ENVTYPE_NONE) {
                         for(int i = 0; i < SNOW_LAYER_COUNT; ++i) {
                             m_hSnowLayerArray[i].ApplyFade(1.0f - Mathf.Clamp01(fTransitionValue / 0.4f));       // 1 -> 0
                         }
@@ -714,7 +714,7 @@ public partial class SGGameLogic : MonoBehaviour {
                     HideBgnd(m_nActiveBgndType);
 
                     // active background transition - destination background at full color
-                    if(nDestBgndType != (int) SGEnvironmentTypes.ENVTYPE_NONE) {
+                    if(nDestBgndType != SGEnvironmentTypes.ENVTYPE_NONE) {
                         float fTransitionColorValue = Mathf.Clamp01((fTransitionValue - 0.5f) / 0.5f);       // 0 -> 1
                         int nArrayIndex = nDestBgndType * BG_LAYER_COUNT;
                         m_hBgndLayerArray[nArrayIndex    ].ApplyTransitionColor(fTransitionColorValue, false);                
@@ -723,7 +723,7 @@ public partial class SGGameLogic : MonoBehaviour {
                         }
                         
                         m_bDestBgndDirtyFlag = true;                        
-                        if(m_nActiveBgndType == (int) SGEnvironmentTypes.ENVTYPE_NONE) {
+                        if(m_nActiveBgndType == SGEnvironmentTypes.ENVTYPE_NONE) {
                             for(int i = 0; i < SNOW_LAYER_COUNT; ++i) {
                                 // Fade-in only starts at a value of 0.6, a little after the swap
                                 // at 0.5, so new snow and fog appear after the new background.

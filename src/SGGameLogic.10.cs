@@ -626,93 +626,93 @@ public partial class SGGameLogic : MonoBehaviour
 
 			//#critical # instantiate all 6
 			//#critical # attention: IDs must match given order of instantiation here
-			m_hMenuArray[(int)MENUID_MAP] = new SGGameLogic.SGMapMenu(MENUID_MAP);
-			m_hMenuArray[(int)MENUID_ENCYCLOPEDIA] = new SGGameLogic.SGEncyclopediaMenu(MENUID_ENCYCLOPEDIA);
-			m_hMenuArray[(int)MENUID_JOURNAL] = new SGGameLogic.SGJournalMenu(MENUID_JOURNAL);
-			m_hMenuArray[(int)MENUID_HINTS] = new SGGameLogic.SGHintsMenu(MENUID_HINTS);
-			m_hMenuArray[(int)MENUID_SETTINGS] = new SGGameLogic.SGSettingsMenu(MENUID_SETTINGS);
-			m_hMenuArray[(int)MENUID_QUIT] = new SGGameLogic.SGQuitMenu(MENUID_QUIT);
+			m_hMenuArray[MENUID_MAP] = new SGGameLogic.SGMapMenu(MENUID_MAP);
+			m_hMenuArray[MENUID_ENCYCLOPEDIA] = new SGGameLogic.SGEncyclopediaMenu(MENUID_ENCYCLOPEDIA);
+			m_hMenuArray[MENUID_JOURNAL] = new SGGameLogic.SGJournalMenu(MENUID_JOURNAL);
+			m_hMenuArray[MENUID_HINTS] = new SGGameLogic.SGHintsMenu(MENUID_HINTS);
+			m_hMenuArray[MENUID_SETTINGS] = new SGGameLogic.SGSettingsMenu(MENUID_SETTINGS);
+			m_hMenuArray[MENUID_QUIT] = new SGGameLogic.SGQuitMenu(MENUID_QUIT);
 
 			//#critical # create background elements
 			m_hPartArray = new SGGameUtils.SGGameObject[PART_COUNT];
 
-			m_hPartArray[(int)PART_BG] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
-			m_hPartArray[(int)PART_BG].hGameObject.name = "bg";
-			m_hPartArray[(int)PART_BG].hTransform.parent = m_hParent.hTransform;
-			m_hPartArray[(int)PART_BG].hGameObject.layer = 8;
-			m_hPartArray[(int)PART_BG].hTransform.localScale = m_hPartArray[(int)PART_BG].hTransitionData.vScale = m_hPartArray[(int)PART_BG].vTransitionInitialScale = new Vector3(794.0f, 800.0f, 1.0f);
-			m_hPartArray[(int)PART_BG].hTransform.localPosition = m_hPartArray[(int)PART_BG].hTransitionData.vPosition = m_hPartArray[(int)PART_BG].vTransitionInitialPos = Vector3.zero;
+			m_hPartArray[PART_BG] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
+			m_hPartArray[PART_BG].hGameObject.name = "bg";
+			m_hPartArray[PART_BG].hTransform.parent = m_hParent.hTransform;
+			m_hPartArray[PART_BG].hGameObject.layer = 8;
+			m_hPartArray[PART_BG].hTransform.localScale = m_hPartArray[PART_BG].hTransitionData.vScale = m_hPartArray[PART_BG].vTransitionInitialScale = new Vector3(794.0f, 800.0f, 1.0f);
+			m_hPartArray[PART_BG].hTransform.localPosition = m_hPartArray[PART_BG].hTransitionData.vPosition = m_hPartArray[PART_BG].vTransitionInitialPos = Vector3.zero;
 			// All background parts start with their renderers off; GotoState turns them on when a
 			// page is shown.
-			m_hPartArray[(int)PART_BG].hRenderer.enabled = false;
+			m_hPartArray[PART_BG].hRenderer.enabled = false;
 
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[(int)PART_BG].hMesh, 0.5f, 0.78125f, 0.484375f, 0.0f);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[PART_BG].hMesh, 0.5f, 0.78125f, 0.484375f, 0.0f);
 
 			//#critical # set proper companion bgnd texture
-			SGGameLogic.SGCompanionContentPage.SetCompanionBgndMesh(m_hPartArray[(int)PART_BG].hMesh);
+			SGGameLogic.SGCompanionContentPage.SetCompanionBgndMesh(m_hPartArray[PART_BG].hMesh);
 
-			m_hPartArray[(int)PART_BG_BAR] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
-			m_hPartArray[(int)PART_BG_BAR].hGameObject.name = "bgbar";
-			m_hPartArray[(int)PART_BG_BAR].hTransform.parent = m_hParent.hTransform;
-			m_hPartArray[(int)PART_BG_BAR].hGameObject.layer = 8;
-			m_hPartArray[(int)PART_BG_BAR].hTransform.localRotation = Quaternion.Euler(0.0f, 0.0f, 90.0f);
-			m_hPartArray[(int)PART_BG_BAR].hTransform.localScale = m_hPartArray[(int)PART_BG_BAR].hTransitionData.vScale = m_hPartArray[(int)PART_BG_BAR].vTransitionInitialScale = new Vector3(192.0f, 794.0f, 1.0f);
+			m_hPartArray[PART_BG_BAR] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
+			m_hPartArray[PART_BG_BAR].hGameObject.name = "bgbar";
+			m_hPartArray[PART_BG_BAR].hTransform.parent = m_hParent.hTransform;
+			m_hPartArray[PART_BG_BAR].hGameObject.layer = 8;
+			m_hPartArray[PART_BG_BAR].hTransform.localRotation = Quaternion.Euler(0.0f, 0.0f, 90.0f);
+			m_hPartArray[PART_BG_BAR].hTransform.localScale = m_hPartArray[PART_BG_BAR].hTransitionData.vScale = m_hPartArray[PART_BG_BAR].vTransitionInitialScale = new Vector3(192.0f, 794.0f, 1.0f);
 			// The bar is rotated 90 degrees, which is why its scale gives 192 first and 794
 			// second. It sits 92 units below 384, matching the bottom part at -384 + 92.
-			m_hPartArray[(int)PART_BG_BAR].hTransform.localPosition = m_hPartArray[(int)PART_BG_BAR].hTransitionData.vPosition = m_hPartArray[(int)PART_BG_BAR].vTransitionInitialPos = new Vector3(0.0f, 384.0f - 92.0f, -0.2f);
-			m_hPartArray[(int)PART_BG_BAR].hRenderer.enabled = false;
+			m_hPartArray[PART_BG_BAR].hTransform.localPosition = m_hPartArray[PART_BG_BAR].hTransitionData.vPosition = m_hPartArray[PART_BG_BAR].vTransitionInitialPos = new Vector3(0.0f, 384.0f - 92.0f, -0.2f);
+			m_hPartArray[PART_BG_BAR].hRenderer.enabled = false;
 
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[(int)PART_BG_BAR].hMesh, 3.0f * 0.0625f, 16.0f * 0.03125f, 9.0f * 0.03125f, 0.25f + 0.109375f);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[PART_BG_BAR].hMesh, 3.0f * 0.0625f, 16.0f * 0.03125f, 9.0f * 0.03125f, 0.25f + 0.109375f);
 
-			m_hPartArray[(int)PART_BG_LEFT] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
-			m_hPartArray[(int)PART_BG_LEFT].hGameObject.name = "bgleft";
-			m_hPartArray[(int)PART_BG_LEFT].hTransform.parent = m_hParent.hTransform;
-			m_hPartArray[(int)PART_BG_LEFT].hGameObject.layer = 8;
-			m_hPartArray[(int)PART_BG_LEFT].hTransform.localScale = m_hPartArray[(int)PART_BG_LEFT].hTransitionData.vScale = m_hPartArray[(int)PART_BG_LEFT].vTransitionInitialScale = new Vector3(48.0f, 800.0f, 1.0f);
-			m_hPartArray[(int)PART_BG_LEFT].hTransform.localPosition = m_hPartArray[(int)PART_BG_LEFT].hTransitionData.vPosition = m_hPartArray[(int)PART_BG_LEFT].vTransitionInitialPos = new Vector3(-280.0f, 0.0f, 0.0f);
-			m_hPartArray[(int)PART_BG_LEFT].hRenderer.enabled = false;
+			m_hPartArray[PART_BG_LEFT] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
+			m_hPartArray[PART_BG_LEFT].hGameObject.name = "bgleft";
+			m_hPartArray[PART_BG_LEFT].hTransform.parent = m_hParent.hTransform;
+			m_hPartArray[PART_BG_LEFT].hGameObject.layer = 8;
+			m_hPartArray[PART_BG_LEFT].hTransform.localScale = m_hPartArray[PART_BG_LEFT].hTransitionData.vScale = m_hPartArray[PART_BG_LEFT].vTransitionInitialScale = new Vector3(48.0f, 800.0f, 1.0f);
+			m_hPartArray[PART_BG_LEFT].hTransform.localPosition = m_hPartArray[PART_BG_LEFT].hTransitionData.vPosition = m_hPartArray[PART_BG_LEFT].vTransitionInitialPos = new Vector3(-280.0f, 0.0f, 0.0f);
+			m_hPartArray[PART_BG_LEFT].hRenderer.enabled = false;
 
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[(int)PART_BG_LEFT].hMesh, -0.046875f, 0.015625f, 0.09375f, 0.828125f);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[PART_BG_LEFT].hMesh, -0.046875f, 0.015625f, 0.09375f, 0.828125f);
 
-			m_hPartArray[(int)PART_BG_RIGHT] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
-			m_hPartArray[(int)PART_BG_RIGHT].hGameObject.name = "bgright";
-			m_hPartArray[(int)PART_BG_RIGHT].hTransform.parent = m_hParent.hTransform;
-			m_hPartArray[(int)PART_BG_RIGHT].hGameObject.layer = 8;
-			m_hPartArray[(int)PART_BG_RIGHT].hTransform.localScale = m_hPartArray[(int)PART_BG_RIGHT].hTransitionData.vScale = m_hPartArray[(int)PART_BG_RIGHT].vTransitionInitialScale = new Vector3(48.0f, 800.0f, 1.0f);
-			m_hPartArray[(int)PART_BG_RIGHT].hTransform.localPosition = m_hPartArray[(int)PART_BG_RIGHT].hTransitionData.vPosition = m_hPartArray[(int)PART_BG_RIGHT].vTransitionInitialPos = new Vector3(+280.0f, 0.0f, 0.0f);
-			m_hPartArray[(int)PART_BG_RIGHT].hRenderer.enabled = false;
+			m_hPartArray[PART_BG_RIGHT] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
+			m_hPartArray[PART_BG_RIGHT].hGameObject.name = "bgright";
+			m_hPartArray[PART_BG_RIGHT].hTransform.parent = m_hParent.hTransform;
+			m_hPartArray[PART_BG_RIGHT].hGameObject.layer = 8;
+			m_hPartArray[PART_BG_RIGHT].hTransform.localScale = m_hPartArray[PART_BG_RIGHT].hTransitionData.vScale = m_hPartArray[PART_BG_RIGHT].vTransitionInitialScale = new Vector3(48.0f, 800.0f, 1.0f);
+			m_hPartArray[PART_BG_RIGHT].hTransform.localPosition = m_hPartArray[PART_BG_RIGHT].hTransitionData.vPosition = m_hPartArray[PART_BG_RIGHT].vTransitionInitialPos = new Vector3(+280.0f, 0.0f, 0.0f);
+			m_hPartArray[PART_BG_RIGHT].hRenderer.enabled = false;
 
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[(int)PART_BG_RIGHT].hMesh, 0.046875f, 0.015625f, 0.046875f, 0.828125f);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[PART_BG_RIGHT].hMesh, 0.046875f, 0.015625f, 0.046875f, 0.828125f);
 
-			m_hPartArray[(int)PART_BG_BOTTOM] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
-			m_hPartArray[(int)PART_BG_BOTTOM].hGameObject.name = "bgbottom";
-			m_hPartArray[(int)PART_BG_BOTTOM].hTransform.parent = m_hParent.hTransform;
-			m_hPartArray[(int)PART_BG_BOTTOM].hGameObject.layer = 8;
-			m_hPartArray[(int)PART_BG_BOTTOM].hTransform.localScale = m_hPartArray[(int)PART_BG_BOTTOM].hTransitionData.vScale = m_hPartArray[(int)PART_BG_BOTTOM].vTransitionInitialScale = new Vector3(794.0f, 192.0f, 1.0f);
-			m_hPartArray[(int)PART_BG_BOTTOM].hTransform.localPosition = m_hPartArray[(int)PART_BG_BOTTOM].hTransitionData.vPosition = m_hPartArray[(int)PART_BG_BOTTOM].vTransitionInitialPos = new Vector3(0.0f, -384.0f + 92.0f, -0.2f);
-			m_hPartArray[(int)PART_BG_BOTTOM].hRenderer.enabled = false;
+			m_hPartArray[PART_BG_BOTTOM] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
+			m_hPartArray[PART_BG_BOTTOM].hGameObject.name = "bgbottom";
+			m_hPartArray[PART_BG_BOTTOM].hTransform.parent = m_hParent.hTransform;
+			m_hPartArray[PART_BG_BOTTOM].hGameObject.layer = 8;
+			m_hPartArray[PART_BG_BOTTOM].hTransform.localScale = m_hPartArray[PART_BG_BOTTOM].hTransitionData.vScale = m_hPartArray[PART_BG_BOTTOM].vTransitionInitialScale = new Vector3(794.0f, 192.0f, 1.0f);
+			m_hPartArray[PART_BG_BOTTOM].hTransform.localPosition = m_hPartArray[PART_BG_BOTTOM].hTransitionData.vPosition = m_hPartArray[PART_BG_BOTTOM].vTransitionInitialPos = new Vector3(0.0f, -384.0f + 92.0f, -0.2f);
+			m_hPartArray[PART_BG_BOTTOM].hRenderer.enabled = false;
 
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[(int)PART_BG_BOTTOM].hMesh, 0.015625f, 0.1875f, 0.015625f, 0.71875f);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[PART_BG_BOTTOM].hMesh, 0.015625f, 0.1875f, 0.015625f, 0.71875f);
 
-			m_hPartArray[(int)PART_BG_GAMEVIEW_TOP] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
-			m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].hGameObject.name = "bg_gv_top";
-			m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].hTransform.parent = m_hParent.hTransform;
-			m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].hGameObject.layer = 8;
-			m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].hTransform.localScale = m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].hTransitionData.vScale = m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].vTransitionInitialScale = new Vector3(1026.0f, 80.0f, 1.0f);
-			m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].hTransform.localPosition = m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].hTransitionData.vPosition = m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].vTransitionInitialPos = new Vector3(0.0f, 144.0f, 0.1f);
-			m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].hRenderer.enabled = false;
+			m_hPartArray[PART_BG_GAMEVIEW_TOP] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
+			m_hPartArray[PART_BG_GAMEVIEW_TOP].hGameObject.name = "bg_gv_top";
+			m_hPartArray[PART_BG_GAMEVIEW_TOP].hTransform.parent = m_hParent.hTransform;
+			m_hPartArray[PART_BG_GAMEVIEW_TOP].hGameObject.layer = 8;
+			m_hPartArray[PART_BG_GAMEVIEW_TOP].hTransform.localScale = m_hPartArray[PART_BG_GAMEVIEW_TOP].hTransitionData.vScale = m_hPartArray[PART_BG_GAMEVIEW_TOP].vTransitionInitialScale = new Vector3(1026.0f, 80.0f, 1.0f);
+			m_hPartArray[PART_BG_GAMEVIEW_TOP].hTransform.localPosition = m_hPartArray[PART_BG_GAMEVIEW_TOP].hTransitionData.vPosition = m_hPartArray[PART_BG_GAMEVIEW_TOP].vTransitionInitialPos = new Vector3(0.0f, 144.0f, 0.1f);
+			m_hPartArray[PART_BG_GAMEVIEW_TOP].hRenderer.enabled = false;
 
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[(int)PART_BG_GAMEVIEW_TOP].hMesh, 0.015625f, -2.50f * 0.03125f, 0.046875f, 30.0f * 0.03125f);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[PART_BG_GAMEVIEW_TOP].hMesh, 0.015625f, -2.50f * 0.03125f, 0.046875f, 30.0f * 0.03125f);
 
-			m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
-			m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].hGameObject.name = "bg_gv_bottom";
-			m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].hTransform.parent = m_hParent.hTransform;
-			m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].hGameObject.layer = 8;
-			m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].hTransform.localScale = m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].hTransitionData.vScale = m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].vTransitionInitialScale = new Vector3(1026.0f, 80.0f, 1.0f);
-			m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].hTransform.localPosition = m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].hTransitionData.vPosition = m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].vTransitionInitialPos = new Vector3(0.0f, -144.0f, 0.1f);
-			m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].hRenderer.enabled = false;
+			m_hPartArray[PART_BG_GAMEVIEW_BOTTOM] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(SGGameLogic.MATERIAL_RESOURCE_PREFIX + SCENEMATERIAL_UI);
+			m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].hGameObject.name = "bg_gv_bottom";
+			m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].hTransform.parent = m_hParent.hTransform;
+			m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].hGameObject.layer = 8;
+			m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].hTransform.localScale = m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].hTransitionData.vScale = m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].vTransitionInitialScale = new Vector3(1026.0f, 80.0f, 1.0f);
+			m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].hTransform.localPosition = m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].hTransitionData.vPosition = m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].vTransitionInitialPos = new Vector3(0.0f, -144.0f, 0.1f);
+			m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].hRenderer.enabled = false;
 
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[(int)PART_BG_GAMEVIEW_BOTTOM].hMesh, 0.015625f, 2.50f * 0.03125f, 0.046875f, 27.5f * 0.03125f);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hPartArray[PART_BG_GAMEVIEW_BOTTOM].hMesh, 0.015625f, 2.50f * 0.03125f, 0.046875f, 27.5f * 0.03125f);
 		}
 
 		//#critical # Reset components and state

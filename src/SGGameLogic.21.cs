@@ -560,9 +560,9 @@ public partial class SGGameLogic : MonoBehaviour
 			// description once the hatch flag is set.
 			if (m_nState < STATE_GateKey)
 			{
-				return IsCellarHatchOpen() ? (int)SCENARIO_CHOICE.CELLARROOM_DESCRIPTION_02 : (int)SCENARIO_CHOICE.CELLARROOM_DESCRIPTION_01;
+				return IsCellarHatchOpen() ? SCENARIO_CHOICE.CELLARROOM_DESCRIPTION_02 : SCENARIO_CHOICE.CELLARROOM_DESCRIPTION_01;
 			}
-			return (int)SCENARIO_CHOICE.GATEROOM_DESCRIPTION_02;
+			return SCENARIO_CHOICE.GATEROOM_DESCRIPTION_02;
 		}
 
 		// Implementation for non-interface method from SGEpisode

@@ -53,10 +53,10 @@ public partial class SGGameLogic : MonoBehaviour
 			// those effects take their x positions from these stones.
 			m_hGrimStone = GameLogic.GetRoomInstance(SG_ROOMS_GRAVEYARD).GetLayerItem("layer31_grimstone_decal");
 			m_hGraveStoneArray = new SGGameUtils.SGGameObject[SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_AMOUNT];
-			m_hGraveStoneArray[(int)SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_RAAT] = GameLogic.GetRoomInstance(SG_ROOMS_GRAVEYARD).GetLayerItem("layer31_raastone_decal");
-			m_hGraveStoneArray[(int)SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_HORSE] = GameLogic.GetRoomInstance(SG_ROOMS_GRAVEYARD).GetLayerItem("layer31_horsestone_decal");
-			m_hGraveStoneArray[(int)SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_MYLING] = GameLogic.GetRoomInstance(SG_ROOMS_GRAVEYARD).GetLayerItem("layer31_mylingstone_decal");
-			m_hGraveStoneArray[(int)SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_RAVN] = GameLogic.GetRoomInstance(SG_ROOMS_GRAVEYARD).GetLayerItem("layer31_ravnstone_decal");
+			m_hGraveStoneArray[SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_RAAT] = GameLogic.GetRoomInstance(SG_ROOMS_GRAVEYARD).GetLayerItem("layer31_raastone_decal");
+			m_hGraveStoneArray[SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_HORSE] = GameLogic.GetRoomInstance(SG_ROOMS_GRAVEYARD).GetLayerItem("layer31_horsestone_decal");
+			m_hGraveStoneArray[SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_MYLING] = GameLogic.GetRoomInstance(SG_ROOMS_GRAVEYARD).GetLayerItem("layer31_mylingstone_decal");
+			m_hGraveStoneArray[SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_RAVN] = GameLogic.GetRoomInstance(SG_ROOMS_GRAVEYARD).GetLayerItem("layer31_ravnstone_decal");
 			
 			// At this point every code index still holds the int array default of 0, so each stone
 			// is scaled and mapped for code index 0 until Reset assigns the real start code.
@@ -79,30 +79,30 @@ public partial class SGGameLogic : MonoBehaviour
 			
 			// The cutscene parts are stacked by z: background at 0, stone at -45, arrow at -2 and
 			// arrow blur at -1.
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, Vector3.zero, new Vector3(SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_SCALEX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_SCALEY, 1.0f), Vector3.zero);
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND].hTransform.parent = oPuzzleRoot.transform;
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND].hGameObject.name = "runestone_cs_bg";
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, Vector3.zero, new Vector3(SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_SCALEX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_SCALEY, 1.0f), Vector3.zero);
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND].hTransform.parent = oPuzzleRoot.transform;
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND].hGameObject.name = "runestone_cs_bg";
 			// Only the background is switched to an opaque material. The stone, arrow and blur
 			// keep the default material from the resource.
-			GameLogic.SwitchToOpaqueMaterial(m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND]);
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND].hMesh, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_TXMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_TYMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_TXMAX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_TYMAX);
+			GameLogic.SwitchToOpaqueMaterial(m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND]);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_BACKGROUND].hMesh, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_TXMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_TYMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_TXMAX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_BACKGROUND_TYMAX);
 			
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_STONE] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, new Vector3(0.0f, 0.0f, -45.0f), new Vector3(SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_SCALEX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_SCALEY, 1.0f), Vector3.zero);
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_STONE].hTransform.parent = oPuzzleRoot.transform;
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_STONE].hGameObject.name = "runestone_cs_stone";
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_STONE].hMesh, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_TXMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_TYMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_TXMAX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_TYMAX);
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_STONE] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, new Vector3(0.0f, 0.0f, -45.0f), new Vector3(SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_SCALEX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_SCALEY, 1.0f), Vector3.zero);
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_STONE].hTransform.parent = oPuzzleRoot.transform;
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_STONE].hGameObject.name = "runestone_cs_stone";
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_STONE].hMesh, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_TXMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_TYMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_TXMAX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_STONE_TYMAX);
 			
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROW] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, new Vector3(0.0f, 0.0f, -2.0f), new Vector3(SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_SCALEX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_SCALEY, 1.0f), Vector3.zero);
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROW].hTransform.parent = oPuzzleRoot.transform;
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROW].hGameObject.name = "runestone_cs_arrow";
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROW].hMesh, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TXMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TYMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TXMAX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TYMAX);
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROW] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, new Vector3(0.0f, 0.0f, -2.0f), new Vector3(SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_SCALEX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_SCALEY, 1.0f), Vector3.zero);
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROW].hTransform.parent = oPuzzleRoot.transform;
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROW].hGameObject.name = "runestone_cs_arrow";
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROW].hMesh, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TXMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TYMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TXMAX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TYMAX);
 			
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROWBLUR] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, new Vector3(0.0f, 0.0f, -1.0f), new Vector3(SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_SCALEX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_SCALEY, 1.0f), Vector3.zero);
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROWBLUR].hTransform.parent = oPuzzleRoot.transform;
-			m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROWBLUR].hGameObject.name = "runestone_cs_arrowblur";
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROWBLUR] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, new Vector3(0.0f, 0.0f, -1.0f), new Vector3(SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_SCALEX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_SCALEY, 1.0f), Vector3.zero);
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROWBLUR].hTransform.parent = oPuzzleRoot.transform;
+			m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROWBLUR].hGameObject.name = "runestone_cs_arrowblur";
 			// The blur shares the arrow's UV rectangle except for the right edge, ARROWBLUR_TXMAX,
 			// so it samples a differently sized region of the same row.
-			GameUtils.GameObjectHandler.SetPolygonUV(m_hRuneStoneCutscenePartArray[(int)SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROWBLUR].hMesh, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TXMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TYMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROWBLUR_TXMAX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TYMAX);
+			GameUtils.GameObjectHandler.SetPolygonUV(m_hRuneStoneCutscenePartArray[SG_MISC_GRIM_RUNESTONE_CUTSCENE_PART_INDEX_ARROWBLUR].hMesh, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TXMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TYMIN, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROWBLUR_TXMAX, SG_MISC_GRIM_RUNESTONE_CUTSCENE_ARROW_TYMAX);
 			
 			// One array holds both kinds of part. Net-align dots start at
 			// NETALIGN_PART_INDEX_START and net lines at NETLINE_PART_INDEX_START. The alpha array
@@ -110,9 +110,9 @@ public partial class SGGameLogic : MonoBehaviour
 			m_hRunePuzzlePartArray = new SGGameUtils.SGGameObject[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_AMOUNT + SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_AMOUNT];
 			for(int i = 0; i < SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_AMOUNT; ++i)
 			{
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, Vector3.zero, new Vector3(SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_SCALE, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_SCALE, 1.0f), Vector3.zero);
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hTransform.parent = m_hRuneStone.hTransform;
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hGameObject.name = "runepuzzle_dot" + i;
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, Vector3.zero, new Vector3(SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_SCALE, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_SCALE, 1.0f), Vector3.zero);
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hTransform.parent = m_hRuneStone.hTransform;
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hGameObject.name = "runepuzzle_dot" + i;
 				
 				float fX = 0.0f;
 				float fY = 0.0f;
@@ -149,15 +149,15 @@ public partial class SGGameLogic : MonoBehaviour
 				
 				// The chained assignment gives the live transition position and the initial
 				// position the same value, so a transition can return the dot to where it started.
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hTransitionData.vPosition = m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].vTransitionInitialPos = new Vector3(fX, fY, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_POSZ);
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hTransform.localPosition = m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hTransitionData.vPosition;
-				GameUtils.GameObjectHandler.SetPolygonUV(m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hMesh, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_TXMIN, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_TYMIN, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_TXMAX, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_TYMAX);
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hTransitionData.vPosition = m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].vTransitionInitialPos = new Vector3(fX, fY, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_POSZ);
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hTransform.localPosition = m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hTransitionData.vPosition;
+				GameUtils.GameObjectHandler.SetPolygonUV(m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_INDEX_START + i].hMesh, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_TXMIN, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_TYMIN, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_TXMAX, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_TYMAX);
 			}
 			
 			for(int i = 0; i < SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_AMOUNT; ++i)
 			{
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, Vector3.zero, new Vector3(SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_SCALEX, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_SCALEY, 1.0f), Vector3.zero);
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransform.parent = m_hRuneStone.hTransform;
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i] = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource(MATERIAL_RESOURCE_PREFIX+SCENEMATERIAL_MISC, Vector3.zero, new Vector3(SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_SCALEX, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_SCALEY, 1.0f), Vector3.zero);
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransform.parent = m_hRuneStone.hTransform;
 				
 				float fX = 0.0f;
 				float fY = 0.0f;
@@ -173,104 +173,104 @@ public partial class SGGameLogic : MonoBehaviour
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_00;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_00;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_00;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_0_1";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_0_1";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_01:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_01;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_01;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_01;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_01;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_0_2";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_0_2";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_02:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_02;
 						fY = 28.0f;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_02;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_02;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_0_3";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_0_3";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_03:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_03;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_03;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_03;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_03;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_0_5";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_0_5";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_04:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_04;
 						fY = 24.0f;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_04;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_04;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_1_2";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_1_2";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_05:
 						fX = 28.0f;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_05;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_05;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_05;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_1_3";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_1_3";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_06:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_06;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_06;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_06;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_06;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_1_4";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_1_4";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_07:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_07;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_07;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_07;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_07;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_2_3";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_2_3";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_08:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_08;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_08;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_08;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_08;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_2_4";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_2_4";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_09:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_09;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_09;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_09;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_09;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_2_5";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_2_5";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_10:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_10;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_10;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_10;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_10;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_3_4";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_3_4";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_11:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_11;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_11;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_11;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_11;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_3_5";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_3_5";
 					break;
 					case SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_12:
 						fX = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSX_12;
 						fY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSY_12;
 						fRotZ = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_ANGLEZ_12;
 						fVScaleY = SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_VSCALEY_12;
-						m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_4_5";
+						m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hGameObject.name = "runepuzzle_line_4_5";
 					break;
 				}
 				
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransitionData.vPosition = m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].vTransitionInitialPos = new Vector3(fX, fY, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSZ);
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransform.localPosition = m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransitionData.vPosition;
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransitionData.vPosition = m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].vTransitionInitialPos = new Vector3(fX, fY, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_POSZ);
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransform.localPosition = m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransitionData.vPosition;
 				// Only the y scale is set per line, and it goes into both the live and initial
 				// transition scales. The x scale stays at the SCALEX given at creation.
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransitionData.vScale.y = m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].vTransitionInitialScale.y = fVScaleY;
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransform.localScale = m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransitionData.vScale;
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransitionData.vScale.y = m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].vTransitionInitialScale.y = fVScaleY;
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransform.localScale = m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransitionData.vScale;
 				// The z rotation is applied after position and scale. It turns the line about its
 				// own centre to lie between its two dots.
-				m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransform.localRotation = Quaternion.Euler(0.0f, 0.0f, fRotZ);
-				GameUtils.GameObjectHandler.SetPolygonUV(m_hRunePuzzlePartArray[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hMesh, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_TXMIN, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_TYMIN, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_TXMAX, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_TYMAX);
+				m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hTransform.localRotation = Quaternion.Euler(0.0f, 0.0f, fRotZ);
+				GameUtils.GameObjectHandler.SetPolygonUV(m_hRunePuzzlePartArray[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_INDEX_START + i].hMesh, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_TXMIN, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_TYMIN, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_TXMAX, SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_TYMAX);
 			}
 			
 			m_hRunePuzzlePartAlpha = new float[SG_MISC_GRIM_RUNESTONE_PUZZLE_NETALIGN_PART_AMOUNT + SG_MISC_GRIM_RUNESTONE_PUZZLE_NETLINE_PART_AMOUNT];
@@ -343,11 +343,11 @@ public partial class SGGameLogic : MonoBehaviour
 			// The outro effects are positioned relative to the gravestones and the grim stone.
 			// MYLING is offset to the left, and RAVN has no offset.
 			m_hStoneOutroEffectArray = new SGGameUtils.SGGameObject[SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_AMOUNT];
-			m_hStoneOutroEffectArray[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_BACK] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGraveStoneArray[(int)SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_RAAT].hTransitionData.vPosition.x+SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_OFFSET, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_BACK, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
-			m_hStoneOutroEffectArray[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_CENTER] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGraveStoneArray[(int)SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_HORSE].hTransitionData.vPosition.x+SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_OFFSET, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_CENTER, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
-			m_hStoneOutroEffectArray[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_FRONT] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGrimStone.hTransitionData.vPosition.x+SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_OFFSET_FRONT, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_FRONT, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
-			m_hStoneOutroEffectArray[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_STONE1] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGraveStoneArray[(int)SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_MYLING].hTransitionData.vPosition.x-SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_OFFSET, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_STONE1, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
-			m_hStoneOutroEffectArray[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_STONE2] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGraveStoneArray[(int)SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_RAVN].hTransitionData.vPosition.x, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_STONE2, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
+			m_hStoneOutroEffectArray[SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_BACK] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGraveStoneArray[SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_RAAT].hTransitionData.vPosition.x+SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_OFFSET, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_BACK, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
+			m_hStoneOutroEffectArray[SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_CENTER] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGraveStoneArray[SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_HORSE].hTransitionData.vPosition.x+SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_OFFSET, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_CENTER, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
+			m_hStoneOutroEffectArray[SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_FRONT] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGrimStone.hTransitionData.vPosition.x+SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_OFFSET_FRONT, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_FRONT, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
+			m_hStoneOutroEffectArray[SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_STONE1] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGraveStoneArray[SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_MYLING].hTransitionData.vPosition.x-SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_OFFSET, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_STONE1, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
+			m_hStoneOutroEffectArray[SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_INDEX_STONE2] = GameUtils.GameObjectHandler.CreateSGGameObjectViaBatchHandler(SG_VISUAL_BATCHID, new Vector3(m_hGraveStoneArray[SG_GAMEPLACE_GRAVEYARD_GRAVESTONE_INDEX_RAVN].hTransitionData.vPosition.x, SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_POSITION_Y_STONE2, 0.0f), new Vector3(96.0f, 96.0f, 1.0f), Vector3.zero, true, false);
 			// Each effect is invalidated right after creation so it does not draw until the outro
 			// sets its data. UV data is still set here with the first image row.
 			for(int i = 0; i < SG_MISC_GRIM_GRAVESTONE_OUTRO_EFFECT_AMOUNT; ++i)
@@ -371,33 +371,33 @@ public partial class SGGameLogic : MonoBehaviour
 			// RegisterAnimationTrigger. Code reads triggers through this table, so entries must
 			// not be reordered or dropped.
 			m_hAnimationTriggerIndexTable = new int[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_AMOUNT];
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_ARTICLE] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(30, 60);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_AMBIENT_EARLY] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(60, 100);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_AMBIENT_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(90, 120);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_STONE_SOUND1] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(120, 160);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_STONE_SOUND2] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(150, 180);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_TRESPASS1A] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(180, 220);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_TRESPASS1B] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(210, 240);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_RUNESTONE1] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(240, 280);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_RUNESTONE_PORTAL] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(300, 370);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_TRESPASS2] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(380, 410);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_DOORUNLOCK] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(380, 520);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_DOOROPEN] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(500, 860);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CHURCH_SPLIT] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(520, 880);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CHURCH_CLOSE] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(540, 900);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_LAND] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(510, 670);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CREDITS] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(670, 860);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_ARTICLE_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(390, 450);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_AMBIENT_OFFSET_START] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(29, 30);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_AMBIENT_OFFSET_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(89, 90);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_STONE_SOUND1_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(149, 150);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_STONE_SOUND2_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(209, 210);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_TRESPASS2_START] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(289, 290);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_RUNESTONE_PORTAL_START] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(379, 380);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_DOORUNLOCK_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(499, 500);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_DOOROPEN_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(520, 820);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CHURCH_SPLIT_START] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(540, 840);
-			m_hAnimationTriggerIndexTable[(int)SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CHURCH_CLOSE_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(560, 860);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_ARTICLE] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(30, 60);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_AMBIENT_EARLY] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(60, 100);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_AMBIENT_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(90, 120);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_STONE_SOUND1] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(120, 160);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_STONE_SOUND2] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(150, 180);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_TRESPASS1A] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(180, 220);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_TRESPASS1B] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(210, 240);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_RUNESTONE1] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(240, 280);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_RUNESTONE_PORTAL] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(300, 370);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_TRESPASS2] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(380, 410);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_DOORUNLOCK] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(380, 520);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_DOOROPEN] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(500, 860);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CHURCH_SPLIT] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(520, 880);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CHURCH_CLOSE] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(540, 900);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_LAND] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(510, 670);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CREDITS] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(670, 860);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_ARTICLE_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(390, 450);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_AMBIENT_OFFSET_START] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(29, 30);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_AMBIENT_OFFSET_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(89, 90);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_STONE_SOUND1_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(149, 150);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_STONE_SOUND2_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(209, 210);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_TRESPASS2_START] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(289, 290);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_RUNESTONE_PORTAL_START] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(379, 380);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_DOORUNLOCK_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(499, 500);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CELLAR_DOOROPEN_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(520, 820);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CHURCH_SPLIT_START] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(540, 840);
+			m_hAnimationTriggerIndexTable[SG_MISC_GRIM_GRAVESTONE_OUTRO_ANIMATION_TRIGGER_INDEX_CHURCH_CLOSE_END] = m_hStoneOutroTriggerAnim.RegisterAnimationTrigger(560, 860);
 			
 			// The grim stone and the gravestones switch their UV rectangles at runtime, so their
 			// meshes are prepared for polygon UVs.
@@ -550,9 +550,9 @@ public partial class SGGameLogic : MonoBehaviour
 			
 			// Each slot is unlocked exactly when its bit is set. FREE maps to slot 0, IGNITE to
 			// slot 1 and BIND to slot 2.
-			m_hRunePuzzleSlotUnlocked[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_00] = (m_nPuzzleFlags&SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_FREE) != 0;
-			m_hRunePuzzleSlotUnlocked[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_01] = (m_nPuzzleFlags&SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_IGNITE) != 0;
-			m_hRunePuzzleSlotUnlocked[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_02] = (m_nPuzzleFlags&SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_BIND) != 0;
+			m_hRunePuzzleSlotUnlocked[SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_00] = (m_nPuzzleFlags&SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_FREE) != 0;
+			m_hRunePuzzleSlotUnlocked[SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_01] = (m_nPuzzleFlags&SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_IGNITE) != 0;
+			m_hRunePuzzleSlotUnlocked[SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_02] = (m_nPuzzleFlags&SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_BIND) != 0;
 			
 			// Setting the dirty flag makes the rune puzzle visuals refresh to match the restored
 			// slot states.
@@ -570,17 +570,17 @@ public partial class SGGameLogic : MonoBehaviour
 		/// </summary>
 		public override void SaveState()
 		{
-			if(m_hRunePuzzleSlotUnlocked[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_00])
+			if(m_hRunePuzzleSlotUnlocked[SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_00])
 				m_nPuzzleFlags |= SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_FREE;
 			else
 				m_nPuzzleFlags &= ~SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_FREE;
 			
-			if(m_hRunePuzzleSlotUnlocked[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_01])
+			if(m_hRunePuzzleSlotUnlocked[SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_01])
 				m_nPuzzleFlags |= SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_IGNITE;
 			else
 				m_nPuzzleFlags &= ~SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_IGNITE;
 			
-			if(m_hRunePuzzleSlotUnlocked[(int)SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_02])
+			if(m_hRunePuzzleSlotUnlocked[SG_MISC_GRIM_RUNESTONE_PUZZLE_SLOT_INDEX_02])
 				m_nPuzzleFlags |= SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_BIND;
 			else
 				m_nPuzzleFlags &= ~SG_MISC_GRIM_RUNESTONE_PUZZLE_STATIC_BIND;

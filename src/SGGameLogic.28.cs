@@ -16,33 +16,33 @@ public partial class SGGameLogic : MonoBehaviour
         {
             switch (nState)
             {
-                case((int)SGFUTUREEPISODESTATE.INTRO):
+                case(SGFUTUREEPISODESTATE.INTRO):
                 {
                     // Clear summer particles
-                    for(int i = 0; i < (int)SGFUTURESCENEARRAYITEMCOUNT.PARTICLELAYER; ++ i)
+                    for(int i = 0; i < SGFUTURESCENEARRAYITEMCOUNT.PARTICLELAYER; ++ i)
                     {
                         m_hParticleLayerArray[i].ApplyFade(1.0f);
                     }
                     // Spawn some summerflies
-                    for(int i = 0; i < (int)SGFUTURESCENEARRAYITEMCOUNT.SUMMERFLY; ++ i)
+                    for(int i = 0; i < SGFUTURESCENEARRAYITEMCOUNT.SUMMERFLY; ++ i)
                     {
                         // Each fly spawns at a random x across the full scene width.
                         m_hSummerFlyArray[i].Spawn(UnityEngine.Random.Range(-DeviceSpecific.GAMESCENE_HALFWIDTH, DeviceSpecific.GAMESCENE_HALFWIDTH));
                     }
                     // Make sure sprite text and future indicator text are visible
-                    GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.SPRITE_TEXT],       1.0f);
-                    GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.INDICATOR_BG],      1.0f);
+                    GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.SPRITE_TEXT],       1.0f);
+                    GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.INDICATOR_BG],      1.0f);
                 }
                 break;
                 // Scroll cutscene
-                case((int)SGFUTUREEPISODESTATE.TRANSITION):
+                case(SGFUTUREEPISODESTATE.TRANSITION):
                 {
                     // Request a smooth scroll cutscene up to 2 seconds, so we can see the future puzzle before continuing
                     GameLogic.RequestCutscene(-4990.0f, 2.0f);
                 }
                 break;
                 // Transition swipe to top of blind logic
-                case((int)SGFUTUREEPISODESTATE.OUTRO):
+                case(SGFUTUREEPISODESTATE.OUTRO):
                 {
                     ChangeTransitionAnim(TRANSANIM_OUTRO);
                     // Fade out music
@@ -50,17 +50,17 @@ public partial class SGGameLogic : MonoBehaviour
                     GameLogic.PlayGameAudio(SFX_FUTURE_FOUND_STINA, false);
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.EPISODE_CREDITS):
+                case(SGFUTUREEPISODESTATE.EPISODE_CREDITS):
                 {
                     // If outro is done, switch to credits
-                    if(m_nState == (int)SGFUTUREEPISODESTATE.OUTRO)
+                    if(m_nState == SGFUTUREEPISODESTATE.OUTRO)
                     {
                         // Turn off summer particles
-                        for(int i = 0; i < (int)SGFUTURESCENEARRAYITEMCOUNT.PARTICLELAYER; ++ i)
+                        for(int i = 0; i < SGFUTURESCENEARRAYITEMCOUNT.PARTICLELAYER; ++ i)
                         {
                             m_hParticleLayerArray[i].ApplyFade(0.0f);
                         }
-                        for(int i = 0; i < (int)SGFUTURESCENEARRAYITEMCOUNT.SUMMERFLY; ++ i)
+                        for(int i = 0; i < SGFUTURESCENEARRAYITEMCOUNT.SUMMERFLY; ++ i)
                         {
                             m_hSummerFlyArray[i].ApplyFade(0.0f);
                         }
@@ -112,7 +112,7 @@ public partial class SGGameLogic : MonoBehaviour
                     GameLogic.StopGameAudio(SFX_FUTURE_NEAR_STINA, true);
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.CREDITS):
+                case(SGFUTUREEPISODESTATE.CREDITS):
                 {
                     // Turn on credits
                     for(int i = 0; i < CREDITS_TEXT_COUNT; ++ i)
@@ -126,12 +126,12 @@ public partial class SGGameLogic : MonoBehaviour
                     GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hCreditsLogo, 0.0f);
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE):
+                case(SGFUTUREEPISODESTATE.FUTUREMESSAGE):
                 {
                     // When coming from CREDITS, the credits text is hidden and the post-credits
                     // flag is saved. Any other entry takes the else branch and fades the logo in
                     // first.
-                    if(m_nState == (int)SGFUTUREEPISODESTATE.CREDITS)
+                    if(m_nState == SGFUTUREEPISODESTATE.CREDITS)
                     {
                         // Hide credits texts
                         for(int i = 0; i < CREDITS_TEXT_COUNT; ++ i)
@@ -155,11 +155,11 @@ public partial class SGGameLogic : MonoBehaviour
                     GameLogic.SetFutureMessageVisible(true);
                     // Clears the trigger flags so the intro animation's triggers fire again from
                     // the start on each entry.
-                    m_hFutureMessageAnimation2DArray[(int)SGFUTURESCENEFUTUREMESSAGE.INTRO].ClearAnimationTriggerFlags();
+                    m_hFutureMessageAnimation2DArray[SGFUTURESCENEFUTUREMESSAGE.INTRO].ClearAnimationTriggerFlags();
                     GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.2f);
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_MESSAGELOG):
+                case(SGFUTUREEPISODESTATE.FUTUREMESSAGE_MESSAGELOG):
                 {
                     // Reset to first message
                     m_nActiveMessageIndex = 0;
@@ -175,10 +175,10 @@ public partial class SGGameLogic : MonoBehaviour
                     GameLogic.PlayGameAudio(MUSIC_FUTUREMESSAGE, true);
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO):
+                case(SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO):
                 {
                     // Hide sprite text
-                    for(int i = 0; i < (int)SGFUTURESCENEARRAYITEMCOUNT.FUTUREMESSAGE_TEXT; ++ i)
+                    for(int i = 0; i < SGFUTURESCENEARRAYITEMCOUNT.FUTUREMESSAGE_TEXT; ++ i)
                     {
                         m_hFutureMessageTextArray[i].Hide();
                     }
@@ -189,7 +189,7 @@ public partial class SGGameLogic : MonoBehaviour
                     // Make sure text and halftone is 100%
                     GameLogic.SetSceneMaterialColorScaler(29, 1.0f);
                     // Kick off outro continue
-                    m_hFutureMessageAnimation2DArray[(int)SGFUTURESCENEFUTUREMESSAGE.CONTINUE].ClearAnimationTriggerFlags();
+                    m_hFutureMessageAnimation2DArray[SGFUTURESCENEFUTUREMESSAGE.CONTINUE].ClearAnimationTriggerFlags();
                     // Stop music
                     GameLogic.StopGameAudio(MUSIC_FUTUREMESSAGE, true);
                     GameLogic.PlayGameAudio(SFX_FUTUREMESSAGE_OUTRO, false);
@@ -200,7 +200,7 @@ public partial class SGGameLogic : MonoBehaviour
                     }
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO_FADE):
+                case(SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO_FADE):
                 {
                     // Turn off every blind and transition back into the scene view
                     GameLogic.ApplyBlindFade(0.0f);
@@ -421,7 +421,7 @@ public partial class SGGameLogic : MonoBehaviour
         protected override void ProcessDynamicSounds(float fDeltaTime)
         {
             // Custom loop design is fun
-            if((m_nState) < (int)SGFUTUREEPISODESTATE.OUTRO)
+            if((m_nState) < SGFUTUREEPISODESTATE.OUTRO)
             {
                 // Restarts the loop whenever it is not playing, as long as the state is before
                 // OUTRO.
@@ -439,7 +439,7 @@ public partial class SGGameLogic : MonoBehaviour
                 // add up to 1.
                 GameLogic.SetGameAudioVolume(MUSIC_AMBIENCE_SUMMER, 1.0f - fDistToLoop);
             }
-            else if((m_nState) == (int)SGFUTUREEPISODESTATE.OUTRO)
+            else if((m_nState) == SGFUTUREEPISODESTATE.OUTRO)
             {
                 // Now fade out the loop
                 float fLerpBackFade = 1.0f - Mathf.Clamp01(m_fStateTime / 7.0f);
@@ -464,11 +464,11 @@ public partial class SGGameLogic : MonoBehaviour
             if(m_nCurrentTransitionAnimState != -1)
             {
                 m_fCurrentTransitionAnimTime += fDeltaTime;
-                for(int i = 0; i < (int)SGFUTURESCENEARRAYITEMCOUNT.PART_SCENE; ++ i)
+                for(int i = 0; i < SGFUTURESCENEARRAYITEMCOUNT.PART_SCENE; ++ i)
                 {
                     // The animation table is laid out per part, with a stride of STATE. For
                     // example, part 2 in state s uses entry s + 2 * STATE.
-                    int nIndex = m_nCurrentTransitionAnimState + (i * (int)SGFUTURESCENEARRAYITEMCOUNT.STATE);
+                    int nIndex = m_nCurrentTransitionAnimState + (i * SGFUTURESCENEARRAYITEMCOUNT.STATE);
                     // A null entry means this part has no animation in this state, and its
                     // transform is left untouched.
                     if(m_hTransitionAnimation2DArray[nIndex] != null)
@@ -484,15 +484,15 @@ public partial class SGGameLogic : MonoBehaviour
             }
 
             // Process floating particles
-            if(m_nState < (int)SGFUTUREEPISODESTATE.EPISODE_CREDITS)
+            if(m_nState < SGFUTUREEPISODESTATE.EPISODE_CREDITS)
             {
                 // Particle parallax layers
-                for(int i = 0; i < (int)SGFUTURESCENEARRAYITEMCOUNT.PARTICLELAYER; ++ i)
+                for(int i = 0; i < SGFUTURESCENEARRAYITEMCOUNT.PARTICLELAYER; ++ i)
                 {
                     m_hParticleLayerArray[i].Update(fDeltaTime, fDeltaScrollOffset);
                 }
                 // Summer flies
-                for(int i = 0; i < (int)SGFUTURESCENEARRAYITEMCOUNT.SUMMERFLY; ++ i)
+                for(int i = 0; i < SGFUTURESCENEARRAYITEMCOUNT.SUMMERFLY; ++ i)
                 {
                     m_hSummerFlyArray[i].Update(fDeltaTime, fDeltaScrollOffset);
                 }
@@ -500,17 +500,17 @@ public partial class SGGameLogic : MonoBehaviour
 
             switch(m_nState)
             {
-                case((int)SGFUTUREEPISODESTATE.INTRO):
+                case(SGFUTUREEPISODESTATE.INTRO):
                 {
                     // Wait for us to be close enough to the data export box
                     if(Mathf.Abs(GameLogic.GetActiveRoomScrollOffsetX() + 4940.0f) < 96.0f)
                     {
-                        GotoState((int)SGFUTUREEPISODESTATE.TRANSITION);
+                        GotoState(SGFUTUREEPISODESTATE.TRANSITION);
                     }
                 }
                 break;
                 // Scroll cutscene
-                case((int)SGFUTUREEPISODESTATE.TRANSITION):
+                case(SGFUTUREEPISODESTATE.TRANSITION):
                 {
                     // Wait for scroll cutscene to finish, then resume
                     if(GameLogic.IsCutsceneScrollComplete() == false)
@@ -521,91 +521,91 @@ public partial class SGGameLogic : MonoBehaviour
                     }
                     else if(m_fStateTime > 2.0f)
                     {
-                        GotoState((int)SGFUTUREEPISODESTATE.OUTRO);
+                        GotoState(SGFUTUREEPISODESTATE.OUTRO);
                     }
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.OUTRO):
+                case(SGFUTUREEPISODESTATE.OUTRO):
                 {
                     // Run any transition animation we currently have modifying the current transition data
-                    if(IsAnimationTriggerActive((int)SGFUTURESCENETRIGGER.ROBOT_BODY))
+                    if(IsAnimationTriggerActive(SGFUTURESCENETRIGGER.ROBOT_BODY))
                     {
-                        GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.ROBOT_BODY], GetAnimationTriggerInterpolator((int)SGFUTURESCENETRIGGER.ROBOT_BODY));
+                        GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.ROBOT_BODY], GetAnimationTriggerInterpolator(SGFUTURESCENETRIGGER.ROBOT_BODY));
                     }
                     else
                     {
-                        if(IsAnimationTriggerFinished((int)SGFUTURESCENETRIGGER.ROBOT_BODY))
+                        if(IsAnimationTriggerFinished(SGFUTURESCENETRIGGER.ROBOT_BODY))
                         {
-                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.ROBOT_BODY], 1.0f);
+                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.ROBOT_BODY], 1.0f);
                         }
                     }
-                    if(IsAnimationTriggerActive((int)SGFUTURESCENETRIGGER.ROBOT_HEAD))
+                    if(IsAnimationTriggerActive(SGFUTURESCENETRIGGER.ROBOT_HEAD))
                     {
-                        GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.ROBOT_HEAD], GetAnimationTriggerInterpolator((int)SGFUTURESCENETRIGGER.ROBOT_HEAD));
+                        GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.ROBOT_HEAD], GetAnimationTriggerInterpolator(SGFUTURESCENETRIGGER.ROBOT_HEAD));
                     }
                     else
                     {
-                        if(IsAnimationTriggerFinished((int)SGFUTURESCENETRIGGER.ROBOT_HEAD))
+                        if(IsAnimationTriggerFinished(SGFUTURESCENETRIGGER.ROBOT_HEAD))
                         {
-                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.ROBOT_HEAD], 1.0f);
+                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.ROBOT_HEAD], 1.0f);
                         }
                     }
-                    if(IsAnimationTriggerActive((int)SGFUTURESCENETRIGGER.ROBOT_EYE))
+                    if(IsAnimationTriggerActive(SGFUTURESCENETRIGGER.ROBOT_EYE))
                     {
-                        GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.ROBOT_EYE], GetAnimationTriggerInterpolator((int)SGFUTURESCENETRIGGER.ROBOT_EYE));
+                        GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.ROBOT_EYE], GetAnimationTriggerInterpolator(SGFUTURESCENETRIGGER.ROBOT_EYE));
                     }
                     else
                     {
-                        if(IsAnimationTriggerFinished((int)SGFUTURESCENETRIGGER.ROBOT_EYE))
+                        if(IsAnimationTriggerFinished(SGFUTURESCENETRIGGER.ROBOT_EYE))
                         {
-                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.ROBOT_EYE], 1.0f);
+                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.ROBOT_EYE], 1.0f);
                         }
                     }
-                    if(IsAnimationTriggerActive((int)SGFUTURESCENETRIGGER.INDICATOR_BG))
+                    if(IsAnimationTriggerActive(SGFUTURESCENETRIGGER.INDICATOR_BG))
                     {
-                        GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.INDICATOR_TEXT], GetAnimationTriggerInterpolator((int)SGFUTURESCENETRIGGER.INDICATOR_BG));
+                        GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.INDICATOR_TEXT], GetAnimationTriggerInterpolator(SGFUTURESCENETRIGGER.INDICATOR_BG));
                     }
                     else
                     {
-                        if(IsAnimationTriggerFinished((int)SGFUTURESCENETRIGGER.INDICATOR_BG))
+                        if(IsAnimationTriggerFinished(SGFUTURESCENETRIGGER.INDICATOR_BG))
                         {
-                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.INDICATOR_TEXT], 1.0f);
+                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.INDICATOR_TEXT], 1.0f);
                         }
                     }
                     // Four consecutive triggers and parts, starting at BLIND_LEFT, are handled in
                     // the same way. Their enum order must stay aligned.
                     for(int i = 0; i < 4; ++ i)
                     {
-                        if(IsAnimationTriggerActive((int)SGFUTURESCENETRIGGER.BLIND_LEFT + i))
+                        if(IsAnimationTriggerActive(SGFUTURESCENETRIGGER.BLIND_LEFT + i))
                         {
-                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.BLIND_LEFT + i], GetAnimationTriggerInterpolator((int)SGFUTURESCENETRIGGER.BLIND_LEFT + i));
+                            GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.BLIND_LEFT + i], GetAnimationTriggerInterpolator(SGFUTURESCENETRIGGER.BLIND_LEFT + i));
                         }
                         else
                         {
-                            if(IsAnimationTriggerFinished((int)SGFUTURESCENETRIGGER.BLIND_LEFT + i))
+                            if(IsAnimationTriggerFinished(SGFUTURESCENETRIGGER.BLIND_LEFT + i))
                             {
-                                GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)SGFUTURESCENEPART.BLIND_LEFT + i], 1.0f);
+                                GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[SGFUTURESCENEPART.BLIND_LEFT + i], 1.0f);
                             }
                         }
                     }
                     
                     // Resume
-                    if(IsAnimationTriggerFinished((int)SGFUTURESCENETRIGGER.TRANSITION))
+                    if(IsAnimationTriggerFinished(SGFUTURESCENETRIGGER.TRANSITION))
                     {
-                        GotoState((int)SGFUTUREEPISODESTATE.EPISODE_CREDITS);
+                        GotoState(SGFUTUREEPISODESTATE.EPISODE_CREDITS);
                     }
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.EPISODE_CREDITS):
+                case(SGFUTUREEPISODESTATE.EPISODE_CREDITS):
                 {
                     if(m_fStateTime > 4.0f)
                     {
-                        GotoState((int)SGFUTUREEPISODESTATE.CREDITS);
+                        GotoState(SGFUTUREEPISODESTATE.CREDITS);
                     }
                 }
                 break;
                 // Credits
-                case((int)SGFUTUREEPISODESTATE.CREDITS):
+                case(SGFUTUREEPISODESTATE.CREDITS):
                 {
                     // Tick credits text
                     if(m_hCreditsLogo.hRenderer.enabled == false)
@@ -628,7 +628,7 @@ public partial class SGGameLogic : MonoBehaviour
                     // has passed the state leaves without a last logo update.
                     if(m_fStateTime > CREDITS_TOTALTIME)
                     {
-                        GotoState((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE);
+                        GotoState(SGFUTUREEPISODESTATE.FUTUREMESSAGE);
                     }
                     else if(m_fStateTime > CREDITS_LOGO_FADEIN_TIME)
                     {
@@ -650,7 +650,7 @@ public partial class SGGameLogic : MonoBehaviour
                 }
                 break;
                 // Future message - Handle intro
-                case((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE):
+                case(SGFUTUREEPISODESTATE.FUTUREMESSAGE):
                 {
                     // The logo fade-in runs only when FUTUREMESSAGE was entered from somewhere
                     // other than CREDITS. After 1 second the state timer is reset, so the intro
@@ -668,7 +668,7 @@ public partial class SGGameLogic : MonoBehaviour
                     else
                     {
                         // Transition start
-                        m_hFutureMessageAnimation2DArray[(int)SGFUTURESCENEFUTUREMESSAGE.INTRO].ApplyValues(m_fStateTime, m_hCurrentTransitionData);
+                        m_hFutureMessageAnimation2DArray[SGFUTURESCENEFUTUREMESSAGE.INTRO].ApplyValues(m_fStateTime, m_hCurrentTransitionData);
                         // The animated scale acts as a multiplier on the backdrop's base scale
                         // rather than an absolute size.
                         m_hCurrentTransitionData.vScale.x *= m_hFutureMessageBG.hTransitionData.vScale.x;
@@ -682,7 +682,7 @@ public partial class SGGameLogic : MonoBehaviour
                             // Three noise triggers each turn the backdrop on with its own
                             // disturbance sound. The sound plays only when the renderer was off,
                             // so it is not repeated every frame.
-                            if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.NOISE_01 + i))
+                            if(IsAnimationTriggerActive(SGFUTURESCENEFUTUREMESSAGE.NOISE_01 + i))
                             {
                                 if(m_hFutureMessageBG.hRenderer.enabled == false)
                                 {
@@ -690,13 +690,13 @@ public partial class SGGameLogic : MonoBehaviour
                                     GameLogic.PlayGameAudio(SFX_FUTUREMESSAGE_DISTURBANCE_01 + i, false);
                                 }
                             }
-                            else if(IsAnimationTriggerFinished((int)SGFUTURESCENEFUTUREMESSAGE.NOISE_01 + i))
+                            else if(IsAnimationTriggerFinished(SGFUTURESCENEFUTUREMESSAGE.NOISE_01 + i))
                             {
                                 m_hFutureMessageBG.hRenderer.enabled = false;
                             }
                         }
                         // Credits scene logo fade away
-                        if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.CREDITS_LOGO))
+                        if(IsAnimationTriggerActive(SGFUTURESCENEFUTUREMESSAGE.CREDITS_LOGO))
                         {
                             // The first active frame of CREDITS_LOGO swaps the logo for the
                             // backdrop and plays the intro sound once.
@@ -707,37 +707,37 @@ public partial class SGGameLogic : MonoBehaviour
                                 m_hFutureMessageBG.hRenderer.enabled = true;
                                 GameLogic.PlayGameAudio(SFX_FUTUREMESSAGE_INTRO, false);
                             }
-                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.5f + GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.CREDITS_LOGO) * 0.2f);
+                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.5f + GetAnimationTriggerInterpolator(SGFUTURESCENEFUTUREMESSAGE.CREDITS_LOGO) * 0.2f);
                         }
                         // Background white out
-                        if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.FLASH))
+                        if(IsAnimationTriggerActive(SGFUTURESCENEFUTUREMESSAGE.FLASH))
                         {
-                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.5f + GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.FLASH) * 0.5f);
+                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.5f + GetAnimationTriggerInterpolator(SGFUTURESCENEFUTUREMESSAGE.FLASH) * 0.5f);
                         }
                         // Black
-                        if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD))
+                        if(IsAnimationTriggerActive(SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD))
                         {
-                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.6f + GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD) * 0.4f);
+                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 0.6f + GetAnimationTriggerInterpolator(SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD) * 0.4f);
                         }
                         // Background white out
-                        if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.OUTRO))
+                        if(IsAnimationTriggerActive(SGFUTURESCENEFUTUREMESSAGE.OUTRO))
                         {
-                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.OUTRO));
+                            GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, GetAnimationTriggerInterpolator(SGFUTURESCENEFUTUREMESSAGE.OUTRO));
                         }
                         else
                         {
                             // The message log begins only when the OUTRO trigger of the intro
                             // animation has finished.
-                            if(IsAnimationTriggerFinished((int)SGFUTURESCENEFUTUREMESSAGE.OUTRO))
+                            if(IsAnimationTriggerFinished(SGFUTURESCENEFUTUREMESSAGE.OUTRO))
                             {
-                                GotoState((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_MESSAGELOG);
+                                GotoState(SGFUTUREEPISODESTATE.FUTUREMESSAGE_MESSAGELOG);
                             }
                         }
                     }
                     
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_MESSAGELOG):
+                case(SGFUTUREEPISODESTATE.FUTUREMESSAGE_MESSAGELOG):
                 {
                     ProcessFutureMessageDisturbance(fDeltaTime);
 
@@ -745,7 +745,7 @@ public partial class SGGameLogic : MonoBehaviour
                     m_hFutureMessageDeliveryAnim.ApplyValues(m_fStateTime, null);
                     // The final argument is passed as true here, unlike in the intro call, for the
                     // looping screen animations.
-                    m_hFutureMessageAnimation2DArray[(int)SGFUTURESCENEFUTUREMESSAGE.SCREENBG].ApplyValues(m_fStateTime, m_hCurrentTransitionData, true);
+                    m_hFutureMessageAnimation2DArray[SGFUTURESCENEFUTUREMESSAGE.SCREENBG].ApplyValues(m_fStateTime, m_hCurrentTransitionData, true);
                     m_hCurrentTransitionData.vScale.x *= m_hFutureMessageBG.hTransitionData.vScale.x;
                     m_hCurrentTransitionData.vScale.y *= m_hFutureMessageBG.hTransitionData.vScale.y;
                     m_hCurrentTransitionData.vPosition.z = m_hFutureMessageBG.hTransitionData.vPosition.z;
@@ -754,7 +754,7 @@ public partial class SGGameLogic : MonoBehaviour
                     // Run lines
                     for(int i = 0; i < 2; ++ i)
                     {
-                        m_hFutureMessageAnimation2DArray[(int)SGFUTURESCENEFUTUREMESSAGE.TEXT_TOP + i].ApplyValues(m_fStateTime, m_hCurrentTransitionData, true);
+                        m_hFutureMessageAnimation2DArray[SGFUTURESCENEFUTUREMESSAGE.TEXT_TOP + i].ApplyValues(m_fStateTime, m_hCurrentTransitionData, true);
                         m_hFutureMessageTextArray[i].SetPosition(m_hCurrentTransitionData.vPosition);
                     }
                     // Log texts
@@ -762,9 +762,9 @@ public partial class SGGameLogic : MonoBehaviour
                                                                 m_hCurrentTransitionData.vPosition.y);
                     // The per-message triggers sit after SGFUTURESCENEFUTUREMESSAGE.COUNT, one for
                     // each message index.
-                    if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.COUNT + m_nActiveMessageIndex))
+                    if(IsAnimationTriggerActive(SGFUTURESCENEFUTUREMESSAGE.COUNT + m_nActiveMessageIndex))
                     {
-                        float fProcess = GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.COUNT + m_nActiveMessageIndex);
+                        float fProcess = GetAnimationTriggerInterpolator(SGFUTURESCENEFUTUREMESSAGE.COUNT + m_nActiveMessageIndex);
                         // Show current line
                         if(fProcess <= 0.95f && m_hFutureMessageTextArray[0].IsHidden())
                         {
@@ -786,7 +786,7 @@ public partial class SGGameLogic : MonoBehaviour
                     }
                     else
                     {
-                        if(IsAnimationTriggerFinished((int)SGFUTURESCENEFUTUREMESSAGE.COUNT + m_nActiveMessageIndex))
+                        if(IsAnimationTriggerFinished(SGFUTURESCENEFUTUREMESSAGE.COUNT + m_nActiveMessageIndex))
                         {
                             // The index stops at 10. After that, no further trigger is followed
                             // and only the input wait below runs.
@@ -818,16 +818,16 @@ public partial class SGGameLogic : MonoBehaviour
                         if((GameUtils.InputHandler.IsTouchInProgress() && m_fFutureMessageOutroAutoTrigger > 3.0f) ||
                             m_fFutureMessageOutroAutoTrigger > 15.0f)
                         {
-                            GotoState((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO);
+                            GotoState(SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO);
                         }
                     }
                 }
                 break;
                 // Future message - Handle outro
-                case((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO):
+                case(SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO):
                 {
                     // Run screen flicker animation
-                    m_hFutureMessageAnimation2DArray[(int)SGFUTURESCENEFUTUREMESSAGE.VANISH].ApplyValues(m_fStateTime, m_hCurrentTransitionData);
+                    m_hFutureMessageAnimation2DArray[SGFUTURESCENEFUTUREMESSAGE.VANISH].ApplyValues(m_fStateTime, m_hCurrentTransitionData);
                     m_hCurrentTransitionData.vScale.x *= m_hFutureMessageBG.hTransitionData.vScale.x;
                     m_hCurrentTransitionData.vScale.y *= m_hFutureMessageBG.hTransitionData.vScale.y;
                     m_hCurrentTransitionData.vPosition.z = m_hFutureMessageBG.hTransitionData.vPosition.z;
@@ -835,32 +835,32 @@ public partial class SGGameLogic : MonoBehaviour
                     m_hFutureMessageBG.hTransform.localPosition = m_hCurrentTransitionData.vPosition;
 
                     // Flicker out?
-                    if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 13))
+                    if(IsAnimationTriggerActive(SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 13))
                     {
-                        GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 1.0f - GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 13) * 0.6f);
+                        GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 1.0f - GetAnimationTriggerInterpolator(SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 13) * 0.6f);
                     }
-                    if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 14))
+                    if(IsAnimationTriggerActive(SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 14))
                     {
-                        GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 1.0f - GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 14) * 0.5f);
+                        GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 1.0f - GetAnimationTriggerInterpolator(SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 14) * 0.5f);
                     }
-                    if(IsAnimationTriggerActive((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 15))
+                    if(IsAnimationTriggerActive(SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 15))
                     {
-                        GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 1.0f - GetAnimationTriggerInterpolator((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 15) * 0.6f);
+                        GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hFutureMessageBG, 1.0f - GetAnimationTriggerInterpolator(SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 15) * 0.6f);
                     }
                     else
                     {
                         // The outro fade starts only after the last flicker trigger (FLASH_ADD +
                         // 15) has finished.
-                        if(IsAnimationTriggerFinished((int)SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 15))
+                        if(IsAnimationTriggerFinished(SGFUTURESCENEFUTUREMESSAGE.FLASH_ADD + 15))
                         {
-                            GotoState((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO_FADE);
+                            GotoState(SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO_FADE);
                         }
                     }
                 }
                 break;
-                case((int)SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO_FADE):
+                case(SGFUTUREEPISODESTATE.FUTUREMESSAGE_OUTRO_FADE):
                 {
-                    m_hFutureMessageAnimation2DArray[(int)SGFUTURESCENEFUTUREMESSAGE.SWIPE].ApplyValues(m_fStateTime, m_hCurrentTransitionData, true);
+                    m_hFutureMessageAnimation2DArray[SGFUTURESCENEFUTUREMESSAGE.SWIPE].ApplyValues(m_fStateTime, m_hCurrentTransitionData, true);
                     // The restart prompt follows the swipe position, scaled down by
                     // 0.2.
                     m_hRestartText.SetPosition(m_hCurrentTransitionData.vPosition * 0.2f);

@@ -29,7 +29,7 @@ public partial class SGGameLogic : MonoBehaviour
 
         public void Update(float fDeltaTime, float fScrollOffset, float fDeltaScrollOffset)
         {
-            if (m_nState == (int)STATE.NOTCREATED)
+            if (m_nState == STATE.NOTCREATED)
             {
                 return;
             }
@@ -40,7 +40,7 @@ public partial class SGGameLogic : MonoBehaviour
             {
                 m_fScrollOffset = fScrollOffset;
 
-                if (m_nState != (int)STATE.CAUGHT)
+                if (m_nState != STATE.CAUGHT)
                 {
                     // do evasion
                     if (m_nEffectIndex == -1 && (Mathf.Abs(fDeltaScrollOffset) < 1.0f) && !GameLogic.IsRoomTransitionInProgress())
@@ -105,7 +105,7 @@ public partial class SGGameLogic : MonoBehaviour
                 }
 
                 // do fire displacement
-                if ((m_nEffectIndex == -1) && (m_nState != (int)STATE.IDLE))
+                if ((m_nEffectIndex == -1) && (m_nState != STATE.IDLE))
                 {
                     m_vFireTargetDisplacement.x = Mathf.Clamp(m_vFireTargetDisplacement.x, -0.7f, 0.7f);  // controls the maximum deviation from the middle to the side
                     m_vFireTargetDisplacement.y = Mathf.Clamp(m_vFireTargetDisplacement.y, -0.4f, 0.4f);  // controls the maximum deviation up and down
@@ -132,12 +132,12 @@ public partial class SGGameLogic : MonoBehaviour
 
                 switch (m_nState)
                 {
-                    case (int)STATE.IDLE:
+                    case STATE.IDLE:
                         {
                         }
                         break;
 
-                    case (int)STATE.FLYIN:
+                    case STATE.FLYIN:
                         {
                             // fade in
                             if (m_fStateTime < 3.1f && m_bSpawnColorFadeActive)
@@ -163,7 +163,7 @@ public partial class SGGameLogic : MonoBehaviour
                         }
                         break;
 
-                    case (int)STATE.CAUGHT:
+                    case STATE.CAUGHT:
                         {
                             if (!GameLogic.IsGameAudioPlaying(SFX_FIRE_HOLD))
                             {
@@ -177,7 +177,7 @@ public partial class SGGameLogic : MonoBehaviour
                         }
                         break;
 
-                    case (int)STATE.IGNITE:
+                    case STATE.IGNITE:
                         {
                             if (m_fStateTime < 3.2f)
                             {
@@ -191,12 +191,12 @@ public partial class SGGameLogic : MonoBehaviour
                         }
                         break;
 
-                    case (int)STATE.BURNING:
+                    case STATE.BURNING:
                         {
                         }
                         break;
 
-                    case (int)STATE.LEAVE:
+                    case STATE.LEAVE:
                         {
                             // controls the fade out effect
                             if (m_fStateTime < 0.3f)
@@ -240,7 +240,7 @@ public partial class SGGameLogic : MonoBehaviour
                         }
                         break;
 
-                    case (int)STATE.RESPAWN:
+                    case STATE.RESPAWN:
                         {
 
                             if (m_fStateTime < 0.3f)
@@ -257,7 +257,7 @@ public partial class SGGameLogic : MonoBehaviour
                 }
             }
 
-            if ((m_hInst.hRenderer.enabled) && ((m_nCurrentRoomIndex != GameLogic.GetActiveRoomIndex()) || GameLogic.EpisodeHandler.IsFutureBoxOutro() || (m_nState != (int)STATE.CAUGHT && GameLogic.IsRoomTransitionInProgress())))
+            if ((m_hInst.hRenderer.enabled) && ((m_nCurrentRoomIndex != GameLogic.GetActiveRoomIndex()) || GameLogic.EpisodeHandler.IsFutureBoxOutro() || (m_nState != STATE.CAUGHT && GameLogic.IsRoomTransitionInProgress())))
             {
                 // roomchange
                 m_fCurrentAlpha -= fDeltaTime * 12.0f;

@@ -23,21 +23,21 @@ public partial class SGGameLogic: MonoBehaviour
 			m_fStateTime += fDeltaTime;
 			
 			// Check if we have a p.transition animation going on
-			if(m_nCurrentTransitionAnimState != (int)TRANSANIM_NONE)
+			if(m_nCurrentTransitionAnimState != TRANSANIM_NONE)
 			{
 				// Update current time
 				m_fCurrentTransitionAnimTime += fDeltaTime;
 
 				// Update only certain transition data specific to our animation
-				if(m_nCurrentTransitionAnimState == (int)TRANSANIM_IDLE)
+				if(m_nCurrentTransitionAnimState == TRANSANIM_IDLE)
 				{
 					// We're doing the looping idle animation, this only affects certain parts
-					for(int i=(int)PART_HIGHLIGHT01; i<=(int)PART_HIGHLIGHT03; i++)
+					for(int i=PART_HIGHLIGHT01; i<=PART_HIGHLIGHT03; i++)
 					{
 						// Animations are stored flat, one row of TRANSANIM_COUNT slots per part,
 						// so the slot is the animation state plus the part index times
 						// TRANSANIM_COUNT.
-						int nTransIndex = m_nCurrentTransitionAnimState+(i*(int)TRANSANIM_COUNT);
+						int nTransIndex = m_nCurrentTransitionAnimState+(i*TRANSANIM_COUNT);
 						if(m_hTransitionAnimation2DArray[nTransIndex] != null)
 						{
 							// The extra true argument loops the idle animation; the shared
@@ -67,11 +67,11 @@ public partial class SGGameLogic: MonoBehaviour
 				else
 				{
 					// We're doing a change value animation, certain parts will not have these animations
-					for(int i=0; i<(int)PART_COUNT; i++)
+					for(int i=0; i<PART_COUNT; i++)
 					{
 						// Same flat layout as the outro branch; parts without this animation hold
 						// null and are skipped.
-						int nTransIndex = m_nCurrentTransitionAnimState+(i*(int)TRANSANIM_COUNT);
+						int nTransIndex = m_nCurrentTransitionAnimState+(i*TRANSANIM_COUNT);
 						if(m_hTransitionAnimation2DArray[nTransIndex] != null)
 						{
 							m_hTransitionAnimation2DArray[nTransIndex].ApplyValues(m_fCurrentTransitionAnimTime, m_hCurrentTransitionData);
@@ -82,7 +82,7 @@ public partial class SGGameLogic: MonoBehaviour
 							// Only parts indexed below PART_FACE01 take the animated position;
 							// faces and particles keep their own positions and take only the
 							// scale.
-							if(i < (int)PART_FACE01)
+							if(i < PART_FACE01)
 								m_hPartArray[i].hTransform.localPosition = m_hCurrentTransitionData.vPosition;
 							
 							// When doing a scale animation we want to scale relative to what we have
@@ -154,19 +154,19 @@ public partial class SGGameLogic: MonoBehaviour
 				m_vCurrentRotation.y -= fDeltaTime*16.0f;
 				
 				// Apply rotations - OPTMIZATION: Only update parts when we have to, same rotation parts aren't touched
-				m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransitionData.qRotation = Quaternion.Euler(0.0f, m_vCurrentRotation.y, 0.0f);
-				m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransitionData.qRotation;
+				m_hPartArray[PART_BACKGROUND_PARENT].hTransitionData.qRotation = Quaternion.Euler(0.0f, m_vCurrentRotation.y, 0.0f);
+				m_hPartArray[PART_BACKGROUND_PARENT].hTransform.localRotation = m_hPartArray[PART_BACKGROUND_PARENT].hTransitionData.qRotation;
 				
 				// The borders copy the rotation of the part they follow instead of being parented
 				// to it.
-				m_hPartArray[(int)PART_BORDER02].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransitionData.qRotation;
-				m_hPartArray[(int)PART_BORDER04].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransitionData.qRotation;
+				m_hPartArray[PART_BORDER02].hTransform.localRotation = m_hPartArray[PART_BACKGROUND_PARENT].hTransitionData.qRotation;
+				m_hPartArray[PART_BORDER04].hTransform.localRotation = m_hPartArray[PART_BACKGROUND_PARENT].hTransitionData.qRotation;
 				
-				m_hPartArray[(int)PART_BACKGROUND].hTransitionData.qRotation = Quaternion.Euler(m_vCurrentRotation.x, 0.0f, 0.0f);
-				m_hPartArray[(int)PART_BACKGROUND].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND].hTransitionData.qRotation;
+				m_hPartArray[PART_BACKGROUND].hTransitionData.qRotation = Quaternion.Euler(m_vCurrentRotation.x, 0.0f, 0.0f);
+				m_hPartArray[PART_BACKGROUND].hTransform.localRotation = m_hPartArray[PART_BACKGROUND].hTransitionData.qRotation;
 				
-				m_hPartArray[(int)PART_BORDER01].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND].hTransitionData.qRotation;
-				m_hPartArray[(int)PART_BORDER03].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND].hTransitionData.qRotation;
+				m_hPartArray[PART_BORDER01].hTransform.localRotation = m_hPartArray[PART_BACKGROUND].hTransitionData.qRotation;
+				m_hPartArray[PART_BORDER03].hTransform.localRotation = m_hPartArray[PART_BACKGROUND].hTransitionData.qRotation;
 
 				// Apply color over time, increase peek over time to make it more fair for player
 				if(Mathf.Abs(m_vCurrentVelocity.x) > VISIBLEFACE_MIN_ROTATION_SPEED)
@@ -193,38 +193,38 @@ public partial class SGGameLogic: MonoBehaviour
 				float fFinalFaceInterpolator = m_fVisibleFaceInterpolator-nVisibleFaceCount;
 
 				// Apply current alpha to all faces
-				for(int i=(int)PART_FACE01;i<(int)PART_PARTICLE01;i++)
+				for(int i=PART_FACE01;i<PART_PARTICLE01;i++)
 				{
 					// Face k (counting from 0) becomes visible once the face count is above k+1,
 					// so the first face needs an interpolator of at least 2.
-					if((i-(int)PART_FACE01)+1 < nVisibleFaceCount)
+					if((i-PART_FACE01)+1 < nVisibleFaceCount)
 					{
 						// Fade faces back in if needed
 						if(m_hPartArray[i].hRenderer.enabled == false)
 						{
 							// Re-enabling marks the face dirty so it fades in from its current
 							// alpha instead of popping in.
-							m_hFaceAlphaDirtyFlagArray[i-(int)PART_FACE01] = true;
+							m_hFaceAlphaDirtyFlagArray[i-PART_FACE01] = true;
 							m_hPartArray[i].hRenderer.enabled = true;
 						}
 						
-						if(m_hFaceAlphaDirtyFlagArray[i-(int)PART_FACE01] == true)
+						if(m_hFaceAlphaDirtyFlagArray[i-PART_FACE01] == true)
 						{
 							// Faces fade in at 2 alpha per second, so a fade from 0 takes half a
 							// second.
-							m_hCurrentFaceAlphaArray[i-(int)PART_FACE01] += fDeltaTime*2.0f;
-							if(m_hCurrentFaceAlphaArray[i-(int)PART_FACE01] > 1.0f)
+							m_hCurrentFaceAlphaArray[i-PART_FACE01] += fDeltaTime*2.0f;
+							if(m_hCurrentFaceAlphaArray[i-PART_FACE01] > 1.0f)
 							{
-								m_hCurrentFaceAlphaArray[i-(int)PART_FACE01] = 1.0f;
-								m_hFaceAlphaDirtyFlagArray[i-(int)PART_FACE01] = false;
+								m_hCurrentFaceAlphaArray[i-PART_FACE01] = 1.0f;
+								m_hFaceAlphaDirtyFlagArray[i-PART_FACE01] = false;
 							}
 							
 							// This runs only while the face is dirty, so fully faded faces are not
 							// pushed to the mesh every frame.
-							SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[i], m_hCurrentFaceAlphaArray[i-(int)PART_FACE01]);
+							SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[i], m_hCurrentFaceAlphaArray[i-PART_FACE01]);
 							
 							// Check if every face has been fully faded in
-							if(i == (int)PART_PARTICLE01-1 && m_hFaceAlphaDirtyFlagArray[i-(int)PART_FACE01] == false)
+							if(i == PART_PARTICLE01-1 && m_hFaceAlphaDirtyFlagArray[i-PART_FACE01] == false)
 							{
 								// Puzzle has completed its intro, PARTICLE PLZ!!!!!!
 								GotoState((int)SGPortalFacesState.PARTICLE_OUT);
@@ -234,17 +234,17 @@ public partial class SGGameLogic: MonoBehaviour
 					else if(m_hPartArray[i].hRenderer.enabled == true)
 					{
 						// Fade faces out
-						m_hCurrentFaceAlphaArray[i-(int)PART_FACE01] -= fDeltaTime*2.0f;
-						if(m_hCurrentFaceAlphaArray[i-(int)PART_FACE01] < 0.0f)
+						m_hCurrentFaceAlphaArray[i-PART_FACE01] -= fDeltaTime*2.0f;
+						if(m_hCurrentFaceAlphaArray[i-PART_FACE01] < 0.0f)
 						{
-							m_hCurrentFaceAlphaArray[i-(int)PART_FACE01] = 0.0f;
-							m_hFaceAlphaDirtyFlagArray[i-(int)PART_FACE01] = false;
+							m_hCurrentFaceAlphaArray[i-PART_FACE01] = 0.0f;
+							m_hFaceAlphaDirtyFlagArray[i-PART_FACE01] = false;
 							// The renderer is switched off once alpha reaches zero; the enabled
 							// flag is what the fade-in branch checks.
 							m_hPartArray[i].hRenderer.enabled = false;
 						}
 					
-						SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[i], m_hCurrentFaceAlphaArray[i-(int)PART_FACE01]);
+						SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[i], m_hCurrentFaceAlphaArray[i-PART_FACE01]);
 					}
 				}
 				
@@ -268,17 +268,17 @@ public partial class SGGameLogic: MonoBehaviour
 				m_vCurrentRotation.y -= fDeltaTime*16.0f;
 				
 				// Apply rotations - OPTMIZATION: Only update parts when we have to, same rotation parts aren't touched
-				m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransitionData.qRotation = Quaternion.Euler(0.0f, m_vCurrentRotation.y, 0.0f);
-				m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransitionData.qRotation;
+				m_hPartArray[PART_BACKGROUND_PARENT].hTransitionData.qRotation = Quaternion.Euler(0.0f, m_vCurrentRotation.y, 0.0f);
+				m_hPartArray[PART_BACKGROUND_PARENT].hTransform.localRotation = m_hPartArray[PART_BACKGROUND_PARENT].hTransitionData.qRotation;
 				
-				m_hPartArray[(int)PART_BORDER02].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransitionData.qRotation;
-				m_hPartArray[(int)PART_BORDER04].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND_PARENT].hTransitionData.qRotation;
+				m_hPartArray[PART_BORDER02].hTransform.localRotation = m_hPartArray[PART_BACKGROUND_PARENT].hTransitionData.qRotation;
+				m_hPartArray[PART_BORDER04].hTransform.localRotation = m_hPartArray[PART_BACKGROUND_PARENT].hTransitionData.qRotation;
 				
-				m_hPartArray[(int)PART_BACKGROUND].hTransitionData.qRotation = Quaternion.Euler(m_vCurrentRotation.x, 0.0f, 0.0f);
-				m_hPartArray[(int)PART_BACKGROUND].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND].hTransitionData.qRotation;
+				m_hPartArray[PART_BACKGROUND].hTransitionData.qRotation = Quaternion.Euler(m_vCurrentRotation.x, 0.0f, 0.0f);
+				m_hPartArray[PART_BACKGROUND].hTransform.localRotation = m_hPartArray[PART_BACKGROUND].hTransitionData.qRotation;
 				
-				m_hPartArray[(int)PART_BORDER01].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND].hTransitionData.qRotation;
-				m_hPartArray[(int)PART_BORDER03].hTransform.localRotation = m_hPartArray[(int)PART_BACKGROUND].hTransitionData.qRotation;
+				m_hPartArray[PART_BORDER01].hTransform.localRotation = m_hPartArray[PART_BACKGROUND].hTransitionData.qRotation;
+				m_hPartArray[PART_BORDER03].hTransform.localRotation = m_hPartArray[PART_BACKGROUND].hTransitionData.qRotation;
 				
 				// Update audio
 				float fPortalFacesParticleAudioMult = 1.0f-Mathf.Clamp01((m_fStateTime-2.0f)/3.0f);
@@ -286,46 +286,46 @@ public partial class SGGameLogic: MonoBehaviour
 				SGGameLogic.SGPortalPuzzle.GameLogic.SetGameAudioVolume(SFX_PORTALFACES_02, fPortalFacesParticleAudioMult);
 				
 				// Wait a few bits before starting this animation, gives the player a bit of time to prepare :)
-				if(m_fStateTime > 3.0f && m_nCurrentTransitionAnimState != (int)TRANSANIM_OUTRO)
+				if(m_fStateTime > 3.0f && m_nCurrentTransitionAnimState != TRANSANIM_OUTRO)
 				{
 					// Start the exit animation
-					ChangeTransitionAnim((int)TRANSANIM_OUTRO);
+					ChangeTransitionAnim(TRANSANIM_OUTRO);
 					
 					// Play audio sample
 					SGGameLogic.SGPortalPuzzle.GameLogic.PlayGameAudio(SFX_PORTALFACES_EXPLODE, false);
 				}
 				
 				// Update active animation triggers
-				if(IsAnimationTriggerFinished((int)ANIMTRIGGER_OUTRO_WIREFRAME))
+				if(IsAnimationTriggerFinished(ANIMTRIGGER_OUTRO_WIREFRAME))
 				{
 					// Despawn the part
-					m_hPartArray[(int)PART_BORDER04].hRenderer.enabled = false;
+					m_hPartArray[PART_BORDER04].hRenderer.enabled = false;
 				}
 				
 				// Each trigger only hides a part; nothing re-enables it here, so it stays hidden
 				// until reset.
-				if(IsAnimationTriggerFinished((int)ANIMTRIGGER_OUTRO_INVSPACE))
+				if(IsAnimationTriggerFinished(ANIMTRIGGER_OUTRO_INVSPACE))
 				{
 					// Despawn the part
-					m_hPartArray[(int)PART_BORDER02].hRenderer.enabled = false;
+					m_hPartArray[PART_BORDER02].hRenderer.enabled = false;
 				}
-				if(IsAnimationTriggerFinished((int)ANIMTRIGGER_OUTRO_BG_PARTS))
+				if(IsAnimationTriggerFinished(ANIMTRIGGER_OUTRO_BG_PARTS))
 				{
 					// Despawn the highlights
-					m_hPartArray[(int)PART_HIGHLIGHT01].hRenderer.enabled = false;
-					m_hPartArray[(int)PART_HIGHLIGHT02].hRenderer.enabled = false;
-					m_hPartArray[(int)PART_HIGHLIGHT03].hRenderer.enabled = false;
+					m_hPartArray[PART_HIGHLIGHT01].hRenderer.enabled = false;
+					m_hPartArray[PART_HIGHLIGHT02].hRenderer.enabled = false;
+					m_hPartArray[PART_HIGHLIGHT03].hRenderer.enabled = false;
 				}
 				
-				if(IsAnimationTriggerActive((int)ANIMTRIGGER_FADEOUT_PARTICLE))
+				if(IsAnimationTriggerActive(ANIMTRIGGER_FADEOUT_PARTICLE))
 				{
 					// Particle fade out for faces
-					float fFaceBlackAlpha = GetAnimationTriggerInterpolator((int)ANIMTRIGGER_FADEOUT_PARTICLE);
+					float fFaceBlackAlpha = GetAnimationTriggerInterpolator(ANIMTRIGGER_FADEOUT_PARTICLE);
 					// The spin grows with the trigger interpolator, so debris turns faster as it
 					// fades.
 					float fParticleEffectRotation = fFaceBlackAlpha*MAX_ROTATION_SPEED;
 					
-					for(int i=(int)PART_FACE01;i<(int)PART_PARTICLE01;i++)
+					for(int i=PART_FACE01;i<PART_PARTICLE01;i++)
 					{
 						// The sign flips on every even index and carries over, so neighbouring
 						// faces spin in opposite directions.
@@ -352,10 +352,10 @@ public partial class SGGameLogic: MonoBehaviour
 						m_hPartArray[i].hTransform.position += v3ParticleVelocity*fDeltaTime;
 					}
 				}
-				else if(IsAnimationTriggerFinished((int)ANIMTRIGGER_FADEOUT_PARTICLE))
+				else if(IsAnimationTriggerFinished(ANIMTRIGGER_FADEOUT_PARTICLE))
 				{
 					// Despawn face debris
-					for(int i=(int)PART_FACE01; i<(int)PART_PARTICLE01; i++)
+					for(int i=PART_FACE01; i<PART_PARTICLE01; i++)
 					{
 						// Once the trigger finishes, the shrunk faces are hidden for good until
 						// reset.
@@ -378,14 +378,14 @@ public partial class SGGameLogic: MonoBehaviour
 			float fCompanionHighlightScaleFactor = 0.5f + Mathf.Clamp01(m_fVisibleFaceInterpolator/2.0f)*0.2f + Mathf.Clamp01((m_fVisibleFaceInterpolator-2.0f)/14.0f)*0.3f;
 			// Highlight scale starts at 0.5, gains up to 0.2 from the first two faces and up to
 			// 0.3 more over the next 14 points of the interpolator.
-			for(int i=(int)PART_HIGHLIGHT01; i<=(int)PART_HIGHLIGHT03; i++)
+			for(int i=PART_HIGHLIGHT01; i<=PART_HIGHLIGHT03; i++)
 			{
 				m_hPartArray[i].hTransitionData.vScale.x = 
 				m_hPartArray[i].hTransitionData.vScale.y = fCompanionHighlightScaleFactor;
 			}
 			
 			// Update particle data always in update since I can't predict when the particles will stop or not
-			for(int i=0; i<(int)TOTAL_PARTICLE_COUNT; i++)
+			for(int i=0; i<TOTAL_PARTICLE_COUNT; i++)
 			{
 				// Particles keep counting down in every active state; they respawn only while
 				// running, otherwise they are hidden when their time runs out.
@@ -399,11 +399,11 @@ public partial class SGGameLogic: MonoBehaviour
 					else
 					{
 						// Despawn particle
-						m_hPartArray[(int)PART_PARTICLE01+i].hRenderer.enabled = false;
+						m_hPartArray[PART_PARTICLE01+i].hRenderer.enabled = false;
 					}
 				}
 				
-				if(m_hPartArray[(int)PART_PARTICLE01+i].hRenderer.enabled == true)
+				if(m_hPartArray[PART_PARTICLE01+i].hRenderer.enabled == true)
 				{
 					// The speed scales with the time left and with how far the highlights have
 					// grown above 0.5, so particles stay still until faces appear and slow as they
@@ -411,9 +411,9 @@ public partial class SGGameLogic: MonoBehaviour
 					float fCurrentVelocity = (m_hParticleDataArray[i].fTimeUntilRespawn/0.015f)*(fCompanionHighlightScaleFactor-0.5f)*2.0f;
 					
 					// Adjust particle velocity/position
-					m_hPartArray[(int)PART_PARTICLE01+i].hTransitionData.vPosition.x += m_hParticleDataArray[i].vVelocity2D.x*fCurrentVelocity*fDeltaTime;
-					m_hPartArray[(int)PART_PARTICLE01+i].hTransitionData.vPosition.y += m_hParticleDataArray[i].vVelocity2D.y*fCurrentVelocity*fDeltaTime;
-					m_hPartArray[(int)PART_PARTICLE01+i].hTransform.localPosition = m_hPartArray[(int)PART_PARTICLE01+i].hTransitionData.vPosition;
+					m_hPartArray[PART_PARTICLE01+i].hTransitionData.vPosition.x += m_hParticleDataArray[i].vVelocity2D.x*fCurrentVelocity*fDeltaTime;
+					m_hPartArray[PART_PARTICLE01+i].hTransitionData.vPosition.y += m_hParticleDataArray[i].vVelocity2D.y*fCurrentVelocity*fDeltaTime;
+					m_hPartArray[PART_PARTICLE01+i].hTransform.localPosition = m_hPartArray[PART_PARTICLE01+i].hTransitionData.vPosition;
 									
 					// Adjust particle alpha - OPTIMIZATION: Should probably use a batch using multiple UV sets
 					if(m_hParticleDataArray[i].fTimeUntilRespawn < 0.1f)
@@ -421,7 +421,7 @@ public partial class SGGameLogic: MonoBehaviour
 						// Alpha falls linearly to zero over the last
 						// 0.1 seconds of a particle's life.
 						float fAlpha = (m_hParticleDataArray[i].fTimeUntilRespawn/0.1f);
-						SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[(int)PART_PARTICLE01+i], fAlpha);
+						SGGameLogic.SGPortalPuzzle.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(m_hPartArray[PART_PARTICLE01+i], fAlpha);
 					}
 				}
 			}

@@ -104,7 +104,7 @@ public partial class SGGameLogic: MonoBehaviour
 			// Timers, star progress and the sequence flag are reset even before content is loaded;
 			// parts are reset only once they exist.
 			m_fStateTime = 0.0f;
-			m_nCurrentTransitionAnimState = (int)TRANSANIM_NONE;
+			m_nCurrentTransitionAnimState = TRANSANIM_NONE;
 			m_fCurrentTransitionAnimTime = 0.0f;
 			m_nNextStarIndex = 0;
 			m_bCorrectSequence = true;
