@@ -226,7 +226,7 @@ public partial class SGGameLogic : MonoBehaviour
                 return null;
             }
             
-            return m_hEpisodeArray[(int)nEpisodeIndex];
+            return m_hEpisodeArray[nEpisodeIndex];
         }
         
         public int GetCurrentHintScenarioIndex()
@@ -837,7 +837,7 @@ public partial class SGGameLogic : MonoBehaviour
         
         public void Update(float fDeltaTime, float fScrollOffset, float fDeltaScrollOffset)
         {       
-            if (m_hEpisodeArray[(int)m_nCurrentEpisode].IsEpisodeFinished())
+            if (m_hEpisodeArray[m_nCurrentEpisode].IsEpisodeFinished())
             {            
                 // =============================================================================================
                 

@@ -734,7 +734,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// The active page is reset before the id is cleared, so the page can still tear
 				// itself down.
-				m_hMenuArray[(int)m_nActiveMenuID].Reset();
+				m_hMenuArray[m_nActiveMenuID].Reset();
 			}
 			m_nActiveMenuID = -1;
 
@@ -780,7 +780,7 @@ public partial class SGGameLogic : MonoBehaviour
 				m_bTouchReleaseRequired = true;
 
 				//#critical # init active menu
-				m_hMenuArray[(int)m_nActiveMenuID].OnMenuShow();
+				m_hMenuArray[m_nActiveMenuID].OnMenuShow();
 
 				//#critical # if any other menu than map
 				if (m_nActiveMenuID != SGCompanion.MENUID_MAP)

@@ -643,7 +643,7 @@ public partial class SGGameLogic : MonoBehaviour
                         }
 
                         // Process logo vertex color fade in
-                        float fProgress = GameUtils.GetSmoothInterpolator((m_fStateTime - (float)(CREDITS_LOGO_FADEIN_TIME)) / 5.0f);
+                        float fProgress = GameUtils.GetSmoothInterpolator((m_fStateTime - CREDITS_LOGO_FADEIN_TIME) / 5.0f);
                         GameLogic.ApplyVignetteFade(1.0f - fProgress);
                         GameUtils.GameObjectHandler.SetMeshVertexColorSingleValue(m_hCreditsLogo, fProgress * GameLogic.GetGameDisturbanceFlickerValue());
                     }

@@ -10,15 +10,15 @@ public partial class SGGameLogic : MonoBehaviour
 
 		public SGPortalFaces()
 		{
-			if ((UnityEngine.Object)SGPortalPuzzle.GameLogic == (UnityEngine.Object)null)
+			if (SGPortalPuzzle.GameLogic == null)
 			{
 				SGPortalPuzzle.GameLogic = (SGGameLogic)GameObject.Find("core").GetComponent("SGGameLogic");
 			}
-			if ((UnityEngine.Object)SGPortalPuzzle.GameUtils == (UnityEngine.Object)null)
+			if (SGPortalPuzzle.GameUtils == null)
 			{
 				SGPortalPuzzle.GameUtils = (SGGameUtils)GameObject.Find("core").GetComponent("SGGameUtils");
 			}
-			if ((UnityEngine.Object)SGPortalPuzzle.DeviceSpecific == (UnityEngine.Object)null)
+			if (SGPortalPuzzle.DeviceSpecific == null)
 			{
 				SGPortalPuzzle.DeviceSpecific = (SGDeviceSpecific)GameObject.Find("device").GetComponent("SGDeviceSpecific");
 			}
@@ -57,7 +57,7 @@ public partial class SGGameLogic : MonoBehaviour
 			}
 			for (int j = 0; j < 40; j++)
 			{
-				if ((UnityEngine.Object)m_hPartArray[j].hRenderer != (UnityEngine.Object)null)
+				if (m_hPartArray[j].hRenderer != null)
 				{
 					m_hPartArray[j].hRenderer.enabled = false;
 				}
@@ -124,7 +124,7 @@ public partial class SGGameLogic : MonoBehaviour
 				{
 					// Parent transforms may have no renderer, so the check is needed before it is
 					// hidden.
-					if ((UnityEngine.Object)m_hPartArray[k].hRenderer != (UnityEngine.Object)null)
+					if (m_hPartArray[k].hRenderer != null)
 					{
 						m_hPartArray[k].hRenderer.enabled = false;
 					}
@@ -328,7 +328,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// Hides every part and stops the loops once the puzzle is finished.
 				for (int k = 0; k < 40; k++)
 				{
-					if ((UnityEngine.Object)m_hPartArray[k].hRenderer != (UnityEngine.Object)null)
+					if (m_hPartArray[k].hRenderer != null)
 					{
 						m_hPartArray[k].hRenderer.enabled = false;
 					}

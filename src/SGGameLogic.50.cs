@@ -149,15 +149,15 @@ public partial class SGGameLogic : MonoBehaviour
 			m_fTimeScaler = fTimeScaler;
 			m_fInitialTextureOffset = fInitialTextureOffset;
 			m_hFogInst = GameUtils.GameObjectHandler.CreateSGGameObjectViaResource ("pfFog");
-			((SGGameUtils.SGGameObject)m_hFogInst).hGameObject.name = sName;
-			((SGGameUtils.SGGameObject)m_hFogInst).hTransform.parent = hParent.transform;
-			((SGGameUtils.SGGameObject)m_hFogInst).hTransitionData.vPosition.y = fY;
-			((SGGameUtils.SGGameObject)m_hFogInst).hTransitionData.vPosition.z = fZ;
-			((SGGameUtils.SGGameObject)m_hFogInst).hTransitionData.vScale.y = fScaleY;
-			((SGGameUtils.SGGameObject)m_hFogInst).hTransform.localScale = m_hFogInst.vTransitionInitialScale = m_hFogInst.hTransitionData.vScale;
-			((SGGameUtils.SGGameObject)m_hFogInst).hTransform.localPosition = (m_hFogInst.vTransitionInitialPos = ((SGGameUtils.SGGameObject)m_hFogInst).hTransitionData.vPosition);
-			((SGGameUtils.SGGameObject)m_hFogInst).hTransform.localRotation = Quaternion.Euler (0.0f, 180.0f, (!bFlip) ? 0.0f : 180.0f);
-			((SGGameUtils.SGGameObject)m_hFogInst).hRenderer.sharedMaterial = m_hFogMaterial = (Material)GameObject.Instantiate (m_hFogInst.hRenderer.sharedMaterial);
+			m_hFogInst.hGameObject.name = sName;
+			m_hFogInst.hTransform.parent = hParent.transform;
+			m_hFogInst.hTransitionData.vPosition.y = fY;
+			m_hFogInst.hTransitionData.vPosition.z = fZ;
+			m_hFogInst.hTransitionData.vScale.y = fScaleY;
+			m_hFogInst.hTransform.localScale = m_hFogInst.vTransitionInitialScale = m_hFogInst.hTransitionData.vScale;
+			m_hFogInst.hTransform.localPosition = (m_hFogInst.vTransitionInitialPos = m_hFogInst.hTransitionData.vPosition);
+			m_hFogInst.hTransform.localRotation = Quaternion.Euler (0.0f, 180.0f, (!bFlip) ? 0.0f : 180.0f);
+			m_hFogInst.hRenderer.sharedMaterial = m_hFogMaterial = (Material)GameObject.Instantiate (m_hFogInst.hRenderer.sharedMaterial);
 			m_hFogMaterial.SetFloat ("_OffsetX", 0.0f);
 			m_hFogMaterial.SetColor ("_BaseColor", clrBase);
 			Texture hTexture = null;
@@ -167,7 +167,7 @@ public partial class SGGameLogic : MonoBehaviour
 				hTexture = (Texture)Resources.Load ("textures/fog_retina", typeof(Texture));
 			}
 			m_hFogMaterial.mainTexture = hTexture;
-			int nVertexCount = ((SGGameUtils.SGGameObject)m_hFogInst).hMesh.vertexCount;
+			int nVertexCount = m_hFogInst.hMesh.vertexCount;
 			Color[] clrColors = new Color[nVertexCount];
 			float fRand = 0.25f;
 			float fStatic = 0.75f;

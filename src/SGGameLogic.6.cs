@@ -182,13 +182,13 @@ public partial class SGGameLogic : MonoBehaviour
 		// blur is 0.75.
 		float fWidthScale = (this.DeviceSpecific.SCREENWIDTH - 1024f) / 1024f;
 		this.BloomScriptInst.blurSize = 3f + fWidthScale * 2.5f;
-		((Behaviour)this.BloomScriptInst).enabled = (this.DeviceSpecific.QUALITYSETTINGS.USE_POSTFX_BLOOM() && this.m_nActiveRoomIndex != 26 && this.EpisodeHandler.GetCurrentEpisode() != 1);
+		this.BloomScriptInst.enabled = (this.DeviceSpecific.QUALITYSETTINGS.USE_POSTFX_BLOOM() && this.m_nActiveRoomIndex != 26 && this.EpisodeHandler.GetCurrentEpisode() != 1);
 		// The initial blur values are stored so later changes can be measured against this
 		// resolution's baseline.
 		this.m_fVignetteInitialBlur = (this.VignettingScriptInst.blur = 0.5f + fWidthScale * 0.25f);
 		this.m_fVignetteInitialBlurSpread = (this.VignettingScriptInst.blurSpread = 0.8f + fWidthScale * 0.6f);
 		this.VignettingScriptInst.chromaticAberration = 1.2f + fWidthScale * 0.7f;
-		((Behaviour)this.VignettingScriptInst).enabled = this.DeviceSpecific.QUALITYSETTINGS.USE_POSTFX_VIGNETTE();
+		this.VignettingScriptInst.enabled = this.DeviceSpecific.QUALITYSETTINGS.USE_POSTFX_VIGNETTE();
 		if (this.EpisodeHandler.GetCurrentEpisode() == 7)
 		{
 			this.SetPortalWorldVisible(true);
