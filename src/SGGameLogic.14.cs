@@ -342,7 +342,7 @@ public partial class SGGameLogic : MonoBehaviour {
 				vPinPointPos.y+=fPinPointMoveInterpolator*5.0f;
 				m_hPinPoint.hTransform.localPosition = vPinPointPos;	
 				/* Update pin point circle position*/
-				float fPinPointScaleInterpolator = Mathf.Clamp01((float)m_fPinPointTimer + 0.4f - (int)(m_fPinPointTimer + 0.4f));
+				float fPinPointScaleInterpolator = Mathf.Clamp01(m_fPinPointTimer + 0.4f - (int)(m_fPinPointTimer + 0.4f));
 				m_hPinPointCircle.hTransitionData.vScale.x = m_hPinPointCircle.vTransitionInitialScale.x * (1.0f + fPinPointScaleInterpolator);
 				m_hPinPointCircle.hTransitionData.vScale.y = m_hPinPointCircle.vTransitionInitialScale.y * (1.0f + fPinPointScaleInterpolator);
 				m_hPinPointCircle.hTransform.localScale = m_hPinPointCircle.hTransitionData.vScale;

@@ -96,7 +96,7 @@ public partial class SGGameLogic : MonoBehaviour
 						// The hatch grab area takes its horizontal span from the hatch renderer's
 						// world bounds. Vertically it is fixed at -84 to +84.
 						kTouchRectRotateKilnHatch.y = -84f;
-						kTouchRectRotateKilnHatch.width = Mathf.Abs( (float)m_hKilnPartArray[0].hRenderer.bounds.max.x - (float)m_hKilnPartArray[0].hRenderer.bounds.min.x );
+						kTouchRectRotateKilnHatch.width = Mathf.Abs( m_hKilnPartArray[0].hRenderer.bounds.max.x - m_hKilnPartArray[0].hRenderer.bounds.min.x );
 						kTouchRectRotateKilnHatch.height = 168f;
 
 						bool bAllowInxpectedKilnHatchRotate = false;
@@ -321,7 +321,7 @@ public partial class SGGameLogic : MonoBehaviour
 						kTouchRectRotateKilnHatch = new Rect();
 						kTouchRectRotateKilnHatch.x = m_hKilnPartArray[0].hRenderer.bounds.min.x;
 						kTouchRectRotateKilnHatch.y = -84f;
-						kTouchRectRotateKilnHatch.width = Mathf.Abs( (float)m_hKilnPartArray[0].hRenderer.bounds.max.x - (float)m_hKilnPartArray[0].hRenderer.bounds.min.x );
+						kTouchRectRotateKilnHatch.width = Mathf.Abs( m_hKilnPartArray[0].hRenderer.bounds.max.x - m_hKilnPartArray[0].hRenderer.bounds.min.x );
 						kTouchRectRotateKilnHatch.height = 168f;
 
 						Rect kTouchRectMoveUpperLock = new Rect( -44f, m_hKilnPartArray[3].hTransitionData.vPosition.y + 2f, 88f, 160f );
