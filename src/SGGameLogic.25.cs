@@ -498,8 +498,7 @@ public partial class SGPortalEpisode : SGEpisode
 		}
     public override int GetCurrentHintScenarioIndex()
 		{
-            bool bVal_2 = (m_nState == 0);
-            if (bVal_2)
+            if (m_nState == 0)
 			{
                 // Opening the portal uses hint scenario 16. Puzzles 0 to 4 map to scenarios 17 to
                 // 21, and the warp and later states keep the last puzzle's index.

@@ -202,21 +202,18 @@ public partial class SGGameLogic
 			}
 			for (int i = 0; i < this.m_nBGMorphVertexCount; i++)
 			{
-				ref SGGameLogic.SGPortalKosmo.MORPHVERTEX ptr = ref this.m_hBGMorphData[i];
-				ptr.fMorphTimer += fDeltaTime;
+				this.m_hBGMorphData[i].fMorphTimer += fDeltaTime;
 				// Each background vertex pulses for 0.6 s, then snaps back to its rest position. A
 				// negative timer works as a delay before the pulse starts.
 				if (this.m_hBGMorphData[i].fMorphTimer > 0.6f)
 				{
 					this.m_hBGMorphData[i].fMorphTimer = 0f;
-					ref Vector3 ptr2 = ref this.m_hBGMorphVertexData[i];
-					ptr2 = this.m_hBGMorphData[i].vInitialPos;
+					this.m_hBGMorphVertexData[i] = this.m_hBGMorphData[i].vInitialPos;
 				}
 				else if (this.m_hBGMorphData[i].fMorphTimer > 0f)
 				{
 					float fPulseScale = 0.95f + SGGameLogic.SGPortalPuzzle.GameUtils.GetSmoothInterpolator(this.m_hBGMorphData[i].fMorphTimer + 0.5f) * 0.1f;
-					ref Vector3 ptr3 = ref this.m_hBGMorphVertexData[i];
-					ptr3 = this.m_hBGMorphData[i].vInitialPos * fPulseScale;
+					this.m_hBGMorphVertexData[i] = this.m_hBGMorphData[i].vInitialPos * fPulseScale;
 				}
 			}
 			// The vertex array is assigned back to the mesh every frame; editing the array alone
@@ -249,8 +246,7 @@ public partial class SGGameLogic
 					}
 				}
 			}
-			int state = this.m_nState;
-			switch (state)
+			switch (this.m_nState)
 			{
 			case 0:
 			{

@@ -126,8 +126,7 @@ public partial class SGGameLogic : MonoBehaviour
 			this.m_nHighlightIndex = -1;
 			this.m_fTimeSinceHighlightChange = 0f;
 			int nHintScenarioIndex = SGGameLogic.SGCompanionContentPage.GameLogic.EpisodeHandler.GetCurrentHintScenarioIndex();
-			bool flag = nHintScenarioIndex == -1;
-			if (flag)
+			if (nHintScenarioIndex == -1)
 			{
 				this.m_nCurrentHintCount = 0;
 				this.m_nFirstHintTextID = -1;
@@ -138,8 +137,7 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				// Reopening the same scenario keeps the revealed state, so revealed hints come
 				// back as full text.
-				bool flag2 = this.m_nCurrentScenarioIndex == nHintScenarioIndex;
-				if (flag2)
+				if (this.m_nCurrentScenarioIndex == nHintScenarioIndex)
 				{
 					this.m_hHintScenarioTitle.Show();
 					this.m_hHintScenarioTitle.SetTextAlphaColor(0f);
@@ -148,8 +146,7 @@ public partial class SGGameLogic : MonoBehaviour
 						float fRowY = this.m_hParent.hTransitionData.vPosition.y - 140f - (float)i * 100f;
 						this.m_hButtonTextArray[i].Show();
 						this.m_hButtonTextArray[i].SetTextAlphaColor(0f);
-						bool flag3 = this.m_hHintRevealed[i];
-						if (flag3)
+						if (this.m_hHintRevealed[i])
 						{
 							// Marks the reveal animation as already finished, so the text shows
 							// without replaying it.
@@ -205,8 +202,7 @@ public partial class SGGameLogic : MonoBehaviour
 					}
 					// Fewer than 3 rows fit on the page without scrolling. Otherwise the extent is
 					// the last row's depth plus 200; with 9 hints that is 140 + 800 + 200 = 1140.
-					bool flag4 = this.m_nCurrentHintCount < 3;
-					if (flag4)
+					if (this.m_nCurrentHintCount < 3)
 					{
 						base.SetupPageScroll(0f);
 					}
@@ -227,13 +223,11 @@ public partial class SGGameLogic : MonoBehaviour
 			{
 				float fButtonAlpha = fInterpolator * this.m_hButtonAlpha[i];
 				this.m_hButtonTextArray[i].SetTextAlphaColor(fButtonAlpha);
-				bool enabled = this.m_hButtonArray[i].hRenderer.enabled;
-				if (enabled)
+				if (this.m_hButtonArray[i].hRenderer.enabled)
 				{
 					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hButtonArray[i], fButtonAlpha);
 				}
-				bool enabled2 = this.m_hSeparatorArray[i].hRenderer.enabled;
-				if (enabled2)
+				if (this.m_hSeparatorArray[i].hRenderer.enabled)
 				{
 					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hSeparatorArray[i], fButtonAlpha);
 				}

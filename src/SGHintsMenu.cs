@@ -48,8 +48,7 @@ public partial class SGGameLogic : UnityEngine.MonoBehaviour
 			base.OnMenuUpdate(fDeltaTime, bTouchInProgress, fInputWorldPosX, fInputWorldPosY);
 			// Once a close is requested, the page gets no more input updates, so a release during
 			// the close animation cannot trigger anything.
-			bool flag = base.IsMenuCloseRequested();
-			if (!flag)
+			if (!base.IsMenuCloseRequested())
 			{
 				int nUserData = -1;
 				this.m_hHintPage.OnPageUpdate(fDeltaTime, bTouchInProgress, fInputWorldPosX, fInputWorldPosY, out nUserData);

@@ -40,8 +40,7 @@ public partial class SGGameLogic : UnityEngine.MonoBehaviour
 			string sEntryText = SGLocalization.TEXT[SGLocalization.GetUID(nTextTagID)];
 			int nReadPos = 0;
 			int nSeparatorPos = sEntryText.IndexOf(" | ", nReadPos);
-			bool flag = nSeparatorPos != -1;
-			if (flag)
+			if (nSeparatorPos != -1)
 			{
 				this.m_sEntryHeader = sEntryText.Substring(nReadPos, nSeparatorPos);
 				nReadPos = nSeparatorPos + " | ".Length;
@@ -55,8 +54,7 @@ public partial class SGGameLogic : UnityEngine.MonoBehaviour
 					nReadPos = nSeparatorPos + " | ".Length;
 					// A block such as "IMG_5" is stored as 100 + 5 = 105; any other block is
 					// stored as its index in the text array, always below 100.
-					bool flag2 = sBlock.Length > 4 && sBlock.Substring(0, 4) == "IMG_";
-					if (flag2)
+					if (sBlock.Length > 4 && sBlock.Substring(0, 4) == "IMG_")
 					{
 						string sImageIndex = sBlock.Substring(4, sBlock.Length - 4);
 						// More than 12 blocks or more than 8 text blocks overrun the fixed arrays
@@ -91,11 +89,9 @@ public partial class SGGameLogic : UnityEngine.MonoBehaviour
 			for (int i = 0; i < this.m_nBlockCount; i++)
 			{
 				hLookupTable[i] = this.m_hEntryLookupTable[i];
-				bool flag = hLookupTable[i] >= 100;
-				if (!flag)
+				if (hLookupTable[i] < 100)
 				{
-					bool flag2 = hLookupTable[i] != -1;
-					if (flag2)
+					if (hLookupTable[i] != -1)
 					{
 						hTextDataArray[hLookupTable[i]] = this.m_hEntryTextArray[hLookupTable[i]];
 					}

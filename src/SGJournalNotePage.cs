@@ -112,10 +112,10 @@ public partial class SGGameLogic : MonoBehaviour
 			float fCursorY = -30f;
 			for (int i = 0; i < nBlockCount; i++)
 			{
-				// Picture blocks are told apart from text blocks by comparing against 100, the
-				// image id base the entries use; text indices are always below 100.
-				bool flag = this.m_hNoteEntryLookupTable[i] >= 100;
-				if (flag)
+				// Picture blocks are told apart from text blocks by comparing against 100,
+				// so it has to match the image id base the entry uses; text indices are always
+				// below 100.
+				if (this.m_hNoteEntryLookupTable[i] >= GAMEMUSIC)
 				{
 					int nImageBlockCount = this.m_nImageBlockCount;
 					fCursorY -= 12f;

@@ -29,8 +29,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// units of each button do not react to hover or release.
 				rect.width = this.m_hButtonArray[i].hRenderer.bounds.max.x - this.m_hButtonArray[i].hRenderer.bounds.min.x - 64f;
 				rect.height = this.m_hButtonArray[i].hRenderer.bounds.max.y - this.m_hButtonArray[i].hRenderer.bounds.min.y;
-				bool flag = !this.m_bIgnoreNextTouchRelease && rect.Contains(new Vector2(fInputWorldPosX, fInputWorldPosY));
-				if (flag)
+				if (!this.m_bIgnoreNextTouchRelease && rect.Contains(new Vector2(fInputWorldPosX, fInputWorldPosY)))
 				{
 					nHoverIndex = i;
 					this.m_hHighlightAlpha[i] += fDeltaTime * 2f;
@@ -50,8 +49,7 @@ public partial class SGGameLogic : MonoBehaviour
 				// below zero is hidden this frame and stays hidden at 0.
 				this.m_hHighlightArray[i].hRenderer.enabled = (this.m_hHighlightAlpha[i] > 0f);
 				this.m_hHighlightAlpha[i] = Mathf.Clamp(this.m_hHighlightAlpha[i], 0f, 0.4f);
-				bool enabled = this.m_hHighlightArray[i].hRenderer.enabled;
-				if (enabled)
+				if (this.m_hHighlightArray[i].hRenderer.enabled)
 				{
 					// Alpha is capped at 0.4, so dividing by 0.4 maps it to 0..1; at full
 					// highlight the text slides 10 units right.
@@ -59,22 +57,19 @@ public partial class SGGameLogic : MonoBehaviour
 					this.m_hButtonTextArray[i].SetSwipeOffsetX(fSmoothInterpolator * 10f);
 					SGGameLogic.SGCompanionContentPage.GameUtils.GameObjectHandler.SetMeshVertexAlphaColor(this.m_hHighlightArray[i], this.m_hHighlightAlpha[i]);
 				}
-				bool flag2 = nUserData != -1;
-				if (flag2)
+				if (nUserData != -1)
 				{
 					// Stops at the first pick, so later buttons skip their fade step this frame.
 					break;
 				}
 			}
 			this.m_fTimeSinceHighlightChange += fDeltaTime;
-			bool flag3 = this.m_nHighlightIndex != nHoverIndex;
-			if (flag3)
+			if (this.m_nHighlightIndex != nHoverIndex)
 			{
 				// The hover sound needs at least 0.08 s since the last one, so sweeping across
 				// rows does not fire it every frame; moving off all entries changes the index
 				// silently.
-				bool flag4 = nHoverIndex != -1 && this.m_fTimeSinceHighlightChange > 0.08f;
-				if (flag4)
+				if (nHoverIndex != -1 && this.m_fTimeSinceHighlightChange > 0.08f)
 				{
 					this.m_fTimeSinceHighlightChange = 0f;
 					SGGameLogic.SGCompanionContentPage.GameLogic.PlayGameAudio(SFX_COMPANION_MOUSEOVER_JOURNALENTRY, false);
@@ -82,8 +77,7 @@ public partial class SGGameLogic : MonoBehaviour
 				this.m_nHighlightIndex = nHoverIndex;
 			}
 			this.m_bLastFrameTouchInProgress = bTouchInProgress;
-			bool flag5 = !bTouchInProgress;
-			if (flag5)
+			if (!bTouchInProgress)
 			{
 				// Any frame without a touch clears the ignore flag, so only one release is ever
 				// swallowed.
