@@ -46,7 +46,7 @@ public partial class SGGameLogic : MonoBehaviour {
 		public const int MFS_TeaseEscape = 5;
 		public const int MFS_TeaseRespawn = 6;
 
-		// Names Update (SGGameLogic.38.cs) gives the same states...
+		// Names Update (SGGameLogic.MylingFireAndCellarFire.cs) gives the same states...
 		private static class STATE
 		{
 			public const int NOTCREATED = -1;

@@ -31,7 +31,7 @@ public partial class SGGameLogic : MonoBehaviour
         private const int STATE_FireUnleashed = 9;
         private const int STATE_FireTransition = 10;
         private const int STATE_Complete = 11;
-        // Names GotoState (SGGameLogic.20.cs) gives the same states.
+        // Names GotoState (SGGameLogic.SGRiverHorseEpisode.GotoState.cs) gives the same states.
         private const int EPISODE_STATE_RESET = STATE_Pull;
         private const int EPISODE_STATE_SETUP = STATE_PresentKey;
         private const int EPISODE_STATE_PLAY = STATE_FindMyling;
