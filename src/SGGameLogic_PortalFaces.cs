@@ -374,14 +374,14 @@ public partial class SGGameLogic: MonoBehaviour
 				break;
 			}
 			
-			// Update companion highlight factor
-			float fCompanionHighlightScaleFactor = 0.5f + Mathf.Clamp01(m_fVisibleFaceInterpolator/2.0f)*0.2f + Mathf.Clamp01((m_fVisibleFaceInterpolator-2.0f)/14.0f)*0.3f;
+			// Update highlight factor
+			float fHighlightScaleFactor = 0.5f + Mathf.Clamp01(m_fVisibleFaceInterpolator/2.0f)*0.2f + Mathf.Clamp01((m_fVisibleFaceInterpolator-2.0f)/14.0f)*0.3f;
 			// Highlight scale starts at 0.5, gains up to 0.2 from the first two faces and up to
 			// 0.3 more over the next 14 points of the interpolator.
 			for(int i=PART_HIGHLIGHT01; i<=PART_HIGHLIGHT03; i++)
 			{
 				m_hPartArray[i].hTransitionData.vScale.x = 
-				m_hPartArray[i].hTransitionData.vScale.y = fCompanionHighlightScaleFactor;
+				m_hPartArray[i].hTransitionData.vScale.y = fHighlightScaleFactor;
 			}
 			
 			// Update particle data always in update since I can't predict when the particles will stop or not
@@ -408,7 +408,7 @@ public partial class SGGameLogic: MonoBehaviour
 					// The speed scales with the time left and with how far the highlights have
 					// grown above 0.5, so particles stay still until faces appear and slow as they
 					// age.
-					float fCurrentVelocity = (m_hParticleDataArray[i].fTimeUntilRespawn/0.015f)*(fCompanionHighlightScaleFactor-0.5f)*2.0f;
+					float fCurrentVelocity = (m_hParticleDataArray[i].fTimeUntilRespawn/0.015f)*(fHighlightScaleFactor-0.5f)*2.0f;
 					
 					// Adjust particle velocity/position
 					m_hPartArray[PART_PARTICLE01+i].hTransitionData.vPosition.x += m_hParticleDataArray[i].vVelocity2D.x*fCurrentVelocity*fDeltaTime;
