@@ -171,7 +171,7 @@ public partial class SGRaaEntranceLayer : SGLayer
 				}
 				
 				// store keyframe boundaries for transparency regions
-				if (nHolderIndex == 4)
+				if (nHolderIndex == 0)
 				{
 					m_fLayerLeftBoundaryX = +999999.0f;
 					m_fLayerRightBoundaryX = -999999.0f;

@@ -67,6 +67,10 @@ namespace Game.Tests
 					Assert.Equal(nNext, (int)hGameLogic.GetActiveRoomIndex());
 				}
 				Assert.True((bool)hGameLogic.EpisodeHandler.IsRaaWoodsOpen());
+				// The entrance room's edges are those of its ground holder (layer30): they hold its ground.
+				dynamic hEntrance = hGameLogic.GetRoomInstance(12), hGround = hEntrance.GetLayerItem("layer30_ground");
+				Assert.True((float)hEntrance.GetRoomLeftBoundaryX() <= (float)(hGround.hTransitionData.vPosition.x + hGround.vMinBounds.x));
+				Assert.True((float)hEntrance.GetRoomRightBoundaryX() >= (float)(hGround.hTransitionData.vPosition.x + hGround.vMaxBounds.x));
 				Assert.True(hRun.RunUntil(() => GameRun.State(hEpisode) == SGGameLogic.SGRaaEpisode.STATE_OwlPuzzle, 900));
 				AssertStep(hRun, hEpisode, SGGameLogic.SGRaaEpisode.STATE_OwlPuzzle, FLAG_RAA_ENTERED_TREE);
 
